@@ -1,0 +1,499 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using C1.MisaVia;
+using C1.Framework;
+using C1.Util;
+using C1.Win.MisaVia;
+
+namespace C1.Win.MisaVia.UI
+{
+	//============================================================================
+	// base class for views that arrange day cells in rows
+	internal abstract class DayRowBase : ViewGroup
+	{
+		//============================================================================
+		// properties and fields
+		protected CalendarModel schedule;
+		protected System.Collections.Generic.List<DateTime> selectedDates;
+		protected DateTime date;
+
+        // styles
+        private C1.Framework.Style dayStyle;
+        internal C1.Framework.Style GetDayStyle()
+        {
+            return this.dayStyle;
+        }
+        internal void SetDayStyle(C1.Framework.Style value)
+        {
+            this.dayStyle = value;
+        }
+        private C1.Framework.Style selectedStyle;
+        internal C1.Framework.Style GetSelectedStyle()
+        {
+            return this.selectedStyle;
+        }
+        internal void SetSelectedStyle(C1.Framework.Style value)
+        {
+            this.selectedStyle = value;
+        }
+        private C1.Framework.Style todayStyle;
+        internal C1.Framework.Style GetTodayStyle()
+        {
+            return this.todayStyle;
+        }
+        internal void SetTodayStyle(C1.Framework.Style value)
+        {
+            this.todayStyle = value;
+        }
+        private C1.Framework.Style selectedDayStyle;
+        internal C1.Framework.Style GetSelectedDayStyle()
+        {
+            return this.selectedDayStyle;
+        }
+        internal void SetSelectedDayStyle(C1.Framework.Style value)
+        {
+            this.selectedDayStyle = value;
+        }
+        private C1.Framework.Style headerStyle;
+        internal C1.Framework.Style GetHeaderStyle()
+        {
+            return this.headerStyle;
+        }
+        internal void SetHeaderStyle(C1.Framework.Style value)
+        {
+            this.headerStyle = value;
+        }
+        private C1.Framework.Style dayHeaderStyle;
+        internal C1.Framework.Style GetDayHeaderStyle()
+        {
+            return this.dayHeaderStyle;
+        }
+        internal void SetDayHeaderStyle(C1.Framework.Style value)
+        {
+            this.dayHeaderStyle = value;
+        }
+
+        private C1.Framework.Style todayHeaderStyle;
+        internal C1.Framework.Style GetTodayHeaderStyle()
+        {
+            if (this.todayHeaderStyle == null)
+            {
+                // Built lazily on first request from a clone, so edits made here never touch the
+                // shared TodayHeader style.
+                this.todayHeaderStyle = this.styles.TodayHeader.Clone();
+                this.todayHeaderStyle.Format = this.GetHeaderStyle().Format;
+                C1.Framework.Thickness border = this.GetHeaderStyle().Border;
+                // Each side border of today's header is the wider of the shared header border and
+                // the today header's own, so the highlight never looks thinner than an ordinary
+                // header. The bottom edge comes from the shared header alone.
+                this.todayHeaderStyle.Border = new C1.Framework.Thickness(Math.Max(border.Left, this.todayHeaderStyle.Border.Left), Math.Max(border.Top, this.todayHeaderStyle.Border.Top), Math.Max(border.Right, this.todayHeaderStyle.Border.Right), border.Bottom);
+                if (this.todayHeaderStyle.Hot != null)
+                {
+                    // The hot state copies the merged border and edges so the header keeps the
+                    // same frame when the mouse hovers over it.
+                    this.todayHeaderStyle.Hot.Border = this.todayHeaderStyle.Border;
+                    this.todayHeaderStyle.Hot.BorderEdges = this.todayHeaderStyle.BorderEdges;
+                }
+            }
+            return this.todayHeaderStyle;
+        }
+        internal C1.Framework.Style ResolveHeaderStyle()
+        {
+            // When day headers use their own back color, today's header takes over those colors on
+            // a fresh clone, keeping the cached style unchanged.
+            if (this.GetDayHeaderStyle().BackColor != this.GetHeaderStyle().BackColor)
+            {
+                C1.Framework.Style style = this.GetTodayHeaderStyle().Clone();
+                style.BackColor = this.GetDayHeaderStyle().BackColor;
+                style.ForeColor = this.GetDayHeaderStyle().ForeColor;
+                return style;
+            }
+            return this.GetTodayHeaderStyle();
+        }
+
+		//============================================================================
+		// construction
+		internal DayRowBase(GroupHost host, CalendarModel schedule, System.DateTime date, int columns, int rows, ScheduleGroupItem groupItem)
+            : base(host, columns + 1, rows + 2, groupItem)
+		{
+			this.date = date;
+			this.schedule = schedule;
+			this.selectedDates = new System.Collections.Generic.List<DateTime>();
+			// initialize header styles
+			this.SetDayStyle(this.styles.GetDayStyle());
+			this.SetSelectedStyle(this.GetDayStyle().Clone());
+			this.SetTodayStyle(this.GetDayStyle().Clone());
+			
+			// set today border
+			if (this.settings.ShowTodayBorder)
+			{
+                C1.Framework.Thickness border = this.settings.Today.Border;
+				// Each side is at least one pixel, and never thinner than what the settings or the
+				// day style already ask for. The top edge stays as the day style has it.
+				int left = Math.Max(Math.Max(1, border.Left), this.GetTodayStyle().Border.Left);
+				int right = Math.Max(Math.Max(1, border.Right), this.GetTodayStyle().Border.Right);
+				int bottom = Math.Max(Math.Max(1, border.Bottom), this.GetTodayStyle().Border.Bottom);
+				this.GetTodayStyle().Border = new C1.Framework.Thickness(left, this.GetTodayStyle().Border.Top, right, bottom);
+				this.GetTodayStyle().BorderColor = this.styles.GetTodayColor();
+			}
+			// Cloned after the today border is applied, so a selected day carries the same border
+			// as today.
+			this.SetSelectedDayStyle(this.GetTodayStyle().Clone());
+
+			// set selected day colors
+			if (this.styles.SelectedDay != System.Drawing.Color.Empty)
+				this.GetSelectedStyle().BackColor = this.GetSelectedDayStyle().BackColor = this.styles.SelectedDay;
+
+			// prepare day cell map and appointment panel
+			this.dayCells = new SortedList<System.DateTime, ViewCell>();
+            this.appointmentPanel = new AppointmentPanel(this.dayCells, this.appointmentElements);
+		}
+		// row index
+		private int rowIndex;
+        internal int GetRowIndex()
+        {
+            return this.rowIndex;
+        }
+        internal void SetRowIndex(int value)
+        {
+            this.rowIndex = value;
+        }
+
+		//============================================================================
+		// base members implementation
+		internal int GetRowCount()
+		{
+            return this.table.Rows.Count;
+		}
+		int GetRowAtOffset(int offset)
+		{
+            if (this.table.Rows.Count < 1 || this.view.RowHeight == 0)
+				return 0;
+            // Integer division: with a row height of 20, an offset of 45 gives row 2.
+            int row = offset / this.view.RowHeight;
+            // Week views step forward to the next row index divisible by three, so the offset
+            // always lands on a week's first row. For example, row 4 becomes row 6.
+            if (this is WeekGroupView)
+            {
+                for (; row % 3 != 0; ++row)
+                {
+                }
+            }
+			// Clamped so an offset above the table or past its end still maps to a real row.
+			return Math.Max(0, Math.Min(row, this.table.Rows.Count - 1));
+		}
+        internal override DateTime? GetLastSelectedDate()
+        {
+            if (this.selectedDates.Count > 0)
+                return this.selectedDates[this.selectedDates.Count - 1];
+            return null;
+        }
+        internal override int GetTopForOffset(int offset)
+        {
+            if (this.Rows.Count <= this.GetRowIndex() || this.view.RowHeight == 0)
+                return 0;
+            return this.table.Rows[this.GetRowAtOffset(offset)].Top;
+        }
+		internal int GetDateTop(System.DateTime day)
+		{
+			day = this.view.Calendar.NormalizeDate(day);
+			DateLabel label = this.FindDayElement(day);
+			if (label == null)
+				return -this.Rows[this.GetRowIndex()].Top;
+			return label.GetParentOfType(typeof(C1.Framework.GridRow)).Top;
+		}
+		internal DateTime GetTopVisibleDate()
+		{
+			if (this.Height == 0)
+				return DateTime.MinValue;
+			// Marked dirty first so the layout is current before the row is looked up from the
+			// scroll position.
+			this.SetDirty();
+			// The scroll position is negated because the top visible row lies that far below the
+			// origin.
+			int row = this.GetRowAtOffset(-this.view.GetScrollControl().ScrollPosition.Y);
+			C1.Framework.Element element = this.table[row, 0].Element;
+			if (element != null && element.Children.Count > 0)
+			{
+				DateLabel label = (DateLabel)element.Children[0];
+				if (label != null)
+				{
+					label.SetDirty(true);
+					return label.GetCellDate();
+				}
+			}
+			return DateTime.MinValue;
+		}
+		internal void RefreshDayCells()
+		{ 
+			// rebuild the day cell map
+            this.dayCells.Clear();
+			foreach (DateTime day in this.view.VisibleDates)
+			{
+                // Dates without a cell are left out of the map, so the appointment layout only
+                // sees cells that exist.
+                DayCell cell = this.FindDayCell(day);
+				if (cell != null)
+				{
+					// Cells are reset before being added again, so state from an earlier layout
+					// does not carry over.
+					cell.Reset();
+					this.dayCells.Add(day, cell);
+				}
+			}
+		}
+        public override void OnMouseDown(MouseEventArgs e)
+        {
+            Point pt = this.view.ToViewPoint(e.Location);
+            DateTime date = this.view.GetDateAt(pt);
+            if (Control.ModifierKeys == Keys.Shift)
+            {
+                // The range always keeps the current date as its anchor: clicking later extends
+                // the end one past the clicked day, and clicking earlier starts the range at the
+                // clicked day.
+                if (date >= this.owner.CurrentDate)
+                    SelectRange(this.owner.CurrentDate, date.AddDays(+1));
+                else
+                    SelectRange(date, this.owner.SelectionEnd);
+            }
+            else if (e.Button == MouseButtons.Left || (e.Button == MouseButtons.Right && !this.owner.SelectedInterval.Contains(date)))
+            {
+                SelectRange(date, date.AddDays(+1));
+            }
+            base.OnMouseDown(e);
+        }
+
+        public override void OnMouseUp(MouseEventArgs e)
+        {
+            // Dragging with the left button extends from the anchor to the day under the pointer,
+            // but only within this group.
+            if (e.Button == MouseButtons.Left && Control.ModifierKeys != Keys.Shift && base.GetState().IsSelected)
+            {
+                Point pt = this.view.ToViewPoint(e.Location);
+                ViewGroup group = this.view.GetGroupAt(pt);
+                if (group != null && group == this)
+                {
+                    DateTime dt = this.view.GetDateAt(pt);
+                    if (dt != DateTime.MinValue)
+                    {
+                        if (dt >= this.owner.CurrentDate)
+                            SelectRange(this.owner.CurrentDate, dt.AddDays(+1));
+                        else
+                            SelectRange(this.owner.CurrentDate, dt);
+                    }
+
+                }
+
+            }
+            base.OnMouseUp(e);
+        }
+        
+        // set date selection in DateTime terms to allow silent date navigation
+        internal void SelectRange(System.DateTime start, System.DateTime end)
+        {
+            this.ClearSelection();
+            DateTime dtimeStart, dtimeEnd;
+            // normalize and check dates
+            if (end <= start)
+            {
+                dtimeStart = end;
+                dtimeEnd = start.AddDays(+1);
+            }
+            else
+            {
+                dtimeStart = start;
+                dtimeEnd = end;
+            }
+            // Clamped to the calendar's bounds. The range is kept at least one day long, and the
+            // clamped values are also what is reported to the owner.
+            if (dtimeStart < this.owner.CalendarInfo.FirstDate)
+            {
+                dtimeStart = this.owner.CalendarInfo.FirstDate;
+                if (dtimeEnd < dtimeStart)
+                    dtimeEnd = dtimeStart.AddDays(+1);
+                start = dtimeStart;
+                end = dtimeEnd;
+            }
+            if (dtimeEnd > this.owner.CalendarInfo.LastTime)
+            {
+                dtimeEnd = this.owner.CalendarInfo.LastTime;
+                if (dtimeStart >= dtimeEnd)
+                    dtimeStart = dtimeEnd.AddDays(-1);
+                start = dtimeStart;
+                end = dtimeEnd;
+            }
+
+            // select headers
+            while (dtimeStart < dtimeEnd)
+            {
+                DateLabel label = FindDayElement(dtimeStart);
+                DayCell cell = FindDayCell(dtimeStart);
+                // Only days with a cell in this group are recorded. If none match, the owner's
+                // selection is left unchanged.
+                if (cell != null)
+                {
+                    selectedDates.Add(dtimeStart);
+                    cell.SetSelected(true);
+                    if (label != null)
+                        label.SetSelectedStyle(true);
+                }
+                dtimeStart = dtimeStart.AddDays(+1);
+            }
+
+            // set selection
+            if (selectedDates.Count > 0)
+                owner.SetSelection(start, end);
+        }
+        abstract protected DayCell FindDayCell(System.DateTime day);
+        abstract protected DateLabel FindDayElement(System.DateTime day);
+        internal override void ClearSelection()
+        {
+            // Labels are only unstyled when their cell exists, matching how SelectRange set them.
+            while (selectedDates.Count > 0)
+            { 
+                DateTime dateTime = selectedDates[0];
+                DateLabel cells = FindDayElement(dateTime);
+                DayCell dateHeader = FindDayCell(dateTime);
+                if (dateHeader != null)
+                {
+                    dateHeader.SetSelected(false);
+                    if (cells != null)
+                        cells.SetSelectedStyle(false);
+                }
+                selectedDates.RemoveAt(0);
+            }
+        }
+        
+        // forward navigation in day cells by adjacent day
+        protected void ExtendSelection(System.TimeSpan step)
+        {
+            if ((Control.ModifierKeys & Keys.Shift) != 0)
+            {
+                DateTime anchor = this.owner.CurrentDate;
+                DateTime end = this.owner.SelectionEnd.Add(step);
+                // Shift navigation moves the end of the range. Landing on the anchor skips one
+                // more day so the range never collapses to nothing.
+                if (end == anchor)
+                    end = ((step.Ticks > 0) ? end.AddDays(+1) : end.AddDays(-1));
+                else if (end < anchor && anchor <= this.owner.SelectionEnd)
+                    end = end.AddDays(-1);
+                SelectRange(anchor, end);
+            }
+            else
+            {
+                // silent day navigation
+                DateTime day = this.owner.CurrentDate.Add(step);
+                SelectRange(day, day.AddDays(+1));
+            }
+        }
+		
+		//============================================================================
+		// 
+		internal override void LayoutAppointments()
+		{
+			// skip while appointments are being updated
+			if (this.view.IsUpdating() || this.dayCells.Count == 0)
+				return;
+			// The pending flag is cleared before layout starts.
+			this.SetLayoutPending(false);
+
+			// reset appointment offsets, then group day cells by appointment
+			foreach (AppointmentElement element in this.appointmentElements)
+				this.appointmentPanel.ResetOffset(element);
+            var groups = new System.Collections.Generic.Dictionary<C1.MisaVia.Appointment, CellGroup>();
+			// Passed by ref because CellGroup.Build may replace the day cell map or the groups.
+			CellGroup.Build(this, CellKind.Day, ref this.dayCells, ref groups);
+			PositionAppointments(groups);
+			// update slots
+			base.UpdateSlots();
+			this.SetDirty(true);
+        }
+        private void PositionAppointments(System.Collections.Generic.Dictionary<C1.MisaVia.Appointment, CellGroup> groups)
+        {
+            if (this.Bounds.Height == 0)
+                return;
+
+            bool rightToLeft = this.RightToLeft;
+
+            for (int index = 0; index < this.appointmentElements.Count; index++)
+            {
+                AppointmentElement element = this.appointmentElements[index];
+                var appointment = element.GetAppointment();
+                if (groups.ContainsKey(appointment))
+                {
+                    ViewCell first = null;
+                    ViewCell last = null;
+                    // Only the first unbroken run of cells holding the element is used. Anything
+                    // after a gap is ignored.
+                    foreach (ViewCell cell in groups[appointment])
+                    {
+                        if (cell.Contains(element))
+                        {
+                            if (first == null)
+                            {
+                                first = cell;
+                            }
+                            last = cell;
+                        }
+                        else if (first != null)
+                            break;
+                    }
+                    if (first != null)
+                    {
+                        // In right-to-left layout the first cell is the rightmost, so the two ends
+                        // are swapped to keep left at or below right.
+                        if (rightToLeft)
+                        {
+                            ViewCell swap = first;
+                            first = last;
+                            last = swap;
+                        }
+                        var row = first.GetParentOfType(typeof(GridRow)) as GridRow;
+                        int left = GetCellLeft(first);
+                        int right = GetCellLeft(last) + last.Width;
+
+                        element.Left = left;
+                        element.Width = right - left;
+
+                        int height = this.view.AppointmentHeight;
+                        // Stacked by level. With a height of 18, level 2 starts 36 pixels below
+                        // the cell's top.
+                        element.Top = height * element.GetLevel();
+                        if (row != null)
+                            element.Top += row.Top + GetCellTop(first);
+
+                        element.Height = height;
+                        element.SetDirty(true);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Cell coordinates are relative to a containing DockPanel, so the panel's offset is added
+        /// to place bars in group coordinates.
+        /// </summary>
+        private static int GetCellLeft(ViewCell cell)
+        {
+            int result = cell.Left;
+            var panel = cell.GetParentOfType(typeof(DockPanel)) as DockPanel;
+            if (panel != null)
+            {
+                result += panel.Left;
+            }
+            return result;
+        }
+        private static int GetCellTop(ViewCell cell)
+        {
+            int result = cell.Top;
+            var panel = cell.GetParentOfType(typeof(DockPanel)) as DockPanel;
+            if (panel != null)
+            {
+                result += panel.Top;
+            }
+            return result;
+        }
+	}
+}

@@ -1,0 +1,265 @@
+using C1.MisaVia;
+using C1.Framework;
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace C1.Win.MisaVia.UI
+{
+  /// <summary>
+  /// One group column: row 1 holds day names, row 2 the week tabs and a grid of seven days per
+  /// week.
+  /// </summary>
+  internal class MonthGroupRow : GroupViewBase
+  {
+    internal GridTable WeekColumn;
+    internal Style AlternateStyle;
+    internal Style HighlightStyle;
+    internal GridTable DayGrid;
+
+    internal Style GetWeekTabStyle()
+    {
+      return ScheduleStyles.WeekTab;
+    }
+
+    internal MonthGroupRow(WeekTabMonthView parent, DayGroupProvider dt, DateTime firstDate, DateTime lastDate, ScheduleGroupItem gi)
+      : base(parent, dt, firstDate, 2, 2, gi)
+    {
+      this.DayGrid = new GridTable(1, 7);
+      _showWeekends = true;
+      // Without group items the row is left bare and is not added to the view.
+      if (ScheduleGroupItemsUI.Count == 0)
+        return;
+      _showWeekends = parent.GetShowWeekTabs();
+      SetDaysHeaderRowCount(2);
+      Style style;
+      if (ScheduleControl.IsGrouped && DisplaySettings.GroupTabStyle == GroupTabStyle.Office2007)
+      {
+        style = Palette.ApplyStyleColors(ScheduleStyles.MonthViewGridHeader, ScheduleStyles.DayHeaderBorder, Color.Empty, ScheduleStyles.MonthGridBorder);
+        if (ScheduleStyles.MonthGridText != Color.Empty)
+          style.ForeColor = ScheduleStyles.MonthGridText;
+        Palette.EnsureReadableForeColor(style);
+      }
+      else
+      {
+        style = ScheduleStyles.MonthViewGridHeader;
+      }
+      Style wkDayHeaderStyle = style.Clone();
+      wkDayHeaderStyle.Border = new Thickness(0);
+      this[1, 1].Element = new ValueElement(wkDayHeaderStyle, "");
+      String fmtWk = DisplaySettings.MonthViewGridHeader.Format;
+      this[1, 2].Element = DayGrid;
+      // filling up the week day headers with values
+      for (int i = 0; i < 7; i++)
+        DayGrid[0, i].Element = new ValueElement(style, firstWeekDate.AddDays(i).ToString(fmtWk, LocaleSettings.CultureInfo));
+      // The range is whole weeks, so the day count plus one divides by seven exactly.
+      _daysGrid = new GridTable(((lastDate - firstDate).Days + 1) / 7, 7); // 7 only days displayed
+      DaysRow.Children.Add(_daysGrid);
+      this[2, 2].Element = DaysRow;
+      // creating a table for the week tabs
+      WeekColumn = new GridTable(_daysGrid.Rows.Count, 1);
+      this[2, 1].Element = WeekColumn;
+      // set up the styles
+      AlternateStyle = this.DefaultGridCellStyle.Clone();
+      if (ScheduleStyles.AlternateMonth != Color.Empty)
+      {
+        AlternateStyle.BackColor = ScheduleStyles.AlternateMonth;
+      }
+      this.DayHeaderStyle = ScheduleStyles.MonthDayHeader.Clone();
+      this.DayHeaderStyleSelected = ScheduleStyles.MonthDayHeaderSelected.Clone();
+      if (this.DayHeaderStyleSelected.BackColor == Color.Transparent && this.DayHeaderStyleSelected.GradientMode == GradientMode.None)
+      {
+        this.DayHeaderStyleSelected.BackColor = this.DefaultGridCellStyle.BackColor;
+        HighlightStyle = this.DayHeaderStyleSelected.Clone();
+        HighlightStyle.BackColor = AlternateStyle.BackColor;
+        if (this.DayHeaderStyleSelected.Hot != null)
+        {
+          HighlightStyle.Hot.BackColor = AlternateStyle.BackColor;
+          this.DayHeaderStyleSelected.Hot.BackColor = this.DefaultGridCellStyle.BackColor;
+        }
+      }
+      else
+        HighlightStyle = this.DayHeaderStyleSelected;
+      int idx = 0;
+      Style wTwabStyle = new Style();
+      wTwabStyle.BackColor = style.BackColor;
+      wTwabStyle.BorderColor = ScheduleStyles.MonthDayHeader.BorderColor;
+      wTwabStyle.Border = new Thickness(0, 0, 1, 0);
+      Style wTwabsStyleAlt = GetWeekTabStyle().Clone();
+      string wtFor = DisplaySettings.ShortMonthDayFormat;
+      while (firstDate <= lastDate)
+      {
+        WeekColumn[idx, 0].Element = new WeekTabCell(wTwabStyle, this, firstDate, wTwabsStyleAlt);
+        for (int j = 0; j < 7; j++) // 7 columns only
+        {
+          // Months alternate in style by their distance from the current month, so even offsets
+          // use the plain style.
+          if ((firstDate.Month - DateTime.Today.Month) % 2 == 0)
+            _daysGrid[idx, j].Element = AlternateDayHeader.Create(this, firstDate, false, null, null, LocaleSettings.CultureInfo, wtFor);
+          else
+            _daysGrid[idx, j].Element = AlternateDayHeader.Create(this, firstDate, true, HighlightStyle, AlternateStyle, LocaleSettings.CultureInfo, wtFor);
+          firstDate = firstDate.AddDays(1);
+        }
+        idx++;
+      }
+      // Weekends are hidden by hiding non-working day columns in both the header and the day grid.
+      if (!_showWeekends && !LocaleSettings.NoWorkingDays)
+      {
+        for (int i = 0; i < 7; i++)
+        {
+          DayOfWeek dw = firstWeekDate.AddDays(i).DayOfWeek;
+          if (!LocaleSettings.WorkDays.Contains(dw))
+            _daysGrid.Columns[i].Visible = DayGrid.Columns[i].Visible = false;
+        }
+      }
+      base.CreateChildren();
+      _MonthView.Children.Add(this);
+      GroupVisibilityMode();
+      if (ScheduleControl.SelectedGroupItem == null)
+        DayHeaderUI.IsSelected = true;
+      if (DayHeaderUI.IsSelected)
+        base.SetSelection(ScheduleControl.CurrentDate, ScheduleControl.SelectionEnd);
+    }
+
+    internal void UpdateSelection(DateTime selStart, DateTime selEnd)
+    {
+      AppointmentCell headLast = null, headFirst = null;
+      // unselect first cell if needed
+      if (selStart.Day > 1)
+      {
+        headFirst = FindAppointmentCell(selStart);
+        if (headFirst != null)
+          headFirst.Selected = false;
+      }
+      headLast = FindAppointmentCell(selEnd);
+      if (headLast != null)
+        headLast.Selected = true;
+      // With weekends hidden, the first visible cell of each new month within the view is marked
+      // so month changes stay visible.
+      if (!ScheduleControl.ShowWeekends)
+      {
+        DateTime includeDateMax = selEnd.AddDays(7 * ((WeekTabMonthView)_MonthView).GetWeekCount());
+        int prevocusMonth = selEnd.Month;
+        while (selEnd < includeDateMax)
+        {
+          selEnd = selEnd.AddDays(1);
+          if (selEnd.Month != prevocusMonth)
+          {
+            headFirst = FindAppointmentCell(selEnd);
+            if (headFirst != null)
+            {
+              headFirst.Selected = true;
+              prevocusMonth = selEnd.Month;
+            }
+          }
+        }
+      }
+    }
+
+    #region Overridden methods and properties
+    protected override DayCell FindDayCell(DateTime t)
+    {
+      // Week row and weekday column relative to the first week shown; dates before it give a
+      // negative row and yield null.
+      int r = (t.Date - firstWeekDate).Days / 7, wd = (t.Date - firstWeekDate).Days % 7;
+      if (r < 0 || r > _daysGrid.Rows.Count - 1 || wd < 0)
+        return null;
+      return (DayCell)_daysGrid[r, wd].Element.Children[1];
+    }
+    protected override AppointmentCell FindAppointmentCell(DateTime t)
+    {
+      int r = (t.Date - firstWeekDate).Days / 7, wd = (t.Date - firstWeekDate).Days % 7;
+      if (r < 0 || r > _daysGrid.Rows.Count - 1 || wd < 0)
+        return null;
+      // A hidden day moves to the next visible column, wrapping into the next week, so
+      // appointments on weekends land on a shown day.
+      while (!_daysGrid.Columns[wd].Visible)
+      {
+        wd++;
+        if (wd > 6)
+        {
+          wd = 0;
+          if (r == _daysGrid.Rows.Count - 1)
+            break;
+          else
+            r++;
+        }
+      }
+      // May still be hidden when the last week has no visible day after it.
+      if (_daysGrid.Columns[wd].Visible == false || _daysGrid[r, wd].Element == null)
+        return null;
+      return (AppointmentCell)_daysGrid[r, wd].Element.Children[0];
+    }
+    internal override Element HitTestElement(Point p)
+    {
+      // Converts the point into the day grid's own coordinates before hit testing.
+      p = new Point(p.X - Left - Columns[2].Left, p.Y - Parent.Top - Rows[DaysHeaderRowCount()].Top - _daysGrid.Top);
+      return HitElement(p);
+    }
+    internal override bool PositionNavigationButtons()
+    {
+      if (base.PositionNavigationButtons())
+      {
+        if (!RightToLeft)
+        {
+          _gripperLeft.Left = Left + Columns[2].Left;
+          _gripperRight.Left = Left + base.Width - Columns[Columns.Count - 1].Width - _gripperRight.Width;
+        }
+        return true;
+      }
+      return false;
+    }
+    public override void OnKeyDown(KeyEventArgs e)
+    {
+      TimeSpan ts = System.TimeSpan.FromTicks(0);
+      switch (e.KeyCode)
+      {
+        case Keys.Left:
+          // Left and right swap direction in right-to-left layout.
+          ts = RightToLeft ? System.TimeSpan.FromDays(1) : System.TimeSpan.FromDays(-1);
+          break;
+        case Keys.Right:
+          ts = RightToLeft ? System.TimeSpan.FromDays(-1) : System.TimeSpan.FromDays(1);
+          break;
+        case Keys.Up:
+          ts = System.TimeSpan.FromDays(-7);
+          break;
+        case Keys.Down:
+          ts = System.TimeSpan.FromDays(7);
+          break;
+        case Keys.PageDown:
+          // Page keys move by all visible days, e.g. 35 for five weeks.
+          ts = System.TimeSpan.FromDays(_MonthView.GetDayCount());
+          break;
+        case Keys.PageUp:
+          ts = System.TimeSpan.FromDays(-_MonthView.GetDayCount());
+          break;
+      }
+      if (ts.Ticks != 0)
+      {
+        ScrollCalendar(ts);
+        e.Handled = true;
+        // reset cache
+        _MonthView.CurrentNavigationDate = null;
+      }
+    }
+    internal override void ScrollToDay(DateTime t)
+    {
+      // A date outside the grid gives null here, and the next line then throws.
+      DayCell dayView = FindDayCell(t);
+      ((WeekTabMonthView)_MonthView).ScrollElementIntoView(dayView.Parent);
+    }
+    internal override AppointmentElement CreateAppointmentEdit(Appointment appointment, DateTime startTime, DateTime endTime)
+    {
+      AppointmentElement ghostRegion = new AppointmentElement(_MonthView, appointment, true, DisplaySettings.ShowTimeMonthView, DisplaySettings.ShowEndTimeMonthView, startTime, endTime);
+      _ghosts.Add(ghostRegion);
+      SetDirty(true);
+      return ghostRegion;
+    }
+    #endregion Overridden methods and properties
+
+    #region Private Fields
+    private bool _showWeekends;
+    #endregion Private Fields
+  }
+}

@@ -1,0 +1,235 @@
+using C1.MisaVia;
+using C1.Framework;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace C1.Win.MisaVia.UI
+{
+  /// <summary>
+  /// Base for month views: one-day steps, deferred re-layout after resize, and drag moves measured
+  /// in whole dates.
+  /// </summary>
+  internal abstract class MonthViewBase : ScheduleUI
+  {
+    protected abstract void AdjustViewStart(DateTime firstDate, bool normalizeDate);
+
+    #region ctors
+    internal MonthViewBase(ScheduleInfo schedule, DayGroupProvider provider) : base(schedule, provider)
+    {
+      HitTestable = true;
+    }
+    #endregion
+
+    #region protected properties
+    internal override TimeSpan GetStepSpan()
+    {
+      return TimeSpan.FromDays(1);
+    }
+    #endregion
+
+    #region public methods
+    internal int GetDayIndex(DateTime dt)
+    {
+      return ((GroupViewBase)ItemsUI[0]).RowIndex(dt);
+    }
+    #endregion
+
+    #region protected methods
+    internal override void NavigateToDate(DateTime date, bool firstRow)
+    {
+      if (_startRowNumber != null)
+        _startRowNumber = date;
+      // Only the week tab view aligns to the month start, and only when the first row is
+      // requested.
+      AdjustViewStart(date, firstRow && this is WeekTabMonthView);
+      if (firstRow)
+      {
+        DateTime dt = date.Date;
+        ScheduleView.Select(dt, dt.AddDays(1));
+      }
+      else
+      {
+        // Keeps the current selection inside the new range instead of selecting the given date.
+        SetSelectionDays(GetDayCount() - 1);
+      }
+      foreach (GroupViewBase m in ItemsUI)
+      {
+        if (m.DayHeaderUI.IsSelected)
+        {
+          m.SetSelection(ScheduleView.CurrentDate, ScheduleView.SelectionEnd);
+          break;
+        }
+      }
+      SetDirty(); // force the view to redraw itself after CurrentDate prop change
+    }
+    protected override bool ApplyDragPosition(AppointmentElement element, Point point, DateTime date)
+    {
+      bool changed = base.ApplyDragPosition(element, point, date);
+      Appointment app = element.Appointment;
+      DateTime oldStart = app.Start;
+      DateTime dragStart = app.DragStartValue;
+      if (dragStart == DateTime.MinValue)
+        dragStart = element.StartTime;
+      // The new start is the last accepted start plus the distance dragged from the drag origin,
+      // so repeated drag events never add up twice.
+      app.Start = app.LastAcceptedStart.Add(date.Subtract(dragStart));
+      return changed || app.Start != oldStart;
+    }
+    internal override void SyncDateFromGroups()
+    {
+      DateTime date = DateTime.MinValue;
+      foreach (GroupViewBase item in ItemsUI)
+      {
+        // Keeps only the last group's date; all groups are expected to show the same range.
+        date = item.GetFirstVisibleDate();
+      }
+      if (date != DateTime.MinValue && date != FirstDate)
+        AdjustViewStart(date, false);
+    }
+    // moves the current selection into the visible range keeping its day offset within the week
+    protected void SetSelectionDays(int days)
+    {
+      DateTime dt = ScheduleView.CurrentDate;
+      DateTime et = ScheduleView.SelectionEnd;
+      // A selection outside the range keeps its weekday offset, e.g. a Wednesday maps to the
+      // Wednesday of the first shown week.
+      if (dt.Date < FirstDate || dt.Date > FirstDate.AddDays(days))
+      {
+        int isDiff = (int)dt.Subtract(DateHelper.GetWeekStart(dt)).TotalDays;
+        dt = FirstDate.AddDays(isDiff) + dt.TimeOfDay;
+        // An end at midnight becomes the start of the following day so the selection spans one
+        // whole day.
+        if (et.TimeOfDay.Ticks != 0)
+          et = FirstDate.AddDays(isDiff) + et.TimeOfDay;
+        else
+          et = FirstDate.AddDays(isDiff + 1);
+      }
+      ScheduleView.Select(dt, et);
+    }
+    protected internal override void BuildVisibleDates()
+    {
+      VisibleDays = new List<DateTime>(GetDayCount());
+      DateTime dt = FirstDate;
+      for (int i = 0; i < GetDayCount(); i++)
+      {
+        VisibleDays.Add(dt);
+        dt = dt.AddDays(1);
+      }
+      VisibleDays.Sort();
+      foreach (GroupViewBase wk in ItemsUI)
+      {
+        wk.CheckBusinessHours();
+      }
+      if (ItemsUI.Count > 0)
+        base.RebuildLayout(false);
+    }
+    protected override void LayoutChildren(Graphics g)
+    {
+      Rectangle cntBnd = ContentBounds;
+      Point ptLoc = cntBnd.Location;
+      Size sz = Size.Empty;
+      int itemOffset = VScrollBarWidth;
+      // Use the already set width (i.e. PreferredWidth on designer) for AutoSize children
+      foreach (Element el in this.Children)
+      {
+        if (el.AutoSize)
+        {
+          el.SetFlags(Element.ElementFlags.AutoSized, true);
+          el.Layout(g);
+        }
+      }
+      if (DisplayOptions.GroupTabStyle == GroupTabStyle.Office2016)
+        ptLoc.Offset(4, 0);
+      foreach (ChildUI item in this.ItemsUI)
+      {
+        item.Location = ptLoc;
+        if (item.Width > 0)
+          ptLoc.Offset(item.Width + itemOffset, 0);
+        if (item.Height > sz.Height)
+          sz.Height = item.Height;
+      }
+      sz.Width = ptLoc.X - cntBnd.X;
+      // The last column has no scroll bar gap after it.
+      sz.Width -= itemOffset; // remove last item width extension if any
+      SizeToContent(g, false, sz);
+      foreach (ChildUI wk1 in ItemsUI)
+      {
+        wk1.CheckRowsHeaderSize();
+      }
+      foreach (ChildUI wk in ItemsUI)
+      {
+        if (wk.IsDirty)
+          wk.Layout(g);
+      }
+      foreach (Element el1 in this.Children)
+      {
+        if (el1.IsDirty)
+          el1.Layout(g);
+      }
+      // A resize recorded a start date; layout is repeated once on the message loop, and the
+      // stored handle stops a second post.
+      if (_startRowNumber != null && _forceLayout == null)
+        _forceLayout = Schedule.BeginInvoke(new Action(ForceLayout));
+    }
+    protected void ResetScroll()
+    {
+      // Scrolling is negative: the view rolls down by the row index of the first shown date.
+      int rollDownBy = -GetDayIndex(FirstDate);
+      if (Schedule.ScrollPosition.Y != rollDownBy)
+        Schedule.ScrollPosition = new Point(0, rollDownBy);
+      foreach (ChildUI item in ItemsUI)
+      {
+        item.RestorePosition();
+      }
+    }
+    public override Point GetScrollOrigin()
+    {
+      if (ItemsUI.Count == 0)
+        return new Point(0, 0);
+      GroupViewBase wk = ((GroupViewBase)ItemsUI[0]);
+      int height = 0;
+      for (int i = 0; i < wk.DaysHeaderRowCount(); i++)
+        height += wk.Rows[i].Height;
+      return new Point(0, height);
+    }
+    internal override void HandleResize(Size prevSize, Size newSize)
+    {
+      // Only the first height change after initialization is recorded; later ones wait until
+      // ForceLayout clears it.
+      if ((ScheduleView.IsInitialized) && (!ScheduleView.Disposing) && _startRowNumber == null)
+      {
+        if (prevSize.Height != newSize.Height)
+          _startRowNumber = FirstDate;
+      }
+      base.HandleResize(prevSize, newSize);
+    }
+    #endregion
+
+    #region private methods
+    private void ForceLayout()
+    {
+      // If the start changed while the layout was pending, it is restored; otherwise the scroll is
+      // just reset.
+      if (_startRowNumber != null && _startRowNumber.Value != FirstDate)
+      {
+        AdjustViewStart(_startRowNumber.Value, false);
+        _startRowNumber = null;
+        _forceLayout = null;
+      }
+      else
+      {
+        ResetScroll();
+        _startRowNumber = null;
+        _forceLayout = null;
+      }
+    }
+    #endregion
+
+    #region private fields
+    private DateTime? _startRowNumber = null;
+    private IAsyncResult _forceLayout = null;
+    #endregion
+  }
+}

@@ -1,0 +1,641 @@
+namespace C1.Win.MisaVia.UI
+{
+	using System;
+	using System.Drawing;
+	using System.Drawing.Design;
+	using System.Windows.Forms;
+	using C1.Framework;
+	using C1.Util;
+	using C1.MisaVia;
+	using C1.Win.MisaVia.Design;
+    using System.Collections.Generic;
+
+	/// Timeline style control
+	internal class TimeLineView2 : global::ScheduleViewBase
+	{
+		private TimeLineStyleEnum timeLineStyle;
+
+        private static int defaultMinSlotWidth = 50;
+        private int scrollStep = -1;
+        private int minSlotWidth = defaultMinSlotWidth;
+
+        private static int defaultMinDaySlotWidth = 136;
+        private int minDaySlotWidth = defaultMinDaySlotWidth;
+
+        private Element separator;
+
+        private int lastWidth;
+        private bool needsRebuild;
+        private C1.Framework.ScrollBarElement verticalScrollBar;
+        private ScrollablePanel rowsPanel;
+
+		/// Constructor
+		internal TimeLineView2(b plugIn, C1.MisaVia.v linkedDataAgent, DateTime[] dateArray, TimeLineStyleEnum style)
+			: base(plugIn, linkedDataAgent)
+		{
+			timeLineStyle = style;
+            this.a(dateArray);
+            ((g)this).a(dateArray[0]);
+
+			ni = new ScrollBarElement(true);
+			ni.Focusable = false;
+            ni.Height = SystemInformation.HorizontalScrollBarHeight;
+			Children.Add(ni);
+			ni.ValueChanged += new EventHandler(OnScrollerValueChanged);
+
+            rowsPanel = new ScrollablePanel();
+            Children.Add(rowsPanel);
+            rowsPanel.ScrollPositionChanged += new EventHandler(OnContentScrollChanged);
+
+			verticalScrollBar = new ScrollBarElement(false);
+            verticalScrollBar.Width = SystemInformation.VerticalScrollBarWidth;
+			Children.Add(verticalScrollBar);
+			verticalScrollBar.ValueChanged += new EventHandler(ScrollBar_ValueChanged);
+            ApplyScrollBarStyles();
+            RebuildLayout(false);
+		}
+
+
+		/// TimeLine Style property
+        internal TimeLineStyleEnum TimeLineStyle()
+		{
+			return timeLineStyle;
+		}
+
+		/// <summary>
+		/// Sets new TimeLine style
+		/// </summary>
+		/// <param name="value">One of the TimeLineStyleEnum values</param>
+        internal void SetTimeLineStyle(TimeLineStyleEnum value)
+		{
+			if (timeLineStyle != value)
+			{
+				timeLineStyle = value;
+				RebuildLayout(true);
+			}
+		}
+
+		#region Implemented ScheduleViewBase members
+
+		internal override TimeSpan GetSlotDuration()
+		{
+			if (TimeLineStyle() == TimeLineStyleEnum.Days)
+			{
+				return TimeSpan.FromDays(1);
+			}
+
+            return CalendarSettings.TimeScale;
+		}
+
+		private TimeSpan GetMinimumDuration()
+		{
+            // With no rows built yet, the first-column width falls back to 0 and the clamped ruler
+            // width wins.
+            int mintimeWidth = s().Count > 0 ? ((GroupDayRow)s()[0]).GetFirstColumnWidth() : 0;
+			// The slot width is never smaller than the clamped ruler width, so the divisor below
+			// cannot be zero and the computed duration cannot grow too large.
+			mintimeWidth = Math.Max(ClampSlotWidth(46 + p().TimeLineRuler.Padding.Width), mintimeWidth);
+			// Converts the minimum appointment width in pixels to a time span in proportion to the
+			// slot width. Example: minimum width 50, slot width 100 and a 30-minute scale give 15
+			// minutes.
+			return TimeSpan.FromMinutes((double)GetMinAppointmentWidth() / mintimeWidth * (TimeLineStyle() == TimeLineStyleEnum.Days ? TimeSpan.FromDays(1) : CalendarSettings.TimeScale).TotalMinutes);
+		}
+
+		internal int GetMinAppointmentWidth()
+		{
+            // A setting of -1 means use the header slot width. The result is at least 1 so that a
+            // zero or negative setting still yields a positive duration.
+            return Math.Max(q().MinAppointmentWidth == -1 ? ng.GetSlotWidth() : q().MinAppointmentWidth, 1);
+		}
+
+		internal override void SetViewStart(DateTime start, bool value)
+		{
+            needsRebuild = true;
+            base.SetViewStart(start, value);
+		}
+
+        internal override void OnSizeChanged(Size oldSize, Size newSize)
+        {
+            base.OnSizeChanged(oldSize, newSize);
+            if (lastWidth == 0)
+            {
+                lastWidth = Bounds.Width;
+            }
+            else
+            {
+                // Width changes of 20 pixels or less are ignored, so small resizes do not force a
+                // rebuild. The first measured width is only recorded.
+                if (Math.Abs(lastWidth - Bounds.Width) > 20)
+                {
+                    lastWidth = Bounds.Width;
+                    needsRebuild = true;
+                }
+            }
+        }
+
+        protected override DateTime GetStartTime()
+		{
+            return s().Count > 0 ? ((GroupDayRow)s()[0]).GetLastDate() : base.GetStartTime();
+		}
+
+        protected override DateTime ClampStart(Appointment appointment, DateTime start)
+        {
+            // Only a start that falls before the view start and within one minimum duration of it
+            // is moved back to exactly one minimum duration before the view start. Starts further
+            // back are left to the base clamp.
+            if (start < GetStartTime())
+                if (start > GetStartTime().Subtract(GetMinimumDuration()))
+                    start = GetStartTime().Subtract(GetMinimumDuration());
+
+            return base.ClampStart(appointment, start);
+        }
+
+        protected override DateTime ClampEnd(Appointment appointment, DateTime start, DateTime end)
+        {
+            // Keeps a dragged or resized appointment at least the minimum duration long, measured
+            // in pixels on the current scale.
+            if (end.Subtract(start) < GetMinimumDuration())
+                end = start.Add(GetMinimumDuration());
+
+            return base.ClampEnd(appointment, start, end);
+        }
+
+        protected override void RoundAppointmentStart(Appointment appointment)
+        {
+            appointment.Start = ((TimelineHeader)ng).GetAdjacentDate(appointment.Start, false);
+            s()[0].y(appointment.Start);
+        }
+
+        protected override void RoundAppointmentEnd(Appointment appointment)
+        {
+            appointment.Start = ((TimelineHeader)ng).GetAdjacentDate(appointment.Start, true);
+            s()[0].y(appointment.Start);
+        }
+
+        internal override void RebuildLayout(bool resetDays)
+        {
+            base.b();
+
+            Style ts = p().TimeLine;
+            this.Style.BackColor = ts.BackColor;
+            this.Style.BackColor2 = ts.BackColor2;
+            this.Style.GradientMode = ts.GradientMode;
+            this.Style.GradientCenter = ts.GradientCenter;
+            this.Style.GradientBlend = ts.GradientBlend;
+            this.Style.Border = new Thickness(0);
+            this.Style.BackImage = ts.BackImage;
+
+            minSlotWidth = q().MinSlotWidth > 0 ? q().MinSlotWidth : defaultMinSlotWidth;
+            minDaySlotWidth = q().MinDaySlotWidth > 0 ? q().MinDaySlotWidth : defaultMinDaySlotWidth;
+            verticalScrollBar.SmallChange = GetMinSlotWidth();
+            id = q().AppointmentHeight;
+
+            l();
+
+            s().Clear();
+
+            // Walks backwards so that RemoveAt does not shift the items still to be visited. The
+            // scroll bars and the rows panel are kept across rebuilds.
+            for (int i = Children.Count - 1; i >= 0; i--)
+			{
+                Element elem = Children[i];
+                if (!(elem is ScrollBarElement) && elem != rowsPanel)
+                    Children.RemoveAt(i);
+			}
+
+            rowsPanel.Children.Clear();
+
+            Style tlst = p().TimeLine.Clone();
+            tlst.Padding = new Thickness(0);
+            tlst.Border = new Thickness(0, 0, 2, 0);
+
+            separator = new Element(tlst);
+            separator.Width = 2;
+            separator.Height = SystemInformation.HorizontalScrollBarHeight;
+
+            Children.Add(separator);
+
+            if (resetDays)
+                BuildDays(o());
+
+            // With no visible days there is nothing to lay out, so the header and the rows are not
+            // created.
+            if (aq() == 0)
+                return;
+
+            ng = ScheduleViewBase.Create(this);
+
+            Children.Add(ng);
+
+            ScheduleGroupItemCollection sgic = q().VisibleGroupItems;
+
+            GridPanel gp = new GridPanel(sgic.Count, 1);
+
+            for (int i = 0; i < sgic.Count; i++)
+            {
+                h agen = new GroupDayRow(this, VisibleDays, ng, sgic[i]);
+                s().Add(agen);
+                gp[i, 0].Element = (Element)agen;
+            }
+            rowsPanel.ContentElement = gp;
+
+            // The header layout is applied only when today is among the visible days.
+            if (VisibleDays.Contains(DateTime.Today))
+                ng.ApplyLayout();
+
+            base.RebuildLayout(resetDays);
+        }
+
+        protected override bool ApplyDragOffset(AppointmentElement element, Point point, DateTime time)
+        {
+            bool res = base.ApplyDragOffset(element, point, time);
+
+            Appointment ap = element.k();
+            DateTime dtStart = ap.Start;
+            DateTime dtDragStart = ap.DragStartValue;
+            if (dtDragStart == DateTime.MinValue)
+                dtDragStart = element.n();
+
+            // In Days style the offset is measured from midnight of the drag start, so a drop
+            // moves the appointment by whole days from its original time of day.
+            TimeSpan ts = time.Subtract(GetSlotDuration().TotalDays == 1 ? dtDragStart.Date : dtDragStart);
+            ap.Start = ap.LastAcceptedStart.Add(ts);
+
+            // Reports a change if either the base offset or this shift moved the start.
+            return res || (ap.Start != dtStart);
+        }
+
+        internal override void ApplyScrollBarStyles()
+        {
+            base.ApplyScrollBarStyles();
+
+            r().j().ApplyScrollBarElementStyles(verticalScrollBar, true);
+        }
+
+        private int GetMinSlotWidth()
+        {
+            if (timeLineStyle != TimeLineStyleEnum.Days)
+                return minSlotWidth;
+
+            return minDaySlotWidth;
+        }
+
+        private int ClampSlotWidth(int width)
+        {
+            return Math.Max(GetMinSlotWidth(), width);
+        }
+
+        protected override void BuildDays(DateTime date)
+        {
+            date = date.Date;
+
+            // Dates past the calendar's last time are pulled back to its last date.
+            if (date > CalendarSettings.LastTime)
+                date = CalendarSettings.LastDate;
+
+            int numberOfDays = 1;
+            if (aq() > 0)
+                numberOfDays = aq();
+
+            if (g() && !CalendarSettings.NoWorkingDays)
+            {
+                TimeSpan ts = date.Subtract(VisibleDays[0]);
+                int tsd = (int)ts.TotalDays;
+                // When moving backwards, the count starts from the last visible day and steps
+                // toward earlier dates. The result is sorted afterwards, so the list ends up
+                // ascending either way.
+                DateTime dtInit = tsd < 0 ? VisibleDays[numberOfDays - 1] : VisibleDays[0];
+                date = dtInit.AddDays(tsd);
+                int dd = tsd < 0 ? -1 : 1;
+
+                VisibleDays = new List<DateTime>();
+
+                // Loops until enough working days are collected. This relies on the calendar
+                // having working days, which NoWorkingDays rules out.
+                while (aq() < numberOfDays)
+                {
+                    while (!CalendarSettings.IsWorkingDay(date))
+                        date = date.AddDays(dd);
+
+                    VisibleDays.Add(date);
+
+                    date = date.AddDays(dd);
+                }
+            }
+            else
+            {
+                VisibleDays = new List<DateTime>();
+
+                for (int i = 0; i < numberOfDays; i++)
+                    VisibleDays.Add(date.AddDays(i));
+            }
+
+            // Sorting is needed because the backward walk adds dates in descending order. The
+            // first visible day then becomes the view start.
+            VisibleDays.Sort();
+            ((g)this).a(VisibleDays[0]);
+        }
+
+        private void LayoutRows(Graphics graphics)
+        {
+            if (aq() == 0)
+                return;
+
+            int maxHeight = base.Height - ng.Height - ni.Height;
+
+            ScrollBarElement sr = verticalScrollBar;
+
+            rowsPanel.Height = sr.Height = maxHeight;
+
+            // Each row gets an equal share of the height but never less than 34 pixels. When the
+            // rows overflow, the vertical scroll bar takes over.
+            int trackerHeight = Math.Max(maxHeight / s().Count, 34);
+
+            foreach (h agen in s())
+            {
+                ((GroupDayRow)agen).SetRowHeight(trackerHeight);
+
+                maxHeight -= trackerHeight;
+            }
+
+            // Leftover pixels from the integer division go to the last row, so the rows fill the
+            // panel exactly.
+            if (maxHeight > 0)
+            {
+                GroupDayRow aga = (GroupDayRow)s()[s().Count - 1];
+                aga.SetRowHeight(aga.Height + maxHeight);
+            }
+
+            ng.Columns[1].Width = s()[0].Columns[1].Width + 2;
+
+            int availableTimeLineWidth = base.Width - ng.Columns[1].Width - 10;
+
+            if (verticalScrollBar.Enabled)
+                availableTimeLineWidth -= verticalScrollBar.Width;
+
+            // The header dates include an end boundary, so the number of slots is one less than
+            // the date count.
+            int numUnits = ng.GetDates().Count - 1;
+
+            Size sz = timeLineStyle != default(TimeLineStyleEnum) ?
+                new TextElement(p().TimeLine).Measure(graphics, DateTime.Today.ToString(Utils.ParseTimeFormatIntoTimePattern(p().TimeLine.Format, CalendarSettings.CultureInfo)).PadRight(3, '0')) :
+                new TextElement(p().TimeLineRuler).Measure(graphics, DateTime.Today.ToString(Utils.ParseTimeFormatIntoTimePattern(p().TimeLineRuler.Format, CalendarSettings.CultureInfo)).PadRight(3, '0'));
+            int width = ClampSlotWidth(sz.Width + p().TimeLineRuler.Padding.Width);
+            // The timeline is at least as wide as the visible area. Slots stretch to fill it, or
+            // it scrolls horizontally when the minimum slot widths exceed it.
+            int newWidth = Math.Max(width * numUnits, availableTimeLineWidth);
+
+            // The auto-scroll step is a little under one slot width. Example: 1000 pixels over 10
+            // slots gives 96.
+            scrollStep = newWidth / numUnits - 4;
+
+            ni.Width = availableTimeLineWidth;
+            // The maximum scroll equals the overflow beyond the visible area. Scrolling is
+            // disabled when there is none.
+            ni.Maximum = newWidth - ni.Width;
+            ni.SmallChange = width;
+
+            ni.Enabled = ni.Maximum > 0;
+
+            foreach (GroupDayRow agen in s())
+            {
+                Element ele = (Element)agen;
+                ele.Parent.Width = maxHeight = base.Width;
+                ele.Width = maxHeight;
+
+                agen.UpdateColumnWidths(newWidth);
+            }
+
+            ng.SetColumnCount(newWidth);
+        }
+
+        protected override void LayoutChildren(Graphics g)
+        {
+            Rectangle crect = base.ContentBounds;
+            Point pt = crect.Location;
+
+            foreach (h agn in s())
+            {
+                ((Element)agn).Layout(g);
+                agn.s();
+            }
+
+            foreach (Element ele in Children)
+            {
+                ele.SetFlags(ElementFlags.SizeToContent, true);
+                ele.Layout(g);
+            }
+
+            ng.Location = pt;
+            if (ng.Height > 0)
+                pt.Offset(0, ng.Height);
+
+            int maxHeight = 0;
+            foreach (h agn in s())
+            {
+                maxHeight += ((Element)agn).Height;
+            }
+
+            // The vertical scroll range is the total row height beyond the panel height.
+            verticalScrollBar.Maximum = maxHeight - rowsPanel.Height;
+            verticalScrollBar.Enabled = verticalScrollBar.Maximum > 0;
+
+            if (verticalScrollBar.Enabled)
+            {
+                rowsPanel.Width = ng.Width = base.Width - verticalScrollBar.Width;
+
+                verticalScrollBar.Visible = true;
+
+                // In right-to-left mode the vertical bar sits at the left, and the following
+                // content shifts right by its width.
+                if (RightToLeft)
+                {
+                    verticalScrollBar.Location = pt;
+                    pt.Offset(verticalScrollBar.Width, 0);
+                }
+                else
+                {
+                    verticalScrollBar.Location = new Point(pt.X + ng.Width, pt.Y);
+                }
+            }
+            else
+            {
+                rowsPanel.Width = ng.Width = base.Width;
+                verticalScrollBar.Visible = false;
+
+            }
+
+            rowsPanel.Location = pt;
+            if (rowsPanel.Height > 0)
+                pt.Offset(0, rowsPanel.Height);
+
+            if (ng.IsDirty)
+                ((Element)ng).Layout(g);
+
+            ng.RefreshLayout();
+
+            if (RightToLeft)
+                ni.Location = new Point(pt.X, pt.Y);
+            else
+                ni.Location = new Point(pt.X + ng.Columns[1].Width + 10, pt.Y);
+
+            // The 2-pixel separator sits immediately left of the horizontal scroller.
+            separator.Location = new Point(ni.Location.X - 2, pt.Y);
+
+            foreach (h agn in s())
+            {
+                Element ele = (Element)agn;
+                if (ele.IsDirty)
+                    ele.Layout(g);
+            }
+
+            foreach (Element ele in Children)
+            {
+                if (ele.IsDirty)
+                    ele.Layout(g);
+            }
+        }
+
+        protected override void AlignChildren(Graphics g)
+        {
+            base.c();
+            base.AlignChildren(g);
+        }
+
+        public override void Layout(Graphics g)
+        {
+            if (s().Count == 0)
+                return;
+
+            Size sz = Size;
+            if (!sz.Equals(r().ClientSize))
+                base.SizeToContent(g, false, r().ClientSize);
+
+            // The first column is at least 80 pixels wide and is widened to the widest row so that
+            // all rows align.
+            int maxWidth = 80;
+
+            foreach (GroupDayRow agn in s())
+            {
+                sz = ((h)agn).a(g);
+                int wd = sz.Width;
+                if (maxWidth < wd)
+                    maxWidth = wd;
+            }
+
+            foreach (GroupDayRow agn in s())
+            {
+                agn.Columns[1].Width = maxWidth;
+            }
+
+            ((g)this).a(g);
+            LayoutRows(g);
+
+            base.Layout(g);
+
+            foreach (GroupDayRow agen in s())
+            {
+                agen.ResetScroll();
+            }
+
+            // A deferred rebuild, requested by a view-start change or a large resize, runs only
+            // after the layout has completed.
+            if (needsRebuild)
+            {
+                needsRebuild = false;
+                base.RebuildLayout(false);
+            }
+        }
+
+        public override Point GetScrollOrigin()
+        {
+            return new Point(ng.Columns[1].Width + 10, 0);
+        }
+
+        private void OnContentScrollChanged(object sender, EventArgs e)
+        {
+            // The panel's scroll position is negative downward, while the bar value is positive.
+            // The two handlers mirror each other.
+            verticalScrollBar.Value = -rowsPanel.ScrollPosition.Y;
+        }
+
+        private void ScrollBar_ValueChanged(object sender, EventArgs e)
+        {
+            rowsPanel.ScrollPosition = new Point(0, -verticalScrollBar.Value);
+        }
+
+		private void OnScrollerValueChanged(object sender, EventArgs e)
+		{
+            Point pt = new Point(f(), 0);
+            foreach (h agn in s())
+            {
+                ((IScrollOffsetTarget)agn).a(pt);
+            }
+
+            ng.ScrollTo(pt);
+		}
+
+        internal override bool AutoScrollForMouse(MouseEventArgs e)
+        {
+            Rectangle oldScrollable = r().ScrollableRectangle;
+            Rectangle scrollable = oldScrollable;
+
+            // Moving within one step of the right edge scrolls right. A pointer left of the area
+            // jumps there directly, and one near the left edge scrolls left.
+            if (e.X >= scrollable.Right - scrollStep)
+                scrollable.X += scrollStep;
+            if (e.X < scrollable.X)
+                scrollable.X = e.X;
+            else if (e.X <= scrollable.X + scrollStep)
+                scrollable.X -= scrollStep;
+
+            Rectangle bld = rowsPanel.Bounds;
+            Rectangle trect = bld;
+
+            // Vertical auto-scroll uses the appointment height as both the edge zone and the step.
+            if (e.Y >= trect.Bottom - id)
+                trect.Y += id;
+            if (e.Y < trect.Y)
+                trect.Y = e.Y;
+            else if (e.Y <= trect.Y + id)
+                trect.Y -= id;
+
+            if (scrollable != oldScrollable || trect != bld)
+            {
+                int dy = bld.Y - trect.Y;
+                if (dy != 0)
+                    verticalScrollBar.Value -= dy;
+
+                int dx = oldScrollable.X - scrollable.X;
+                if (dx != 0)
+                {
+                    // In right-to-left mode the horizontal offset runs the other way.
+                    base.a(f() + (RightToLeft ? -dx : dx));
+                    ad();
+                }
+
+                // True only when a scroll actually happened, so the caller can repeat
+                // auto-scrolling while dragging.
+                return dy != 0 || dx != 0;
+            }
+            return false;
+        }
+
+        internal override void ScrollToAppointment(Appointment appointment)
+        {
+            s()[0].y(appointment.Start);
+            if (verticalScrollBar.Visible)
+            {
+                List<AppointmentElement> lappmnts = e(appointment);
+                if (lappmnts.Count > 0)
+                {
+                    rowsPanel.ScrollIntoView(lappmnts[0]);
+                    // Only the vertical scroll from ScrollIntoView is kept. The horizontal
+                    // position is driven by the separate scroller.
+                    rowsPanel.ScrollPosition = new Point(0, rowsPanel.ScrollPosition.Y);
+                }
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,344 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using C1.Framework;
+using C1.MisaVia;
+
+namespace C1.Win.MisaVia.UI
+{
+    /// <summary>
+    /// One group's week view: each week fills three grid rows of two columns, six single days plus
+    /// a last slot holding the final two days.
+    /// </summary>
+    internal class WeekGroupView : DayRowBase
+    {
+        internal WeekGroupView(ViewBase view, CalendarModel model, System.DateTime firstDateTime, System.DateTime lastDateTime, ScheduleGroupItem groupItem)
+          : base(view, model, firstDateTime, 1, 1, groupItem)
+        {
+            if (schedule.Count == 0)
+            {
+                return;
+            }
+
+            SetRowIndex(1);
+
+            SetHeaderStyle(ScheduleStyles.WeekDayHeader.Clone());
+            SetDayHeaderStyle(ScheduleStyles.WeekDayHeaderSelected.Clone());
+
+            // Rows are three per week, since (days + 1) / 7 gives the week count when the range
+            // runs from a week start to a week end.
+            appointmentRows = new GridTable(
+              ((lastDateTime - firstDateTime).Days + 1) / 7 * 3, 2);
+
+            appointmentHost.Children.Add(appointmentRows);
+            this[1, 1].Element = appointmentHost;
+
+            int row = 0;
+            DockPanel header;
+            while (firstDateTime <= lastDateTime)
+            {
+                header = DayColumn.CreateDay(this, firstDateTime, false, LocaleSettings.CultureInfo);
+                appointmentRows[row, 0].Element = header;
+                firstDateTime += System.TimeSpan.FromDays(1);
+                header = DayColumn.CreateDay(this, firstDateTime, false, LocaleSettings.CultureInfo);
+                appointmentRows[row, 1].Element = header;
+                firstDateTime += System.TimeSpan.FromDays(1);
+                ++row;
+                header = DayColumn.CreateDay(this, firstDateTime, false, LocaleSettings.CultureInfo);
+                appointmentRows[row, 0].Element = header;
+                firstDateTime += System.TimeSpan.FromDays(1);
+                header = DayColumn.CreateDay(this, firstDateTime, false, LocaleSettings.CultureInfo);
+                appointmentRows[row, 1].Element = header;
+                firstDateTime += System.TimeSpan.FromDays(1);
+                ++row;
+                header = DayColumn.CreateDay(this, firstDateTime, false, LocaleSettings.CultureInfo);
+                appointmentRows[row, 0].Element = header;
+                firstDateTime += System.TimeSpan.FromDays(1);
+                header = DayColumn.CreateDay(this, firstDateTime, true, LocaleSettings.CultureInfo);
+                appointmentRows[row, 1].Element = header;
+                // The last slot already holds two days, so the date moves on by two.
+                firstDateTime += System.TimeSpan.FromDays(2);
+                ++row;
+            }
+            RefreshDayCells();
+
+            ScheduleGrid.Children.Add(this);
+            InitializeGroup();
+
+            if (ScheduleControl.SelectedGroupItem == null)
+            {
+                GetGroupItem().IsSelected = true;
+            }
+            if (GetGroupItem().IsSelected)
+            {
+                SelectRange(ScheduleControl.CurrentDate, ScheduleControl.SelectionEnd);
+            }
+        }
+
+        protected override DayCell FindDayCell(System.DateTime time)
+        {
+            if (time.Date < date)
+            {
+                return null;
+            }
+            // A week maps to rows row*3 through row*3+2. Columns 0..5 fill left to right and top
+            // to bottom, and the seventh day is the second pair inside the last slot.
+            int row = (time.Date - date).Days / 7;
+            if (row < 0 || row * 3 + 3 > appointmentRows.Rows.Count)
+            {
+                return null;
+            }
+            int col = ((int)time.DayOfWeek - (int)LocaleSettings.WeekStart + 7) % 7;
+            if (col < 6)
+            {
+                // Child 1 is the cell of a single day; in the double slot child 3 is the second
+                // day's cell.
+                return (DayCell)(appointmentRows[row * 3 + col / 2 % 3, col % 2].Element.Children[1]);
+            }
+            else
+            {
+                return (DayCell)(appointmentRows[row * 3 + 2, 1].Element.Children[3]);
+            }
+        }
+
+        protected override DateLabel FindDayElement(System.DateTime time)
+        {
+            if (time.Date < date)
+            {
+                return null;
+            }
+            int row = (time.Date - date).Days / 7;
+            if (row < 0 || row * 3 + 3 > appointmentRows.Rows.Count)
+            {
+                return null;
+            }
+            int col = ((int)time.DayOfWeek - (int)LocaleSettings.WeekStart + 7) % 7;
+            if (col < 6)
+            {
+                return (DateLabel)(appointmentRows[row * 3 + col / 2 % 3, col % 2].Element.Children[0]);
+            }
+            else
+            {
+                return (DateLabel)(appointmentRows[row * 3 + 2, 1].Element.Children[2]);
+            }
+        }
+
+        internal override Element HitTestElement(Point pt)
+        {
+            // The point is converted into the coordinate space of the appointment grid before
+            // child hit testing.
+            pt = new Point(pt.X - Left - appointmentRows.Left, pt.Y - Parent.Top - Rows[GetRowIndex()].Top - appointmentRows.Top);
+            return HitTestChildren(pt);
+        }
+
+        public override void OnKeyDown(System.Windows.Forms.KeyEventArgs e)
+        {
+            System.TimeSpan delta = System.TimeSpan.FromTicks(0);
+            switch (e.KeyCode)
+            {
+                case (System.Windows.Forms.Keys.Left):
+                    // Left and Right swap meaning under right-to-left; Up and Down always move one
+                    // day, and Page Up and Page Down move a week.
+                    delta = (RightToLeft ? System.TimeSpan.FromDays(1) : System.TimeSpan.FromDays(-1));
+                    break;
+                case (System.Windows.Forms.Keys.Up):
+                    delta = System.TimeSpan.FromDays(-1);
+                    break;
+                case (System.Windows.Forms.Keys.Right):
+                    delta = (RightToLeft ? System.TimeSpan.FromDays(-1) : System.TimeSpan.FromDays(1));
+                    break;
+                case (System.Windows.Forms.Keys.Down):
+                    delta = System.TimeSpan.FromDays(1);
+                    break;
+                case (System.Windows.Forms.Keys.Next):
+                    delta = System.TimeSpan.FromDays(7);
+                    break;
+                case (System.Windows.Forms.Keys.Prior):
+                    delta = System.TimeSpan.FromDays(-7);
+                    break;
+            }
+            if (delta.Ticks != 0)
+            {
+                ExtendSelection(delta);
+                e.Handled = true;
+                ScheduleGrid.ProcessPendingUpdates(null);
+            }
+        }
+
+        internal override void ScrollToDay(System.DateTime date)
+        {
+            int delta = GetDateTop(date);
+            // Scrolling is set through a negative offset of the day's top, and the current date is
+            // then synced from the groups.
+            ScheduleGrid.GetHostControl().ScrollPosition = new Point(0, -delta);
+            ScheduleGrid.SyncDateFromGroups();
+        }
+
+        internal override AppointmentElement CreateAppointmentEdit(Appointment apt, System.DateTime aptStart, System.DateTime aptEnd)
+        {
+            AppointmentElement aptLayout = new AppointmentElement(ScheduleGrid, apt, true, true, DisplaySettings.ShowEndTimeWeekView, aptStart, aptEnd);
+            appointmentLayouts.Add(aptLayout);
+            SetDirty(true);
+            return aptLayout;
+        }
+    }
+
+    internal class WeekView : MonthViewBase
+    {
+        internal WeekView(ScheduleControl control, CalendarModel model, DateTime date)
+            : base(control, model)
+        {
+            if (date > CalendarSettings.LastDate)
+            {
+                date = CalendarSettings.LastDate;
+            }
+            AdjustViewStart(date.Date, false);
+            RebuildLayout(false);
+        }
+
+        protected override DateTime ClampAppointmentEnd(Appointment appointment, DateTime start, DateTime end)
+        {
+            // Appointments are clipped to the slot they start in: week days 0 and 2 start two-day
+            // slots in this layout, and other days are limited to their own day.
+            int dayIndex = ((int)start.DayOfWeek - (int)CalendarSettings.WeekStart + 7) % 7;
+            if (end.TimeOfDay != TimeSpan.Zero)
+            {
+                end = end.Date.AddDays(1);
+            }
+            if ((dayIndex == 0 || dayIndex == 2) && end.Date.Subtract(start.Date).TotalDays >= 2)
+            {
+                end = start.Date.AddDays(2);
+            }
+            else if (end.Date != start.Date)
+            {
+                end = start.Date.AddDays(1);
+            }
+            return base.ClampAppointmentEnd(appointment, start, end);
+        }
+
+        internal override int GetDayCount()
+        {
+            return 7;
+        }
+
+        internal override void SetDates(DateTime[] dates)
+        {
+            // Only the first date is used; the view always shows whole weeks.
+            NavigateToDate(dates[0], true);
+        }
+
+        internal override int GetWheelScrollStep(MouseEventArgs e)
+        {
+            return RowHeight * 3;
+        }
+
+        internal override void RebuildLayout(bool value)
+        {
+            Style.BackColor = GetSchedule().BackColor;
+            RightToLeft = GetHostControl().RightToLeft == System.Windows.Forms.RightToLeft.Yes;
+            ResetLayout();
+            ClearGroups();
+            DateTime first = DateHelper.GetWeekStart(CalendarSettings.FirstDate);
+            DateTime last = DateHelper.GetWeekEnd(CalendarSettings.LastDate);
+            foreach (ScheduleGroupItem item in GetSchedule().VisibleGroupItems)
+            {
+                GetGroups().Add(new WeekGroupView(this, DateHelper, first, last, item));
+            }
+            // Scroll height gives each week one client-area height.
+            GetHostControl().ScrollSize = new Size(GetHostControl().ScrollableRectangle.Width, GetHostControl().ClientSize.Height * (last - first).Days / 7);
+            NavigateToDate(GetCurrentDate(), false);
+        }
+
+        protected override void AdjustViewStart(DateTime date, bool value)
+        {
+            if (date > CalendarSettings.LastDate)
+            {
+                date = CalendarSettings.LastDate;
+            }
+            if (date < CalendarSettings.FirstDate)
+            {
+                date = CalendarSettings.FirstDate;
+            }
+            SetStartDate(DateHelper.GetWeekStart(date));
+        }
+
+        protected override void MoveAppointmentToPreviousWeek(Appointment appointment)
+        {
+            DateTime start = appointment.Start;
+            // Moving back crosses the two-day slot: from the day right before the week start only
+            // one day is stepped, otherwise two.
+            if (start.AddDays(1).DayOfWeek == CalendarSettings.WeekStart)
+            {
+                start = start.AddDays(-1);
+            }
+            else
+            {
+                start = start.AddDays(-2);
+            }
+            // A move that leaves the visible days is dropped.
+            if (VisibleDays.Contains(start.Date))
+            {
+                appointment.Start = start;
+            }
+        }
+
+        protected override void MoveAppointmentToNextWeek(Appointment appointment)
+        {
+            DateTime start = appointment.Start;
+            if (start.AddDays(2).DayOfWeek == CalendarSettings.WeekStart)
+            {
+                start = start.AddDays(1);
+            }
+            else
+            {
+                start = start.AddDays(2);
+            }
+            if (VisibleDays.Contains(start.Date))
+            {
+                appointment.Start = start;
+            }
+        }
+
+        public override void Layout(Graphics g)
+        {
+            if (GetGroups().Count == 0)
+            {
+                return;
+            }
+            PrepareLayout(g);
+            int spacing = GetGroupSpacing();
+            int width = GetHostControl().ClientSize.Width;
+            if (GetStyles().GroupTabStyle == GroupTabStyle.Office2016)
+            {
+                width -= 4;
+            }
+            // The width is shared evenly between groups with spacing between them; when the
+            // remainder is less than one group width, the last group takes all of it.
+            int groupWidth = (width + spacing) / GetGroups().Count - spacing;
+            Size size = new TextElement(GetStyles().WeekDayHeader).Measure(g, "12D");
+            HeaderHeight = size.Height + GetStyles().WeekDayHeader.Padding.Height + 2;
+            // Three grid rows fill the visible height, so one week fills the screen.
+            RowHeight = (int)Math.Ceiling(GetHostControl().ScrollableRectangle.Height / 3d);
+            int rowsHeight = ((DayRowBase)GetGroups()[0]).GetRowCount() * RowHeight;
+            if (groupWidth > 0 && RowHeight > 0)
+            {
+                foreach (GroupRowBase group in GetGroups())
+                {
+                    if (width > groupWidth && width - groupWidth < groupWidth)
+                    {
+                        groupWidth = width;
+                    }
+                    if (group.Width != groupWidth)
+                    {
+                        group.Resize(groupWidth, -1, 0);
+                    }
+                    width -= groupWidth + spacing;
+                    group.Rows[1].Height = rowsHeight;
+                    group.Layout(g);
+                }
+            }
+            ResetScroll();
+            base.Layout(g);
+        }
+    }
+}

@@ -1,0 +1,363 @@
+using C1.MisaVia;
+using C1.Framework;
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace C1.Win.MisaVia.UI
+{
+  /// <summary>
+  /// Month-style view that lays out a whole number of weeks per group column; the day count is
+  /// always the week count times seven.
+  /// </summary>
+  internal class WeekTabMonthView : MonthViewBase
+  {
+    #region ctors
+    /// <summary>
+    /// Starts with five weeks, then trims to the weeks the calendar range actually holds before
+    /// aligning the start.
+    /// </summary>
+    internal WeekTabMonthView(ScheduleInfo schedule, DayGroupProvider provider, DateTime date) : base(schedule, provider)
+    {
+      _showWeekends = schedule.ShowWeekends;
+      _weekTabFormat = schedule.WeekTabFormat;
+      SetSelectionDays(5);
+      CheckWeeks();
+      // normalizeDate is true here, so the view starts at the week holding the first day of the
+      // requested month.
+      AdjustViewStart(date, true);
+      RebuildLayout(false);
+    }
+    /// <summary>
+    /// Here monthsCount is taken as a week count, and the start date is only aligned to its week,
+    /// not to the month start.
+    /// </summary>
+    internal WeekTabMonthView(ScheduleInfo schedule, DayGroupProvider provider, DateTime date, int monthsCount) : base(schedule, provider)
+    {
+      _showWeekends = schedule.ShowWeekends;
+      _weekTabFormat = schedule.WeekTabFormat;
+      SetSelectionDays(monthsCount);
+      CheckWeeks();
+      AdjustViewStart(date, false);
+      RebuildLayout(false);
+    }
+    #endregion
+
+    #region public properties
+    internal WeekTabFormat GetTabFormat()
+    {
+      return _weekTabFormat;
+    }
+    internal void SetTabFormat(WeekTabFormat value)
+    {
+      if (_weekTabFormat != value)
+      {
+        _weekTabFormat = value;
+        // Week tab text only matters when tabs are shown, so other format changes skip the
+        // rebuild.
+        if (DisplayOptions.ShowWeekTabs)
+          RebuildLayout(true);
+      }
+    }
+    /// <summary>
+    /// This getter and setter read and write the weekend flag, not the tab visibility.
+    /// </summary>
+    internal bool GetShowWeekTabs()
+    {
+      return _showWeekends;
+    }
+    internal void SetShowWeekTabs(bool value)
+    {
+      if (_showWeekends != value)
+      {
+        _showWeekends = value;
+        RebuildLayout(true);
+      }
+    }
+    #endregion
+
+    #region protected methods
+    protected override DateTime ClampAppointmentEnd(Appointment appointment, DateTime date, DateTime defaultValue)
+    {
+      // appointments have to stay within week bounds
+      TimeSpan ts = defaultValue.Subtract(date);
+      if (ts.Days > 7 || CalendarSettings.GetWeek(defaultValue) != CalendarSettings.GetWeek(date))
+        defaultValue = CalendarSettings.GetWeekStart(date).AddDays(7);
+      return base.ClampAppointmentEnd(appointment, date, defaultValue);
+    }
+    internal override int GetDayCount()
+    {
+      return _daysCount;
+    }
+    internal override void SetDates(DateTime[] dates)
+    {
+      // The week count is the array length divided by seven, so a shorter array rounds down and 6
+      // dates give 0 weeks, which CheckWeeks then raises to 1.
+      SetSelectionDays(dates.Length / 7);
+      CheckWeeks();
+      AdjustViewStart(dates[0], false);
+      // This calls the base version with a day count, so the selection is moved into the new range
+      // rather than the week count reset.
+      base.SetSelectionDays(GetDayCount() - 1);
+      foreach (GroupViewBase m in ItemsUI)
+      {
+        if (m.DayHeaderUI.IsSelected)
+        {
+          m.SetSelection(ScheduleView.CurrentDate, ScheduleView.SelectionEnd);
+          break;
+        }
+      }
+      SetDirty();
+    }
+    internal override void ShiftPeriod(int direction)
+    {
+      DateTime date = FirstDate;
+      DateTime currDate = ScheduleView.CurrentDate;
+      // Month offset of the current date from the view start, kept so the step below can detect a
+      // jump into a further month.
+      int currMonthInc = currDate.Month - FirstDate.Month;
+      // Five weeks scroll by month from the first of the month; other counts scroll by the full
+      // day count, e.g. 3 weeks move 21 days.
+      if (GetWeekCount() == 5)
+      {
+        // changing date position to multiple weeks
+        // that begins from the first day of the month
+        for (int i = 0; i < 7; i++)
+        {
+          DateTime d = FirstDate.AddDays(i);
+          if (d.Day == 1)
+          {
+            date = d;
+            break;
+          }
+        }
+        date = date.AddMonths(direction);
+        currDate = currDate.AddMonths(direction);
+      }
+      else
+      {
+        int scroll = direction * GetDayCount();
+        date = date.AddDays(scroll);
+        currDate = currDate.AddDays(scroll);
+      }
+      //checking for correct date after the start manipulations during week switch
+      int monthInc = currDate.Month - date.Month;
+      // When the step pushed the current date into a later month than before, it is pulled back to
+      // the last day of the previous month.
+      if (monthInc > currMonthInc)
+        currDate = new DateTime(currDate.Year, currDate.Month, 1).AddDays(-1);
+      // If the current date would fall past the visible range, the view starts one week earlier so
+      // that date stays shown.
+      if (currDate > LastDate.AddDays(1))
+        AdjustViewStart(date.AddDays(-7), false);
+      else
+        AdjustViewStart(date, false);
+      ScheduleView.Select(currDate, currDate.AddDays(1));
+      foreach (GroupViewBase m in ItemsUI)
+      {
+        if (m.DayHeaderUI.IsSelected)
+        {
+          m.SetSelection(ScheduleView.CurrentDate, ScheduleView.SelectionEnd);
+          break;
+        }
+      }
+      SetDirty();
+    }
+    /// <summary>
+    /// Caps the week count at the number of weeks the calendar range covers, and never leaves it at
+    /// zero.
+    /// </summary>
+    private void CheckWeeks()
+    {
+      DateTime date = DateHelper.GetWeekStart(CalendarSettings.FirstDate);
+      // Both ends are widened to whole weeks, so the difference divides by seven exactly.
+      int weeks = ((int)(DateHelper.GetWeekEnd(CalendarSettings.LastDate).AddDays(1) - date).TotalDays / 7);
+      if (weeks < _weeksCount)
+      {
+        SetSelectionDays(weeks);
+      }
+      if (_weeksCount == 0)
+        SetSelectionDays(1);
+    }
+    protected override void AdjustViewStart(DateTime firstDate, bool normalizeDate)
+    {
+      DateTime requestedDate = firstDate;
+      DateTime oldFirstDate = FirstDate;
+      if (normalizeDate)
+        firstDate = new DateTime(firstDate.Year, firstDate.Month, 1);
+      // assure for dates to be aligned to a week
+      DateTime first = DateHelper.GetWeekStart(firstDate);
+      // Moves the start forward a week at a time until the requested date falls within the visible
+      // days.
+      while ((requestedDate - first).TotalDays > GetDayCount() - 1)
+      {
+        first = first.AddDays(7);
+      }
+      firstDate = first;
+      // get the adjustment value
+      int adjustVal = (firstDate.AddDays((GetDayCount() - 1)) - DateHelper.GetWeekEnd(CalendarSettings.LastDate)).Days;
+      if (adjustVal > 0)
+        SetFirstDate(firstDate.AddDays(-adjustVal));
+      else if (firstDate < CalendarSettings.FirstDate)
+        SetFirstDate(DateHelper.GetWeekStart(CalendarSettings.FirstDate));
+      else
+        SetFirstDate(firstDate);
+      // Rows are told the old and new start so they can move their highlighted cells.
+      foreach (MonthGroupRow row in ItemsUI)
+      {
+        row.UpdateSelection(oldFirstDate, FirstDate);
+      }
+    }
+    internal override void RebuildLayout(bool force)
+    {
+      base.Style.BackColor = ScheduleView.BackColor;
+      RightToLeft = Schedule.RightToLeft == System.Windows.Forms.RightToLeft.Yes;
+      GroupVisibilityCalculated();
+      SetWorkDays();
+      // Must run before the rows are built, since each row sizes its grid from the calendar range.
+      CheckWeeks();
+      foreach (ScheduleGroupItem gi in ScheduleView.VisibleGroupItems)
+      {
+        ItemsUI.Add(new MonthGroupRow(this, DateHelper, DateHelper.GetWeekStart(CalendarSettings.FirstDate), DateHelper.GetWeekEnd(CalendarSettings.LastDate), gi));
+      }
+      Graphics g = Graphics.FromHwnd(Schedule.Handle);
+      Size headerSize = (new TextElement(DisplayOptions.MonthViewGridHeader)).Measure(g, " MM");
+      int groupHdrHeight = string.IsNullOrEmpty(ScheduleView.GroupBy) ? 0 : headerSize.Height + DisplayOptions.MonthViewGridHeader.Padding.Height;
+      headerSize = new TextElement(DisplayOptions.MonthDayHeader).Measure(g, " MM");
+      int monthHdrHeight = headerSize.Height + DisplayOptions.MonthDayHeader.Padding.Height + 2;
+      // Assumes at least one visible group; ItemsUI[0] throws otherwise.
+      int itemHeight = (int)(Math.Ceiling((double)Schedule.ScrollableRectangle.Height - groupHdrHeight - monthHdrHeight) / _weeksCount) * ((GroupViewBase)ItemsUI[0]).WeekRowHeight();
+      Schedule.ScrollSize = new
+        Size(Schedule.ScrollableRectangle.Width, itemHeight + groupHdrHeight + monthHdrHeight);
+      NavigateToDate(FirstDate, false);
+    }
+    protected override void MoveAppointmentToPreviousWeek(Appointment app)
+    {
+      DateTime startPrev = app.Start.AddDays(-7);
+      if (VisibleDays.Contains(startPrev.Date))
+        app.Start = startPrev;
+    }
+    protected override void MoveAppointmentToNextWeek(Appointment app)
+    {
+      DateTime startNext = app.Start.AddDays(7);
+      if (VisibleDays.Contains(startNext.Date))
+        app.Start = startNext;
+    }
+    internal override int GetWheelScrollStep(MouseEventArgs e)
+    {
+      // Shift plus wheel scrolls a whole page of weeks instead of one row.
+      if ((Control.ModifierKeys & Keys.Shift) != 0)
+      {
+        return CellFactory();
+      }
+      return _itemHeight;
+    }
+    internal override int CellFactory()
+    {
+      return _itemHeight * _weeksCount;
+    }
+    public override void Layout(Graphics g)
+    {
+      if (ItemsUI.Count == 0)
+        return;
+      CheckSize(g);
+      // calculating the height of the grid header
+      Size size = (new TextElement(DisplayOptions.MonthViewGridHeader)).Measure(g, " MM");
+      int gridHeaderEl = size.Height;
+      int gridHeaderH;
+      gridHeaderH = gridHeaderEl + DisplayOptions.MonthViewGridHeader.Padding.Height;
+      if (gridHeaderH > 0)
+      {
+        // Row 1 of each group holds the day-name header.
+        foreach (MonthGroupRow item in ItemsUI)
+          item.Rows[1].Height = gridHeaderH;
+      }
+      // calculate the height of the day header
+      size = (new TextElement(DisplayOptions.MonthDayHeader)).Measure(g, " MM");
+      _weekRowHeaderHeight = size.Height + DisplayOptions.MonthDayHeader.Padding.Height + 2;
+      int scrollBarsWidth = VScrollBarWidth;
+      int dayItemWidth = Schedule.ClientSize.Width;
+      if (DisplayOptions.GroupTabStyle == GroupTabStyle.Office2016)
+        dayItemWidth -= 4;
+      // The scroll bar width is shared between columns: e.g. 1000 px wide, 17 px bars, 3 groups
+      // gives (1017/3)-17 = 322 px each.
+      int itemWidth = (dayItemWidth + scrollBarsWidth) / ItemsUI.Count - scrollBarsWidth;
+      int weekTabWidth = DisplayOptions.ShowWeekTabs ? _weekRowHeaderHeight + 3 : 0;
+      // calculate an item height on the one page so all control would be visible and no vertical scroll would be used
+      _itemHeight = (int)Math.Ceiling(((double)Schedule.ScrollableRectangle.Height / _weeksCount));
+      int rowHeight = ((GroupViewBase)ItemsUI[0]).WeekRowHeight() * _itemHeight;
+      if ((itemWidth > 0) && (_itemHeight > 0))
+      {
+        foreach (MonthGroupRow item in ItemsUI)
+        {
+          // recalculate the item width for odd day item
+          if (((dayItemWidth > itemWidth)) && (dayItemWidth - itemWidth < itemWidth))
+            itemWidth = dayItemWidth;
+          if (item.Width != itemWidth)
+            item.SetSplitter(itemWidth, 1, weekTabWidth);
+          dayItemWidth -= itemWidth + scrollBarsWidth;
+          item.Rows[2].Height = rowHeight;
+          item.Layout(g);
+        }
+      }
+      ResetScroll();
+      base.Layout(g);
+    }
+    internal int GetWeekCount()
+    {
+      return _weeksCount;
+    }
+    /// <summary>
+    /// Hides the base method; here the argument is a week count, and the day count is derived as
+    /// weeks times seven.
+    /// </summary>
+    internal new void SetSelectionDays(int weeksCount)
+    {
+      _weeksCount = weeksCount;
+      _daysCount = _weeksCount * 7;
+    }
+    internal void ScrollElementIntoView(Element element)
+    {
+      Rectangle clntRect = Schedule.ClientRectangle;
+      Rectangle elementRect = element.GetBounds(this);
+      elementRect.Y += Schedule.ScrollPosition.Y;
+      bool bmt = true;
+      Point scrollOrig = GetScrollOrigin();
+      // Clips the visible area below the day headers so a cell behind the header counts as hidden.
+      if (scrollOrig != Point.Empty)
+      {
+        // for the MonthView items scroll origin is the y coordinate only.
+        clntRect.Y = scrollOrig.Y;
+        clntRect.Height -= scrollOrig.Y;
+      }
+      if ((elementRect.Bottom <= clntRect.Bottom) && (elementRect.Top >= clntRect.Top))
+        bmt = false;
+      scrollOrig = Point.Empty;
+      if (bmt)
+      {
+        // Scrolls only by the amount needed to bring the bottom or top edge of the element into
+        // view.
+        if (elementRect.Bottom > clntRect.Bottom)
+          scrollOrig.Y = -GetScrollOrigin().Y + clntRect.Bottom - elementRect.Bottom;
+        else if (elementRect.Top < clntRect.Top)
+          scrollOrig.Y = clntRect.Top - elementRect.Top;
+      }
+      if (bmt && scrollOrig != Point.Empty)
+      {
+        scrollOrig.Y += Schedule.ScrollPosition.Y;
+        scrollOrig.Y = -ScrollTo(-scrollOrig.Y);
+        Schedule.ScrollPosition = new Point(0, scrollOrig.Y);
+        // After scrolling, the first visible date of the groups becomes the new view start.
+        SyncDateFromGroups();
+      }
+    }
+    #endregion
+
+    #region private fields
+    private int _weeksCount;
+    private WeekTabFormat _weekTabFormat;
+    private int _daysCount; // number of rows multiplied by days per week
+    private bool _showWeekends = true;
+    #endregion
+  }
+}
