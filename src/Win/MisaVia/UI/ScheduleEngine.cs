@@ -1,0 +1,130 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using C1.Framework;
+using C1.MisaVia;
+
+namespace C1.Win.MisaVia.UI
+{
+	/// <summary>
+	/// The element host inside a <see cref="MisaVia"/>: shows the current view and passes mouse and keys to it.
+	/// </summary>
+	internal class ScheduleEngine : XView
+	{
+		MisaVia schedule;
+		ViewBase view;
+
+		internal ScheduleEngine(MisaVia schedule)
+		{
+			this.schedule = schedule;
+			ShowToolTips = true;
+		}
+
+		internal MisaVia GetSchedule()
+		{
+			return schedule;
+		}
+
+		internal CalendarInfo CalendarInfo
+		{
+			get { return schedule.CalendarInfo; }
+		}
+
+		/// <summary>
+		/// Gets or sets whether the time rulers and day navigation keep to working hours and days.
+		/// </summary>
+		internal bool IsWorkingTime { get; set; }
+
+		/// <summary>
+		/// Gets or sets whether the day views show the all-day area with its own scroll bar.
+		/// </summary>
+		internal bool ShowAllDayArea { get; set; } = true;
+
+		internal Palette Palette { get; set; }
+
+		internal ScheduleTheme GetStyles()
+		{
+			return schedule.Theme;
+		}
+
+		internal ViewBase View
+		{
+			get { return view; }
+		}
+
+		internal void SetView(ViewBase value)
+		{
+			view = value;
+			Element = value;
+			Invalidate();
+		}
+
+		/// <summary>
+		/// Gives a scroll bar element the colours of the theme.
+		/// </summary>
+		internal void ApplyScrollBarElementStyles(ScrollBarElement bar, bool vertical)
+		{
+			Style s = new Style();
+			s.BackColor = Palette.FreeHour.IsEmpty ? SystemColors.Control : Palette.FreeHour;
+			s.ForeColor = Palette.Border.IsEmpty ? SystemColors.ControlDark : Palette.Border;
+			bar.Style = s;
+		}
+
+		protected override void OnSizeChanged(EventArgs e)
+		{
+			Size old = view == null ? Size.Empty : view.Size;
+			base.OnSizeChanged(e);
+			if (view != null)
+			{
+				view.HandleResize(old, ClientSize);
+				view.SetDirty(true);
+			}
+		}
+
+		protected override bool IsInputKey(Keys keyData)
+		{
+			switch (keyData & Keys.KeyCode)
+			{
+				case Keys.Left: case Keys.Right: case Keys.Up: case Keys.Down: case Keys.PageUp: case Keys.PageDown:
+					return true;
+			}
+			return base.IsInputKey(keyData);
+		}
+
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			base.OnMouseDown(e);
+			Focus();
+			if (view != null)
+				view.OnHostMouse(e, 0);
+		}
+
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			base.OnMouseMove(e);
+			if (view != null && e.Button == MouseButtons.Left)
+				view.OnHostMouse(e, 1);
+		}
+
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			base.OnMouseUp(e);
+			if (view != null)
+				view.OnHostMouse(e, 2);
+		}
+
+		protected override void OnMouseDoubleClick(MouseEventArgs e)
+		{
+			base.OnMouseDoubleClick(e);
+			if (view != null && e.Button == MouseButtons.Left && view.GetCellAt(e.Location) != null)
+				schedule.CreateAppointment();
+		}
+
+		protected override void OnKeyDown(KeyEventArgs e)
+		{
+			base.OnKeyDown(e);
+			if (!e.Handled && view != null)
+				view.OnHostKeyDown(e);
+		}
+	}
+}

@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using C1.Framework;
+using C1.MisaVia;
+
+namespace C1.Win.MisaVia.UI
+{
+	/// <summary>
+	/// One group (column or row for a <see cref="ScheduleGroupItem"/>) of a view.
+	/// </summary>
+	internal abstract class ViewGroup : GridPanel
+	{
+		protected ViewBase m_SchedulePanel;
+		protected MisaVia ScheduleControl;
+		protected Palette ScheduleStyles;
+		protected ScheduleTheme DisplaySettings;
+		protected CalendarInfo LocaleSettings;
+		ScheduleGroupItem group;
+
+		/// <summary>
+		/// The group's appointment elements and selected cells.
+		/// </summary>
+		internal List<AppointmentElement> m_AppointmentItems = new List<AppointmentElement>();
+		protected List<ViewCell> m_SelectedControls = new List<ViewCell>();
+
+		protected ViewGroup(ViewBase view, int rows, int cols, ScheduleGroupItem groupItem)
+			: base(rows, cols)
+		{
+			m_SchedulePanel = view;
+			ScheduleControl = view.GetSchedule();
+			ScheduleStyles = view.GetHostControl().Palette;
+			DisplaySettings = view.GetStyles();
+			LocaleSettings = view.CalendarSettings;
+			group = groupItem;
+			Style = new Style();
+			RightToLeft = view.RightToLeft;
+			Focusable = true;
+			ShowFocusRectangle = false;
+		}
+
+		internal ScheduleGroupItem Group
+		{
+			get { return group; }
+		}
+
+		/// <summary>
+		/// Gets the object (contact, resource, category) the group shows.
+		/// </summary>
+		internal BaseObject GetOwner()
+		{
+			return group == null ? null : group.Owner;
+		}
+
+		/// <summary>
+		/// Sets the group width and, when column is 0 or more, that column's width.
+		/// </summary>
+		internal void Resize(int width, int column, int columnWidth)
+		{
+			Width = width;
+			if (column >= 0)
+				Columns[column].Width = columnWidth;
+			SetDirty(true);
+		}
+
+		#region ** selection
+		void DeselectCells()
+		{
+			foreach (ViewCell c in m_SelectedControls)
+				c.Selected = false;
+			m_SelectedControls.Clear();
+		}
+
+		internal virtual void ResetSelection()
+		{
+			DeselectCells();
+		}
+
+		internal virtual void ClearSelection()
+		{
+			DeselectCells();
+		}
+
+		internal virtual void HandleCellMouseDown(ViewCell cell, MouseButtons button)
+		{
+		}
+
+		internal virtual void HandleCellMouseUp(ViewCell cell, MouseButtons button)
+		{
+		}
+
+		internal virtual void NavigateToDate(DateTime date, bool forward)
+		{
+		}
+
+		/// <summary>
+		/// Another group got selected: drops this group's selection and updates the tabs.
+		/// </summary>
+		internal void OnGroupSelectionChanged()
+		{
+			if (group != null && !group.IsSelected)
+				ClearSelection();
+			UpdateTabs(this);
+			SetDirty(true);
+		}
+
+		static void UpdateTabs(Element e)
+		{
+			foreach (Element c in e.Children)
+			{
+				if (c is GroupTab)
+					((GroupTab)c).UpdateSelection();
+				else if (!(c is AppointmentElement))
+					UpdateTabs(c);
+			}
+		}
+		#endregion
+
+		#region ** appointments
+		/// <summary>
+		/// Recreates the group's appointment elements from the view's appointments.
+		/// </summary>
+		internal void OnListChanged()
+		{
+			foreach (AppointmentElement e in m_AppointmentItems.ToArray())
+				DeleteAppointmentItem(e);
+			DateTime first = m_SchedulePanel.FirstDate;
+			List<Appointment> list = m_SchedulePanel.GetAppointments(group);
+			m_SchedulePanel.BeginUpdate();
+			try
+			{
+				foreach (Appointment a in list)
+					CreateAppointmentItem(a, a.Start < first ? first : a.Start, a.End);
+			}
+			finally
+			{
+				m_SchedulePanel.EndUpdate();
+			}
+			LayoutAppointments();
+		}
+
+		internal virtual AppointmentElement CreateAppointmentItem(Appointment appointment, DateTime start, DateTime end)
+		{
+			return null;
+		}
+
+		protected virtual bool CanShowAppointment(Appointment appointment, DateTime date)
+		{
+			return appointment.End > LocaleSettings.FirstDate && appointment.Start < LocaleSettings.LastTime;
+		}
+
+		protected bool ContainsAppointment(Appointment appointment)
+		{
+			foreach (AppointmentElement e in m_AppointmentItems)
+				if (e.Appointment == appointment)
+					return true;
+			return false;
+		}
+
+		protected void DeleteAppointmentItem(AppointmentElement element)
+		{
+			m_AppointmentItems.Remove(element);
+			if (element.Parent != null)
+				element.Parent.Children.Remove(element);
+		}
+
+		/// <summary>
+		/// Places the appointment elements over the cells.
+		/// </summary>
+		internal virtual void LayoutAppointments()
+		{
+		}
+
+		/// <summary>
+		/// Follows a changed appointment: the element takes its new times and the group re-lays out.
+		/// </summary>
+		internal virtual void MoveAppointment(AppointmentElement element)
+		{
+			Appointment a = element.Appointment;
+			DateTime first = m_SchedulePanel.FirstDate;
+			element.SetTimes(a.Start < first ? first : a.Start, a.End);
+			AddAppointmentElement(element);
+			LayoutAppointments();
+		}
+
+		protected virtual void AddAppointmentElement(AppointmentElement element)
+		{
+		}
+
+		internal virtual void ScrollToDate(DateTime date)
+		{
+		}
+		#endregion
+
+		/// <summary>
+		/// Finds the element under a point in view coordinates.
+		/// </summary>
+		internal virtual Element HitTestElement(Point pt)
+		{
+			return HitTest(pt);
+		}
+	}
+}
