@@ -39,7 +39,7 @@ namespace C1.Win.MisaVia.UI
 			1, blnShowTimeLine)
 		{
 			// Initialize grid panel
-			base[0, 0].Element = new C1.Framework.Element(scheduleControl.y().TimeRuler);
+			base[0, 0].Element = new C1.Framework.Element(scheduleControl.GetStyles().TimeRuler);
 			headerPanel = new C1.Framework.GridPanel(1, 2);
 
 			// Sets stack
@@ -87,8 +87,8 @@ namespace C1.Win.MisaVia.UI
 			System.Drawing.Rectangle obCanvasBounds = scheduleControl.ScrollableRectangle;
 
 			// Get the pattern
-			string strPatternTL = Utils.ParseTimeFormatIntoTimePattern(scheduleControl.y().TimeRuler.Format, calendarInfo.CultureInfo);
-			string strPatternBR = string.IsNullOrEmpty(scheduleControl.y().TimeRulerFormat2) ? "" : Utils.ParseTimeFormatIntoTimePattern(scheduleControl.y().TimeRulerFormat2, calendarInfo.CultureInfo);
+			string strPatternTL = Utils.ParseTimeFormatIntoTimePattern(scheduleControl.GetStyles().TimeRuler.Format, calendarInfo.CultureInfo);
+			string strPatternBR = string.IsNullOrEmpty(scheduleControl.GetStyles().TimeRulerFormat2) ? "" : Utils.ParseTimeFormatIntoTimePattern(scheduleControl.GetStyles().TimeRulerFormat2, calendarInfo.CultureInfo);
 			// Set once the first visible row is labelled; that row always gets the AM or PM
 			// designator when the pattern needs one.
 			bool blnIsFirst = false; // We don't wanna use IF ind the loop
@@ -175,14 +175,14 @@ namespace C1.Win.MisaVia.UI
 					if (index >= 0 && this.dates[index] <= obNow)
 					{
 						currentDt = this.dates[index];
-						if (currentDt.Add(host.a0()) >= obNow)
+						if (currentDt.Add(host.GetSlotDuration()) >= obNow)
 						{
 							var element = ((C1.Framework.GridPanel)headerPanel[0, 0].Element).Rows[index];
 							// Places the marker inside the slot in proportion to elapsed minutes.
 							// Example: a 30 pixel row with 10 of 30 minutes elapsed gives 30 * 10
 							// / 30 = 10 pixels below the row top, then 12 is subtracted so the 12
 							// pixel marker ends at the current time.
-							headerText.Top = element.Top + shift - 12 + element.Height * (int)obNow.Subtract(this.dates[index]).TotalMinutes / (int)host.a0().TotalMinutes + ((GroupedScheduleView)host).f();
+							headerText.Top = element.Top + shift - 12 + element.Height * (int)obNow.Subtract(this.dates[index]).TotalMinutes / (int)host.GetSlotDuration().TotalMinutes + ((GroupedScheduleView)host).GetMainScrollOffset();
 							headerText.Height = 12;
 							headerText.Visible = true;
 							// A marker that rises above the scroll area is clipped to the visible
@@ -215,12 +215,12 @@ namespace C1.Win.MisaVia.UI
 			if (obPoint.Y < ((C1.Framework.Element)this.Rows[1]).Top)
 			{
 				// Points above the ruler map to the first date of the host.
-				return host.ic[0];
+				return host.VisibleDays[0];
 			}
 
 			// The Y value is turned into content coordinates by taking off the ruler top and the
 			// scroll offset from the host.
-			int intTop = obPoint.Y - ((C1.Framework.Element)this.Rows[1]).Top - ((GroupedScheduleView)host).f();
+			int intTop = obPoint.Y - ((C1.Framework.Element)this.Rows[1]).Top - ((GroupedScheduleView)host).GetMainScrollOffset();
 
 			// Find correct row
 			var rows = hourStack.Rows;
@@ -229,7 +229,7 @@ namespace C1.Win.MisaVia.UI
 			{
 				if (intTop >= rows[intCpt].Top && intTop <= rows[intCpt].Bounds.Bottom)
 				{
-					var currentDt = this.host.ic[0];
+					var currentDt = this.host.VisibleDays[0];
 					return currentDt.Add(GetDates()[intCpt].TimeOfDay);
 				}
 			}
@@ -243,7 +243,7 @@ namespace C1.Win.MisaVia.UI
 		 */
 		internal override void ApplyLayout()
 		{
-			C1.Framework.Style obFs2 = scheduleControl.y().CurrentTime.Clone();
+			C1.Framework.Style obFs2 = scheduleControl.GetStyles().CurrentTime.Clone();
 			obFs2.Border = new C1.Framework.Thickness(obFs2.Border.Left, 0, obFs2.Border.Right,
 			obFs2.Border.Bottom);
 			headerText = new C1.Framework.TextElement(obFs2);
@@ -273,12 +273,12 @@ namespace C1.Win.MisaVia.UI
 		protected override void OnCultureChanged()
 		{
 			// Find default width
-			base.Style = scheduleControl.y().TimeRuler.Clone();
+			base.Style = scheduleControl.GetStyles().TimeRuler.Clone();
 			var obPadding = base.Style.Padding;
 			base.Style.Padding = new C1.Framework.Thickness(obPadding.Left, 0, obPadding.Right, 0);
 
 			// Set styles for ticks and letters
-			primaryStyle = scheduleControl.y().TimeRuler.Clone();
+			primaryStyle = scheduleControl.GetStyles().TimeRuler.Clone();
 
 			var obBorder = primaryStyle.Border;
 
@@ -291,7 +291,7 @@ namespace C1.Win.MisaVia.UI
 			secondaryStyle.Padding = new C1.Framework.Thickness(2, System.Math.Max(0, obPadding.Top - 2), 2, obPadding.Bottom);
 			secondaryStyle.VerticalAlignment = C1.Framework.Alignment.Far;
 			secondaryStyle.HorizontalAlignment = C1.Framework.Alignment.Near;
-			secondaryStyle.Font = scheduleControl.y().TimeRulerMinutesFont;
+			secondaryStyle.Font = scheduleControl.GetStyles().TimeRulerMinutesFont;
 
 			minuteBoundaryStyle = secondaryStyle.Clone();
 			minuteBoundaryStyle.Border = new C1.Framework.Thickness(0, obBorder.Top, obBorder.Right, obBorder.Bottom);
@@ -303,7 +303,7 @@ namespace C1.Win.MisaVia.UI
 				primaryStyle.Border = new C1.Framework.Thickness(0, obBorder.Top, 0, 0);
 			}
 
-			secondaryStyle.Border = new C1.Framework.Thickness(0, obBorder.Top, (obBorder.Right), (!scheduleControl.y().ShowMinuteLine && calendarInfo.TimeScale.Minutes <= 30) ? 0 : 1);
+			secondaryStyle.Border = new C1.Framework.Thickness(0, obBorder.Top, (obBorder.Right), (!scheduleControl.GetStyles().ShowMinuteLine && calendarInfo.TimeScale.Minutes <= 30) ? 0 : 1);
 
 			using (System.Drawing.Graphics obOg = System.Drawing.Graphics.FromHwnd(scheduleControl.Handle))
 			{
@@ -353,7 +353,7 @@ namespace C1.Win.MisaVia.UI
 				Layout();
 
 				// The ruler scroll follows the parent view's vertical offset after a layout.
-				scrollPanel.ScrollPosition = new System.Drawing.Point(0, ((GroupedScheduleView)base.Parent).f());
+				scrollPanel.ScrollPosition = new System.Drawing.Point(0, ((GroupedScheduleView)base.Parent).GetMainScrollOffset());
 			}
 		}
 	}

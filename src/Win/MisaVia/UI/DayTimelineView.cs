@@ -306,12 +306,12 @@ namespace C1.Win.MisaVia.UI
 				}
 
 				m_AllDayAreaHeaderPanel[0,i].Element = 
-					new AppointmentCell( dayViewDayName, dayViewDayName, dayDate, 
+					new DateLabel( dayViewDayName, dayViewDayName, dayDate, 
 					LocaleSettings.CultureInfo, 
 					"%d" );
 
 				DayCell header = DayCell.Create(
-					m_SchedulePanel, GroupItem, dayViewHeader, dayViewHeaderSelected,
+					m_SchedulePanel, Group, dayViewHeader, dayViewHeaderSelected,
 					dayDate, m_SelectionControlled, false );
 
 				for( int j = 0; j < m_TimeSlotsPanel.Rows.Count; j++ )
@@ -324,7 +324,7 @@ namespace C1.Win.MisaVia.UI
 					DateTime endTime = beginTime.Add( SlotDuration );
 					BeforeTimeFormatEventArgs e = 
 						new BeforeTimeFormatEventArgs(
-						GroupItem,
+						Group,
 						beginTime, 
 						SlotDuration,
 						LocaleSettings.IsWorkingDay(beginTime) &&
@@ -385,8 +385,8 @@ namespace C1.Win.MisaVia.UI
 				// moved into a range starting on Monday of another week lands on that week's
 				// Wednesday. If that day falls outside the shown dates, the first shown day is
 				// used instead.
-				int diffdays = ((int)selectionStart.Subtract(m_SchedulePanel.DateTimeFormatInfo.FirstDayOfWeek(selectionStart)).TotalDays);
-				DateTime newselStart = m_SchedulePanel.DateTimeFormatInfo.FirstDayOfWeek(m_DayDates[0]).AddDays(diffdays);
+				int diffdays = ((int)selectionStart.Subtract(m_SchedulePanel.CalendarSettings.GetWeekStartDate(selectionStart)).TotalDays);
+				DateTime newselStart = m_SchedulePanel.CalendarSettings.GetWeekStartDate(m_DayDates[0]).AddDays(diffdays);
 				if (newselStart < m_DayDates[0] || newselStart > m_DayDates[m_DayDates.Count-1])
 					newselStart = m_DayDates[0];
 				selectionStart = newselStart.Add(selectionStart.TimeOfDay);
@@ -397,9 +397,9 @@ namespace C1.Win.MisaVia.UI
 			}
 			ScheduleControl.SetSelectionInterval( selectionStart, selectionEnd );
 			if (ScheduleControl.SelectedGroupItem == null)
-				GroupItem.IsSelected = true;
+				Group.IsSelected = true;
 
-			if (GroupItem.IsSelected)
+			if (Group.IsSelected)
 			{
 				// Both ends at midnight means a whole-day selection, which is shown in the all-day
 				// strip; any other interval is shown as time slots.
@@ -537,7 +537,7 @@ namespace C1.Win.MisaVia.UI
 
 						item.Left = left;
 						item.Width = right - left;
-						int offset = m_SchedulePanel.AllDayRowHeight;
+						int offset = m_SchedulePanel.AppointmentHeight;
 						// Each level is one all-day row high, so level 2 sits two row heights
 						// down.
 						item.Top = offset*item.Level;
@@ -711,15 +711,15 @@ namespace C1.Win.MisaVia.UI
 			result = new AppointmentElement(m_SchedulePanel, appt, isMultiDay, isMultiDay, isMultiDay, start, end);
 			m_AppointmentItems.Add(result);
 			
-			RefreshLayout();
+			LayoutAppointments();
 
 			return result;
 		}
 
-		internal override void RefreshLayout()
+		internal override void LayoutAppointments()
 		{
 			// Layout is postponed while smart update is on.
-			if( m_SchedulePanel.SmartUpdate )
+			if( m_SchedulePanel.IsUpdating() )
 				return;
 			OnLayoutChanged( false );
 			Dictionary<Appointment, CellGroup> controlList;
@@ -876,9 +876,9 @@ namespace C1.Win.MisaVia.UI
 			if (selectionDate < m_DayDates[0] )
 			{
 				DateTime newDate = m_DayDates[0];
-				// Steps a whole row back: the number of shown days when the week value is 0,
+				// Steps a whole row back: the number of shown days in Day mode,
 				// otherwise 7.
-				selectionDate = newDate.AddDays( ((int)m_SchedulePanel.Week.DayOfWeek == 0)? -m_DayDates.Count : -7);
+				selectionDate = newDate.AddDays( (((GroupedScheduleView)m_SchedulePanel).GetViewMode() == GroupedScheduleView.ViewMode.Day)? -m_DayDates.Count : -7);
 				DateTime newEnd = selectionDate.AddDays( m_DayDates.Count );
 				if( ( newEnd.Subtract( SlotDuration ) < LocaleSettings.FirstDate ))
 					return false;
@@ -886,7 +886,7 @@ namespace C1.Win.MisaVia.UI
 			else if (selectionDate > m_DayDates[m_DayDates.Count-1])
 			{
 				DateTime newDate = m_DayDates[0];
-				selectionDate = newDate.AddDays( ((int)m_SchedulePanel.Week.DayOfWeek == 0)? m_DayDates.Count : 7 );
+				selectionDate = newDate.AddDays( (((GroupedScheduleView)m_SchedulePanel).GetViewMode() == GroupedScheduleView.ViewMode.Day)? m_DayDates.Count : 7 );
 				if( (selectionDate > LocaleSettings.LastDate ) )
 					return false;
 			}
@@ -923,7 +923,7 @@ namespace C1.Win.MisaVia.UI
 			}
 		}
 
-		internal override void HandleMouseDown( ViewCell cell, MouseButtons button )
+		internal override void HandleCellMouseDown( ViewCell cell, MouseButtons button )
 		{
 			if( cell == null )
 				return;
@@ -962,7 +962,7 @@ namespace C1.Win.MisaVia.UI
 			}
 		}
 
-		internal override void HandleMouseUp( ViewCell cell, MouseButtons button )
+		internal override void HandleCellMouseUp( ViewCell cell, MouseButtons button )
 		{
 			if( cell == null )
 				return;
@@ -1111,7 +1111,7 @@ namespace C1.Win.MisaVia.UI
 				}
 			}
 			e.Handled = true;
-			m_SchedulePanel.RecalcNumericDateTimePick( null );
+			m_SchedulePanel.SetFocusDate( null );
 		}
 
 		internal override ViewCell GetCellAtTime(DateTime value)
@@ -1119,14 +1119,14 @@ namespace C1.Win.MisaVia.UI
 			TimeSpan timeOfDay = value.TimeOfDay;
 			if( timeOfDay.TotalMinutes >= 0 )
 			{
-				MisaVia schedule = m_SchedulePanel.Schedule;
+				MisaVia schedule = m_SchedulePanel.GetSchedule();
 				DateTime currentDate = schedule.CurrentDate.Date;
 				if( !m_DayDates.Contains( currentDate ) )
 					currentDate = m_DayDates[0];
 				// Falls back to the first date of the selection when no day is found.
 				if( currentDate == DateTime.MinValue && 
-					schedule.DateSelection.Count > 0 )
-					currentDate = schedule.DateSelection[ 0 ];
+					schedule.SelectedDates.Length > 0 )
+					currentDate = schedule.SelectedDates[ 0 ];
 				if( currentDate != DateTime.MinValue )
 					currentDate = currentDate.Add( timeOfDay );
 				return base.GetCellAtTime( currentDate );
@@ -1136,7 +1136,7 @@ namespace C1.Win.MisaVia.UI
 
 		void OnTimeContextScrollPositionChanged(object sender, EventArgs e)
 		{
-			((global::ScheduleViewBase)(GroupedScheduleView)m_SchedulePanel).OnScrollChanged( m_TimeContext.ScrollPosition.Y );
+			((ViewBase)(GroupedScheduleView)m_SchedulePanel).OnScrollChanged( m_TimeContext.ScrollPosition.Y );
 		}
 
 		void OnDaySlotsPanelScrollPositionChanged(object sender, EventArgs e)
@@ -1216,7 +1216,7 @@ namespace C1.Win.MisaVia.UI
 				pt.X - Left - m_TimeContext.Left, 
 				pt.Y - m_TimeContext.Parent.Top - 
 				m_TimeContext.ScrollPosition.Y );
-			return HitTestCells( pt1 );
+			return HitTestChildren( pt1 );
 		}
 	}
 }

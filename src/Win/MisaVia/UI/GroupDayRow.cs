@@ -38,8 +38,8 @@ namespace C1.Win.MisaVia.UI
 		/// </summary>
 		private void Initialize()
 		{
-			SetWorkSlotStyle(DrawStyles.WorkSlot.Clone());
-			SetFreeSlotStyle(DrawStyles.FreeSlot.Clone());
+			SetWorkSlotStyle(ScheduleStyles.WorkSlot.Clone());
+			SetFreeSlotStyle(ScheduleStyles.FreeSlot.Clone());
 
 			// Bottom edges are made transparent so stacked rows do not draw a double line between
 			// groups.
@@ -53,26 +53,26 @@ namespace C1.Win.MisaVia.UI
 
 			SetWorkHourStyle(GetWorkSlotStyle().Clone());
 
-			if (DrawStyles.WorkHourBorder != Color.Empty)
+			if (ScheduleStyles.WorkHourBorder != Color.Empty)
 			{
-				GetWorkHourStyle().BorderEdges.Left = DrawStyles.WorkHourBorder;
+				GetWorkHourStyle().BorderEdges.Left = ScheduleStyles.WorkHourBorder;
 			}
 			
-			if (DrawStyles.WorkHourLightBorder != Color.Empty)
+			if (ScheduleStyles.WorkHourLightBorder != Color.Empty)
 			{
-				GetWorkSlotStyle().BorderEdges.Left = DrawStyles.WorkHourLightBorder;
+				GetWorkSlotStyle().BorderEdges.Left = ScheduleStyles.WorkHourLightBorder;
 			}
 
 			SetFreeHourStyle(GetFreeSlotStyle().Clone());
 
-			if (DrawStyles.FreeHourBorder != Color.Empty)
+			if (ScheduleStyles.FreeHourBorder != Color.Empty)
 			{
-				GetFreeHourStyle().BorderEdges.Left = DrawStyles.FreeHourBorder;
+				GetFreeHourStyle().BorderEdges.Left = ScheduleStyles.FreeHourBorder;
 			}
 
-			if (DrawStyles.FreeHourLightBorder != Color.Empty)
+			if (ScheduleStyles.FreeHourLightBorder != Color.Empty)
 			{
-				GetFreeSlotStyle().BorderEdges.Left = DrawStyles.FreeHourLightBorder;
+				GetFreeSlotStyle().BorderEdges.Left = ScheduleStyles.FreeHourLightBorder;
 			}
 			
 			// The selected variants are cloned last so they inherit every border chosen above and
@@ -84,7 +84,7 @@ namespace C1.Win.MisaVia.UI
 
 			// Falls back to the month header's selected color when no slot selection color is
 			// defined.
-			Color color = DrawStyles.SelectedSlot == Color.Empty ? DrawStyles.MonthDayHeaderSelected.BackColor : DrawStyles.SelectedSlot;
+			Color color = ScheduleStyles.SelectedSlot == Color.Empty ? ScheduleStyles.MonthDayHeaderSelected.BackColor : ScheduleStyles.SelectedSlot;
 			GetFreeHeaderStyle().BackColor = GetFreeTimeStyle().BackColor = color;
 			GetWorkHeaderStyle().BackColor = GetWorkTimeStyle().BackColor = color;
 		}
@@ -219,33 +219,33 @@ namespace C1.Win.MisaVia.UI
 			Style style = new Style();
 			style.Padding = new Thickness(0);
 			style.Border = new Thickness(0, 0, 2, 0);
-			style.BorderColor = _documentStyles.TimeLine.BorderColor;
+			style.BorderColor = DisplaySettings.TimeLine.BorderColor;
 			this[0, 2].Element = new Element(style);
 			// The group's own color wins, but only if it is neither empty nor transparent;
 			// otherwise the tab style decides the title colors.
-			if (base.Group != null && !MisaVia_Utils.IsEmptyColor(base.Group.Color) && base.Group.Color != Color.Transparent)
+			if (base.Group != null && !Utils.IsEmptyColor(base.Group.Color) && base.Group.Color != Color.Transparent)
 			{
-				_title = Palette.ApplyStyleColors(DrawStyles.CalendarTitle, base.Group.Color, Color.Empty, DrawStyles.GetTitleBorder());
+				_title = Palette.ApplyStyleColors(ScheduleStyles.CalendarTitle, base.Group.Color, Color.Empty, ScheduleStyles.GetTitleBorder());
 			}
-			else if (_documentStyles.GroupTabStyle == GroupTabStyle.Office2016)
+			else if (DisplaySettings.GroupTabStyle == GroupTabStyle.Office2016)
 			{
-				_title = Palette.ApplyStyleColors(DrawStyles.CalendarTitle, DrawStyles.GetTitleBackground(), Color.Empty, DrawStyles.GetTitleBackground());
+				_title = Palette.ApplyStyleColors(ScheduleStyles.CalendarTitle, ScheduleStyles.GetTitleBackground(), Color.Empty, ScheduleStyles.GetTitleBackground());
 			}
 			else
 			{
-				_title = Palette.ApplyStyleColors(DrawStyles.CalendarTitle, DrawStyles.GetTitleBackground(), Color.Empty, DrawStyles.GetTitleBorder());
+				_title = Palette.ApplyStyleColors(ScheduleStyles.CalendarTitle, ScheduleStyles.GetTitleBackground(), Color.Empty, ScheduleStyles.GetTitleBorder());
 			}
 
-			if (_documentStyles.GroupTabStyle == GroupTabStyle.Edge)
+			if (DisplaySettings.GroupTabStyle == GroupTabStyle.Edge)
 			{
 				if (_title.BorderColor == _title.BackColor)
 				{
-					_title.BorderColor = DrawStyles.Border;
+					_title.BorderColor = ScheduleStyles.Border;
 				}
 			}
-			else if (_documentStyles.GroupTabStyle == GroupTabStyle.Office2016)
+			else if (DisplaySettings.GroupTabStyle == GroupTabStyle.Office2016)
 			{
-				_title.Font = _documentStyles.NavigationPane.Font;
+				_title.Font = DisplaySettings.NavigationPane.Font;
 			}
 			_title.Border = new Thickness(1);
 			_title.GradientMode = GradientMode.None;
@@ -253,7 +253,7 @@ namespace C1.Win.MisaVia.UI
 			_title.WordWrap = true;
 			_title.HorizontalAlignment = _title.VerticalAlignment = Alignment.Fill;
 			Palette.EnsureReadableForeColor(_title);
-			_title.RightToLeft = _time.RightToLeft == RightToLeft.Yes;
+			_title.RightToLeft = ScheduleControl.RightToLeft == System.Windows.Forms.RightToLeft.Yes;
 			// The hot state is a copy taken before the format event, so handler changes to the
 			// title do not reach it; only its font is set to bold.
 			_title.Hot = _title.Clone();
@@ -264,9 +264,9 @@ namespace C1.Win.MisaVia.UI
 			// Handlers may replace both the style and the HTML, so the title element is built from
 			// the event's results, not from _title as prepared above.
 			BeforeGroupHeaderFormatEventArgs e = new BeforeGroupHeaderFormatEventArgs(Group, _title, GroupTabStyle.FullWidth);
-			_time.OnBeforeGroupHeaderFormat(e);
+			ScheduleControl.OnBeforeGroupHeaderFormat(e);
 			_title = e.Style;
-			_titleText = new GroupTab(e.Html, Group, _title, _documentStyles.TimeLine);
+			_titleText = new GroupTab(e.Html, Group, _title, DisplaySettings.TimeLine);
 			this[0, 1].Element = _titleText;
 
 			Initialize();
@@ -274,26 +274,26 @@ namespace C1.Win.MisaVia.UI
 			// The last entry of GetDates is the end boundary that Create appends, so N boundaries
 			// give N - 1 slot cells.
 			_count = viewTimes.GetDates().Count - 1;
-			_scroll.ScrollPositionChanged += new EventHandler(Scroller_ScrollPositionChanged);
-			this[0, 3].Element = _scroll;
-			_data = new GridTable(1, _count);
-			_panel = new AppointmentPanel(_slots, _childrenToInsert);
-			_panel.Children.Add(_data);
-			_scroll.ContentElement = _panel;
+			m_TimeContext.ScrollPositionChanged += new EventHandler(Scroller_ScrollPositionChanged);
+			this[0, 3].Element = m_TimeContext;
+			m_TimeSlotsPanel = new GridTable(1, _count);
+			m_AppointmentsPanel = new AppointmentPanel(m_DaySlotsStorage, m_AppointmentItems);
+			m_AppointmentsPanel.Children.Add(m_TimeSlotsPanel);
+			m_TimeContext.ContentElement = m_AppointmentsPanel;
 
 			for (int i = 0; i < _count; i++)
 			{
-				DateTime dt = _Dates.GetDates()[i];
+				DateTime dt = m_SlotContext.GetDates()[i];
 
 				TimeSpan time = dt.TimeOfDay;
 				// Minutes is in the range 0 to 59, so this is true only for slots that start on a
 				// whole hour, which get the hour style.
 				bool hourMark = time.Minutes % 60 == 0;				
-				DateTime next = dt.Add(Detail);
+				DateTime next = dt.Add(SlotDuration);
 				// The handler receives the computed working-time flag and may change it; the style
 				// choice below uses the flag as returned.
-				BeforeTimeFormatEventArgs evt = new BeforeTimeFormatEventArgs(Group, dt, Detail, _calculations.IsWorkingDay(dt) && _calculations.IsWorkingInterval(dt, next));
-				_time.OnBeforeTimeFormat(evt);
+				BeforeTimeFormatEventArgs evt = new BeforeTimeFormatEventArgs(Group, dt, SlotDuration, LocaleSettings.IsWorkingDay(dt) && LocaleSettings.IsWorkingInterval(dt, next));
+				ScheduleControl.OnBeforeTimeFormat(evt);
 				Style default_slot, default_hour;
 				if (evt.WorkTime)
 				{
@@ -310,49 +310,49 @@ namespace C1.Win.MisaVia.UI
 				// ruler color. The styles are cloned first so the shared styles are not changed.
 				if (i > 0)
 				{
-					if (dt.Date != _Dates.GetDates()[i - 1].Date)
+					if (dt.Date != m_SlotContext.GetDates()[i - 1].Date)
 					{
 						default_slot = default_slot.Clone();
 						default_hour = default_hour.Clone();
 						default_slot.Border = new Thickness(2, default_slot.Border.Top, default_slot.Border.Right, default_slot.Border.Bottom);
 						default_hour.Border = new Thickness(2, default_hour.Border.Top, default_hour.Border.Right, default_hour.Border.Bottom);
-						default_slot.BorderEdges.Left = default_hour.BorderEdges.Left = _documentStyles.TimeLineRuler.BorderColor;
+						default_slot.BorderEdges.Left = default_hour.BorderEdges.Left = DisplaySettings.TimeLineRuler.BorderColor;
 					}
 				}
-				TimeCell slot = TimeCell.Create(evt.Background, default_slot, default_hour, dt, Detail);
-				_data[0, i].Element = slot;
-				_slots.Add(dt, slot);
+				TimeCell slot = TimeCell.Create(evt.Background, default_slot, default_hour, dt, SlotDuration);
+				m_TimeSlotsPanel[0, i].Element = slot;
+				m_DaySlotsStorage.Add(dt, slot);
 			}
 
-			DateTime selectionStart = _time.CurrentDate;
-			DateTime selectionEnd = _time.SelectionEnd;
+			DateTime selectionStart = ScheduleControl.CurrentDate;
+			DateTime selectionEnd = ScheduleControl.SelectionEnd;
 			// A selection of a day or more is collapsed to one scale step from the first visible
 			// time, or to the whole current day when slots are a day or longer.
 			if ((selectionEnd - selectionStart).TotalDays >= 1)
 			{
-				if (Detail.TotalDays < 1)
+				if (SlotDuration.TotalDays < 1)
 				{
-					selectionStart = _time.CurrentDate + (_time.Settings.FirstVisibleTime.Ticks > 0 ? _time.Settings.FirstVisibleTime : _calculations.StartDayTime);
-					selectionEnd = selectionStart + _calculations.TimeScale;
+					selectionStart = ScheduleControl.CurrentDate + (ScheduleControl.Settings.FirstVisibleTime.Ticks > 0 ? ScheduleControl.Settings.FirstVisibleTime : LocaleSettings.StartDayTime);
+					selectionEnd = selectionStart + LocaleSettings.TimeScale;
 				}
 				else
 				{
-					selectionStart = _time.CurrentDate.Date;
+					selectionStart = ScheduleControl.CurrentDate.Date;
 					selectionEnd = selectionStart.AddDays(1);
 				}
 			}
 			// When the selected date lies outside the visible range, the same weekday offset is
 			// kept within the week of the first visible date. If that date is still not visible,
 			// the first visible date is used.
-			if (selectionStart.Date < _dates[0] || selectionStart.Date > _dates[_dates.Count - 1])
+			if (selectionStart.Date < m_DayDates[0] || selectionStart.Date > m_DayDates[m_DayDates.Count - 1])
 			{
-				TimeSpan span = selectionStart - _control.Calendar.ToStartOfWeek(selectionStart);
+				TimeSpan span = selectionStart - m_SchedulePanel.CalendarSettings.GetWeekStartDate(selectionStart);
 				int diff = (int)span.TotalDays;
-				DateTime start = _control.Calendar.ToStartOfWeek(_dates[0]);
+				DateTime start = m_SchedulePanel.CalendarSettings.GetWeekStartDate(m_DayDates[0]);
 				DateTime next = start.AddDays(diff);
-				if (next < _dates[0] || next > _dates[_dates.Count - 1])
+				if (next < m_DayDates[0] || next > m_DayDates[m_DayDates.Count - 1])
 				{
-					next = _dates[0];
+					next = m_DayDates[0];
 				}
 				selectionStart = next.Add(selectionStart.TimeOfDay);
 				span = selectionEnd.TimeOfDay;
@@ -360,9 +360,9 @@ namespace C1.Win.MisaVia.UI
 				// of the next day instead of at its start.
 				selectionEnd = span.Ticks == 0 ? next.AddDays(1) : next.Add(selectionEnd.TimeOfDay);
 			}
-			_time.SetSelection(selectionStart, selectionEnd);
+			ScheduleControl.SetSelectionInterval(selectionStart, selectionEnd);
 
-			if (_time.SelectedGroupItem == null)
+			if (ScheduleControl.SelectedGroupItem == null)
 			{
 				Group.IsSelected = true;
 			}
@@ -378,26 +378,26 @@ namespace C1.Win.MisaVia.UI
 		#region	internal methods
 
 		/// <summary>
-		/// Walks the selected interval in Detail steps and highlights each cell found. A step that
+		/// Walks the selected interval in SlotDuration steps and highlights each cell found. A step that
 		/// is not exactly on a slot start is skipped, and so is an index equal to _count, which is
 		/// the trailing end boundary.
 		/// </summary>
 		internal void MarkSelectedCells()
 		{
-			DateTime start = _time.SelectedInterval.Start;
-			DateTime end = _time.SelectedInterval.End;
-			for (DateTime current = start; current < end; current = current.Add(Detail) )
+			DateTime start = ScheduleControl.SelectedInterval.Start;
+			DateTime end = ScheduleControl.SelectedInterval.End;
+			for (DateTime current = start; current < end; current = current.Add(SlotDuration) )
 			{
-				if (_dates.IndexOf(current.Date) >= 0)
+				if (m_DayDates.IndexOf(current.Date) >= 0)
 				{
-					int index = _Dates.GetDates().IndexOf(current);
+					int index = m_SlotContext.GetDates().IndexOf(current);
 					if (index >= 0 && index < _count)
 					{
-						TimeCell slot = (TimeCell)_data[0, index].Element;
+						TimeCell slot = (TimeCell)m_TimeSlotsPanel[0, index].Element;
 						if (slot != null)
 						{
-							slot.Select(true);
-							_selected.Add(slot);
+							slot.Selected = true;
+							m_SelectedControls.Add(slot);
 						}
 					}
 				}
@@ -413,7 +413,7 @@ namespace C1.Win.MisaVia.UI
 		/// </summary>
 		internal int GetFirstColumnWidth()
 		{
-			return _data.Columns[0].Width;
+			return m_TimeSlotsPanel.Columns[0].Width;
 		}
 
 		/// <summary>
@@ -421,7 +421,7 @@ namespace C1.Win.MisaVia.UI
 		/// </summary>
 		internal DateTime GetLastDate()
 		{
-			return _Dates.GetDates()[_Dates.GetDates().Count - 1];
+			return m_SlotContext.GetDates()[m_SlotContext.GetDates().Count - 1];
 		}
 
 		/// <summary>
@@ -430,7 +430,7 @@ namespace C1.Win.MisaVia.UI
 		/// <param name="height">New height.</param>
 		internal void SetRowHeight(int height)
 		{
-			_panel.Height = Parent.Height = Height = height;
+			m_AppointmentsPanel.Height = Parent.Height = Height = height;
 		}
 
 		/// <summary>
@@ -443,7 +443,7 @@ namespace C1.Win.MisaVia.UI
 			// is never narrower than that, so a short timeline still fills the row.
 			int available = Parent.Width - Columns[0].Width - Columns[1].Width - Columns[2].Width;
 			Columns[3].Width = available;
-			_panel.Width = _data.Width = Math.Max(width, available);
+			m_AppointmentsPanel.Width = m_TimeSlotsPanel.Width = Math.Max(width, available);
 		}
 
 		/// <summary>
@@ -451,7 +451,7 @@ namespace C1.Win.MisaVia.UI
 		/// </summary>
 		internal void ResetScroll()
 		{
-			_scroll.ScrollPosition = new Point(((TimeLineView2)_control).GetHorizontalOffset(), 0);
+			m_TimeContext.ScrollPosition = new Point(((TimeLineView2)m_SchedulePanel).GetMainScrollOffset(), 0);
 		}
 
 		#endregion
@@ -461,79 +461,79 @@ namespace C1.Win.MisaVia.UI
 		/// <summary>
 		/// A date inside the visible range but on a hidden day snaps to the next visible date
 		/// (forward) or the previous one, keeping its time of day. A date outside the range moves
-		/// the whole view by one page of _dates.Count days.
+		/// the whole view by one page of m_DayDates.Count days.
 		/// </summary>
 		internal override void NavigateToDate(DateTime dt, bool forward)
 		{
 			DateTime start = dt.Date;
 			int typeOfDay = 0; // 0 - visible; -1 - before; 1 - after
-			if (start < _dates[0])
+			if (start < m_DayDates[0])
 			{
 				typeOfDay = -1;
 			}
-			else if (start > _dates[_dates.Count - 1])
+			else if (start > m_DayDates[m_DayDates.Count - 1])
 			{
 				typeOfDay = 1;
 			}
 			else
 			{
-				if (!_dates.Contains(start))
+				if (!m_DayDates.Contains(start))
 				{
 					if (forward)
 					{
-						for (int i = 0; i < _dates.Count; i++)
+						for (int i = 0; i < m_DayDates.Count; i++)
 						{
-							if (start < _dates[i])
+							if (start < m_DayDates[i])
 							{
-								dt = _dates[i].Add(dt.TimeOfDay);
+								dt = m_DayDates[i].Add(dt.TimeOfDay);
 								break;
 							}
 						}
 					}
 					else
 					{
-						for (int i = _dates.Count - 1; i >=0; i--)
+						for (int i = m_DayDates.Count - 1; i >=0; i--)
 						{
-							if (start > _dates[i])
+							if (start > m_DayDates[i])
 							{
-								dt = _dates[i].Add(dt.TimeOfDay);
+								dt = m_DayDates[i].Add(dt.TimeOfDay);
 								break;
 							}
 						}
 					}
 				}
-				_time.SetSelection(dt, dt.Add(Detail));
+				ScheduleControl.SetSelectionInterval(dt, dt.Add(SlotDuration));
 				this.ResetSelection();
 				MarkSelectedCells();
 				return;
 			}
-			_time.SetSelection(dt, dt.Add(Detail));
+			ScheduleControl.SetSelectionInterval(dt, dt.Add(SlotDuration));
 			// typeOfDay of -1 or 1 shifts the view by exactly the number of visible dates. For
 			// example, 7 visible dates starting on the 1st move the view to start on the 8th going
 			// forward.
-			_control.NavigateToDate(_dates[0].AddDays(typeOfDay * _dates.Count), false);
+			m_SchedulePanel.NavigateToDate(m_DayDates[0].AddDays(typeOfDay * m_DayDates.Count), false);
 		}
 
 		/// <summary>
 		/// Must update space of current layout.
 		/// </summary>
-		internal override void RebuildAppointments()
+		internal override void LayoutAppointments()
 		{
-			if (_control.Disposing || 
-                _control.IsDisposed)
+			if (m_SchedulePanel.Disposing || 
+                m_SchedulePanel.IsDisposed)
 			{
 				return;
 			}
 
-            // Elements are removed from the panel before measuring and put back through
+            // Element offsets are reset before measuring and set again by
             // ApplyChildrenBounds, which removes those that no longer fit.
-            SetNeedsRebuild(false);
-            foreach (AppointmentElement child in _childrenToInsert)
+            SetLayoutPending(false);
+            foreach (AppointmentElement child in m_AppointmentItems)
             {
-                _panel.Remove(child);
+                m_AppointmentsPanel.ResetOffset(child);
             }
             Dictionary<Appointment, CellGroup> appointmentContainers = new Dictionary<Appointment, CellGroup>();
-            CellGroup.MeasureContainers(this, CellKind.ByStart, ref _slots, ref appointmentContainers);
+            CellGroup.MeasureContainers(this, CellKind.ByStart, ref m_DaySlotsStorage, ref appointmentContainers);
             ApplyChildrenBounds(appointmentContainers);
             SetDirty(true);
         }
@@ -548,17 +548,17 @@ namespace C1.Win.MisaVia.UI
 		/// <returns>Child object.</returns>
 		internal override AppointmentElement CreateAppointmentItem(Appointment ap, DateTime start, DateTime end)
 		{
-			if (IsNoFitAt(ap))
+			if (ContainsAppointment(ap))
 			{
 				return null;
 			}
-			if (!IsAppropriate(ap, start.Date))
+			if (!CanShowAppointment(ap, start.Date))
 			{
 				return null;
 			}
-			AppointmentElement result = new AppointmentElement(_control, ap, true, false, false, start, end);
-			_childrenToInsert.Add(result);
-			RebuildAppointments();
+			AppointmentElement result = new AppointmentElement(m_SchedulePanel, ap, true, false, false, start, end);
+			m_AppointmentItems.Add(result);
+			LayoutAppointments();
 			return result;
 		}
 
@@ -577,7 +577,7 @@ namespace C1.Win.MisaVia.UI
 			// The height of the first slot, minus 10 pixels, is the height of a single-cell
 			// appointment.
 			int defheight = 0;
-			foreach (ViewCell slot in _slots.Values)
+			foreach (ViewCell slot in m_DaySlotsStorage.Values)
 			{
 				if (defheight == 0)
 				{
@@ -585,15 +585,15 @@ namespace C1.Win.MisaVia.UI
 				}
 			}
 			defheight -= 10;
-			double length = Detail.TotalMinutes;
+			double length = SlotDuration.TotalMinutes;
 			bool rtl = this.RightToLeft;
-			for (int i = 0; i < _childrenToInsert.Count; i++)
+			for (int i = 0; i < m_AppointmentItems.Count; i++)
 			{
-				AppointmentElement child = _childrenToInsert[i];
+				AppointmentElement child = m_AppointmentItems[i];
 				Appointment appointment = child.Appointment;
 				if (!containers.ContainsKey(appointment))
 				{
-					RemoveChild(child);
+					DeleteAppointmentItem(child);
 					continue;
 				}
 				ViewCell begin = null, end = null;
@@ -602,7 +602,7 @@ namespace C1.Win.MisaVia.UI
 				// later run after a gap is ignored.
 				foreach (ViewCell slot in cont)
 				{
-					if (slot.Contains(child))
+					if (slot.ContainsItem(child))
 					{
 						begin = begin == null ? slot : begin;
 						end = slot;
@@ -617,7 +617,7 @@ namespace C1.Win.MisaVia.UI
 				}
 				if (begin == null)
 				{
-					RemoveChild(child);
+					DeleteAppointmentItem(child);
 					continue;
 				}
 				// In right-to-left layout time runs leftwards, so begin and end are swapped and
@@ -630,9 +630,9 @@ namespace C1.Win.MisaVia.UI
 					end = tb;
 					int left = begin.Left;
 					int right = end.Left + end.Width;
-					if (child.End < begin.End)
+					if (child.EndTime < begin.EndTime)
 					{
-						double ld = begin.End.TimeOfDay.TotalMinutes;
+						double ld = begin.EndTime.TimeOfDay.TotalMinutes;
 						if (ld == 0)
 						{
 							// A cell ending at midnight has a time of day of 0, so 1440 minutes is
@@ -640,73 +640,73 @@ namespace C1.Win.MisaVia.UI
 							// an appointment ending at 23:30 give left += width * 30 / 60.
 							ld = 1440;
 						}
-						left += (int)(begin.Width * (ld - child.End.TimeOfDay.TotalMinutes) / length);
+						left += (int)(begin.Width * (ld - child.EndTime.TimeOfDay.TotalMinutes) / length);
 					}
 					int visibleEdge = 0;
 					// The left edge of the visible window in content coordinates. An appointment
 					// that starts before it is clipped so its text stays visible; the 3 pixels
 					// tuck the edge just out of view.
-					visibleEdge = _scroll.ContentElement.Bounds.Width - _scroll.ContentBounds.Width + _scroll.ScrollPosition.X - 3;
+					visibleEdge = m_TimeContext.ContentElement.Bounds.Width - m_TimeContext.ContentBounds.Width + m_TimeContext.ScrollPosition.X - 3;
 					if (left < visibleEdge)
 					{
 						left = Math.Min(right, visibleEdge);
 					}
 					child.Left = left;
-					if (appointment.Start <= end.Start)
+					if (appointment.Start <= end.StartTime)
 					{
 						child.Width = right - child.Left;
 					}
 					else
 					{
-						child.Width = right - child.Left - (int)(end.Width * (appointment.Start.TimeOfDay.TotalMinutes - end.Start.TimeOfDay.TotalMinutes) / length);
+						child.Width = right - child.Left - (int)(end.Width * (appointment.Start.TimeOfDay.TotalMinutes - end.StartTime.TimeOfDay.TotalMinutes) / length);
 					}
 				}
 				else
 				{
 					int left = begin.Left;
 					int right = end.Left + end.Width;
-					if (appointment.Start > begin.Start)
+					if (appointment.Start > begin.StartTime)
 					{
 						// This places the start within the first cell in proportion to time. For
 						// example, a 30-minute cell 40 pixels wide and a start 15 minutes in give
 						// left += 20.
-						left += (int)(begin.Width * (appointment.Start.TimeOfDay.TotalMinutes - begin.Start.TimeOfDay.TotalMinutes) / length);
+						left += (int)(begin.Width * (appointment.Start.TimeOfDay.TotalMinutes - begin.StartTime.TimeOfDay.TotalMinutes) / length);
 					}
-					int visibleEdge = -1 * _scroll.ScrollPosition.X - 3;
+					int visibleEdge = -1 * m_TimeContext.ScrollPosition.X - 3;
 
 					if (left < visibleEdge)
 					{
 						left = Math.Min(right, visibleEdge);
 					}
 					child.Left = left;
-					if (child.End >= end.End)
+					if (child.EndTime >= end.EndTime)
 					{
 						child.Width = right - child.Left;
 					}
 					else
 					{
-						child.Width = end.Left - child.Left + (int)(end.Width * (child.End.TimeOfDay.TotalMinutes - end.Start.TimeOfDay.TotalMinutes) / length);
+						child.Width = end.Left - child.Left + (int)(end.Width * (child.EndTime.TimeOfDay.TotalMinutes - end.StartTime.TimeOfDay.TotalMinutes) / length);
 					}
 				}
 				// Very short appointments are widened to the minimum, then moved left so they do
 				// not run past the panel's right edge.
-				if (child.Width < ((TimeLineView2)_control).GetMinAppointmentWidth())
+				if (child.Width < ((TimeLineView2)m_SchedulePanel).GetMinAppointmentWidth())
 				{
-					child.Width = ((TimeLineView2)_control).GetMinAppointmentWidth();
-					if (child.Left + child.Width > _panel.Bounds.Width)
+					child.Width = ((TimeLineView2)m_SchedulePanel).GetMinAppointmentWidth();
+					if (child.Left + child.Width > m_AppointmentsPanel.Bounds.Width)
 					{
-						child.Left = _panel.Bounds.Width - child.Width;
+						child.Left = m_AppointmentsPanel.Bounds.Width - child.Width;
 					}
 				}
 				// Appointments spanning several cells, all-day or multi-day appointments use the
 				// control's slot height; others use the shorter default height.
-				int height = cont.Width > 1 || appointment.IsAllDayOrMultiDay ? _control.DefaultSlotHeight : defheight;
-				child.Top = height * child.Row;
+				int height = cont.LevelCount > 1 || appointment.IsAllDayOrMultiDay ? m_SchedulePanel.AppointmentHeight : defheight;
+				child.Top = height * child.Level;
 				child.Height = height;
 				child.SetDirty(true);
 				// The row grows to fit the stacked lanes plus a 10-pixel margin. It never shrinks
 				// here.
-				int count = cont.Width * height + 10;
+				int count = cont.LevelCount * height + 10;
 				if (count > Height)
 				{
 					SetRowHeight(count);
@@ -728,28 +728,28 @@ namespace C1.Win.MisaVia.UI
 			{
 				return;
 			}
-			DateTime time = slot.Start;
+			DateTime time = slot.StartTime;
 			// Read before ResetSelection clears it, so a Shift-click can extend only an existing
 			// selection.
-			bool alreadySelected = _selected.Count > 0;
+			bool alreadySelected = m_SelectedControls.Count > 0;
 			ResetSelection();
 			// The operator is a non-short-circuit &, but both sides are plain bool values, so it
 			// works as a logical AND. Shift extends the selection from CurrentDate: forward to the
 			// end of the slot, or backward to its start.
 			if (Control.ModifierKeys == Keys.Shift & alreadySelected)
 			{
-				if (time >= _time.CurrentDate)
+				if (time >= ScheduleControl.CurrentDate)
 				{
-					_time.SelectionEnd = slot.End;
+					ScheduleControl.SelectionEnd = slot.EndTime;
 				}
 				else
 				{
-					_time.SelectionEnd = time;
+					ScheduleControl.SelectionEnd = time;
 				}
 			}
-			else if (button == MouseButtons.Left || (button == MouseButtons.Right && !_time.SelectedInterval.Contains(time)))
+			else if (button == MouseButtons.Left || (button == MouseButtons.Right && !ScheduleControl.SelectedInterval.Contains(time)))
 			{
-				_time.SetSelection(time, slot.End);
+				ScheduleControl.SetSelectionInterval(time, slot.EndTime);
 			}
 			MarkSelectedCells();
 
@@ -766,15 +766,15 @@ namespace C1.Win.MisaVia.UI
 			{
 				return;
 			}
-			DateTime time = slot.Start;
+			DateTime time = slot.StartTime;
 			ResetSelection();
-			if (time >= _time.CurrentDate)
+			if (time >= ScheduleControl.CurrentDate)
 			{
-				_time.SelectionEnd = slot.End;
+				ScheduleControl.SelectionEnd = slot.EndTime;
 			}
 			else
 			{
-				_time.SelectionEnd = time;
+				ScheduleControl.SelectionEnd = time;
 			}
 			MarkSelectedCells();
 		}
@@ -782,40 +782,40 @@ namespace C1.Win.MisaVia.UI
 		#endregion
 		public override void OnKeyDown(KeyEventArgs e)
 		{
-			TimeCell slot = _control.SchedulerControl.FocusedElement as TimeCell;
+			TimeCell slot = m_SchedulePanel.GetHostControl().FocusedElement as TimeCell;
 			if (slot == null)
 			{
 				return;
 			}
-			DateTime dt = slot.Start;
+			DateTime dt = slot.StartTime;
 			int pos = -1;
 			bool forward = true;
-			DateTime current = _time.CurrentDate;
+			DateTime current = ScheduleControl.CurrentDate;
 			switch (e.KeyCode)
 			{
 				case Keys.Left:
 					// The direction is reversed in right-to-left layout, so the arrow keys follow
 					// what is on screen.
-					dt = ((TimelineHeader)_Dates).GetAdjacentDate(slot.Start, RightToLeft);
+					dt = ((TimelineHeader)m_SlotContext).GetAdjacentDate(slot.StartTime, RightToLeft);
 					forward = false;
 					break;
 				case Keys.Right:
-					dt = ((TimelineHeader)_Dates).GetAdjacentDate(slot.Start, !RightToLeft);
+					dt = ((TimelineHeader)m_SlotContext).GetAdjacentDate(slot.StartTime, !RightToLeft);
 					break;
 				case Keys.Up:
 					// Up and Down move the selection to the neighbouring group. This relies on
 					// DocumentViews having the same order as VisibleGroupItems.
-					ScheduleGroupItemCollection slots = _time.VisibleGroupItems;
+					ScheduleGroupItemCollection slots = ScheduleControl.VisibleGroupItems;
 					int index = slots.IndexOf(Group);
 					if (index > 0)
 					{
 						slots[index - 1].IsSelected = true;
-						GroupDayRow title = _control.DocumentViews[index - 1] as GroupDayRow;
+						GroupDayRow title = m_SchedulePanel.GetGroups()[index - 1] as GroupDayRow;
 						title.MarkSelectedCells();
-						pos = _Dates.GetDates().IndexOf(dt);
+						pos = m_SlotContext.GetDates().IndexOf(dt);
 						if (pos >= 0 && pos < _count)
 						{
-							TimeCell select = (TimeCell)title._data[0, _Dates.GetDates().IndexOf(dt)].Element;
+							TimeCell select = (TimeCell)title.m_TimeSlotsPanel[0, m_SlotContext.GetDates().IndexOf(dt)].Element;
 							if (select != null)
 							{
 								select.Focus();
@@ -824,17 +824,17 @@ namespace C1.Win.MisaVia.UI
 					}
 					return;
 				case Keys.Down: 
-					ScheduleGroupItemCollection slots1 = _time.VisibleGroupItems;
+					ScheduleGroupItemCollection slots1 = ScheduleControl.VisibleGroupItems;
 					int index1 = slots1.IndexOf(Group);
 					if ( index1 < slots1.Count - 1)
 					{
 						slots1[index1 + 1].IsSelected = true;
-						GroupDayRow title = _control.DocumentViews[index1 + 1] as GroupDayRow;
+						GroupDayRow title = m_SchedulePanel.GetGroups()[index1 + 1] as GroupDayRow;
 						title.MarkSelectedCells();
-						pos = _Dates.GetDates().IndexOf(dt);
+						pos = m_SlotContext.GetDates().IndexOf(dt);
 						if (pos >= 0 && pos < _count)
 						{
-							TimeCell select = (TimeCell)title._data[0, _Dates.GetDates().IndexOf(dt)].Element;
+							TimeCell select = (TimeCell)title.m_TimeSlotsPanel[0, m_SlotContext.GetDates().IndexOf(dt)].Element;
 							if (select != null)
 							{
 								select.Focus();
@@ -845,10 +845,10 @@ namespace C1.Win.MisaVia.UI
 				default:
 					return;
 			}
-			pos = _Dates.GetDates().IndexOf(dt);
+			pos = m_SlotContext.GetDates().IndexOf(dt);
 			if (pos >= 0 && pos < _count)
 			{
-				TimeCell focused = (TimeCell)_data[0, pos].Element;
+				TimeCell focused = (TimeCell)m_TimeSlotsPanel[0, pos].Element;
 				if (focused != null)
 				{
 					focused.Focus();
@@ -857,21 +857,21 @@ namespace C1.Win.MisaVia.UI
 			if ((Control.ModifierKeys & Keys.Shift) != 0)
 			{
 				// Shift moves the selection end by the same step as the focus. If that would make
-				// the selection empty, the end is pushed one more Detail step in the direction of
+				// the selection empty, the end is pushed one more SlotDuration step in the direction of
 				// movement.
-				DateTime end = _time.SelectionEnd.Add(dt - slot.Start);
+				DateTime end = ScheduleControl.SelectionEnd.Add(dt - slot.StartTime);
 				ResetSelection();
 				if (end != current)
 				{
-					_time.SelectionEnd = end;
+					ScheduleControl.SelectionEnd = end;
 				}
 				else if (forward)
 				{
-					_time.SelectionEnd = end.Add(Detail);
+					ScheduleControl.SelectionEnd = end.Add(SlotDuration);
 				}
 				else
 				{
-					_time.SelectionEnd = end.Add(Detail.Negate());
+					ScheduleControl.SelectionEnd = end.Add(SlotDuration.Negate());
 				}
 				MarkSelectedCells();
 			}
@@ -880,21 +880,21 @@ namespace C1.Win.MisaVia.UI
 				NavigateToDate(dt, forward);
 			}
 			e.Handled = true;
-			_control.SetFocusDate(null);
+			m_SchedulePanel.SetFocusDate(null);
 		}
 
 		internal override ViewCell FindCellAt(TimeSpan ts)
 		{
-			TimeSpan scale = _calculations.TimeScale;
-			DateTime origin = _control.GetFirstDateRow();
-			foreach (DateTime dt in _slots.Keys)
+			TimeSpan scale = LocaleSettings.TimeScale;
+			DateTime origin = m_SchedulePanel.FirstDate;
+			foreach (DateTime dt in m_DaySlotsStorage.Keys)
 			{
 				// A slot's offset from the first date row is its day difference plus its time of
 				// day; the offset ts is matched against that offset plus one TimeScale.
 				TimeSpan nd = dt.TimeOfDay.Add(dt.Date.Subtract(origin));
 				if (ts >= nd && ts < nd.Add(scale))
 				{
-					return _slots[dt];
+					return m_DaySlotsStorage[dt];
 				}
 			}
 			return null;
@@ -905,14 +905,14 @@ namespace C1.Win.MisaVia.UI
 			// In right-to-left layout the content is right-aligned, so the hidden width is added
 			// back before the hit test.
 			int x = RightToLeft
-				? point.X - _scroll.Left + (_scroll.ContentElement.Bounds.Width - _scroll.ContentBounds.Width + _scroll.ScrollPosition.X)
-				: point.X - _scroll.Left - _scroll.ScrollPosition.X;
-			return FindElementAt(new Point(x, point.Y - Parent.Top - _Dates.Height));
+				? point.X - m_TimeContext.Left + (m_TimeContext.ContentElement.Bounds.Width - m_TimeContext.ContentBounds.Width + m_TimeContext.ScrollPosition.X)
+				: point.X - m_TimeContext.Left - m_TimeContext.ScrollPosition.X;
+			return HitTestChildren(new Point(x, point.Y - Parent.Top - m_SlotContext.Height));
 		}
 
 		private void Scroller_ScrollPositionChanged(object sender, EventArgs e)
 		{
-			((TimeLineView2)_control).SetScrollOffset(_scroll.ScrollPosition.X);
+			((TimeLineView2)m_SchedulePanel).OnScrollChanged(m_TimeContext.ScrollPosition.X);
 		}
 		#endregion
 

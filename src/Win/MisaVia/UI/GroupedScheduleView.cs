@@ -11,7 +11,7 @@ using C1.Win.MisaVia.UI;
 
 namespace C1.Win.MisaVia.UI
 {
-   internal class GroupedScheduleView : global::ScheduleViewBase
+   internal class GroupedScheduleView : ViewBase
    {
       #region Group Type Enum
       internal enum ViewMode
@@ -28,27 +28,27 @@ namespace C1.Win.MisaVia.UI
       private int fixedGroupHeight = -1;
       #endregion // Fields 
       #region Instantiation & Disposing
-      internal GroupedScheduleView(b control, v storage, DateTime date, ViewMode mode) : base(control, storage)
+      internal GroupedScheduleView(ScheduleEngine control, CalendarInfo storage, DateTime date, ViewMode mode) : base(control, storage)
       {
-         bool scrollGroups = control.m();
+         bool scrollGroups = control.ShowAllDayArea;
          this.groupScrolling = scrollGroups;
 
          this.viewMode = mode;
          this.NavigateToDate(date, false);
       }
 
-      internal GroupedScheduleView(b control, v storage, DateTime[] dates) : base(control, storage)
+      internal GroupedScheduleView(ScheduleEngine control, CalendarInfo storage, DateTime[] dates) : base(control, storage)
       {
-         this.a(dates);
+         this.VisibleDays = new List<DateTime>(dates);
 
-         bool scrollGroups = control.m();
+         bool scrollGroups = control.ShowAllDayArea;
          this.groupScrolling = scrollGroups;
 
          this.viewMode = ViewMode.Day;
 
-         ((g)this).a(dates[0]);
+         this.SetFirstDate(dates[0]);
 
-         this.RebuildColumns(false);
+         this.RebuildLayout(false);
       }
       #endregion //Instantiation & Disposing 
 
@@ -65,7 +65,7 @@ namespace C1.Win.MisaVia.UI
          {
             this.viewMode = mode;
             this.VisibleDays = null;
-            this.NavigateToDate(this.q().CurrentDate, false);
+            this.NavigateToDate(this.GetSchedule().CurrentDate, false);
          }
       }
 
@@ -80,7 +80,7 @@ namespace C1.Win.MisaVia.UI
          if (this.groupScrolling != value)
          {
             this.groupScrolling = value;
-            this.RebuildColumns(true);
+            this.RebuildLayout(true);
          }
       }
 
@@ -90,8 +90,8 @@ namespace C1.Win.MisaVia.UI
 
       protected override DateTime GetEndOfRange()
       {
-         if (this.g())
-            return this.n().Add(CalendarSettings.EndDayTime);
+         if (this.GetHostControl().IsWorkingTime)
+            return this.LastDate.Add(CalendarSettings.EndDayTime);
          else
             return base.GetEndOfRange();
       }
@@ -106,11 +106,11 @@ namespace C1.Win.MisaVia.UI
 			if (appointment.Duration.TotalHours < 24.0)
 			{
 				TimeSpan timeOfDay = start.TimeOfDay;
-				DateTime dateTime = ng.GetDates()[ng.GetDates().Count - 2];
+				DateTime dateTime = ruler.GetDates()[ruler.GetDates().Count - 2];
 				if (timeOfDay > dateTime.TimeOfDay)
 				{
 					dateTime = start.Date;
-					start = dateTime.Add(ng.GetDates()[ng.GetDates().Count - 2].TimeOfDay);
+					start = dateTime.Add(ruler.GetDates()[ruler.GetDates().Count - 2].TimeOfDay);
 				}
 			}
 			return base.AdjustAppointmentStart(appointment, start);
@@ -118,7 +118,7 @@ namespace C1.Win.MisaVia.UI
 
 		/// <summary>
 		/// Appointments shorter than a day are kept on their start date and at least one TimeScale
-		/// long. Longer ones are capped at the day after n(), with all-day events capped only once
+		/// long. Longer ones are capped at the day after LastDate, with all-day events capped only once
 		/// they pass GetEndOfRange().
 		/// </summary>
 		protected override DateTime ClampAppointmentEnd(C1.MisaVia.Appointment appointment, DateTime start, DateTime end)
@@ -142,11 +142,11 @@ namespace C1.Win.MisaVia.UI
 			{
 				if (appointment.AllDayEvent && end > this.GetEndOfRange())
 				{
-					return this.n().AddDays(1.0);
+					return this.LastDate.AddDays(1.0);
 				}
-				if (!appointment.AllDayEvent && end > this.n().AddDays(1.0))
+				if (!appointment.AllDayEvent && end > this.LastDate.AddDays(1.0))
 				{
-					return this.n().AddDays(1.0);
+					return this.LastDate.AddDays(1.0);
 				}
 			}
 			return base.ClampAppointmentEnd(appointment, start, end);
@@ -155,15 +155,15 @@ namespace C1.Win.MisaVia.UI
 		internal override void RefreshColumns()
 		{
 			base.RefreshColumns();
-			foreach (h child in this.s())
-				child.ax();
+			foreach (ViewGroup child in this.GetGroups())
+				child.LayoutAppointments();
 
 		}
 
-      internal override void ResetDisplayDates(DateTime[] dates)
+      internal override void SetDates(DateTime[] dates)
       {
          this.viewMode = ViewMode.Day;
-         base.ResetDisplayDates(dates);
+         base.SetDates(dates);
       }
 
       /// <summary>
@@ -182,18 +182,18 @@ namespace C1.Win.MisaVia.UI
       /// to LastDate. VisibleDays is replaced only when the count or first date changes, so an
       /// unchanged list is left as it is.
       /// </summary>
-      protected override void BuildDateList(DateTime date)
+      protected internal override void BuildVisibleDates(DateTime date)
       {
          date = date.Date;
          if (date > CalendarSettings.LastTime)
             date = CalendarSettings.LastDate;
          List<DateTime> values = new List<DateTime>();
-         int arrayLength = this.aq();
+         int arrayLength = this.GetDayCount();
          if (this.GetViewMode() != ViewMode.Day)
          {
-            // Week modes always start from the seven days beginning at DateHelper.e(date) and then
+            // Week modes always start from the seven days beginning at CalendarSettings.GetWeekStartDate(date) and then
             // drop days from that set.
-            date = DateHelper.e(date);
+            date = CalendarSettings.GetWeekStartDate(date);
             for (int index = 0; index < 7; ++index)
                values.Add(date.AddDays(index));
 
@@ -219,7 +219,7 @@ namespace C1.Win.MisaVia.UI
                }
             }
          }
-         else if (this.g() && !CalendarSettings.NoWorkingDays && arrayLength > 0)
+         else if (this.GetHostControl().IsWorkingTime && !CalendarSettings.NoWorkingDays && arrayLength > 0)
          {
             TimeSpan timeSpan = date.Subtract(this.VisibleDays[0]);
             int dayOffset = (int)timeSpan.TotalDays;
@@ -245,7 +245,7 @@ namespace C1.Win.MisaVia.UI
          values.Sort();
          if (arrayLength != values.Count || this.VisibleDays[0] != values[0])
             this.VisibleDays = values;
-         ((g)this).a(this.VisibleDays[0]);
+         this.SetFirstDate(this.VisibleDays[0]);
       }
 
       /// <summary>
@@ -253,12 +253,12 @@ namespace C1.Win.MisaVia.UI
       /// from VisibleGroupItems on every call. If no dates are visible, the view ends up with no
       /// columns.
       /// </summary>
-      internal override void RebuildColumns(bool rebuildDates)
+      internal override void RebuildLayout(bool rebuildDates)
       {
-         base.b();
+         base.ResetLayout();
          // Focus is read before the children are replaced, so it can be given back to the selected
          // column afterwards.
-         bool hasFocus = !this.q().IsDesignMode && this.ContainsFocus;
+         bool hasFocus = !this.GetSchedule().IsDesignMode && this.ContainsFocus;
          if (this.groupScrollBar == null)
          {
             this.groupScrollBar = new ScrollBarElement(false);
@@ -266,33 +266,33 @@ namespace C1.Win.MisaVia.UI
             ((ArrayList)((Element)this).Children).Add(this.groupScrollBar);
             this.groupScrollBar.ValueChanged += new EventHandler(this.OnGroupScrollBarValueChanged);
          }
-         if (ni == null)
+         if (scrollBar == null)
          {
-            ni = new ScrollBarElement(false);
-            ni.Width = SystemInformation.VerticalScrollBarWidth;
-            ((ArrayList)((Element)this).Children).Add(ni);
-            ni.ValueChanged += new EventHandler(this.OnScrollBarValueChanged);
+            scrollBar = new ScrollBarElement(false);
+            scrollBar.Width = SystemInformation.VerticalScrollBarWidth;
+            ((ArrayList)((Element)this).Children).Add(scrollBar);
+            scrollBar.ValueChanged += new EventHandler(this.OnScrollBarValueChanged);
          }
          this.ApplyScrollBarStyles();
 
-         ((g)this).f();
+         this.ClearGroups();
          if (rebuildDates)
-            this.BuildDateList(this.o());
-         if (this.aq() == 0)
+            this.BuildVisibleDates(this.FirstDate);
+         if (this.GetDayCount() == 0)
             return;
-         this.ng = C1.Win.MisaVia.UI.ScheduleViewBase.Create((g)this);
-         ((ArrayList)((Element)this).Children).Add(this.ng);
-         foreach (ScheduleGroupItem visibleGroupItem in this.q().VisibleGroupItems)
-            this.s().Add(new DayTimelineView(this, this.VisibleDays, this.ng, visibleGroupItem));
+         this.ruler = C1.Win.MisaVia.UI.ScheduleViewBase.Create(this);
+         ((ArrayList)((Element)this).Children).Add(this.ruler);
+         foreach (ScheduleGroupItem visibleGroupItem in this.GetSchedule().VisibleGroupItems)
+            this.GetGroups().Add(new DayTimelineView(this, this.VisibleDays, this.ruler, visibleGroupItem));
          // The ruler layout is applied only when today is visible.
          if (this.VisibleDays.Contains(DateTime.Today))
-            this.ng.ApplyLayout();
-         base.RebuildColumns(rebuildDates);
+            this.ruler.ApplyLayout();
+         base.RebuildLayout(rebuildDates);
          if (!hasFocus)
             return;
-         foreach (h child in this.s())
+         foreach (ViewGroup child in this.GetGroups())
          {
-            if (child.e().IsSelected)
+            if (child.Group.IsSelected)
             {
                ((Element)child).Focus();
                break;
@@ -306,12 +306,12 @@ namespace C1.Win.MisaVia.UI
       /// </summary>
       private void CalculateLayout(Graphics graphics)
       {
-         if (this.aq() == 0)
+         if (this.GetDayCount() == 0)
             return;
-         int headerHeight = ((Element)this.s()[0].Rows[0]).Height;
-         Size size = ((Element)new TextElement(this.p().DayViewDayName)).Measure(graphics, "12D");
-          Thickness padding = this.p().DayViewDayName.Padding;
-          this.ie = size.Height + padding.Height + 2;
+         int headerHeight = ((Element)this.GetGroups()[0].Rows[0]).Height;
+         Size size = ((Element)new TextElement(this.GetStyles().DayViewDayName)).Measure(graphics, "12D");
+          Thickness padding = this.GetStyles().DayViewDayName.Padding;
+          this.HeaderHeight = size.Height + padding.Height + 2;
 
          int allDayHeight = 0;
          if (this.groupScrolling)
@@ -319,7 +319,7 @@ namespace C1.Win.MisaVia.UI
             // With group scrolling, the all-day area grows to the tallest column's content, never
             // below BaseRowHeight.
             allDayHeight = GroupedScheduleView.BaseRowHeight;
-            foreach (h child in this.s())
+            foreach (ViewGroup child in this.GetGroups())
             {
                int cellHeight = ((DayTimelineView)child).MeasureMaxCellHeight(allDayHeight);
                if (cellHeight > allDayHeight)
@@ -327,54 +327,54 @@ namespace C1.Win.MisaVia.UI
             }
          }
          else
-            this.ie += 2;
+            this.HeaderHeight += 2;
          // A fixedGroupHeight of -1 means the measured height is used.
          int allDayAreaHeight = this.fixedGroupHeight == -1 ? allDayHeight : this.fixedGroupHeight;
-         int availableHeight = ((Control)this.r()).ClientSize.Height - headerHeight - this.ie;
+         int availableHeight = ((Control)this.GetHostControl()).ClientSize.Height - headerHeight - this.HeaderHeight;
          // The all-day area never takes more than a third of the space left under the headers.
          // With 600 px available, it is capped at 200 px and 400 px is left for the time slots.
          if (allDayAreaHeight > availableHeight / 3)
             allDayAreaHeight = availableHeight / 3;
          int timeAreaHeight = availableHeight - allDayAreaHeight;
-         this.ig = this.ng.GetSlotWidth();
-         int slotCount = this.ng.GetDates().Count - 1;
+         this.SlotRowHeight = this.ruler.GetSlotWidth();
+         int slotCount = this.ruler.GetDates().Count - 1;
          // Slots are stretched so they fill the time area when there are too few to fill it. With
          // 400 px and 20 slots, each slot is at least 20 px.
          int minSlotHeight = timeAreaHeight / slotCount;
-         if (this.ig < minSlotHeight)
-            this.ig = minSlotHeight;
-         int totalHeight = Math.Max(this.ig * slotCount, timeAreaHeight);
+         if (this.SlotRowHeight < minSlotHeight)
+            this.SlotRowHeight = minSlotHeight;
+         int totalHeight = Math.Max(this.SlotRowHeight * slotCount, timeAreaHeight);
          if (this.groupScrolling)
          {
-            ((Element)this.groupScrollBar).Height = headerHeight + this.ie + allDayAreaHeight;
+            ((Element)this.groupScrollBar).Height = headerHeight + this.HeaderHeight + allDayAreaHeight;
             // The header scroll bar covers only the all-day content that does not fit, and it is
             // disabled when everything fits.
             this.groupScrollBar.Maximum = allDayHeight - allDayAreaHeight;
             ((Element)this.groupScrollBar).Enabled = this.groupScrollBar.Maximum > 0;
-            this.groupScrollBar.SmallChange = this.ig;
+            this.groupScrollBar.SmallChange = this.SlotRowHeight;
 
-            ((Element)ni).Height = ((Element)this).Height - ((Element)this.groupScrollBar).Height;
-            ni.Maximum = totalHeight - ((Element)ni).Height;
+            ((Element)scrollBar).Height = ((Element)this).Height - ((Element)this.groupScrollBar).Height;
+            scrollBar.Maximum = totalHeight - ((Element)scrollBar).Height;
          }
          else
          {
             ((Element)this.groupScrollBar).Height = 0;
-            ((Element)ni).Height = ((Element)this).Height;
+            ((Element)scrollBar).Height = ((Element)this).Height;
             // Without group scrolling, the whole view scrolls vertically, so the extra header
             // height is added to the range.
-            ni.Maximum = totalHeight - ((Element)ni).Height + this.ie;
+            scrollBar.Maximum = totalHeight - ((Element)scrollBar).Height + this.HeaderHeight;
          }
-         ni.SmallChange = this.ig;
-         ((Element)ni).Enabled = ((ScrollBarElement)ni).Maximum > 0;
+         scrollBar.SmallChange = this.SlotRowHeight;
+         ((Element)scrollBar).Enabled = ((ScrollBarElement)scrollBar).Maximum > 0;
 
-         int dayViewSplitterWidth = this.m();
-         int remainingWidth = ((Control)this.r()).ClientSize.Width - ((Element)this.ng).Width - ((Element)ni).Width;
+         int dayViewSplitterWidth = this.GetGroupSpacing();
+         int remainingWidth = ((Control)this.GetHostControl()).ClientSize.Width - ((Element)this.ruler).Width - ((Element)scrollBar).Width;
          // Splitters sit only between columns. With 1000 px, 3 columns and 4 px splitters: (1000 +
          // 4) / 3 - 4 = 330.
-         int columnWidth = (remainingWidth + dayViewSplitterWidth) / this.s().Count - dayViewSplitterWidth;
-         if (columnWidth <= 0 || this.ig <= 0)
+         int columnWidth = (remainingWidth + dayViewSplitterWidth) / this.GetGroups().Count - dayViewSplitterWidth;
+         if (columnWidth <= 0 || this.SlotRowHeight <= 0)
             return;
-         foreach (DayTimelineView child in this.s())
+         foreach (DayTimelineView child in this.GetGroups())
          {
             // When less than two column widths remain, the current column takes all the rest, so
             // rounding leftovers go to the last column.
@@ -382,18 +382,18 @@ namespace C1.Win.MisaVia.UI
                columnWidth = remainingWidth;
             if (((Element)child).Width != columnWidth)
             {
-               child.a(columnWidth, -1, 0);
+               child.Resize(columnWidth, -1, 0);
                child.ResizeColumns(columnWidth);
             }
             remainingWidth -= columnWidth + dayViewSplitterWidth;
 
-            ((Element)child.Rows[1]).Height = this.ie;
+            ((Element)child.Rows[1]).Height = this.HeaderHeight;
 
             child.ApplyRowHeights(allDayAreaHeight, allDayHeight);
             child.ResizeRows(totalHeight);
          }
-         ((Element)this.ng.Rows[0]).Height = headerHeight + this.ie + allDayAreaHeight;
-         this.ng.SetColumnCount(totalHeight);
+         ((Element)this.ruler.Rows[0]).Height = headerHeight + this.HeaderHeight + allDayAreaHeight;
+         this.ruler.SetColumnCount(totalHeight);
       }
 
       /// <summary>
@@ -403,7 +403,7 @@ namespace C1.Win.MisaVia.UI
       protected override void MoveAppointmentBefore(C1.MisaVia.Appointment appointment)
       {
          DateTime target = appointment.Start.AddDays(-1.0);
-         for (int index = this.aq() - 1; index >= 0; --index)
+         for (int index = this.GetDayCount() - 1; index >= 0; --index)
          {
             if (this.VisibleDays[index] <= target.Date)
             {
@@ -413,9 +413,9 @@ namespace C1.Win.MisaVia.UI
                   int days = (int)(this.VisibleDays[index] - target.Date).TotalDays;
                   target = target.AddDays(days);
                }
-               // When g() is false, the first visible day at or before the target is accepted.
+               // When IsWorkingTime is false, the first visible day at or before the target is accepted.
                // Otherwise the search goes on until the target is an actual visible day.
-               if (!this.g() || this.VisibleDays.Contains(target.Date))
+               if (!this.GetHostControl().IsWorkingTime || this.VisibleDays.Contains(target.Date))
                   break;
                target = target.AddDays(-1.0);
             }
@@ -432,7 +432,7 @@ namespace C1.Win.MisaVia.UI
       protected override void MoveAppointmentAfter(C1.MisaVia.Appointment appointment)
       {
          DateTime target = appointment.Start.AddDays(1.0);
-         for (int index = 0; index < this.aq(); ++index)
+         for (int index = 0; index < this.GetDayCount(); ++index)
          {
             if (this.VisibleDays[index] >= target.Date)
             {
@@ -441,7 +441,7 @@ namespace C1.Win.MisaVia.UI
                   int days = (int)(this.VisibleDays[index] - target.Date).TotalDays;
                   target = target.AddDays(days);
                }
-               if (!this.g() || this.VisibleDays.Contains(target.Date))
+               if (!this.GetHostControl().IsWorkingTime || this.VisibleDays.Contains(target.Date))
                   break;
                target = target.AddDays(1.0);
             }
@@ -479,7 +479,7 @@ namespace C1.Win.MisaVia.UI
 		{
 			DateTime dateTime = appointment.Start.Add(offset);
 			DateTime dateTime2 = appointment.End.Add(offset);
-			TimeSpan timeOfDay = this.ng.LastDate().TimeOfDay;
+			TimeSpan timeOfDay = this.ruler.LastDate().TimeOfDay;
 			// A last ruler time of midnight means the range runs to the end of the day.
 			if (timeOfDay == TimeSpan.Zero)
 			{
@@ -487,16 +487,16 @@ namespace C1.Win.MisaVia.UI
 			}
 			foreach (DateTime dateTime3 in this.VisibleDays)
 			{
-				if (!(dateTime >= dateTime3.Add(timeOfDay)) && !(dateTime2 <= dateTime3.Add(this.ng.FirstDate().TimeOfDay)))
+				if (!(dateTime >= dateTime3.Add(timeOfDay)) && !(dateTime2 <= dateTime3.Add(this.ruler.FirstDate().TimeOfDay)))
 				{
 					appointment.Start = dateTime;
-					this.s()[0].ScrollToDate(dateTime);
+					this.GetGroups()[0].ScrollToDate(dateTime);
 					return;
 				}
 			}
 		}
 
-      protected override bool DragAppointment(AppointmentElement element, Point location, DateTime time)
+      protected override bool ApplyDragPosition(AppointmentElement element, Point location, DateTime time)
       {
          // Keeps the drop time at least one slot before the end of the range.
          if (time >= this.GetEndOfRange())
@@ -504,16 +504,16 @@ namespace C1.Win.MisaVia.UI
          // A date of MinValue plus one day carries only a time of day. It is placed on the date of
          // the last accepted start.
          if (time.Date == DateTime.MinValue.AddDays(1.0))
-            time = element.k().LastAcceptedStart.Date.Add(time.TimeOfDay);
-         bool changed = base.DragAppointment(element, location, time);
-         C1.MisaVia.Appointment appointment = element.k();
+            time = element.Appointment.LastAcceptedStart.Date.Add(time.TimeOfDay);
+         bool changed = base.ApplyDragPosition(element, location, time);
+         C1.MisaVia.Appointment appointment = element.Appointment;
          DateTime start = appointment.Start;
          bool allDayEvent = appointment.AllDayEvent;
          TimeSpan duration = appointment.Duration;
          TimeSpan lastAcceptedDuration = appointment.LastAcceptedDuration;
          DateTime dateTime = appointment.DragStartValue;
          if (dateTime == DateTime.MinValue)
-            dateTime = element.n();
+            dateTime = element.StartTime;
          // A drop below the scroll origin is in the timed area, so the appointment stops being
          // all-day. An appointment a day or longer becomes one slot long at the drop time. Shorter
          // ones keep their offset from where the drag began.
@@ -530,9 +530,9 @@ namespace C1.Win.MisaVia.UI
                appointment.Start = appointment.LastAcceptedStart.Add(time.Subtract(dateTime));
             }
          }
-         else if (element.j())
+         else if (element.ShowAtHeader)
          {
-            if (!element.o() && this.groupScrolling)
+            if (!element.IsMultiDay && this.groupScrolling)
             {
                appointment.Start = time;
                appointment.AllDayEvent = true;
@@ -548,18 +548,18 @@ namespace C1.Win.MisaVia.UI
          }
          else
          {
-            // A left-button drag of an element not in hz goes to the group under the mouse through
-            // a(), and this method then reports no change.
-            if (MouseButtons.Left == Control.MouseButtons && !hz.Contains(element))
+            // A left-button drag of an element not in dragElements goes to the group under the mouse through
+            // MoveAppointmentToGroup, and this method then reports no change.
+            if (MouseButtons.Left == Control.MouseButtons && !dragElements.Contains(element))
             {
-               element.a();
+               element.Detach();
                BaseObject dstObject = null;
-               h uIResourceTableGroup = this.d(location);
+               ViewGroup uIResourceTableGroup = this.GetGroupAt(location);
                if (uIResourceTableGroup != null)
                {
-                  dstObject = uIResourceTableGroup.f();
+                  dstObject = uIResourceTableGroup.GetOwner();
                }
-               this.a(element.k(), dstObject);
+               this.MoveAppointmentToGroup(element.Appointment, dstObject);
                return false;
             }
             appointment.Start = appointment.LastAcceptedStart.Date.Add(time.Subtract(dateTime.Date));
@@ -574,7 +574,7 @@ namespace C1.Win.MisaVia.UI
       internal override void ApplyScrollBarStyles()
       {
          base.ApplyScrollBarStyles();
-         this.r().j().ApplyScrollBarElementStyles(this.groupScrollBar, true);
+         this.GetHostControl().ApplyScrollBarElementStyles(this.groupScrollBar, true);
       }
 
       #endregion
@@ -585,7 +585,7 @@ namespace C1.Win.MisaVia.UI
       {
          Rectangle contentBounds = base.ContentBounds;
          Point location = contentBounds.Location;
-         int dayViewSplitterWidth = this.m();
+         int dayViewSplitterWidth = this.GetGroupSpacing();
          foreach (Element element in (ArrayList)((Element)this).Children)
          {
             if (element.AutoSize)
@@ -599,23 +599,23 @@ namespace C1.Win.MisaVia.UI
          if (base.RightToLeft)
          {
             ((Element)this.groupScrollBar).Location = location;
-            ((Element)ni).Location = new Point(location.X, location.Y + ((Element)this.groupScrollBar).Height);
+            ((Element)scrollBar).Location = new Point(location.X, location.Y + ((Element)this.groupScrollBar).Height);
             location.Offset(((Element)this.groupScrollBar).Width, 0);
-            foreach (h child in this.s())
+            foreach (ViewGroup child in this.GetGroups())
             {
                ((Element)child).Location = location;
                if (((Element)child).Width > 0)
                   location.Offset(((Element)child).Width + dayViewSplitterWidth, 0);
             }
             location.Offset(-dayViewSplitterWidth, 0);
-            ((Element)this.ng).Location = location;
+            ((Element)this.ruler).Location = location;
          }
          else
          {
-            ((Element)this.ng).Location = location;
-            if (((Element)this.ng).Width > 0)
-               location.Offset(((Element)this.ng).Width, 0);
-            foreach (h child in this.s())
+            ((Element)this.ruler).Location = location;
+            if (((Element)this.ruler).Width > 0)
+               location.Offset(((Element)this.ruler).Width, 0);
+            foreach (ViewGroup child in this.GetGroups())
             {
                ((Element)child).Location = location;
                if (((Element)child).Width > 0)
@@ -623,24 +623,24 @@ namespace C1.Win.MisaVia.UI
             }
             location.Offset(-dayViewSplitterWidth, 0);
             ((Element)this.groupScrollBar).Location = location;
-            ((Element)ni).Location = new Point(location.X, location.Y + ((Element)this.groupScrollBar).Height);
+            ((Element)scrollBar).Location = new Point(location.X, location.Y + ((Element)this.groupScrollBar).Height);
          }
-         ((DayTimeRuler)this.ng).SetCurrentTimeMarkerLeft(((Element)this.ng).Left);
+         ((DayTimeRuler)this.ruler).SetCurrentTimeMarkerLeft(((Element)this.ruler).Left);
          // Columns have to be refreshed before the dirty ones are laid out, and their bottom
          // scroll position is set again after layout.
-         foreach (h child in this.s())
-            ((DayTimelineView)child).ax();
-         this.ng.RefreshLayout();
-         foreach (h child in this.s())
-            child.RefreshLayout();
-         if (((Element)this.ng).IsDirty)
-            ((Element)this.ng).Layout(g);
-         foreach (h child in this.s())
+         foreach (ViewGroup child in this.GetGroups())
+            ((DayTimelineView)child).LayoutAppointments();
+         this.ruler.RefreshLayout();
+         foreach (ViewGroup child in this.GetGroups())
+            child.LayoutAppointments();
+         if (((Element)this.ruler).IsDirty)
+            ((Element)this.ruler).Layout(g);
+         foreach (ViewGroup child in this.GetGroups())
          {
             if (((Element)child).IsDirty)
             {
                ((Element)child).Layout(g);
-               ((DayTimelineView)child).SetBottomScrollY(this.f());
+               ((DayTimelineView)child).SetBottomScrollY(this.GetMainScrollOffset());
             }
          }
          foreach (Element element in (ArrayList)((Element)this).Children)
@@ -648,23 +648,23 @@ namespace C1.Win.MisaVia.UI
             if (element.IsDirty)
                element.Layout(g);
          }
-         base.c();
+         base.ApplyInitialScroll();
       }
 
       public override void Layout(Graphics g)
       {
-         if (this.s().Count == 0)
+         if (this.GetGroups().Count == 0)
             return;
-         if (base.Size.Equals(((Control)this.r()).ClientSize) == false)
-            base.SizeToContent(g, false, ((Control)this.r()).ClientSize);
-         this.b(g);
+         if (base.Size.Equals(((Control)this.GetHostControl()).ClientSize) == false)
+            base.SizeToContent(g, false, ((Control)this.GetHostControl()).ClientSize);
+         this.PrepareLayout(g);
          this.CalculateLayout(g);
          base.Layout(g);
       }
 
       public override Point GetScrollOrigin()
       {
-         return new Point(0, ((Element)this.ng.Rows[0]).Height);
+         return new Point(0, ((Element)this.ruler.Rows[0]).Height);
       }
 
       /// <summary>
@@ -684,16 +684,16 @@ namespace C1.Win.MisaVia.UI
       private void OnGroupScrollBarValueChanged(object sender, EventArgs e)
       {
          Point point = new Point(0, this.GetScrollOffset());
-         foreach (h child in this.s())
+         foreach (ViewGroup child in this.GetGroups())
             ((DayTimelineView)child).SetHeaderScrollPosition(point);
       }
 
       private void OnScrollBarValueChanged(object sender, EventArgs e)
       {
-         Point point = new Point(0, this.f());
-         foreach (h child in this.s())
-            ((IScrollOffsetTarget)(DayTimelineView)child).a(point);
-         this.ng.ScrollTo(point);
+         Point point = new Point(0, this.GetMainScrollOffset());
+         foreach (ViewGroup child in this.GetGroups())
+            ((IScrollOffsetTarget)(DayTimelineView)child).SetScrollPosition(point);
+         this.ruler.ScrollTo(point);
       }
 
       /// <summary>
@@ -702,9 +702,9 @@ namespace C1.Win.MisaVia.UI
       /// </summary>
       internal override bool AutoScrollToMouse(MouseEventArgs args)
       {
-         Rectangle scrollableRectangle = ((C1.Framework.ScrollableControl)this.r()).ScrollableRectangle;
+         Rectangle scrollableRectangle = ((C1.Framework.ScrollableControl)this.GetHostControl()).ScrollableRectangle;
          Rectangle rectangle = scrollableRectangle;
-         int scrollDistance = this.id;
+         int scrollDistance = this.AppointmentHeight;
          if (args.Y >= rectangle.Bottom - scrollDistance)
             rectangle.Y += scrollDistance;
          if (args.Y < rectangle.Y)
@@ -716,7 +716,7 @@ namespace C1.Win.MisaVia.UI
          int offset = scrollableRectangle.Y - rectangle.Y;
          if (offset == 0)
             return false;
-         base.a(this.f() + offset);
+         base.OnScrollChanged(this.GetMainScrollOffset() + offset);
          this.RefreshColumns();
          return true;
       }
@@ -729,12 +729,12 @@ namespace C1.Win.MisaVia.UI
       {
          if (!appointment.IsAllDayOrMultiDay)
          {
-            this.s()[0].ScrollToDate(appointment.Start);
+            this.GetGroups()[0].ScrollToDate(appointment.Start);
             return;
          }
          if (!((Element)this.groupScrollBar).Visible)
             return;
-         List<AppointmentElement> elements = this.e(appointment);
+         List<AppointmentElement> elements = this.GetAppointmentElements(appointment);
          if (elements.Count <= 0)
             return;
          DayTimelineView view = ((Element)elements[0]).GetParentOfType(typeof(DayTimelineView)) as DayTimelineView;

@@ -51,7 +51,7 @@ namespace C1.Win.MisaVia.UI
                 (DayCell)GetParentOfType(typeof(DayCell));
             if (cell != null)
             {
-                view.GetSchedule().ShowDates(new DateTime[] { cell.GetDate() });
+                view.GetSchedule().ShowDates(new DateTime[] { cell.StartTime });
             }
             base.OnClick(e);
         }
@@ -62,7 +62,7 @@ namespace C1.Win.MisaVia.UI
         {
             get
             {
-                return Strings.MiscStrings["MoreAppointments", ((ScheduleControl)this.HostControl).GetSchedule().CalendarInfo.CultureInfo];
+                return C1.Win.MisaVia.Localization.Strings.MisaVia.MiscStrings["MoreAppointments", ((ScheduleEngine)this.HostControl).GetSchedule().CalendarInfo.CultureInfo];
             }
         }
 

@@ -25,7 +25,7 @@ namespace C1.Win.MisaVia.UI
 		protected CalendarInfo calendarInfo;
 		protected List<DateTime> dates;
 		protected ScheduleEngine scheduleControl;
-		protected MisaViaControl host;
+		protected ViewBase host;
 		protected TextElement headerText;
 		protected ScrollablePanel scrollPanel;
 		protected GridPanel headerPanel;
@@ -59,22 +59,16 @@ namespace C1.Win.MisaVia.UI
 		/// <summary>
 		/// Gets begin date.
 		/// </summary>
-		internal DateTime FirstDate
+		internal DateTime FirstDate()
 		{
-			get
-			{
-				return dates[0];
-			}
+			return dates[0];
 		}
 		/// <summary>
 		/// Gets end date.
 		/// </summary>
-		internal DateTime LastDate
+		internal DateTime LastDate()
 		{
-			get
-			{
-				return dates[dates.Count - 1];
-			}
+			return dates[dates.Count - 1];
 		}
 
 		/// <summary>
@@ -115,14 +109,14 @@ namespace C1.Win.MisaVia.UI
 		/// <param name="cols">Number of columns.</param>
 		/// <param name="rows">Number of rows.</param>
 		/// <param name="timeScaled">Indicates whether the slots are limited to the working hours.</param>
-		protected ScheduleViewBase(MisaViaControl control, List<DateTime> slots, int cols, int rows, bool timeScaled)
+		protected ScheduleViewBase(ViewBase control, List<DateTime> slots, int cols, int rows, bool timeScaled)
 			: base(cols, rows)
 		{
 			host = control;
-			scheduleControl = host.SchedulerControl;
+			scheduleControl = host.GetHostControl();
 
 			this.Style = new Style();
-			this.Style.BackColor = scheduleControl.Schedule.BackColor;
+			this.Style.BackColor = scheduleControl.GetSchedule().BackColor;
 
 			calendarInfo = scheduleControl.CalendarInfo;
 
@@ -143,11 +137,11 @@ namespace C1.Win.MisaVia.UI
 		/// Builds the slot start times for every visible date, then appends one closing boundary.
 		/// Consumers rely on that trailing entry, which counts as a slot end and not as a cell.
 		/// </summary>
-		internal static ScheduleViewBase Create(MisaViaControl control)
+		internal static ScheduleViewBase Create(ViewBase control)
 		{
 			List<DateTime> visibleDates = new List<DateTime>();
 			TimeSpan interval = control.GetSlotDuration();
-			List<DateTime> dates = control.VisibleDates;
+			List<DateTime> dates = control.VisibleDays;
 			// special swimlane case
 			if (control is GroupedScheduleView)
 			{
@@ -156,13 +150,13 @@ namespace C1.Win.MisaVia.UI
 				// day after MinValue, so start minus one day cannot underflow.
 				dates.Add(DateTime.MinValue.AddDays(1));
 			}
-			CalendarInfo info = control.SchedulerControl.CalendarInfo;
+			CalendarInfo info = control.GetHostControl().CalendarInfo;
 			DateTime start = dates[0];
 			DateTime last = dates[dates.Count - 1];
 			DateTime end = last.AddDays(1);
 			// Slots are trimmed to working hours only when they are shorter than a day and the
 			// start and end times of the working day differ.
-			bool timeScaled = (interval.TotalDays < 1) && control.SchedulerControl.IsWorkingTime && info.StartDayTime != info.EndDayTime;
+			bool timeScaled = (interval.TotalDays < 1) && control.GetHostControl().IsWorkingTime && info.StartDayTime != info.EndDayTime;
 
 			if (timeScaled)
 			{
@@ -244,7 +238,7 @@ namespace C1.Win.MisaVia.UI
 
 		public override void OnDoubleClick(EventArgs e)
 		{
-			scheduleControl.Schedule.CreateAppointment();
+			scheduleControl.GetSchedule().CreateAppointment();
 			base.OnDoubleClick(e);
 		}
 
@@ -276,7 +270,7 @@ namespace C1.Win.MisaVia.UI
 		{
 			// Mouse input on this header is passed to the first document view, and that view's
 			// group is selected.
-			IScrollOffsetTarget view = host.DocumentViews[0] as IScrollOffsetTarget;
+			IScrollOffsetTarget view = host.GetGroups()[0] as IScrollOffsetTarget;
 			if (view != null)
 			{
 				DateTime date = GetDate(e);
@@ -284,7 +278,7 @@ namespace C1.Win.MisaVia.UI
 				// ignored.
 				if (date > DateTime.MinValue)
 				{
-					ViewCell cell = view.DateToSlot(date);
+					ViewCell cell = view.GetCellAtTime(date);
 					view.Group.IsSelected = true;
 					if (extend)
 					{
@@ -306,7 +300,7 @@ namespace C1.Win.MisaVia.UI
 
 		private DateTime GetDate(MouseEventArgs e)
 		{
-			Point point = host.TranslatePoint(e.Location);
+			Point point = host.ToViewPoint(e.Location);
 			return GetDateAtPoint(point);
 		}
 
@@ -369,10 +363,10 @@ namespace C1.Win.MisaVia.UI
 			// takes a different axis.
 			if (this.Parent is GroupedScheduleView)
 			{
-				((GroupedScheduleView)this.Parent).SetScrollOffset(scrollPanel.ScrollPosition.Y);
+				((GroupedScheduleView)this.Parent).OnScrollChanged(scrollPanel.ScrollPosition.Y);
 				return;
 			}
-			((TimeLineView2)this.Parent).SetScrollOffset(scrollPanel.ScrollPosition.X);
+			((TimeLineView2)this.Parent).OnScrollChanged(scrollPanel.ScrollPosition.X);
 		}
 		internal void ScrollTo(Point point)
 		{

@@ -11,7 +11,7 @@ namespace C1.Win.MisaVia.UI
     using System.Collections.Generic;
 
 	/// Timeline style control
-	internal class TimeLineView2 : global::ScheduleViewBase
+	internal class TimeLineView2 : ViewBase
 	{
 		private TimeLineStyleEnum timeLineStyle;
 
@@ -30,18 +30,18 @@ namespace C1.Win.MisaVia.UI
         private ScrollablePanel rowsPanel;
 
 		/// Constructor
-		internal TimeLineView2(b plugIn, C1.MisaVia.v linkedDataAgent, DateTime[] dateArray, TimeLineStyleEnum style)
+		internal TimeLineView2(ScheduleEngine plugIn, C1.MisaVia.CalendarInfo linkedDataAgent, DateTime[] dateArray, TimeLineStyleEnum style)
 			: base(plugIn, linkedDataAgent)
 		{
 			timeLineStyle = style;
-            this.a(dateArray);
-            ((g)this).a(dateArray[0]);
+            this.VisibleDays = new List<DateTime>(dateArray);
+            this.SetFirstDate(dateArray[0]);
 
-			ni = new ScrollBarElement(true);
-			ni.Focusable = false;
-            ni.Height = SystemInformation.HorizontalScrollBarHeight;
-			Children.Add(ni);
-			ni.ValueChanged += new EventHandler(OnScrollerValueChanged);
+			scrollBar = new ScrollBarElement(true);
+			scrollBar.Focusable = false;
+            scrollBar.Height = SystemInformation.HorizontalScrollBarHeight;
+			Children.Add(scrollBar);
+			scrollBar.ValueChanged += new EventHandler(OnScrollerValueChanged);
 
             rowsPanel = new ScrollablePanel();
             Children.Add(rowsPanel);
@@ -91,10 +91,10 @@ namespace C1.Win.MisaVia.UI
 		{
             // With no rows built yet, the first-column width falls back to 0 and the clamped ruler
             // width wins.
-            int mintimeWidth = s().Count > 0 ? ((GroupDayRow)s()[0]).GetFirstColumnWidth() : 0;
+            int mintimeWidth = GetGroups().Count > 0 ? ((GroupDayRow)GetGroups()[0]).GetFirstColumnWidth() : 0;
 			// The slot width is never smaller than the clamped ruler width, so the divisor below
 			// cannot be zero and the computed duration cannot grow too large.
-			mintimeWidth = Math.Max(ClampSlotWidth(46 + p().TimeLineRuler.Padding.Width), mintimeWidth);
+			mintimeWidth = Math.Max(ClampSlotWidth(46 + GetStyles().TimeLineRuler.Padding.Width), mintimeWidth);
 			// Converts the minimum appointment width in pixels to a time span in proportion to the
 			// slot width. Example: minimum width 50, slot width 100 and a 30-minute scale give 15
 			// minutes.
@@ -105,7 +105,7 @@ namespace C1.Win.MisaVia.UI
 		{
             // A setting of -1 means use the header slot width. The result is at least 1 so that a
             // zero or negative setting still yields a positive duration.
-            return Math.Max(q().MinAppointmentWidth == -1 ? ng.GetSlotWidth() : q().MinAppointmentWidth, 1);
+            return Math.Max(GetSchedule().MinAppointmentWidth == -1 ? ruler.GetSlotWidth() : GetSchedule().MinAppointmentWidth, 1);
 		}
 
 		internal override void SetViewStart(DateTime start, bool value)
@@ -114,9 +114,9 @@ namespace C1.Win.MisaVia.UI
             base.SetViewStart(start, value);
 		}
 
-        internal override void OnSizeChanged(Size oldSize, Size newSize)
+        internal override void HandleResize(Size oldSize, Size newSize)
         {
-            base.OnSizeChanged(oldSize, newSize);
+            base.HandleResize(oldSize, newSize);
             if (lastWidth == 0)
             {
                 lastWidth = Bounds.Width;
@@ -133,50 +133,50 @@ namespace C1.Win.MisaVia.UI
             }
         }
 
-        protected override DateTime GetStartTime()
+        protected override DateTime GetEndOfRange()
 		{
-            return s().Count > 0 ? ((GroupDayRow)s()[0]).GetLastDate() : base.GetStartTime();
+            return GetGroups().Count > 0 ? ((GroupDayRow)GetGroups()[0]).GetLastDate() : base.GetEndOfRange();
 		}
 
-        protected override DateTime ClampStart(Appointment appointment, DateTime start)
+        protected override DateTime AdjustAppointmentStart(Appointment appointment, DateTime start)
         {
             // Only a start that falls before the view start and within one minimum duration of it
             // is moved back to exactly one minimum duration before the view start. Starts further
             // back are left to the base clamp.
-            if (start < GetStartTime())
-                if (start > GetStartTime().Subtract(GetMinimumDuration()))
-                    start = GetStartTime().Subtract(GetMinimumDuration());
+            if (start < GetEndOfRange())
+                if (start > GetEndOfRange().Subtract(GetMinimumDuration()))
+                    start = GetEndOfRange().Subtract(GetMinimumDuration());
 
-            return base.ClampStart(appointment, start);
+            return base.AdjustAppointmentStart(appointment, start);
         }
 
-        protected override DateTime ClampEnd(Appointment appointment, DateTime start, DateTime end)
+        protected override DateTime ClampAppointmentEnd(Appointment appointment, DateTime start, DateTime end)
         {
             // Keeps a dragged or resized appointment at least the minimum duration long, measured
             // in pixels on the current scale.
             if (end.Subtract(start) < GetMinimumDuration())
                 end = start.Add(GetMinimumDuration());
 
-            return base.ClampEnd(appointment, start, end);
+            return base.ClampAppointmentEnd(appointment, start, end);
         }
 
-        protected override void RoundAppointmentStart(Appointment appointment)
+        protected override void MoveAppointmentBefore(Appointment appointment)
         {
-            appointment.Start = ((TimelineHeader)ng).GetAdjacentDate(appointment.Start, false);
-            s()[0].y(appointment.Start);
+            appointment.Start = ((TimelineHeader)ruler).GetAdjacentDate(appointment.Start, false);
+            GetGroups()[0].ScrollToDate(appointment.Start);
         }
 
-        protected override void RoundAppointmentEnd(Appointment appointment)
+        protected override void MoveAppointmentAfter(Appointment appointment)
         {
-            appointment.Start = ((TimelineHeader)ng).GetAdjacentDate(appointment.Start, true);
-            s()[0].y(appointment.Start);
+            appointment.Start = ((TimelineHeader)ruler).GetAdjacentDate(appointment.Start, true);
+            GetGroups()[0].ScrollToDate(appointment.Start);
         }
 
         internal override void RebuildLayout(bool resetDays)
         {
-            base.b();
+            base.ResetLayout();
 
-            Style ts = p().TimeLine;
+            Style ts = GetStyles().TimeLine;
             this.Style.BackColor = ts.BackColor;
             this.Style.BackColor2 = ts.BackColor2;
             this.Style.GradientMode = ts.GradientMode;
@@ -185,14 +185,14 @@ namespace C1.Win.MisaVia.UI
             this.Style.Border = new Thickness(0);
             this.Style.BackImage = ts.BackImage;
 
-            minSlotWidth = q().MinSlotWidth > 0 ? q().MinSlotWidth : defaultMinSlotWidth;
-            minDaySlotWidth = q().MinDaySlotWidth > 0 ? q().MinDaySlotWidth : defaultMinDaySlotWidth;
+            minSlotWidth = GetSchedule().MinSlotWidth > 0 ? GetSchedule().MinSlotWidth : defaultMinSlotWidth;
+            minDaySlotWidth = GetSchedule().MinDaySlotWidth > 0 ? GetSchedule().MinDaySlotWidth : defaultMinDaySlotWidth;
             verticalScrollBar.SmallChange = GetMinSlotWidth();
-            id = q().AppointmentHeight;
+            AppointmentHeight = GetSchedule().AppointmentHeight;
 
-            l();
+            ClearGroups();
 
-            s().Clear();
+            GetGroups().Clear();
 
             // Walks backwards so that RemoveAt does not shift the items still to be visited. The
             // scroll bars and the rows panel are kept across rebuilds.
@@ -205,7 +205,7 @@ namespace C1.Win.MisaVia.UI
 
             rowsPanel.Children.Clear();
 
-            Style tlst = p().TimeLine.Clone();
+            Style tlst = GetStyles().TimeLine.Clone();
             tlst.Padding = new Thickness(0);
             tlst.Border = new Thickness(0, 0, 2, 0);
 
@@ -216,45 +216,45 @@ namespace C1.Win.MisaVia.UI
             Children.Add(separator);
 
             if (resetDays)
-                BuildDays(o());
+                BuildVisibleDates(FirstDate);
 
             // With no visible days there is nothing to lay out, so the header and the rows are not
             // created.
-            if (aq() == 0)
+            if (GetDayCount() == 0)
                 return;
 
-            ng = ScheduleViewBase.Create(this);
+            ruler = ScheduleViewBase.Create(this);
 
-            Children.Add(ng);
+            Children.Add(ruler);
 
-            ScheduleGroupItemCollection sgic = q().VisibleGroupItems;
+            ScheduleGroupItemCollection sgic = GetSchedule().VisibleGroupItems;
 
             GridPanel gp = new GridPanel(sgic.Count, 1);
 
             for (int i = 0; i < sgic.Count; i++)
             {
-                h agen = new GroupDayRow(this, VisibleDays, ng, sgic[i]);
-                s().Add(agen);
+                ViewGroup agen = new GroupDayRow(this, VisibleDays, ruler, sgic[i]);
+                GetGroups().Add(agen);
                 gp[i, 0].Element = (Element)agen;
             }
             rowsPanel.ContentElement = gp;
 
             // The header layout is applied only when today is among the visible days.
             if (VisibleDays.Contains(DateTime.Today))
-                ng.ApplyLayout();
+                ruler.ApplyLayout();
 
             base.RebuildLayout(resetDays);
         }
 
-        protected override bool ApplyDragOffset(AppointmentElement element, Point point, DateTime time)
+        protected override bool ApplyDragPosition(AppointmentElement element, Point point, DateTime time)
         {
-            bool res = base.ApplyDragOffset(element, point, time);
+            bool res = base.ApplyDragPosition(element, point, time);
 
-            Appointment ap = element.k();
+            Appointment ap = element.Appointment;
             DateTime dtStart = ap.Start;
             DateTime dtDragStart = ap.DragStartValue;
             if (dtDragStart == DateTime.MinValue)
-                dtDragStart = element.n();
+                dtDragStart = element.StartTime;
 
             // In Days style the offset is measured from midnight of the drag start, so a drop
             // moves the appointment by whole days from its original time of day.
@@ -269,7 +269,7 @@ namespace C1.Win.MisaVia.UI
         {
             base.ApplyScrollBarStyles();
 
-            r().j().ApplyScrollBarElementStyles(verticalScrollBar, true);
+            GetHostControl().ApplyScrollBarElementStyles(verticalScrollBar, true);
         }
 
         private int GetMinSlotWidth()
@@ -285,7 +285,7 @@ namespace C1.Win.MisaVia.UI
             return Math.Max(GetMinSlotWidth(), width);
         }
 
-        protected override void BuildDays(DateTime date)
+        protected internal override void BuildVisibleDates(DateTime date)
         {
             date = date.Date;
 
@@ -294,10 +294,10 @@ namespace C1.Win.MisaVia.UI
                 date = CalendarSettings.LastDate;
 
             int numberOfDays = 1;
-            if (aq() > 0)
-                numberOfDays = aq();
+            if (GetDayCount() > 0)
+                numberOfDays = GetDayCount();
 
-            if (g() && !CalendarSettings.NoWorkingDays)
+            if (GetHostControl().IsWorkingTime && !CalendarSettings.NoWorkingDays)
             {
                 TimeSpan ts = date.Subtract(VisibleDays[0]);
                 int tsd = (int)ts.TotalDays;
@@ -312,7 +312,7 @@ namespace C1.Win.MisaVia.UI
 
                 // Loops until enough working days are collected. This relies on the calendar
                 // having working days, which NoWorkingDays rules out.
-                while (aq() < numberOfDays)
+                while (GetDayCount() < numberOfDays)
                 {
                     while (!CalendarSettings.IsWorkingDay(date))
                         date = date.AddDays(dd);
@@ -333,15 +333,15 @@ namespace C1.Win.MisaVia.UI
             // Sorting is needed because the backward walk adds dates in descending order. The
             // first visible day then becomes the view start.
             VisibleDays.Sort();
-            ((g)this).a(VisibleDays[0]);
+            this.SetFirstDate(VisibleDays[0]);
         }
 
         private void LayoutRows(Graphics graphics)
         {
-            if (aq() == 0)
+            if (GetDayCount() == 0)
                 return;
 
-            int maxHeight = base.Height - ng.Height - ni.Height;
+            int maxHeight = base.Height - ruler.Height - scrollBar.Height;
 
             ScrollBarElement sr = verticalScrollBar;
 
@@ -349,9 +349,9 @@ namespace C1.Win.MisaVia.UI
 
             // Each row gets an equal share of the height but never less than 34 pixels. When the
             // rows overflow, the vertical scroll bar takes over.
-            int trackerHeight = Math.Max(maxHeight / s().Count, 34);
+            int trackerHeight = Math.Max(maxHeight / GetGroups().Count, 34);
 
-            foreach (h agen in s())
+            foreach (ViewGroup agen in GetGroups())
             {
                 ((GroupDayRow)agen).SetRowHeight(trackerHeight);
 
@@ -362,25 +362,25 @@ namespace C1.Win.MisaVia.UI
             // panel exactly.
             if (maxHeight > 0)
             {
-                GroupDayRow aga = (GroupDayRow)s()[s().Count - 1];
+                GroupDayRow aga = (GroupDayRow)GetGroups()[GetGroups().Count - 1];
                 aga.SetRowHeight(aga.Height + maxHeight);
             }
 
-            ng.Columns[1].Width = s()[0].Columns[1].Width + 2;
+            ruler.Columns[1].Width = GetGroups()[0].Columns[1].Width + 2;
 
-            int availableTimeLineWidth = base.Width - ng.Columns[1].Width - 10;
+            int availableTimeLineWidth = base.Width - ruler.Columns[1].Width - 10;
 
             if (verticalScrollBar.Enabled)
                 availableTimeLineWidth -= verticalScrollBar.Width;
 
             // The header dates include an end boundary, so the number of slots is one less than
             // the date count.
-            int numUnits = ng.GetDates().Count - 1;
+            int numUnits = ruler.GetDates().Count - 1;
 
             Size sz = timeLineStyle != default(TimeLineStyleEnum) ?
-                new TextElement(p().TimeLine).Measure(graphics, DateTime.Today.ToString(Utils.ParseTimeFormatIntoTimePattern(p().TimeLine.Format, CalendarSettings.CultureInfo)).PadRight(3, '0')) :
-                new TextElement(p().TimeLineRuler).Measure(graphics, DateTime.Today.ToString(Utils.ParseTimeFormatIntoTimePattern(p().TimeLineRuler.Format, CalendarSettings.CultureInfo)).PadRight(3, '0'));
-            int width = ClampSlotWidth(sz.Width + p().TimeLineRuler.Padding.Width);
+                new TextElement(GetStyles().TimeLine).Measure(graphics, DateTime.Today.ToString(Utils.ParseTimeFormatIntoTimePattern(GetStyles().TimeLine.Format, CalendarSettings.CultureInfo)).PadRight(3, '0')) :
+                new TextElement(GetStyles().TimeLineRuler).Measure(graphics, DateTime.Today.ToString(Utils.ParseTimeFormatIntoTimePattern(GetStyles().TimeLineRuler.Format, CalendarSettings.CultureInfo)).PadRight(3, '0'));
+            int width = ClampSlotWidth(sz.Width + GetStyles().TimeLineRuler.Padding.Width);
             // The timeline is at least as wide as the visible area. Slots stretch to fill it, or
             // it scrolls horizontally when the minimum slot widths exceed it.
             int newWidth = Math.Max(width * numUnits, availableTimeLineWidth);
@@ -389,15 +389,15 @@ namespace C1.Win.MisaVia.UI
             // slots gives 96.
             scrollStep = newWidth / numUnits - 4;
 
-            ni.Width = availableTimeLineWidth;
+            scrollBar.Width = availableTimeLineWidth;
             // The maximum scroll equals the overflow beyond the visible area. Scrolling is
             // disabled when there is none.
-            ni.Maximum = newWidth - ni.Width;
-            ni.SmallChange = width;
+            scrollBar.Maximum = newWidth - scrollBar.Width;
+            scrollBar.SmallChange = width;
 
-            ni.Enabled = ni.Maximum > 0;
+            scrollBar.Enabled = scrollBar.Maximum > 0;
 
-            foreach (GroupDayRow agen in s())
+            foreach (GroupDayRow agen in GetGroups())
             {
                 Element ele = (Element)agen;
                 ele.Parent.Width = maxHeight = base.Width;
@@ -406,7 +406,7 @@ namespace C1.Win.MisaVia.UI
                 agen.UpdateColumnWidths(newWidth);
             }
 
-            ng.SetColumnCount(newWidth);
+            ruler.SetColumnCount(newWidth);
         }
 
         protected override void LayoutChildren(Graphics g)
@@ -414,10 +414,10 @@ namespace C1.Win.MisaVia.UI
             Rectangle crect = base.ContentBounds;
             Point pt = crect.Location;
 
-            foreach (h agn in s())
+            foreach (ViewGroup agn in GetGroups())
             {
                 ((Element)agn).Layout(g);
-                agn.s();
+                agn.LayoutAppointments();
             }
 
             foreach (Element ele in Children)
@@ -426,12 +426,12 @@ namespace C1.Win.MisaVia.UI
                 ele.Layout(g);
             }
 
-            ng.Location = pt;
-            if (ng.Height > 0)
-                pt.Offset(0, ng.Height);
+            ruler.Location = pt;
+            if (ruler.Height > 0)
+                pt.Offset(0, ruler.Height);
 
             int maxHeight = 0;
-            foreach (h agn in s())
+            foreach (ViewGroup agn in GetGroups())
             {
                 maxHeight += ((Element)agn).Height;
             }
@@ -442,7 +442,7 @@ namespace C1.Win.MisaVia.UI
 
             if (verticalScrollBar.Enabled)
             {
-                rowsPanel.Width = ng.Width = base.Width - verticalScrollBar.Width;
+                rowsPanel.Width = ruler.Width = base.Width - verticalScrollBar.Width;
 
                 verticalScrollBar.Visible = true;
 
@@ -455,12 +455,12 @@ namespace C1.Win.MisaVia.UI
                 }
                 else
                 {
-                    verticalScrollBar.Location = new Point(pt.X + ng.Width, pt.Y);
+                    verticalScrollBar.Location = new Point(pt.X + ruler.Width, pt.Y);
                 }
             }
             else
             {
-                rowsPanel.Width = ng.Width = base.Width;
+                rowsPanel.Width = ruler.Width = base.Width;
                 verticalScrollBar.Visible = false;
 
             }
@@ -469,20 +469,20 @@ namespace C1.Win.MisaVia.UI
             if (rowsPanel.Height > 0)
                 pt.Offset(0, rowsPanel.Height);
 
-            if (ng.IsDirty)
-                ((Element)ng).Layout(g);
+            if (ruler.IsDirty)
+                ((Element)ruler).Layout(g);
 
-            ng.RefreshLayout();
+            ruler.RefreshLayout();
 
             if (RightToLeft)
-                ni.Location = new Point(pt.X, pt.Y);
+                scrollBar.Location = new Point(pt.X, pt.Y);
             else
-                ni.Location = new Point(pt.X + ng.Columns[1].Width + 10, pt.Y);
+                scrollBar.Location = new Point(pt.X + ruler.Columns[1].Width + 10, pt.Y);
 
             // The 2-pixel separator sits immediately left of the horizontal scroller.
-            separator.Location = new Point(ni.Location.X - 2, pt.Y);
+            separator.Location = new Point(scrollBar.Location.X - 2, pt.Y);
 
-            foreach (h agn in s())
+            foreach (ViewGroup agn in GetGroups())
             {
                 Element ele = (Element)agn;
                 if (ele.IsDirty)
@@ -498,42 +498,42 @@ namespace C1.Win.MisaVia.UI
 
         protected override void AlignChildren(Graphics g)
         {
-            base.c();
+            base.ApplyInitialScroll();
             base.AlignChildren(g);
         }
 
         public override void Layout(Graphics g)
         {
-            if (s().Count == 0)
+            if (GetGroups().Count == 0)
                 return;
 
             Size sz = Size;
-            if (!sz.Equals(r().ClientSize))
-                base.SizeToContent(g, false, r().ClientSize);
+            if (!sz.Equals(GetHostControl().ClientSize))
+                base.SizeToContent(g, false, GetHostControl().ClientSize);
 
             // The first column is at least 80 pixels wide and is widened to the widest row so that
             // all rows align.
             int maxWidth = 80;
 
-            foreach (GroupDayRow agn in s())
+            foreach (GroupDayRow agn in GetGroups())
             {
-                sz = ((h)agn).a(g);
+                sz = agn.MeasureTitle(g);
                 int wd = sz.Width;
                 if (maxWidth < wd)
                     maxWidth = wd;
             }
 
-            foreach (GroupDayRow agn in s())
+            foreach (GroupDayRow agn in GetGroups())
             {
                 agn.Columns[1].Width = maxWidth;
             }
 
-            ((g)this).a(g);
+            PrepareLayout(g);
             LayoutRows(g);
 
             base.Layout(g);
 
-            foreach (GroupDayRow agen in s())
+            foreach (GroupDayRow agen in GetGroups())
             {
                 agen.ResetScroll();
             }
@@ -549,7 +549,7 @@ namespace C1.Win.MisaVia.UI
 
         public override Point GetScrollOrigin()
         {
-            return new Point(ng.Columns[1].Width + 10, 0);
+            return new Point(ruler.Columns[1].Width + 10, 0);
         }
 
         private void OnContentScrollChanged(object sender, EventArgs e)
@@ -566,18 +566,18 @@ namespace C1.Win.MisaVia.UI
 
 		private void OnScrollerValueChanged(object sender, EventArgs e)
 		{
-            Point pt = new Point(f(), 0);
-            foreach (h agn in s())
+            Point pt = new Point(GetMainScrollOffset(), 0);
+            foreach (ViewGroup agn in GetGroups())
             {
-                ((IScrollOffsetTarget)agn).a(pt);
+                ((IScrollOffsetTarget)agn).SetScrollPosition(pt);
             }
 
-            ng.ScrollTo(pt);
+            ruler.ScrollTo(pt);
 		}
 
-        internal override bool AutoScrollForMouse(MouseEventArgs e)
+        internal override bool AutoScrollToMouse(MouseEventArgs e)
         {
-            Rectangle oldScrollable = r().ScrollableRectangle;
+            Rectangle oldScrollable = GetHostControl().ScrollableRectangle;
             Rectangle scrollable = oldScrollable;
 
             // Moving within one step of the right edge scrolls right. A pointer left of the area
@@ -593,12 +593,12 @@ namespace C1.Win.MisaVia.UI
             Rectangle trect = bld;
 
             // Vertical auto-scroll uses the appointment height as both the edge zone and the step.
-            if (e.Y >= trect.Bottom - id)
-                trect.Y += id;
+            if (e.Y >= trect.Bottom - AppointmentHeight)
+                trect.Y += AppointmentHeight;
             if (e.Y < trect.Y)
                 trect.Y = e.Y;
-            else if (e.Y <= trect.Y + id)
-                trect.Y -= id;
+            else if (e.Y <= trect.Y + AppointmentHeight)
+                trect.Y -= AppointmentHeight;
 
             if (scrollable != oldScrollable || trect != bld)
             {
@@ -610,8 +610,8 @@ namespace C1.Win.MisaVia.UI
                 if (dx != 0)
                 {
                     // In right-to-left mode the horizontal offset runs the other way.
-                    base.a(f() + (RightToLeft ? -dx : dx));
-                    ad();
+                    base.OnScrollChanged(GetMainScrollOffset() + (RightToLeft ? -dx : dx));
+                    RefreshColumns();
                 }
 
                 // True only when a scroll actually happened, so the caller can repeat
@@ -623,10 +623,10 @@ namespace C1.Win.MisaVia.UI
 
         internal override void ScrollToAppointment(Appointment appointment)
         {
-            s()[0].y(appointment.Start);
+            GetGroups()[0].ScrollToDate(appointment.Start);
             if (verticalScrollBar.Visible)
             {
-                List<AppointmentElement> lappmnts = e(appointment);
+                List<AppointmentElement> lappmnts = GetAppointmentElements(appointment);
                 if (lappmnts.Count > 0)
                 {
                     rowsPanel.ScrollIntoView(lappmnts[0]);

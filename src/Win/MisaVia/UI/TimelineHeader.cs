@@ -46,7 +46,7 @@ namespace C1.Win.MisaVia.UI
 
 			#region Base
 			// Style
-			C1.Framework.Style obBaseStyle = scheduleControl.y().TimeLine.Clone();
+			C1.Framework.Style obBaseStyle = scheduleControl.GetStyles().TimeLine.Clone();
 
 			obBaseStyle.Border = new C1.Framework.Thickness(0, 0, 2, 1);
 			obBaseStyle.BackColor = System.Drawing.Color.Transparent;
@@ -64,16 +64,16 @@ namespace C1.Win.MisaVia.UI
 
 			hourStack.Height = rulerHeight;
 			hourStack.Style = new C1.Framework.Style();
-			hourStack.Style.Padding = new C1.Framework.Thickness(0, obParent.p().TimeLineRuler.Padding.Top, 0, 0);
+			hourStack.Style.Padding = new C1.Framework.Thickness(0, obParent.GetStyles().TimeLineRuler.Padding.Top, 0, 0);
 
 			// Create 1 row stack
 			minuteStack = new GridTable(1, obTimes.Count - 1);
 
 			minuteStack.Height = minuteRulerHeight;
 
-			dayStack = new GridTable(1, host.aq());
+			dayStack = new GridTable(1, host.GetDayCount());
 			dayStack.Height = timelineHeight;
-			daySeparatorStack = new GridTable(1, host.aq());
+			daySeparatorStack = new GridTable(1, host.GetDayCount());
 			C1.Framework.BasePanel obBase = new C1.Framework.BasePanel();
 			obBase.Children.Add(daySeparatorStack);
 			obBase.Children.Add(hourStack);
@@ -82,7 +82,7 @@ namespace C1.Win.MisaVia.UI
 			headerPanel[1, 0].Element = minuteStack;
 			headerPanel[2, 0].Element = dayStack;
 
-			scrollPanel.Style = scheduleControl.y().TimeLineRuler.Clone();
+			scrollPanel.Style = scheduleControl.GetStyles().TimeLineRuler.Clone();
 			scrollPanel.Style.Border = new C1.Framework.Thickness(0);
 			scrollPanel.Style.Padding = new C1.Framework.Thickness(0);
 
@@ -126,9 +126,9 @@ namespace C1.Win.MisaVia.UI
 
 			// Create the base
 			C1.Framework.BasePanel obSubBase = new C1.Framework.BasePanel(dayStyle);
-			string strFormat = scheduleControl.y().TimeLine.Format;
+			string strFormat = scheduleControl.GetStyles().TimeLine.Format;
 
-			obSubBase.Children.Add(new C1.Framework.TextElement(dayTextStyle, host.ic[0].ToString(strFormat, calendarInfo.CultureInfo)));
+			obSubBase.Children.Add(new C1.Framework.TextElement(dayTextStyle, host.VisibleDays[0].ToString(strFormat, calendarInfo.CultureInfo)));
 
 			dayStack[0, 0].Element = obSubBase;
 
@@ -144,7 +144,7 @@ namespace C1.Win.MisaVia.UI
 				daySeparatorStack[0, intCpt].Element = new C1.Framework.Element(obSeparatorStyle);
 
 				obSubBase = new C1.Framework.BasePanel(obDayStyle);
-				obSubBase.Children.Add(new C1.Framework.TextElement(dayTextStyle, host.ic[intCpt].ToString(strFormat, calendarInfo.CultureInfo)));
+				obSubBase.Children.Add(new C1.Framework.TextElement(dayTextStyle, host.VisibleDays[intCpt].ToString(strFormat, calendarInfo.CultureInfo)));
 
 				dayStack[0, intCpt].Element = obSubBase;
 			}
@@ -170,7 +170,7 @@ namespace C1.Win.MisaVia.UI
 			}
 
 			// Get the pattern
-			string strPattern = Utils.ParseTimeFormatIntoTimePattern(scheduleControl.y().TimeLineRuler.Format, calendarInfo.CultureInfo);
+			string strPattern = Utils.ParseTimeFormatIntoTimePattern(scheduleControl.GetStyles().TimeLineRuler.Format, calendarInfo.CultureInfo);
 
 			bool blnIsFirst = false; // We don't wanna use IF ind the loop
 
@@ -258,12 +258,12 @@ namespace C1.Win.MisaVia.UI
 						intIndex = ~intIndex - 1;
 					}
 
-					if (intIndex >= 0 && dates[intIndex] <= obNow && dates[intIndex].Add(host.a0()) >= obNow)
+					if (intIndex >= 0 && dates[intIndex] <= obNow && dates[intIndex].Add(host.GetSlotDuration()) >= obNow)
 					{
 						C1.Framework.GridColumn obColumn = minuteStack.Columns[intIndex];
 						// Example: a 60 pixel column with 15 of 30 minutes elapsed gives 60 * 15 /
 						// 30 = 30 pixels.
-						int intOffset = ((C1.Framework.Element)obColumn).Bounds.Width * (int)obNow.Subtract(dates[intIndex]).TotalMinutes / (int)host.a0().TotalMinutes;
+						int intOffset = ((C1.Framework.Element)obColumn).Bounds.Width * (int)obNow.Subtract(dates[intIndex]).TotalMinutes / (int)host.GetSlotDuration().TotalMinutes;
 
 						if (RightToLeft)
 						{
@@ -370,7 +370,7 @@ namespace C1.Win.MisaVia.UI
 			#endregion
 
 			// Get tick
-			int intLeft = obPoint.X - ((C1.Framework.Element)this.Columns[2]).Left - ((TimeLineView2)host).f();
+			int intLeft = obPoint.X - ((C1.Framework.Element)this.Columns[2]).Left - ((TimeLineView2)host).GetMainScrollOffset();
 
 			// Find correct column
 			var columns = hourStack.Columns;
@@ -392,7 +392,7 @@ namespace C1.Win.MisaVia.UI
 		 */
 		internal override void ApplyLayout()
 		{
-			headerText = new C1.Framework.TextElement(scheduleControl.y().CurrentTimeVertical);
+			headerText = new C1.Framework.TextElement(scheduleControl.GetStyles().CurrentTimeVertical);
 			headerText.Top = ((C1.Framework.Element)base.Rows[0]).Top + 3;
 			headerText.Width = 12;
 			// With a one day scale the rulers have zero height, so the marker spans the day row
@@ -447,7 +447,7 @@ namespace C1.Win.MisaVia.UI
 		{
 			#region Init
 			// Set styles for ticks and letters
-			primaryStyle = scheduleControl.y().TimeLineRuler.Clone();
+			primaryStyle = scheduleControl.GetStyles().TimeLineRuler.Clone();
 
 			primaryStyle.BackColor = System.Drawing.Color.Transparent;
 			primaryStyle.GradientMode = C1.Framework.GradientMode.None;
@@ -474,13 +474,13 @@ namespace C1.Win.MisaVia.UI
 			#endregion
 
 			#region Base
-			dayStyle = scheduleControl.y().TimeLine.Clone();
+			dayStyle = scheduleControl.GetStyles().TimeLine.Clone();
 			dayStyle.BackColor = System.Drawing.Color.Transparent;
 			dayStyle.GradientMode = C1.Framework.GradientMode.None;
 			dayStyle.BackImage = null;
 			dayStyle.HorizontalAlignment = C1.Framework.Alignment.Near;
-			dayStyle.ForeColor = scheduleControl.y().TimeLineRuler.ForeColor;
-			dayStyle.BorderEdges.Right = dayStyle.BorderEdges.Left = scheduleControl.y().TimeLineRuler.BorderColor;
+			dayStyle.ForeColor = scheduleControl.GetStyles().TimeLineRuler.ForeColor;
+			dayStyle.BorderEdges.Right = dayStyle.BorderEdges.Left = scheduleControl.GetStyles().TimeLineRuler.BorderColor;
 			dayStyle.Border = new C1.Framework.Thickness(obBorder.Left, 0, obBorder.Right, 1);
 			dayStyle.Padding = new C1.Framework.Thickness(5, 3, 0, 3);
 
@@ -489,7 +489,7 @@ namespace C1.Win.MisaVia.UI
 			minuteTextStyle = primaryStyle.Clone();
 			minuteTextStyle.Border = new C1.Framework.Thickness(0);
 			minuteTextStyle.Padding = new C1.Framework.Thickness(0);
-			minuteTextStyle.Font = scheduleControl.y().TimeRulerMinutesFont;
+			minuteTextStyle.Font = scheduleControl.GetStyles().TimeRulerMinutesFont;
 			minuteTextStyle.VerticalAlignment = C1.Framework.Alignment.Near;
 			#endregion
 			#endregion
@@ -502,7 +502,7 @@ namespace C1.Win.MisaVia.UI
 
 				// A one day time scale hides the hour and minute rulers and keeps only the day
 				// row.
-				if (host.a0().TotalDays == 1)
+				if (host.GetSlotDuration().TotalDays == 1)
 				{
 					rulerHeight = 0;
 					minuteRulerHeight = 0;
@@ -581,7 +581,7 @@ namespace C1.Win.MisaVia.UI
 				Layout();
 
 				// The header scroll follows the parent view's horizontal offset after a layout.
-				scrollPanel.ScrollPosition = new System.Drawing.Point(((TimeLineView2)base.Parent).f(), 0);
+				scrollPanel.ScrollPosition = new System.Drawing.Point(((TimeLineView2)base.Parent).GetMainScrollOffset(), 0);
 			}
 		}
 	}

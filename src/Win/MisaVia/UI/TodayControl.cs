@@ -122,7 +122,7 @@ namespace C1.Win.MisaVia.UI
             // Navigation happens after the base click handling and only for the left button.
             if (((System.Windows.Forms.MouseEventArgs)e).Button == System.Windows.Forms.MouseButtons.Left)
             {
-                ((ScheduleControl)this.HostControl).GetSchedule().GoToDate(this.goalDate);
+                ((ScheduleEngine)this.HostControl).GetSchedule().GoToDate(this.goalDate);
             }
         }
         #endregion
