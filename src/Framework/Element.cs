@@ -108,6 +108,7 @@ namespace C1.Framework
 
 		internal Element parent;
 		internal XView host;
+		internal bool placing;
 		ElementCollection children;
 		Style style;
 		ElementFlags flags = ElementFlags.Visible | ElementFlags.Enabled | ElementFlags.Dirty | ElementFlags.AutoColored | ElementFlags.ShowFocusRectangle;
@@ -506,7 +507,9 @@ namespace C1.Framework
 			x = bounds.X;
 			y = bounds.Y;
 			Resize(bounds.Width, bounds.Height, false);
+			placing = true;
 			Layout(g);
+			placing = false;
 		}
 
 		/// <summary>
@@ -570,7 +573,7 @@ namespace C1.Framework
 		internal Size MeasureText(Graphics g, string text, int maxWidth, TextDirection direction)
 		{
 			Style s = RenderStyle;
-			using (StringFormat f = GetStringFormat(s, direction))
+			using (StringFormat f = GetStringFormat(s, RightToLeft))
 			{
 				SizeF z = g.MeasureString(string.IsNullOrEmpty(text) ? " " : text, GetFont(), maxWidth > 0 && s.WordWrap ? maxWidth : int.MaxValue, f);
 				Size r = new Size((int)Math.Ceiling(z.Width), (int)Math.Ceiling(z.Height));
@@ -589,7 +592,7 @@ namespace C1.Framework
 				return;
 			Style s = RenderStyle;
 			Brush own = s.ForeBrush == null ? new SolidBrush(GetForeColor()) : null;
-			using (StringFormat f = GetStringFormat(s, direction))
+			using (StringFormat f = GetStringFormat(s, RightToLeft))
 			{
 				GraphicsState st = g.Save();
 				g.IntersectClip(r);
@@ -607,14 +610,14 @@ namespace C1.Framework
 				own.Dispose();
 		}
 
-		static StringFormat GetStringFormat(Style s, TextDirection direction)
+		static StringFormat GetStringFormat(Style s, bool rightToLeft)
 		{
 			StringFormat f = new StringFormat();
 			f.Alignment = ToStringAlignment(s.HorizontalAlignment);
 			f.LineAlignment = ToStringAlignment(s.VerticalAlignment);
 			if (!s.WordWrap)
 				f.FormatFlags |= StringFormatFlags.NoWrap;
-			if (s.RightToLeft)
+			if (s.RightToLeft || rightToLeft)
 				f.FormatFlags |= StringFormatFlags.DirectionRightToLeft;
 			f.Trimming = StringTrimming.EllipsisCharacter;
 			return f;
