@@ -52,8 +52,8 @@ namespace C1.Framework
 			name = propertyName;
 			this.defaultValue = defaultValue;
 			owner.ParentChanged += delegate { Follow(); };
-			Follow();
 			last = Get();
+			Follow();
 		}
 
 		public T Get()
