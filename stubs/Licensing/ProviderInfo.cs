@@ -1,0 +1,25 @@
+// Stand-in for the maker's licence check (C1.Util.Licensing.ProviderInfo). No licence key exists
+// in this build, so the check always refuses and reports the type as unlicensed.
+using System;
+
+namespace C1.Util.Licensing
+{
+	public sealed class ProviderInfo
+	{
+		public readonly Type Type;
+		public readonly bool Licensed;
+
+		private ProviderInfo(Type type)
+		{
+			Type = type;
+		}
+
+		/// <summary>
+		/// Returns the unlicensed result for the type.
+		/// </summary>
+		public static object Validate(Type type, object instance)
+		{
+			return new ProviderInfo(type);
+		}
+	}
+}
