@@ -125,7 +125,9 @@ namespace C1.Framework
 
 		public void Dispose()
 		{
-			ResetBrush();
+			if (holder != null)
+				holder.Dispose();
+			CloneBrush();
 			BorderColor = borderColor;
 		}
 

@@ -1,56 +1,88 @@
 using System;
 using System.Drawing;
-using System.Drawing.Drawing2D;
+using C1.Win.C1Themes.Shared;
+using C1.Win.C1Themes.Shared.Utils;
 
 namespace C1.Framework
 {
 	public partial class Style
 	{
-		Brush brush;
-		Rectangle brushRect;
+		ThemeBrushHolder holder;
+		bool holderValid;
 
 		void ResetBrush()
 		{
-			if (brush != null)
-				brush.Dispose();
-			brush = null;
+			holderValid = false;
 		}
 
 		void CloneBrush()
 		{
-			brush = null;
+			holder = null;
+			holderValid = false;
 		}
 
 		/// <summary>
-		/// Brush of the background for r, or null when there is nothing to paint.
+		/// Background brush source built from BackColor, BackColor2, the gradient settings; never null.
 		/// </summary>
-		internal Brush GetBackBrush(Rectangle r)
+		internal ThemeBrushHolder BackBrushProvider
 		{
-			if (brush != null && (gradientMode == GradientMode.None || brushRect == r))
-				return brush;
-			ResetBrush();
-			brushRect = r;
+			get
+			{
+				if (holder == null)
+					holder = new ThemeBrushHolder();
+				if (!holderValid)
+				{
+					holder.Theme = CreateThemeBrush();
+					holderValid = true;
+				}
+				return holder;
+			}
+		}
+
+		ThemeBrush CreateThemeBrush()
+		{
 			if (gradientMode == GradientMode.None)
-				return brush = backColor.A == 0 ? null : new SolidBrush(backColor);
+			{
+				if (backColor.A == 0)
+					return null;
+				SolidThemeBrush solid = new SolidThemeBrush();
+				solid.SolidColor = backColor;
+				return solid;
+			}
 			if (gradientMode == GradientMode.Radial)
 			{
-				GraphicsPath path = new GraphicsPath();
-				path.AddEllipse(r);
-				PathGradientBrush pb = new PathGradientBrush(path);
-				pb.CenterPoint = new PointF(r.X + r.Width * gradientCenter.X / 100f, r.Y + r.Height * gradientCenter.Y / 100f);
-				pb.CenterColor = backColor;
-				pb.SurroundColors = new Color[] { backColor2 };
-				if (gradientBlend != null)
-					pb.Blend = gradientBlend;
-				return brush = pb;
+				if (interpolationColors != null)
+				{
+					MultiColorRadialThemeBrush multi = new MultiColorRadialThemeBrush();
+					multi.InterpolationColors = interpolationColors;
+					multi.CenterPoint = gradientCenter;
+					return multi;
+				}
+				TwoColorRadialThemeBrush radial = new TwoColorRadialThemeBrush();
+				radial.CenterColor = backColor;
+				radial.SurroundColor = backColor2;
+				radial.CenterPoint = gradientCenter;
+				radial.Blend = gradientBlend;
+				return radial;
 			}
-			float angle = gradientMode == GradientMode.Vertical ? 90 : gradientMode == GradientMode.ForwardDiagonal ? 45 : gradientMode == GradientMode.BackwardDiagonal ? 135 : 0;
-			LinearGradientBrush lb = new LinearGradientBrush(r, backColor, backColor2, angle);
 			if (interpolationColors != null)
-				lb.InterpolationColors = interpolationColors;
-			else if (gradientBlend != null)
-				lb.Blend = gradientBlend;
-			return brush = lb;
+			{
+				MultiColorLinearThemeBrush multi = new MultiColorLinearThemeBrush();
+				multi.Angle = ThemeValueConverter.ToSingle(gradientMode);
+				multi.InterpolationColors = interpolationColors;
+				return multi;
+			}
+			TwoColorLinearThemeBrush linear = new TwoColorLinearThemeBrush();
+			linear.Angle = ThemeValueConverter.ToSingle(gradientMode);
+			linear.StartColor = backColor;
+			linear.EndColor = backColor2;
+			linear.Blend = gradientBlend;
+			return linear;
+		}
+
+		internal Brush GetBackBrush(Rectangle r)
+		{
+			return BackBrushProvider.GetBrush(r);
 		}
 	}
 }

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using C1.Win.C1Themes.Shared.Utils;
 using DrawingColor = System.Drawing.Color;
+using GradientMode = C1.Framework.GradientMode;
 
 namespace C1.Win.C1Themes.Shared
 {
