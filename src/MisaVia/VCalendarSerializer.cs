@@ -175,7 +175,7 @@ namespace C1.MisaVia
 
 			// read header
 			string str = sr.ReadLine();
-			if (str.Contains("PRODID") && str.Contains("VelteNor"))
+			if (str != null && str.Contains("PRODID") && str.Contains("VelteNor"))
 				isVelteNor = true;
 
 
@@ -260,7 +260,7 @@ namespace C1.MisaVia
 									//check if there in an object with RECURRENCE-ID == 0, these are always recurring if they exist
 									foreach (Appointment appt in appts)
 									{
-										if (appt.outlookShare.sequence == 0 && appt.outlookShare.recurrenceOriginalDate == DateTime.MinValue)//Defines the recurring portion
+										if (appt.outlookShare.recurrenceOriginalDate == DateTime.MinValue)//Defines the recurring portion
 										{
 											recur = appt;
 										}
@@ -512,7 +512,7 @@ namespace C1.MisaVia
 				{
 					//the day * times as in recurringAppt
 					Appointment addAppt = recurringAppt.Clone();
-					addAppt.SetStartEnd(day.Add(recurringAppt.Start.TimeOfDay));
+					addAppt.SetStartEnd(day.Date.Add(recurringAppt.Start.TimeOfDay));
 					addAppt.SetDuration(recurringAppt.Duration);
 					addAppt.RecurrenceState = RecurrenceStateEnum.NotRecurring;
 					if (recurringAppt.Reminder != null)
@@ -604,7 +604,7 @@ namespace C1.MisaVia
 								return false;
 							break;
 						}
-						if (content[1].Contains("VALUE=DATE:"))
+						if (content[1] == "VALUE=DATE")
 						{
 							isDateTimePropritary = true;
 						}
