@@ -311,54 +311,37 @@ namespace C1.MisaVia
 		public static void WriteVTimeZone(StreamWriter sw)
 		{
 			TimeZoneInfo zone = TimeZoneInfo.Local;
-			TimeSpan std = zone.BaseUtcOffset;
-			TimeZoneInfo.AdjustmentRule rule = null;
-			foreach (TimeZoneInfo.AdjustmentRule r in zone.GetAdjustmentRules())
-			{
-				if (r.DateStart <= DateTime.Today && r.DateEnd >= DateTime.Today)
-					rule = r;
-			}
 			sw.WriteLine("BEGIN:VTIMEZONE");
 			sw.WriteLine("TZID:" + zone.Id);
-			if (rule == null || !zone.SupportsDaylightSavingTime)
+			// the offset changes of this year, found hour by hour
+			DateTime u = new DateTime(DateTime.Today.Year, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+			TimeSpan from = zone.GetUtcOffset(u);
+			bool changes = false;
+			for (DateTime end = u.AddYears(1); u < end; u = u.AddHours(1))
 			{
-				sw.WriteLine("BEGIN:STANDARD");
-				sw.WriteLine("DTSTART:19700101T000000");
-				sw.WriteLine("TZOFFSETFROM:" + FormatOffset(std));
-				sw.WriteLine("TZOFFSETTO:" + FormatOffset(std));
-				sw.WriteLine("END:STANDARD");
+				TimeSpan to = zone.GetUtcOffset(u);
+				if (to == from)
+					continue;
+				DateTime onset = DateTime.SpecifyKind(u + from, DateTimeKind.Unspecified);
+				int week = onset.Day > DateTime.DaysInMonth(onset.Year, onset.Month) - 7 ? -1 : (onset.Day - 1) / 7 + 1;
+				WriteBlock(sw, to > from ? "DAYLIGHT" : "STANDARD", onset, from, to,
+					"RRULE:FREQ=YEARLY;BYMONTH=" + onset.Month + ";BYDAY=" + week + CalendarStreamHelper.DayCodes[(int)onset.DayOfWeek]);
+				from = to;
+				changes = true;
 			}
-			else
-			{
-				TimeSpan dst = std + rule.DaylightDelta;
-				WriteTransition(sw, "STANDARD", rule.DaylightTransitionEnd, dst, std);
-				WriteTransition(sw, "DAYLIGHT", rule.DaylightTransitionStart, std, dst);
-			}
+			if (!changes)
+				WriteBlock(sw, "STANDARD", new DateTime(1970, 1, 1), from, from, null);
 			sw.WriteLine("END:VTIMEZONE");
 		}
 
-		private static void WriteTransition(StreamWriter sw, string name, TimeZoneInfo.TransitionTime t, TimeSpan from, TimeSpan to)
+		private static void WriteBlock(StreamWriter sw, string name, DateTime start, TimeSpan from, TimeSpan to, string rule)
 		{
-			DateTime month = new DateTime(1970, t.Month, 1);
-			string rule = "RRULE:FREQ=YEARLY;BYMONTH=" + t.Month;
-			DateTime start;
-			if (t.IsFixedDateRule)
-			{
-				start = month.AddDays(t.Day - 1);
-				rule += ";BYMONTHDAY=" + t.Day;
-			}
-			else
-			{
-				start = month.AddDays(((int)t.DayOfWeek - (int)month.DayOfWeek + 7) % 7 + 7 * (t.Week - 1));
-				if (start.Month != t.Month)
-					start = start.AddDays(-7);
-				rule += ";BYDAY=" + (t.Week == 5 ? -1 : t.Week) + CalendarStreamHelper.DayCodes[(int)t.DayOfWeek];
-			}
 			sw.WriteLine("BEGIN:" + name);
-			sw.WriteLine("DTSTART:" + CalendarStreamHelper.FormatDate(start + t.TimeOfDay.TimeOfDay, false));
+			sw.WriteLine("DTSTART:" + CalendarStreamHelper.FormatDate(start, false));
 			sw.WriteLine("TZOFFSETFROM:" + FormatOffset(from));
 			sw.WriteLine("TZOFFSETTO:" + FormatOffset(to));
-			sw.WriteLine(rule);
+			if (rule != null)
+				sw.WriteLine(rule);
 			sw.WriteLine("END:" + name);
 		}
 
