@@ -205,7 +205,7 @@ namespace C1.MisaVia
 		{
 		}
 
-		public Label(Color color, string text, string menuCaption) : base(color, text, menuCaption)
+		internal Label(Color color, string text, string menuCaption) : base(color, text, menuCaption)
 		{
 		}
 	}
