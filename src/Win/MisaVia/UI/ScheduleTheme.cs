@@ -1,4 +1,3 @@
-using System;
 using System.ComponentModel;
 using System.Drawing;
 using C1.Framework;
@@ -8,7 +7,6 @@ namespace C1.Win.MisaVia.UI
 	/// <summary>
 	/// The styles and display options of the scheduler views; its <see cref="Palette"/> holds the styles they paint with.
 	/// </summary>
-	[ToolboxItem(false)]
 	public class ScheduleTheme : BaseTheme
 	{
 		private static readonly ThemeRegistry _registry = new ThemeRegistry();
@@ -265,7 +263,7 @@ namespace C1.Win.MisaVia.UI
 		public WeekTabStyle WeekTabStyle { get { return _o.WeekTabStyle; } set { Set(ref _o.WeekTabStyle, value); } }
 		public bool ShowWeekTabs { get { return _o.ShowWeekTabs; } set { Set(ref _o.ShowWeekTabs, value); } }
 		/// <summary>
-		/// Format of a month view day label other than the first shown day of a month.
+		/// Pattern of a month view day label that does not show the full date.
 		/// </summary>
 		public string ShortMonthDayFormat { get { return _o.ShortMonthDayFormat; } set { Set(ref _o.ShortMonthDayFormat, value); } }
 		public bool ShowTimeMonthView { get { return _o.ShowTimeMonthView; } set { Set(ref _o.ShowTimeMonthView, value); } }
