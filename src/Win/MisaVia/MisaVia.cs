@@ -120,7 +120,7 @@ namespace C1.Win.MisaVia
 		public VisualStyle VisualStyle
 		{
 			get { return theme.VisualStyle; }
-			set { Theme = value == VisualStyle.Custom ? theme.CreateCustomCopy() : ScheduleTheme.GetTheme(value); }
+			set { Theme = value == VisualStyle.Custom ? theme.Clone() : ScheduleTheme.GetTheme(value); }
 		}
 
 		void SetStorage(MisaViaStorage value)
@@ -190,7 +190,7 @@ namespace C1.Win.MisaVia
 			if (!initialized)
 				return;
 			BuildGroupItems();
-			engine.Palette = theme.CreatePalette();
+			engine.Palette = theme.Palette;
 			engine.BackColor = BackColor;
 			ViewBase view;
 			CalendarInfo info = CalendarInfo;

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Windows.Forms;
 using C1.Framework;
 using C1.MisaVia;
 
@@ -179,6 +180,8 @@ namespace C1.Win.MisaVia.UI
 				text += " (" + appointment.Location + ")";
 			Text = text;
 			HitTestable = true;
+			Focusable = true;
+			ShowFocusRectangle = false;
 		}
 
 		internal Appointment Appointment
@@ -226,7 +229,27 @@ namespace C1.Win.MisaVia.UI
 			Status s = appointment.BusyStatus;
 			Color c = s == null ? Color.White : s.Brush.BackColor;
 			using (Brush b = new SolidBrush(c))
-				g.FillRectangle(b, r.Left - 6, r.Top - 1, 5, r.Height + 2);
+				g.FillRectangle(b, r.Left + 1, r.Top + 1, 5, r.Height - 2);
+		}
+
+		/// <summary>
+		/// Arrow keys move the appointment.
+		/// </summary>
+		public override void OnKeyDown(KeyEventArgs e)
+		{
+			ViewBase view = GetParentOfType(typeof(ViewBase)) as ViewBase;
+			if (view != null)
+				view.OnAppointmentKeyDown(e);
+			base.OnKeyDown(e);
+		}
+
+		/// <summary>
+		/// Takes the element out of its panel.
+		/// </summary>
+		internal void Detach()
+		{
+			if (Parent != null)
+				Parent.Children.Remove(this);
 		}
 	}
 
@@ -252,6 +275,14 @@ namespace C1.Win.MisaVia.UI
 		}
 
 		/// <summary>
+		/// Moves the element back to the panel's origin before it is placed again.
+		/// </summary>
+		internal void ResetOffset(AppointmentElement element)
+		{
+			element.Location = Point.Empty;
+		}
+
+		/// <summary>
 		/// The cell grid fills the panel's width; the panel is at least as high as the grid.
 		/// </summary>
 		public override void Layout(Graphics g)
@@ -260,9 +291,8 @@ namespace C1.Win.MisaVia.UI
 				if (!(e is AppointmentElement))
 				{
 					e.Location = Point.Empty;
-					e.Width = Width;
-					if (e.Height > Height)
-						Height = e.Height;
+					if (Width > 0)
+						e.Width = Width;
 				}
 			base.Layout(g);
 		}

@@ -533,7 +533,7 @@ namespace C1.Win.MisaVia.UI
                 m_AppointmentsPanel.ResetOffset(child);
             }
             Dictionary<Appointment, CellGroup> appointmentContainers = new Dictionary<Appointment, CellGroup>();
-            CellGroup.MeasureContainers(this, CellKind.ByStart, ref m_DaySlotsStorage, ref appointmentContainers);
+            CellGroup.Fill(this, CellKind.ByStart, ref m_DaySlotsStorage, ref appointmentContainers);
             ApplyChildrenBounds(appointmentContainers);
             SetDirty(true);
         }

@@ -78,6 +78,23 @@ namespace C1.Win.MisaVia.UI
 			return null;
 		}
 
+		/// <summary>
+		/// Fits the all-day cells to their appointments.
+		/// </summary>
+		protected void UpdateDayHeaders()
+		{
+			if (m_AllDayAppointmentItemStorage == null)
+				return;
+			foreach (DayCell c in m_AllDayAppointmentItemStorage.Values)
+				c.OnControlChanged();
+			m_SchedulePanel.SetDirty();
+		}
+
+		protected override void AddAppointmentElement(AppointmentElement element)
+		{
+			m_AppointmentsPanel.AddElement(element);
+		}
+
 		bool IsVertical
 		{
 			get { return m_TimeSlotsPanel.Rows.Count > 1; }

@@ -81,20 +81,9 @@ namespace C1.Win.MisaVia.UI
 			}
 		}
 
-		protected override bool IsInputKey(Keys keyData)
-		{
-			switch (keyData & Keys.KeyCode)
-			{
-				case Keys.Left: case Keys.Right: case Keys.Up: case Keys.Down: case Keys.PageUp: case Keys.PageDown:
-					return true;
-			}
-			return base.IsInputKey(keyData);
-		}
-
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			base.OnMouseDown(e);
-			Focus();
 			if (view != null)
 				view.OnHostMouse(e, 0);
 		}
@@ -118,13 +107,6 @@ namespace C1.Win.MisaVia.UI
 			base.OnMouseDoubleClick(e);
 			if (view != null && e.Button == MouseButtons.Left && view.GetCellAt(e.Location) != null)
 				schedule.CreateAppointment();
-		}
-
-		protected override void OnKeyDown(KeyEventArgs e)
-		{
-			base.OnKeyDown(e);
-			if (!e.Handled && view != null)
-				view.OnHostKeyDown(e);
 		}
 	}
 }

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
+using C1.Framework;
 
 namespace C1.Win.MisaVia.UI
 {
@@ -60,11 +62,31 @@ namespace C1.Win.MisaVia.UI
 	/// <summary>
 	/// A grid of cells.
 	/// </summary>
-	internal class GridTable : C1.Framework.GridPanel
+	internal class GridTable : GridPanel
 	{
 		internal GridTable(int rows, int columns)
 			: base(rows, columns)
 		{
+		}
+
+		/// <summary>
+		/// Rows and columns share the table's content area evenly; the last takes the remainder.
+		/// </summary>
+		protected override void LayoutChildren(Graphics g)
+		{
+			Rectangle b = ContentBounds;
+			List<Element> cols = new List<Element>(), rows = new List<Element>();
+			foreach (GridColumn c in Columns)
+				if (c.Visible)
+					cols.Add(c);
+			foreach (GridRow r in Rows)
+				if (r.Visible)
+					rows.Add(r);
+			for (int i = 0; i < cols.Count; i++)
+				cols[i].Width = i < cols.Count - 1 ? b.Width / cols.Count : b.Width - b.Width / cols.Count * (cols.Count - 1);
+			for (int i = 0; i < rows.Count; i++)
+				rows[i].Height = i < rows.Count - 1 ? b.Height / rows.Count : b.Height - b.Height / rows.Count * (rows.Count - 1);
+			base.LayoutChildren(g);
 		}
 	}
 }

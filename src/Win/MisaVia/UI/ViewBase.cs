@@ -148,7 +148,7 @@ namespace C1.Win.MisaVia.UI
 			RebuildLayout(false);
 		}
 
-		internal virtual void ResetDisplayDates(DateTime[] dates)
+		internal virtual void SetDates(DateTime[] dates)
 		{
 			VisibleDays = new List<DateTime>(dates);
 			VisibleDays.Sort();
@@ -175,6 +175,8 @@ namespace C1.Win.MisaVia.UI
 		/// </summary>
 		internal virtual void RebuildLayout(bool rebuildDates)
 		{
+			if (ruler != null)
+				ruler.SetFlags(ElementFlags.SizeToContent, true);
 			scrollPending = true;
 			RefreshAppointments();
 		}
@@ -281,10 +283,6 @@ namespace C1.Win.MisaVia.UI
 				host.ApplyScrollBarElementStyles(scrollBar, true);
 		}
 
-		public virtual Point GetScrollOrigin()
-		{
-			return Point.Empty;
-		}
 		#endregion
 
 		#region ** scrolling
@@ -350,10 +348,19 @@ namespace C1.Win.MisaVia.UI
 			return list;
 		}
 
+		/// <summary>
+		/// Converts a host client point to view coordinates.
+		/// </summary>
+		internal Point ToViewPoint(Point client)
+		{
+			Point p = host.ClientToRoot(client);
+			return new Point(p.X - Left, p.Y - Top);
+		}
+
 		internal ViewGroup GetGroupAt(Point pt)
 		{
 			foreach (ViewGroup g in groups)
-				if (g.Bounds.Contains(pt) || g.Parent != this && g.Parent != null && new Rectangle(g.Left, g.Parent.Top + g.Parent.Parent.Top, g.Width, g.Height).Contains(pt))
+				if (g.GetBounds(this).Contains(pt))
 					return g;
 			return null;
 		}
@@ -424,7 +431,7 @@ namespace C1.Win.MisaVia.UI
 		/// </summary>
 		internal void OnHostMouse(MouseEventArgs e, int kind)
 		{
-			Point pt = e.Location;
+			Point pt = ToViewPoint(e.Location);
 			if (kind == 0)
 			{
 				AppointmentElement ae = HitTestAppointment(pt);
@@ -471,7 +478,7 @@ namespace C1.Win.MisaVia.UI
 
 		AppointmentElement HitTestAppointment(Point pt)
 		{
-			for (Element el = HitTest(pt); el != null; el = el.Parent)
+			for (Element el = HitTest(new Point(pt.X + Left, pt.Y + Top)); el != null; el = el.Parent)
 				if (el is AppointmentElement)
 					return (AppointmentElement)el;
 			return null;
@@ -501,10 +508,11 @@ namespace C1.Win.MisaVia.UI
 					a.DragStartValue = t0;
 			}
 			AutoScrollToMouse(e);
-			DateTime time = GetTimeAt(e.Location);
+			Point pt = ToViewPoint(e.Location);
+			DateTime time = GetTimeAt(pt);
 			if (time == DateTime.MinValue)
 				return;
-			if (ApplyDragPosition(dragElement, e.Location, time))
+			if (ApplyDragPosition(dragElement, pt, time))
 				ValidateAppointment(a);
 		}
 
@@ -550,17 +558,22 @@ namespace C1.Win.MisaVia.UI
 		}
 
 		/// <summary>
-		/// Keys the focused group left unhandled: arrows move the selected appointment.
+		/// Keys no element handled go to the selected group.
 		/// </summary>
-		internal void OnHostKeyDown(KeyEventArgs e)
+		public override void OnKeyDown(KeyEventArgs e)
+		{
+			foreach (ViewGroup g in groups.ToArray())
+				if (!e.Handled && g.Group.IsSelected)
+					g.OnKeyDown(e);
+		}
+
+		/// <summary>
+		/// Arrows move the selected appointment, Escape deselects it.
+		/// </summary>
+		internal void OnAppointmentKeyDown(KeyEventArgs e)
 		{
 			if (selectedElement == null)
-			{
-				foreach (ViewGroup g in groups)
-					if (g.Group.IsSelected)
-						g.OnKeyDown(e);
 				return;
-			}
 			Appointment a = selectedElement.Appointment;
 			DateTime start = a.Start;
 			switch (e.KeyCode)

@@ -18,6 +18,7 @@ namespace C1.Win.MisaVia.UI
 		protected ScheduleTheme DisplaySettings;
 		protected CalendarInfo LocaleSettings;
 		ScheduleGroupItem group;
+		bool layoutPending;
 
 		/// <summary>
 		/// The group's appointment elements and selected cells.
@@ -38,6 +39,7 @@ namespace C1.Win.MisaVia.UI
 			RightToLeft = view.RightToLeft;
 			Focusable = true;
 			ShowFocusRectangle = false;
+			SetFlags(ElementFlags.SizeToContent, true);
 		}
 
 		internal ScheduleGroupItem Group
@@ -94,6 +96,11 @@ namespace C1.Win.MisaVia.UI
 		{
 		}
 
+		internal virtual void OnLayoutChanged(bool refreshStyle)
+		{
+			SetDirty(true);
+		}
+
 		/// <summary>
 		/// Another group got selected: drops this group's selection and updates the tabs.
 		/// </summary>
@@ -127,17 +134,31 @@ namespace C1.Win.MisaVia.UI
 				DeleteAppointmentItem(e);
 			DateTime first = m_SchedulePanel.FirstDate;
 			List<Appointment> list = m_SchedulePanel.GetAppointments(group);
+			SetLayoutPending(true);
 			m_SchedulePanel.BeginUpdate();
 			try
 			{
 				foreach (Appointment a in list)
-					CreateAppointmentItem(a, a.Start < first ? first : a.Start, a.End);
+				{
+					AppointmentElement e = CreateAppointmentItem(a, a.Start < first ? first : a.Start, a.End);
+					if (e != null)
+						AddAppointmentElement(e);
+				}
 			}
 			finally
 			{
 				m_SchedulePanel.EndUpdate();
 			}
-			LayoutAppointments();
+			if (layoutPending)
+				LayoutAppointments();
+		}
+
+		/// <summary>
+		/// Marks whether the elements still wait for a layout.
+		/// </summary>
+		protected void SetLayoutPending(bool value)
+		{
+			layoutPending = value;
 		}
 
 		internal virtual AppointmentElement CreateAppointmentItem(Appointment appointment, DateTime start, DateTime end)
