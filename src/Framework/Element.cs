@@ -660,7 +660,7 @@ namespace C1.Framework
 			if (!Visible || width <= 0 || height <= 0)
 				return;
 			Rectangle b = Bounds;
-			if (!g.IsVisible(b))
+			if (!g.ClipBounds.IntersectsWith(b))
 				return;
 			if (IsDirty)
 				Layout(g);
