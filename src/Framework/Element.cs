@@ -166,6 +166,14 @@ namespace C1.Framework
 		}
 
 		/// <summary>
+		/// Area (own coordinates) the children are clipped to.
+		/// </summary>
+		internal virtual Rectangle ChildClip
+		{
+			get { return new Rectangle(0, 0, width, height); }
+		}
+
+		/// <summary>
 		/// Drops host references (focus, hot, capture) to this element and its subtree.
 		/// </summary>
 		internal void Unhost()
@@ -403,7 +411,7 @@ namespace C1.Framework
 			if (!Visible || !Bounds.Contains(pt))
 				return null;
 			IList v = GetVisuals();
-			if (v != null)
+			if (v != null && ChildClip.Contains(pt.X - x, pt.Y - y))
 			{
 				Point o = ChildOffset;
 				Point p = new Point(pt.X - x - o.X, pt.Y - y - o.Y);
@@ -664,7 +672,7 @@ namespace C1.Framework
 				return;
 			if (IsDirty)
 				Layout(g);
-			if (Has(ElementFlags.AutoColored))
+			if (style != null && Has(ElementFlags.AutoColored))
 				RenderStyle.Render(g, b);
 			RenderContent(g, b);
 			IList v = GetVisuals();
@@ -673,7 +681,7 @@ namespace C1.Framework
 				GraphicsState st = g.Save();
 				g.TranslateTransform(x, y);
 				Point o = ChildOffset;
-				g.IntersectClip(o.IsEmpty ? new Rectangle(0, 0, width, height) : ContentBounds);
+				g.IntersectClip(ChildClip);
 				g.TranslateTransform(o.X, o.Y);
 				foreach (Element e in v)
 					e.Paint(g, hostFocused);

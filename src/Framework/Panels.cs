@@ -158,6 +158,11 @@ namespace C1.Framework
 			get { return scrollPosition; }
 		}
 
+		internal override Rectangle ChildClip
+		{
+			get { return ContentBounds; }
+		}
+
 		/// <summary>
 		/// Offset of the content (zero or negative), kept inside the content's overflow once it has a size.
 		/// </summary>
