@@ -172,9 +172,10 @@ namespace C1.Win.MisaVia.UI
 			Style.Font = view.GetStyles().Common == null ? null : view.GetStyles().Common.Font;
 			string text = appointment.Subject;
 			string f = view.CalendarSettings.CultureInfo.DateTimeFormat.ShortTimePattern;
-			if (showEndTime)
+			// Times at midnight are left out: they are given by the day cells.
+			if (showEndTime && appointment.End.TimeOfDay.Ticks != 0)
 				text = appointment.End.ToString(f) + " " + text;
-			if (showStartTime)
+			if (showStartTime && appointment.Start.TimeOfDay.Ticks != 0)
 				text = appointment.Start.ToString(f) + " " + text;
 			if (!string.IsNullOrEmpty(appointment.Location))
 				text += " (" + appointment.Location + ")";

@@ -18,6 +18,7 @@ namespace C1.Win.MisaVia.UI
 		{
 			this.schedule = schedule;
 			ShowToolTips = true;
+			AutoSizeElement = AutoSizeElement.Both;
 		}
 
 		internal MisaVia GetSchedule()
