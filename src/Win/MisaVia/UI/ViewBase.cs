@@ -175,6 +175,11 @@ namespace C1.Win.MisaVia.UI
 		/// </summary>
 		internal virtual void RebuildLayout(bool rebuildDates)
 		{
+			if (scrollBar != null)
+			{
+				scrollBar.ValueChanged -= OnScrollBarValueChanged;
+				scrollBar.ValueChanged += OnScrollBarValueChanged;
+			}
 			if (ruler != null)
 				ruler.SetFlags(ElementFlags.SizeToContent, true);
 			scrollPending = true;
@@ -218,7 +223,8 @@ namespace C1.Win.MisaVia.UI
 		}
 
 		/// <summary>
-		/// Removes the groups, the ruler and its current-time marker; scroll bars stay.
+		/// Removes the groups, the ruler and its current-time marker; scroll bars stay, and the ruler
+		/// field keeps the old ruler until a new one replaces it.
 		/// </summary>
 		protected void ClearGroups()
 		{
@@ -229,7 +235,6 @@ namespace C1.Win.MisaVia.UI
 					Children.RemoveAt(i);
 			}
 			groups.Clear();
-			ruler = null;
 		}
 
 		/// <summary>
@@ -270,6 +275,17 @@ namespace C1.Win.MisaVia.UI
 			}
 			TimeSpan t = s.FirstVisibleTime.Ticks > 0 ? s.FirstVisibleTime : (host.IsWorkingTime ? TimeSpan.Zero : info.StartDayTime);
 			groups[0].ScrollToDate(first.Add(t));
+			if (ruler != null)
+				ruler.RefreshLayout();
+		}
+
+		/// <summary>
+		/// Relabels the ruler for the rows a scroll brought into view.
+		/// </summary>
+		void OnScrollBarValueChanged(object sender, EventArgs e)
+		{
+			if (ruler != null)
+				ruler.RefreshLayout();
 		}
 
 		protected virtual DateTime GetEndOfRange()
