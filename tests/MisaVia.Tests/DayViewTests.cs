@@ -1,0 +1,250 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using C1.MisaVia;
+using C1.Win.MisaVia;
+using C1.Win.MisaVia.UI;
+using Xunit;
+
+namespace MisaVia.Tests
+{
+	public class DayViewTests
+	{
+		// A Monday (not today), so the day has working hours (7:00 to 19:00 by default).
+		static readonly DateTime Day = Monday(DateTime.Today.AddDays(7));
+
+		static DateTime Monday(DateTime d)
+		{
+			while (d.DayOfWeek != DayOfWeek.Monday)
+				d = d.AddDays(1);
+			return d;
+		}
+
+		static C1.Win.MisaVia.MisaVia Create(Form form)
+		{
+			var m = new C1.Win.MisaVia.MisaVia();
+			m.Dock = DockStyle.Fill;
+			form.Size = new Size(800, 600);
+			form.Controls.Add(m);
+			form.Show();
+			m.GoToDate(Day);
+			return m;
+		}
+
+		static ScheduleEngine Engine(C1.Win.MisaVia.MisaVia m)
+		{
+			return (ScheduleEngine)m.Controls[0];
+		}
+
+		// Lays out and paints the view the way the host does.
+		static void Paint(C1.Win.MisaVia.MisaVia m)
+		{
+			ScheduleEngine e = Engine(m);
+			using (Bitmap b = new Bitmap(e.Width, e.Height))
+				e.DrawToBitmap(b, new Rectangle(Point.Empty, e.Size));
+		}
+
+		static IScrollOffsetTarget Group(C1.Win.MisaVia.MisaVia m, int i = 0)
+		{
+			return (IScrollOffsetTarget)m.View.GetGroups()[i];
+		}
+
+		static Appointment Add(C1.Win.MisaVia.MisaVia m, DateTime start, double hours)
+		{
+			var a = new Appointment();
+			a.Start = start;
+			a.Duration = TimeSpan.FromHours(hours);
+			m.DataStorage.AppointmentStorage.Appointments.Add(a);
+			return a;
+		}
+
+		static object Call(object target, string name, params object[] args)
+		{
+			MethodInfo mi = target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic);
+			return mi.Invoke(target, args);
+		}
+
+		[Fact]
+		public void DayViewPlacesAppointmentsByTimeAndStylesSlots()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f);
+				Appointment timed = Add(m, Day.AddHours(9), 1);
+				Appointment allDay = Add(m, Day, 24);
+				allDay.AllDayEvent = true;
+				Paint(m);
+				List<AppointmentElement> t = m.View.GetAppointmentElements(timed), d = m.View.GetAppointmentElements(allDay);
+				int row = m.View.SlotRowHeight;
+				Assert.Equal(18 * row, t[0].Top);
+				Assert.Equal(2 * row, t[0].Height);
+				Assert.True(d[0].ShowAtHeader);
+				Assert.NotSame(t[0].Parent, d[0].Parent);
+				Palette p = m.Theme.Palette;
+				// Slots ending on the hour take the plain work or free style.
+				Assert.Same(p.WorkSlot, Group(m).GetCellAtTime(Day.AddHours(8.5)).Style);
+				Assert.Same(p.FreeSlot, Group(m).GetCellAtTime(Day.AddHours(3.5)).Style);
+			}
+		}
+
+		[Fact]
+		public void GroupingGivesOneColumnPerResource()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f);
+				var r1 = new Resource { Text = "Room 1" };
+				m.DataStorage.ResourceStorage.Resources.Add(r1);
+				m.DataStorage.ResourceStorage.Resources.Add(new Resource { Text = "Room 2" });
+				Add(m, Day.AddHours(9), 1).Resources.Add(r1);
+				string header = null;
+				m.BeforeGroupHeaderFormat += (s, e) => header = e.Html;
+				m.GroupBy = "Resources";
+				Assert.Equal(2, m.View.GetGroups().Count);
+				Assert.Single(m.View.GetGroups()[0].m_AppointmentItems);
+				Assert.Empty(m.View.GetGroups()[1].m_AppointmentItems);
+				Assert.Equal("Room 2", header);
+			}
+		}
+
+		[Fact]
+		public void MouseAndKeysMoveTheSelection()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f);
+				int changes = 0;
+				m.SelectionChanged += (s, e) => changes++;
+				IScrollOffsetTarget g = Group(m);
+				g.HandleCellMouseDown(g.GetCellAtTime(Day.AddHours(9)), MouseButtons.Left);
+				g.HandleCellMouseUp(g.GetCellAtTime(Day.AddHours(10)), MouseButtons.Left);
+				Assert.Equal(Day.AddHours(9), m.SelectedInterval.Start);
+				Assert.Equal(Day.AddHours(10.5), m.SelectedInterval.End);
+				g.OnKeyDown(new KeyEventArgs(Keys.Down));
+				Assert.Equal(Day.AddHours(9.5), m.CurrentDate);
+				Assert.Equal(Day.AddHours(10), m.SelectionEnd);
+				g.OnKeyDown(new KeyEventArgs(Keys.Right));
+				Assert.Equal(Day.AddDays(1).AddHours(9.5), m.CurrentDate);
+				Assert.Equal(Day.AddDays(1), m.View.FirstDate);
+				m.ShowDates(new[] { Day.AddDays(3), Day.AddDays(4) });
+				Assert.Equal(2, m.View.GetDayCount());
+				Assert.Equal(new[] { Day.AddDays(3), Day.AddDays(4) }, m.SelectedDates);
+				Assert.True(changes >= 2);
+			}
+		}
+
+		[Fact]
+		public void DraggingMovesAndDoubleClickCreates()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f);
+				Appointment a = Add(m, Day.AddHours(9), 1);
+				Paint(m);
+				ScheduleEngine e = Engine(m);
+				Rectangle r = e.GetBounds(m.View.GetAppointmentElements(a)[0]);
+				Point p = new Point(r.X + 20, r.Y + 5);
+				int row = m.View.SlotRowHeight;
+				m.View.OnHostMouse(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0), 0);
+				m.View.OnHostMouse(new MouseEventArgs(MouseButtons.Left, 0, p.X, p.Y + 2 * row, 0), 1);
+				m.View.OnHostMouse(new MouseEventArgs(MouseButtons.Left, 0, p.X, p.Y + 2 * row, 0), 2);
+				Assert.Equal(Day.AddHours(10), a.Start);
+				Assert.Equal(TimeSpan.FromHours(1), a.Duration);
+
+				m.Settings.ReminderTimeBeforeStart = TimeSpan.FromMinutes(5);
+				m.SetSelectionInterval(Day.AddHours(13), Day.AddHours(14));
+				Paint(m);
+				r = e.GetBounds(Group(m).GetCellAtTime(Day.AddHours(13)));
+				Call(e, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, r.X + 5, r.Y + 5, 0));
+				Appointment created = m.DataStorage.AppointmentStorage.Appointments[1];
+				Assert.Equal(Day.AddHours(13), created.Start);
+				Assert.Equal(Day.AddHours(14), created.End);
+				Assert.True(created.ReminderSet);
+				Assert.Equal(TimeSpan.FromMinutes(5), created.ReminderTimeBeforeStart);
+			}
+		}
+
+		[Fact]
+		public void BeforeTimeFormatChangesWorkTimeAndBackground()
+		{
+			using (Form f = new Form())
+			{
+				var m = new C1.Win.MisaVia.MisaVia();
+				m.BeforeTimeFormat += (s, e) =>
+				{
+					if (e.Start.Hour == 10)
+					{
+						e.WorkTime = false;
+						e.Background = Color.Red;
+					}
+				};
+				f.Controls.Add(m);
+				m.GoToDate(Day);
+				Assert.Equal(Color.Red, Group(m).GetCellAtTime(Day.AddHours(10)).Style.BackColor);
+				Assert.Same(m.Theme.Palette.WorkSlot, Group(m).GetCellAtTime(Day.AddHours(11.5)).Style);
+			}
+		}
+
+		[Fact]
+		public void VisualStyleRebuildsTheViewWithItsPalette()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f);
+				m.VisualStyle = VisualStyle.Office2010Blue;
+				Assert.Equal(VisualStyle.Office2010Blue, m.Theme.VisualStyle);
+				Assert.Same(m.Theme.Palette.WorkSlot, Group(m).GetCellAtTime(Day.AddHours(8.5)).Style);
+				m.VisualStyle = VisualStyle.Custom;
+				Assert.Equal(VisualStyle.Custom, m.Theme.VisualStyle);
+			}
+		}
+
+		[Fact]
+		public void WorkingHoursRulerKeepsToWholeHoursOfTheWorkingDay()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f);
+				m.CalendarInfo.StartDayTime = new TimeSpan(8, 30, 0);
+				m.CalendarInfo.EndDayTime = new TimeSpan(17, 15, 0);
+				Engine(m).IsWorkingTime = true;
+				List<DateTime> slots = ScheduleViewBase.Create(m.View).GetDates();
+				Assert.Equal(new TimeSpan(8, 0, 0), slots[0].TimeOfDay);
+				// 8:00 to 17:30, then the closing boundary at midnight.
+				Assert.Equal(new TimeSpan(17, 30, 0), slots[slots.Count - 2].TimeOfDay);
+				Assert.Equal(slots[0].Date.AddDays(1), slots[slots.Count - 1]);
+				Assert.Equal(21, slots.Count);
+			}
+		}
+
+		[Fact]
+		public void DayViewClampsStartAndEnd()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f);
+				Appointment a = Add(m, Day.AddHours(9), 1);
+				ViewBase v = m.View;
+				Assert.Equal(Day.AddDays(1), Call(v, "ClampAppointmentEnd", a, Day.AddHours(22), Day.AddDays(1).AddHours(1)));
+				Assert.Equal(Day.AddHours(10.5), Call(v, "ClampAppointmentEnd", a, Day.AddHours(10), Day.AddHours(10).AddMinutes(10)));
+				Assert.Equal(Day.AddHours(23.5), Call(v, "AdjustAppointmentStart", a, Day.AddHours(23.75)));
+				a.Duration = TimeSpan.FromDays(2);
+				Assert.Equal(Day.AddDays(1), Call(v, "ClampAppointmentEnd", a, Day, Day.AddDays(2)));
+			}
+		}
+
+		[Fact]
+		public void WorkWeekShowsOnlyWorkingDays()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f);
+				m.CalendarInfo.Holidays.Add(Day.AddDays(2));
+				m.ViewType = ScheduleViewEnum.WorkWeekView;
+				Assert.Equal(new List<DateTime> { Day, Day.AddDays(1), Day.AddDays(3), Day.AddDays(4) }, m.View.VisibleDays);
+			}
+		}
+	}
+}
