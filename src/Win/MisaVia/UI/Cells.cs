@@ -284,7 +284,7 @@ namespace C1.Win.MisaVia.UI
 		}
 
 		/// <summary>
-		/// The cell grid fills the panel's width; the panel is at least as high as the grid.
+		/// The cell grid fills the panel's width, and its height when that is fixed; else the panel is at least as high as the grid.
 		/// </summary>
 		public override void Layout(Graphics g)
 		{
@@ -294,6 +294,8 @@ namespace C1.Win.MisaVia.UI
 					e.Location = Point.Empty;
 					if (Width > 0)
 						e.Width = Width;
+					if (Has(ElementFlags.FixedHeight))
+						e.Height = Height;
 				}
 			base.Layout(g);
 		}

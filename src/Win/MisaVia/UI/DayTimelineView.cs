@@ -1182,6 +1182,7 @@ namespace C1.Win.MisaVia.UI
 		{
 			headerPanel.Width = 
 				m_AppointmentsPanel.Width = val - Columns[0].Width-Columns[2].Width;
+			Columns[1].Width = headerPanel.Width;
 		}
 
 		internal int MeasureMaxCellHeight( int defaultHeight)

@@ -204,8 +204,7 @@ namespace C1.Win.MisaVia.UI
 
 		internal virtual void RefreshColumns()
 		{
-			if (ruler != null)
-				ruler.RefreshLayout();
+			RelabelRuler();
 			SetDirty(true);
 		}
 
@@ -275,17 +274,24 @@ namespace C1.Win.MisaVia.UI
 			}
 			TimeSpan t = s.FirstVisibleTime.Ticks > 0 ? s.FirstVisibleTime : (host.IsWorkingTime ? TimeSpan.Zero : info.StartDayTime);
 			groups[0].ScrollToDate(first.Add(t));
-			if (ruler != null)
-				ruler.RefreshLayout();
+			RelabelRuler();
+		}
+
+		void OnScrollBarValueChanged(object sender, EventArgs e)
+		{
+			RelabelRuler();
 		}
 
 		/// <summary>
-		/// Relabels the ruler for the rows a scroll brought into view.
+		/// Relabels the ruler for the slots a scroll brought into view; the labels' new sizes need a layout.
 		/// </summary>
-		void OnScrollBarValueChanged(object sender, EventArgs e)
+		void RelabelRuler()
 		{
 			if (ruler != null)
+			{
 				ruler.RefreshLayout();
+				ruler.SetDirty();
+			}
 		}
 
 		protected virtual DateTime GetEndOfRange()
