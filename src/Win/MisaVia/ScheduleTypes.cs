@@ -99,6 +99,20 @@ namespace C1.Win.MisaVia
 				default: a.Categories.Add((Category)Owner); break;
 			}
 		}
+
+		/// <summary>
+		/// Takes the appointment out of the group.
+		/// </summary>
+		internal void RemoveFrom(Appointment a)
+		{
+			switch (Scheduler.GroupBy)
+			{
+				case "Owner": if (a.Owner == Owner) a.Owner = null; break;
+				case "Contacts": a.Links.Remove(Owner as Contact); break;
+				case "Resources": a.Resources.Remove(Owner as Resource); break;
+				default: a.Categories.Remove(Owner as Category); break;
+			}
+		}
 	}
 
 	public class ScheduleGroupItemCollection : Collection<ScheduleGroupItem>

@@ -48,6 +48,14 @@ namespace C1.Win.MisaVia.UI
 		}
 
 		/// <summary>
+		/// The appointment links sit at the edges of the visible slot area.
+		/// </summary>
+		internal override bool PositionNavigationButtons()
+		{
+			return PlaceLinks(m_TimeContext.GetBounds(Parent));
+		}
+
+		/// <summary>
 		/// Gets the preferred size of the group title.
 		/// </summary>
 		internal Size MeasureTitle(Graphics g)

@@ -29,7 +29,7 @@ namespace C1.Win.MisaVia.UI
 		protected ScheduleViewBase ruler;
 
 		/// <summary>
-		/// The elements of the appointment being dragged.
+		/// While dragging, the appointment elements of the group under the pointer.
 		/// </summary>
 		protected List<AppointmentElement> dragElements = new List<AppointmentElement>();
 
@@ -230,7 +230,7 @@ namespace C1.Win.MisaVia.UI
 			for (int i = Children.Count - 1; i >= 0; i--)
 			{
 				Element e = Children[i];
-				if (e is ViewGroup || e is ScheduleViewBase || e is TextElement)
+				if (e is ViewGroup || e is ScheduleViewBase || e is TextElement || e is DateLinkPanel)
 					Children.RemoveAt(i);
 			}
 			groups.Clear();
@@ -360,6 +360,24 @@ namespace C1.Win.MisaVia.UI
 			return list;
 		}
 
+		/// <summary>
+		/// Gets the start of the group's last appointment before the view and of its first one after it, within a year; false when there is neither.
+		/// </summary>
+		internal bool GetNearestAppointments(ScheduleGroupItem group, out DateTime previous, out DateTime next)
+		{
+			previous = next = DateTime.MinValue;
+			DateTime end = GetEndOfRange();
+			foreach (Appointment a in GetSchedule().DataStorage.GetAppointments(FirstDate.AddDays(-366), end.AddDays(366)))
+				if (group == null || group.Contains(a))
+				{
+					if (a.End <= FirstDate)
+						previous = a.Start;
+					else if (a.Start >= end && next == DateTime.MinValue)
+						next = a.Start;
+				}
+			return previous != DateTime.MinValue || next != DateTime.MinValue;
+		}
+
 		internal List<AppointmentElement> GetAppointmentElements(Appointment appointment)
 		{
 			List<AppointmentElement> list = new List<AppointmentElement>();
@@ -394,13 +412,28 @@ namespace C1.Win.MisaVia.UI
 		}
 
 		/// <summary>
-		/// Moves an appointment to the group of another owner.
+		/// Moves the dragged appointment from its group to the group of another owner.
 		/// </summary>
 		protected void MoveAppointmentToGroup(Appointment appointment, BaseObject owner)
 		{
 			foreach (ScheduleGroupItem item in GetSchedule().VisibleGroupItems)
-				if (item.Owner == owner)
+				if (item.Owner == owner && owner != null)
+				{
+					foreach (ViewGroup g in groups)
+						if (g.Group != item && g.m_AppointmentItems.Contains(dragElement))
+							g.Group.RemoveFrom(appointment);
 					item.AddTo(appointment);
+				}
+		}
+
+		/// <summary>
+		/// After the layout, places each group's appointment links.
+		/// </summary>
+		protected override void AlignChildren(Graphics g)
+		{
+			base.AlignChildren(g);
+			foreach (ViewGroup gr in groups)
+				gr.PositionNavigationButtons();
 		}
 
 		internal void OnGroupSelectionChanged()
@@ -465,7 +498,6 @@ namespace C1.Win.MisaVia.UI
 						dragElement = ae;
 						dragPoint = pt;
 						dragMoved = false;
-						dragElements = GetAppointmentElements(ae.Appointment);
 					}
 					return;
 				}
@@ -534,6 +566,7 @@ namespace C1.Win.MisaVia.UI
 			DateTime time = GetTimeAt(pt);
 			if (time == DateTime.MinValue)
 				return;
+			dragElements = new List<AppointmentElement>(GetGroupAt(pt).m_AppointmentItems);
 			if (ApplyDragPosition(dragElement, pt, time))
 				ValidateAppointment(a);
 		}

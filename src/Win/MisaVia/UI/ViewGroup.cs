@@ -26,6 +26,11 @@ namespace C1.Win.MisaVia.UI
 		internal List<AppointmentElement> m_AppointmentItems = new List<AppointmentElement>();
 		protected List<ViewCell> m_SelectedControls = new List<ViewCell>();
 
+		/// <summary>
+		/// Links to the group's nearest earlier and later appointment, shown while none is in view.
+		/// </summary>
+		protected DateLinkPanel _gripperLeft, _gripperRight;
+
 		protected ViewGroup(ViewBase view, int rows, int cols, ScheduleGroupItem groupItem)
 			: base(rows, cols)
 		{
@@ -151,6 +156,58 @@ namespace C1.Win.MisaVia.UI
 			}
 			if (layoutPending)
 				LayoutAppointments();
+			UpdateLinks();
+		}
+
+		/// <summary>
+		/// Recreates the appointment links; they exist while the group shows no appointment and has one within a year.
+		/// </summary>
+		void UpdateLinks()
+		{
+			foreach (DateLinkPanel p in new DateLinkPanel[] { _gripperLeft, _gripperRight })
+				if (p != null && p.Parent != null)
+					p.Parent.Children.Remove(p);
+			_gripperLeft = _gripperRight = null;
+			DateTime previous, next;
+			if (m_AppointmentItems.Count > 0 || !m_SchedulePanel.GetNearestAppointments(group, out previous, out next))
+				return;
+			var strings = Localization.Strings.MisaVia.MiscStrings;
+			System.Globalization.CultureInfo ci = LocaleSettings.CultureInfo;
+			_gripperLeft = new PreviousLinkPanel(ScheduleStyles.NavigationPane, strings["PreviousAppointment", ci], TextDirection.Normal, DateTime.MinValue);
+			_gripperRight = new NextLinkPanel(ScheduleStyles.NavigationPane, strings["NextAppointment", ci], TextDirection.UpsideDown, DateTime.MinValue);
+			_gripperLeft.SetDate(previous);
+			_gripperRight.SetDate(next);
+			_gripperLeft.Visible = _gripperRight.Visible = false;
+		}
+
+		/// <summary>
+		/// Places the appointment links at the edges of the group's area, in its parent's coordinates; returns whether they show.
+		/// </summary>
+		internal virtual bool PositionNavigationButtons()
+		{
+			return PlaceLinks(Bounds);
+		}
+
+		protected bool PlaceLinks(Rectangle area)
+		{
+			if (_gripperLeft == null || Parent == null)
+				return false;
+			bool show = area.Height >= 80 && area.Width >= 60;
+			int h = Math.Min(area.Height - 20, 200), top = area.Top + (area.Height - h) / 2;
+			DateLinkPanel left = RightToLeft ? _gripperRight : _gripperLeft, right = RightToLeft ? _gripperLeft : _gripperRight;
+			left.Location = area.Location;
+			right.Location = new Point(area.Right - 22, top);
+			foreach (DateLinkPanel p in new DateLinkPanel[] { left, right })
+			{
+				if (p.Parent != Parent)
+					Parent.Children.Add(p);
+				p.Top = top;
+				p.Width = 22;
+				p.Height = h;
+				p.Visible = show;
+				p.SetDirty();
+			}
+			return show;
 		}
 
 		/// <summary>
