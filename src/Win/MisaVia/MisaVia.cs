@@ -231,7 +231,7 @@ namespace C1.Win.MisaVia
 		}
 
 		/// <summary>
-		/// Shows exactly the given dates as day columns and selects them.
+		/// Shows exactly the given dates (as day columns, or in the time line) and selects them.
 		/// </summary>
 		public void ShowDates(DateTime[] dates)
 		{
@@ -242,10 +242,14 @@ namespace C1.Win.MisaVia
 				if (!list.Contains(d.Date))
 					list.Add(d.Date);
 			list.Sort();
-			viewType = ScheduleViewEnum.DayView;
+			if (viewType != ScheduleViewEnum.TimeLineView)
+				viewType = ScheduleViewEnum.DayView;
 			currentDate = list[0];
 			selectionEnd = list[list.Count - 1].AddDays(1);
-			engine.SetView(new GroupedScheduleView(engine, CalendarInfo, list.ToArray()));
+			if (viewType == ScheduleViewEnum.TimeLineView)
+				engine.SetView(new TimeLineView2(engine, CalendarInfo, list.ToArray(), timeLineStyle));
+			else
+				engine.SetView(new GroupedScheduleView(engine, CalendarInfo, list.ToArray()));
 			UpdateSelectedDates();
 		}
 

@@ -545,6 +545,7 @@ namespace C1.Win.MisaVia.UI
 			int intColCount;
 			
 			headerPanel.Width = hourStack.Width = minuteStack.Width = System.Math.Max(intWidth, intWid);
+			dayStack.Width = daySeparatorStack.Width = headerPanel.Width;
 
 			// Apply width
 			intColCount = dayStack.Columns.Count;
