@@ -885,12 +885,12 @@ namespace C1.Win.MisaVia.UI
 
 		internal override ViewCell FindCellAt(TimeSpan ts)
 		{
-			TimeSpan scale = LocaleSettings.TimeScale;
+			TimeSpan scale = SlotDuration;
 			DateTime origin = m_SchedulePanel.FirstDate;
 			foreach (DateTime dt in m_DaySlotsStorage.Keys)
 			{
 				// A slot's offset from the first date row is its day difference plus its time of
-				// day; the offset ts is matched against that offset plus one TimeScale.
+				// day; the offset ts is matched against that offset plus one slot.
 				TimeSpan nd = dt.TimeOfDay.Add(dt.Date.Subtract(origin));
 				if (ts >= nd && ts < nd.Add(scale))
 				{

@@ -1,0 +1,240 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using C1.MisaVia;
+using C1.Win.MisaVia;
+using C1.Win.MisaVia.UI;
+using Xunit;
+
+namespace MisaVia.Tests
+{
+	public class WeekTimelineTests
+	{
+		// A Monday a week or more ahead: working day, not today.
+		static readonly DateTime Day = Monday(DateTime.Today.AddDays(7));
+
+		static DateTime Monday(DateTime d)
+		{
+			while (d.DayOfWeek != DayOfWeek.Monday)
+				d = d.AddDays(1);
+			return d;
+		}
+
+		static C1.Win.MisaVia.MisaVia Create(Form form, ScheduleViewEnum type)
+		{
+			var m = new C1.Win.MisaVia.MisaVia { Dock = DockStyle.Fill };
+			form.Size = new Size(800, 600);
+			form.Controls.Add(m);
+			form.Show();
+			m.GoToDate(Day);
+			m.ViewType = type;
+			return m;
+		}
+
+		static ScheduleEngine Engine(C1.Win.MisaVia.MisaVia m)
+		{
+			return (ScheduleEngine)m.Controls[0];
+		}
+
+		static void Paint(C1.Win.MisaVia.MisaVia m)
+		{
+			ScheduleEngine e = Engine(m);
+			using (Bitmap b = new Bitmap(e.Width, e.Height))
+				e.DrawToBitmap(b, new Rectangle(Point.Empty, e.Size));
+		}
+
+		static Appointment Add(C1.Win.MisaVia.MisaVia m, DateTime start, double hours)
+		{
+			var a = new Appointment { Start = start, Duration = TimeSpan.FromHours(hours) };
+			m.DataStorage.AppointmentStorage.Appointments.Add(a);
+			return a;
+		}
+
+		static object Call(object target, string name, params object[] args)
+		{
+			return target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
+		}
+
+		static object Field(object target, string name)
+		{
+			for (Type t = target.GetType(); ; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+				if (f != null)
+					return f.GetValue(target);
+			}
+		}
+
+		[Fact]
+		public void WeekViewShowsSevenDaysWithTheAppointmentInItsDay()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.WeekView);
+				DateTime start = m.CalendarInfo.GetWeekStartDate(Day);
+				Assert.Equal(7, m.View.GetDayCount());
+				Assert.Equal(start, m.View.VisibleDays[0]);
+				Assert.Equal(start.AddDays(6), m.View.LastDate);
+				Appointment a = Add(m, Day.AddDays(2).AddHours(9), 1);
+				Paint(m);
+				Rectangle r = Engine(m).GetBounds(m.View.GetAppointmentElements(a)[0]);
+				Rectangle c = Engine(m).GetBounds(((IScrollOffsetTarget)m.View.GetGroups()[0]).FindCellAt(a.Start - m.View.FirstDate));
+				Assert.Equal(c.Top, r.Top);
+				Assert.InRange(r.Left, c.Left, c.Left + 2);
+				Assert.InRange(r.Right, c.Left, c.Right + 1);
+			}
+		}
+
+		[Fact]
+		public void WorkWeekWithoutWorkingDaysFallsBackToTheWorkDays()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.DayView);
+				for (int i = 0; i < 5; i++)
+					m.CalendarInfo.Holidays.Add(Day.AddDays(i));
+				m.ViewType = ScheduleViewEnum.WorkWeekView;
+				Assert.Equal(new List<DateTime> { Day, Day.AddDays(1), Day.AddDays(2), Day.AddDays(3), Day.AddDays(4) }, m.View.VisibleDays);
+			}
+		}
+
+		[Fact]
+		public void TimeLinePlacesAppointmentsOverTheirSlotsInEachStyle()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.TimeLineView);
+				m.Settings.AutoScrollToFirstAppointment = true;
+				Appointment a = Add(m, Day.AddHours(9), 1);
+				m.ViewType = ScheduleViewEnum.DayView;
+				m.ViewType = ScheduleViewEnum.TimeLineView;
+				Paint(m);
+				var g = (GroupDayRow)m.View.GetGroups()[0];
+				ViewCell c9 = g.GetCellAtTime(Day.AddHours(9)), c10 = g.GetCellAtTime(Day.AddHours(10));
+				Assert.Equal(TimeSpan.FromMinutes(30), c9.EndTime - c9.StartTime);
+				Assert.Equal(Day.AddDays(1), g.GetLastDate());
+				AppointmentElement e = m.View.GetAppointmentElements(a)[0];
+				Assert.Equal(c9.Left, e.Left);
+				Assert.Equal(c10.Left - c9.Left, e.Width);
+				// The view opens scrolled to the first appointment.
+				Assert.Equal(-c9.Left, m.View.GetMainScrollOffset());
+
+				m.TimeLineStyle = TimeLineStyleEnum.Days;
+				Paint(m);
+				ViewCell day = ((GroupDayRow)m.View.GetGroups()[0]).GetCellAtTime(Day.AddHours(9));
+				Assert.Equal(Day, day.StartTime);
+				Assert.Equal(Day.AddDays(1), day.EndTime);
+			}
+		}
+
+		[Fact]
+		public void WorkingTimeWalkSkipsNonWorkingDaysBothWays()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.TimeLineView);
+				m.ShowDates(new[] { Day.AddDays(3), Day.AddDays(4) });
+				Engine(m).IsWorkingTime = true;
+				m.View.BuildVisibleDates(Day.AddDays(5));
+				Assert.Equal(new List<DateTime> { Day.AddDays(7), Day.AddDays(8) }, m.View.VisibleDays);
+				// Going back counts from the last shown day.
+				m.View.BuildVisibleDates(Day.AddDays(6));
+				Assert.Equal(new List<DateTime> { Day.AddDays(4), Day.AddDays(7) }, m.View.VisibleDays);
+			}
+		}
+
+		[Fact]
+		public void TimeLineKeepsTheMinimumAppointmentWidth()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.TimeLineView);
+				m.MinAppointmentWidth = 120;
+				Appointment a = Add(m, Day.AddHours(9), 0.25), late = Add(m, Day.AddHours(23.9), 0.1);
+				Paint(m);
+				Assert.Equal(120, m.View.GetAppointmentElements(a)[0].Width);
+				AppointmentElement e = m.View.GetAppointmentElements(late)[0];
+				Assert.Equal(e.Parent.Width, e.Left + 120);
+				// 120 px over 50 px slots of 30 minutes is 72 minutes.
+				Assert.Equal(Day.AddHours(9).AddMinutes(72), Call(m.View, "ClampAppointmentEnd", a, Day.AddHours(9), Day.AddHours(9).AddMinutes(10)));
+				Assert.Equal(Day.AddDays(1).AddMinutes(-72), Call(m.View, "AdjustAppointmentStart", a, Day.AddDays(1).AddMinutes(-10)));
+			}
+		}
+
+		[Fact]
+		public void GroupedTimeLineShowsEachAppointmentInItsContactsRow()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.TimeLineView);
+				var c1 = new Contact { Text = "Ann" };
+				var c2 = new Contact { Text = "Bob" };
+				m.DataStorage.ContactStorage.Contacts.Add(c1);
+				m.DataStorage.ContactStorage.Contacts.Add(c2);
+				Add(m, Day.AddHours(9), 1).Links.Add(c2);
+				Add(m, Day.AddHours(11), 1);
+				m.GroupBy = "Contacts";
+				Assert.Equal(2, m.View.GetGroups().Count);
+				Assert.Empty(m.View.GetGroups()[0].m_AppointmentItems);
+				Assert.Single(m.View.GetGroups()[1].m_AppointmentItems);
+			}
+		}
+
+		[Fact]
+		public void DragToTheAllDayAreaOfAnotherGroupMovesTheAppointmentThere()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.DayView);
+				var r1 = new Resource { Text = "Room 1" };
+				var r2 = new Resource { Text = "Room 2" };
+				m.DataStorage.ResourceStorage.Resources.Add(r1);
+				m.DataStorage.ResourceStorage.Resources.Add(r2);
+				Appointment a = Add(m, Day.AddHours(9), 1);
+				a.Resources.Add(r1);
+				m.GroupBy = "Resources";
+				Paint(m);
+				ScheduleEngine e = Engine(m);
+				Rectangle from = e.GetBounds(m.View.GetAppointmentElements(a)[0]), to = e.GetBounds(m.View.GetGroups()[1].Rows[2]);
+				// Under Mono, Control.MouseButtons reports the X mouse state: hold the left button.
+				FieldInfo state = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("MouseState", BindingFlags.Static | BindingFlags.NonPublic);
+				state.SetValue(null, MouseButtons.Left);
+				try
+				{
+					m.View.OnHostMouse(new MouseEventArgs(MouseButtons.Left, 1, from.X + 10, from.Y + 5, 0), 0);
+					m.View.OnHostMouse(new MouseEventArgs(MouseButtons.Left, 0, to.X + 20, to.Y + 5, 0), 1);
+					m.View.OnHostMouse(new MouseEventArgs(MouseButtons.Left, 0, to.X + 20, to.Y + 5, 0), 2);
+				}
+				finally
+				{
+					state.SetValue(null, MouseButtons.None);
+				}
+				Assert.Equal(new[] { r2 }, a.Resources);
+				Assert.Empty(m.View.GetGroups()[0].m_AppointmentItems);
+				Assert.Single(m.View.GetGroups()[1].m_AppointmentItems);
+			}
+		}
+
+		[Fact]
+		public void AppointmentLinksShowWhileNoneIsInViewAndGoToTheNearest()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.TimeLineView);
+				Add(m, Day.AddDays(-3).AddHours(9), 1);
+				Appointment next = Add(m, Day.AddDays(2).AddHours(9), 1), later = Add(m, Day.AddDays(5).AddHours(9), 1);
+				Paint(m);
+				ViewGroup g = m.View.GetGroups()[0];
+				var left = (DateLinkPanel)Field(g, "_gripperLeft");
+				var right = (DateLinkPanel)Field(g, "_gripperRight");
+				Assert.True(left.Visible && left.Enabled && right.Visible);
+				Assert.Equal(next.Start, right.GetDate());
+				right.OnClick(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+				Assert.Equal(Day.AddDays(2), m.View.FirstDate);
+				Assert.Null(Field(m.View.GetGroups()[0], "_gripperRight"));
+			}
+		}
+	}
+}
