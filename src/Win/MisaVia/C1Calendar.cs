@@ -222,7 +222,7 @@ namespace C1.Win.MisaVia
 		public bool ShowNavigationButtons
 		{
 			get { return _calendarControl.ShowNavigationButtons; }
-			set { _calendarControl.SetShowNaviagtionButtons(value); }
+			set { _calendarControl.SetShowNavigationButtons(value); }
 		}
 		/// <summary>
 		/// Gets or sets a value indicating whether to display the week numbers to the left of each row of days in the control.
@@ -264,7 +264,7 @@ namespace C1.Win.MisaVia
 				// Values below 1 are rejected rather than clamped, unlike DropDownMonthCount,
 				// which clamps to 1..12.
 				if (value < 1)
-					throw new ArgumentException(Strings.MisaVia.Exceptions.ValueLessThan1);
+					throw new ArgumentException(Localization.Strings.MisaVia.Exceptions.ValueLessThan1);
 				if (_maxSelectionCount != value)
 				{
 					_maxSelectionCount = value;
@@ -764,7 +764,7 @@ namespace C1.Win.MisaVia
 			base.OnMouseWheel(e);
 			// Wheel events already handled by a handler or outside the client area are not passed
 			// to the element.
-			if (!((HandledMouseEventArgs)e).Handled)
+			if (!(e is HandledMouseEventArgs) || !((HandledMouseEventArgs)e).Handled)
 			{
 				if (ClientRectangle.Contains(e.Location))
 				{

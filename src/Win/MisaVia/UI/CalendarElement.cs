@@ -150,7 +150,7 @@ namespace C1.Win.MisaVia.UI
 				handler(this, new SelectionChangedEventArgs(list));
 		}
 
-		public void SetShowNaviagtionButtons(bool value)
+		public void SetShowNavigationButtons(bool value)
 		{
 			_showNav = value;
 			Invalidate();
