@@ -1,32 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using C1.Framework;
 
 namespace C1.Win.MisaVia
 {
-	/// <summary>
-	/// Data of the SelectionChanged events: the selected dates.
-	/// </summary>
-	public class SelectionChangedEventArgs : EventArgs
-	{
-		private readonly DateTime[] _selection;
-
-		public SelectionChangedEventArgs(IList<DateTime> selection)
-		{
-			_selection = new DateTime[selection.Count];
-			selection.CopyTo(_selection, 0);
-		}
-
-		/// <summary>
-		/// Gets the selected dates.
-		/// </summary>
-		public DateTime[] Selection
-		{
-			get { return _selection; }
-		}
-	}
-
 	/// <summary>
 	/// Data of the C1Calendar.BeforeDayFormat event.
 	/// </summary>
