@@ -242,7 +242,10 @@ namespace C1.Win.MisaVia.UI
 			return _owner.ClientRectangle.Contains(p) ? this : null;
 		}
 
-		public override bool OnMouseWheel(MouseEventArgs e)
+		/// <summary>
+		/// One month per notch. Not the Element virtual: C1Calendar forwards the wheel itself.
+		/// </summary>
+		public new bool OnMouseWheel(MouseEventArgs e)
 		{
 			Navigate(e.Delta > 0 ? -1 : 1);
 			return true;
