@@ -82,12 +82,15 @@ namespace MisaVia.Tests
 				DateTime first = Month(0).AddDays(2);
 				int raised = 0;
 				c.SelectionChanged += (s, e) => raised++;
+				DateTime tip = default(DateTime);
+				c.BeforeDayTooltipShow += (s, e) => tip = e.Date;
 				c.MaxSelectionCount = 4;
 				Mouse(c, "OnMouseDown", PointOf(c, first));
 				Mouse(c, "OnMouseMove", PointOf(c, first.AddDays(6)));
 				Mouse(c, "OnMouseUp", PointOf(c, first.AddDays(6)));
 				Assert.Equal(new[] { first, first.AddDays(1), first.AddDays(2), first.AddDays(3) }, c.SelectedDates);
 				Assert.True(raised > 0);
+				Assert.Equal(first.AddDays(6), tip);
 			}
 		}
 

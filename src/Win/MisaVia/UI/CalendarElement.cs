@@ -362,14 +362,15 @@ namespace C1.Win.MisaVia.UI
 				int top = y + _headH + _namesH;
 				for (int r = 0; r < 6; r++)
 				{
-					if (_weekW > 0)
-						_weeks.Add(new KeyValuePair<Rectangle, DateTime>(rect(x, top + r * _cellH, _weekW, _cellH), day));
+					int shown = _days.Count;
 					for (int c = 0; c < 7; c++, day = day.AddDays(1))
 					{
 						bool trailing = day.Month != month.Month || day.Year != month.Year;
 						if (!trailing || (i == 0 && day < month) || (i == _count - 1 && day > month))
 							_days.Add(new DayElement(this, day, rect(x + _weekW + c * _cellW, top + r * _cellH, _cellW, _cellH), trailing));
 					}
+					if (_weekW > 0 && _days.Count > shown)
+						_weeks.Add(new KeyValuePair<Rectangle, DateTime>(rect(x, top + r * _cellH, _weekW, _cellH), day.AddDays(-7)));
 				}
 			}
 		}
