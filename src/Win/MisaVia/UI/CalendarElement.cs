@@ -47,7 +47,8 @@ namespace C1.Win.MisaVia.UI
 	internal class CalendarElement : Element
 	{
 		private const int Gap = 8;
-		private static readonly Graphics _measure = Graphics.FromImage(new Bitmap(1, 1));
+		private static readonly Bitmap _bitmap = new Bitmap(1, 1);
+		private static readonly Graphics _measure = Graphics.FromImage(_bitmap);
 		private readonly C1Calendar _owner;
 		private readonly CalendarInfo _ownInfo = new CalendarInfo();
 		private CalendarInfo _info;
