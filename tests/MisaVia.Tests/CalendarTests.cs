@@ -122,10 +122,10 @@ namespace MisaVia.Tests
 					day = day.AddDays(1);
 				s.DataStorage.AppointmentStorage.Appointments.Add(new Appointment { Start = day.AddHours(9), Duration = TimeSpan.FromHours(1) });
 				Assert.Equal(new[] { day }, c.BoldedDates);
-				// One day clicked in work week view: the schedule shows that work week, the calendar follows.
+				// One day clicked in work week view goes to it and keeps the view; the calendar follows.
 				Mouse(c, "OnMouseDown", PointOf(c, day));
 				Mouse(c, "OnMouseUp", PointOf(c, day));
-				Assert.Equal(5, s.SelectedDates.Length);
+				Assert.Equal(ScheduleViewEnum.WorkWeekView, s.ViewType);
 				Assert.Contains(day, s.SelectedDates);
 				Assert.Equal(s.SelectedDates, c.SelectedDates);
 			}
