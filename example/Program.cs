@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using C1.MisaVia;
 using C1.Win.MisaVia;
 
-// Shows a MisaVia scheduler with a few appointments, or those of the .ics file named on the command line.
+// Shows a MisaVia scheduler beside a linked month calendar with a few appointments, or those of the .ics file named on the command line.
 static class Program
 {
 	[STAThread]
@@ -16,6 +16,13 @@ static class Program
 		C1.Win.MisaVia.MisaVia schedule = new C1.Win.MisaVia.MisaVia();
 		schedule.Dock = DockStyle.Fill;
 		form.Controls.Add(schedule);
+		// A month calendar linked to the scheduler: shared CalendarInfo, selection both ways, bolded dates.
+		C1Calendar calendar = new C1Calendar();
+		calendar.Dock = DockStyle.Left;
+		calendar.CalendarDimensions = 3;
+		calendar.Width = 0; // grows to the measured width of one month
+		calendar.Schedule = schedule;
+		form.Controls.Add(calendar);
 		if (args.Length > 0)
 			schedule.DataStorage.Import(args[0], FileFormatEnum.iCal);
 		else
@@ -26,6 +33,7 @@ static class Program
 			Add(list, "Lunch", today.AddHours(12.5), 1, null);
 			Add(list, "Review", today.AddHours(14), 1.5, schedule.DataStorage.StatusStorage.Statuses[StatusTypeEnum.Tentative]);
 			Add(list, "Call", today.AddHours(14.5), 0.5, null);
+			Add(list, "Planning", today.AddDays(3).AddHours(10), 2, null);
 			Appointment a = Add(list, "Holiday", today, 24, null);
 			a.AllDayEvent = true;
 		}
