@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using C1.Framework;
 using C1.MisaVia;
@@ -409,17 +408,14 @@ namespace C1.Win.MisaVia.UI
 				return;
 			Arrange();
 			Style common = _theme.Common;
-			Fill(g, common.BackColor, _owner.ClientRectangle);
-			if (common.Border.Left > 0)
-				using (Pen p = new Pen(common.BorderColor))
-					g.DrawRectangle(p, 0, 0, _owner.ClientSize.Width - 1, _owner.ClientSize.Height - 1);
+			common.Render(g, _owner.ClientRectangle);
 			System.Globalization.DateTimeFormatInfo dtf = _info.CultureInfo.DateTimeFormat;
 			Style head = _theme.Header, names = _theme.DayHeader;
 			for (int i = 0; i < _headers.Count; i++)
 			{
 				Rectangle h = _headers[i];
 				DateTime month = _firstMonth.AddMonths(i);
-				Fill(g, head.BackColor, h);
+				head.Render(g, h);
 				Draw(g, CalendarInfo.GetMonthName(month.Month, _info.CultureInfo) + " " + month.ToString("yyyy", _info.CultureInfo), FontOf(head), head.ForeColor, h);
 				Rectangle n = new Rectangle(h.X, h.Bottom, h.Width, _namesH);
 				using (Pen p = new Pen(First(s => s.BorderColor, names, common)))
@@ -442,7 +438,7 @@ namespace C1.Win.MisaVia.UI
 			Style s = _theme.Button;
 			if (r == _hot && s.Hot != null)
 				s = s.Hot;
-			Fill(g, s.BackColor, r);
+			s.Render(g, r);
 			Image image = previous ? _theme.ImagePrevious : _theme.ImageNext;
 			if (image != null)
 			{
