@@ -17,7 +17,7 @@ namespace C1.Win.C1SuperTooltip
 
 	public class C1SuperTooltip : Component
 	{
-		private readonly ToolTip _toolTip = new ToolTip();
+		private readonly ToolTip _toolTip = new ToolTip { ShowAlways = true };
 
 		public BackgroundGradient BackgroundGradient { get; set; }
 
