@@ -231,7 +231,10 @@ namespace MisaVia.Tests
 				var right = (DateLinkPanel)Field(g, "_gripperRight");
 				Assert.True(left.Visible && left.Enabled && right.Visible);
 				Assert.Equal(next.Start, right.GetDate());
-				right.OnClick(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+				Rectangle r = Engine(m).GetBounds(right);
+				var click = new MouseEventArgs(MouseButtons.Left, 1, r.X + r.Width / 2, r.Y + r.Height / 2, 0);
+				Call(Engine(m), "OnMouseDown", click);
+				Call(Engine(m), "OnMouseUp", click);
 				Assert.Equal(Day.AddDays(2), m.View.FirstDate);
 				Assert.Null(Field(m.View.GetGroups()[0], "_gripperRight"));
 			}
