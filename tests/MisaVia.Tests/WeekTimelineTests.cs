@@ -183,6 +183,29 @@ namespace MisaVia.Tests
 		}
 
 		[Fact]
+		public void TimeLineScrollsAcrossByWheelAndItsRowsByTheBar()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.TimeLineView);
+				for (int i = 0; i < 30; i++)
+					m.DataStorage.ResourceStorage.Resources.Add(new Resource { Text = "R" + i });
+				m.GroupBy = "Resources";
+				Paint(m);
+				int x = m.View.GetMainScrollOffset();
+				Call(Engine(m), "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 400, 300, -120));
+				Assert.True(m.View.GetMainScrollOffset() < x);
+				var bar = (C1.Framework.ScrollBarElement)Field(m.View, "verticalScrollBar");
+				bar.Value = bar.Maximum;
+				Paint(m);
+				ViewGroup last = m.View.GetGroups()[29];
+				Point p = m.View.ToViewPoint(new Point(400, Engine(m).GetBounds(last).Y + 10));
+				Assert.Same(last, m.View.GetGroupAt(p));
+				Assert.NotNull(m.View.GetCellAt(p));
+			}
+		}
+
+		[Fact]
 		public void DragToTheAllDayAreaOfAnotherGroupMovesTheAppointmentThere()
 		{
 			using (Form f = new Form())

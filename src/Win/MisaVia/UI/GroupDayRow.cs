@@ -907,7 +907,7 @@ namespace C1.Win.MisaVia.UI
 			int x = RightToLeft
 				? point.X - m_TimeContext.Left + (m_TimeContext.ContentElement.Bounds.Width - m_TimeContext.ContentBounds.Width + m_TimeContext.ScrollPosition.X)
 				: point.X - m_TimeContext.Left - m_TimeContext.ScrollPosition.X;
-			return HitTestChildren(new Point(x, point.Y - Parent.Top - m_SlotContext.Height));
+			return HitTestChildren(new Point(x, point.Y - Parent.GetBounds(m_SchedulePanel).Top));
 		}
 
 		private void Scroller_ScrollPositionChanged(object sender, EventArgs e)
