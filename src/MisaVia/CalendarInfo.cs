@@ -243,6 +243,23 @@ namespace C1.MisaVia
 			return date;
 		}
 
+		/// <summary>
+		/// Gets the last day of the date's week.
+		/// </summary>
+		internal DateTime GetWeekEnd(DateTime date)
+		{
+			return GetWeekStartDate(date).AddDays(6);
+		}
+
+		/// <summary>
+		/// Gets the date without time, kept within FirstDate and LastDate.
+		/// </summary>
+		internal DateTime NormalizeDate(DateTime date)
+		{
+			date = date.Date;
+			return date < FirstDate ? FirstDate : date > LastDate ? LastDate : date;
+		}
+
 		#endregion
 
 		#region WorkDays

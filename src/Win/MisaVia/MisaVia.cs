@@ -20,6 +20,8 @@ namespace C1.Win.MisaVia
 		ScheduleViewEnum viewType = ScheduleViewEnum.DayView;
 		WeekViewStyleEnum weekViewStyle = WeekViewStyleEnum.Office2007;
 		TimeLineStyleEnum timeLineStyle = TimeLineStyleEnum.TimeSlots;
+		WeekTabFormat weekTabFormat;
+		bool showWeekends = true;
 		DateTime currentDate = DateTime.Today, selectionEnd = DateTime.Today.AddDays(1);
 		DateTime[] selectedDates = new DateTime[] { DateTime.Today };
 		ScheduleGroupItemCollection visibleGroupItems = new ScheduleGroupItemCollection();
@@ -158,6 +160,25 @@ namespace C1.Win.MisaVia
 		}
 
 		/// <summary>
+		/// Gets or sets whether the month view shows the days off of the week.
+		/// </summary>
+		[DefaultValue(true)]
+		public bool ShowWeekends
+		{
+			get { return showWeekends; }
+			set { showWeekends = value; CreateView(); }
+		}
+
+		/// <summary>
+		/// Gets or sets the text of the month view's week tabs.
+		/// </summary>
+		public WeekTabFormat WeekTabFormat
+		{
+			get { return weekTabFormat; }
+			set { weekTabFormat = value; CreateView(); }
+		}
+
+		/// <summary>
 		/// Minimal width of an appointment in the time line; -1 takes the width of a header slot.
 		/// </summary>
 		[DefaultValue(-1)]
@@ -205,10 +226,14 @@ namespace C1.Win.MisaVia
 				case ScheduleViewEnum.DayView:
 					view = new GroupedScheduleView(engine, info, currentDate, GroupedScheduleView.ViewMode.Day);
 					break;
+				case ScheduleViewEnum.MonthView:
+					view = new WeekTabMonthView(engine, info, currentDate);
+					break;
 				default:
-					// The month and Office 2003 week views are not part of this build; the week
-					// modes show seven day columns.
-					view = new GroupedScheduleView(engine, info, currentDate, GroupedScheduleView.ViewMode.Week);
+					if (weekViewStyle == WeekViewStyleEnum.Office2003)
+						view = new WeekView(engine, info, currentDate);
+					else
+						view = new GroupedScheduleView(engine, info, currentDate, GroupedScheduleView.ViewMode.Week);
 					break;
 			}
 			engine.SetView(view);

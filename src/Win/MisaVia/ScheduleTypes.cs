@@ -29,6 +29,16 @@ namespace C1.Win.MisaVia
 	}
 
 	/// <summary>
+	/// Text of the month view's week tabs: month and day range, short date range or week number.
+	/// </summary>
+	public enum WeekTabFormat
+	{
+		MonthAndWeekDay,
+		DateRange,
+		WeekNumber
+	}
+
+	/// <summary>
 	/// One group of a schedule: the appointments of a contact, resource or category (all when Owner is null).
 	/// </summary>
 	public class ScheduleGroupItem

@@ -56,6 +56,7 @@ namespace C1.Win.MisaVia.UI
 	internal class DayCell : ViewCell
 	{
 		ViewBase view;
+		MoreAppointmentsButton more;
 
 		DayCell(ViewBase view, Style style, Style selectedStyle, DateTime date)
 			: base(style, selectedStyle, date, date.AddDays(1))
@@ -64,11 +65,43 @@ namespace C1.Win.MisaVia.UI
 		}
 
 		/// <summary>
-		/// Creates the cell; selectionControlled lets its busy appointments mark the day's slots.
+		/// Creates the cell; selectionControlled lets its busy appointments mark the day's slots;
+		/// a day cell of the month and week views gets a more-appointments button.
 		/// </summary>
 		internal static DayCell Create(ViewBase view, ScheduleGroupItem group, Style style, Style selectedStyle, DateTime date, bool selectionControlled, bool dayCell)
 		{
-			return new DayCell(view, style, selectedStyle, date);
+			DayCell c = new DayCell(view, style, selectedStyle, date);
+			if (dayCell)
+			{
+				c.more = new MoreAppointmentsButton(view);
+				c.more.Visible = false;
+				c.Children.Add(c.more);
+			}
+			return c;
+		}
+
+		/// <summary>
+		/// Forgets the appointments of the last layout.
+		/// </summary>
+		internal void Reset()
+		{
+			Items.Clear();
+			ShowMoreButton(false);
+		}
+
+		internal void ShowMoreButton(bool value)
+		{
+			if (more != null)
+				more.Visible = value;
+		}
+
+		/// <summary>
+		/// The more-appointments button sits in the bottom right corner.
+		/// </summary>
+		protected override void LayoutChildren(Graphics g)
+		{
+			if (more != null && more.Visible)
+				more.SetBounds(g, new Rectangle(RightToLeft ? 0 : Width - more.Width, Height - more.Height, more.Width, more.Height));
 		}
 
 		/// <summary>
@@ -276,11 +309,12 @@ namespace C1.Win.MisaVia.UI
 		}
 
 		/// <summary>
-		/// Moves the element back to the panel's origin before it is placed again.
+		/// Moves the element back to the panel's origin and shows it before it is placed again.
 		/// </summary>
 		internal void ResetOffset(AppointmentElement element)
 		{
 			element.Location = Point.Empty;
+			element.Visible = true;
 		}
 
 		/// <summary>

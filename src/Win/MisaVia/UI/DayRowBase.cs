@@ -15,9 +15,11 @@ namespace C1.Win.MisaVia.UI
 	{
 		//============================================================================
 		// properties and fields
-		protected CalendarModel schedule;
+		protected CalendarInfo schedule;
 		protected System.Collections.Generic.List<DateTime> selectedDates;
 		protected DateTime date;
+		protected GridTable table;
+		Size laidOut;
 
         // styles
         private C1.Framework.Style dayStyle;
@@ -82,7 +84,7 @@ namespace C1.Win.MisaVia.UI
             {
                 // Built lazily on first request from a clone, so edits made here never touch the
                 // shared TodayHeader style.
-                this.todayHeaderStyle = this.styles.TodayHeader.Clone();
+                this.todayHeaderStyle = this.ScheduleStyles.TodayHeader.Clone();
                 this.todayHeaderStyle.Format = this.GetHeaderStyle().Format;
                 C1.Framework.Thickness border = this.GetHeaderStyle().Border;
                 // Each side border of today's header is the wider of the shared header border and
@@ -115,40 +117,40 @@ namespace C1.Win.MisaVia.UI
 
 		//============================================================================
 		// construction
-		internal DayRowBase(GroupHost host, CalendarModel schedule, System.DateTime date, int columns, int rows, ScheduleGroupItem groupItem)
+		internal DayRowBase(ViewBase host, CalendarInfo schedule, System.DateTime date, int columns, int rows, ScheduleGroupItem groupItem)
             : base(host, columns + 1, rows + 2, groupItem)
 		{
 			this.date = date;
 			this.schedule = schedule;
 			this.selectedDates = new System.Collections.Generic.List<DateTime>();
 			// initialize header styles
-			this.SetDayStyle(this.styles.GetDayStyle());
+			this.SetDayStyle(this.ScheduleStyles.GetDayStyle());
 			this.SetSelectedStyle(this.GetDayStyle().Clone());
 			this.SetTodayStyle(this.GetDayStyle().Clone());
 			
 			// set today border
-			if (this.settings.ShowTodayBorder)
+			if (this.DisplaySettings.ShowTodayBorder)
 			{
-                C1.Framework.Thickness border = this.settings.Today.Border;
+                C1.Framework.Thickness border = this.DisplaySettings.Today.Border;
 				// Each side is at least one pixel, and never thinner than what the settings or the
 				// day style already ask for. The top edge stays as the day style has it.
 				int left = Math.Max(Math.Max(1, border.Left), this.GetTodayStyle().Border.Left);
 				int right = Math.Max(Math.Max(1, border.Right), this.GetTodayStyle().Border.Right);
 				int bottom = Math.Max(Math.Max(1, border.Bottom), this.GetTodayStyle().Border.Bottom);
 				this.GetTodayStyle().Border = new C1.Framework.Thickness(left, this.GetTodayStyle().Border.Top, right, bottom);
-				this.GetTodayStyle().BorderColor = this.styles.GetTodayColor();
+				this.GetTodayStyle().BorderColor = this.ScheduleStyles.GetTodayColor();
 			}
 			// Cloned after the today border is applied, so a selected day carries the same border
 			// as today.
 			this.SetSelectedDayStyle(this.GetTodayStyle().Clone());
 
 			// set selected day colors
-			if (this.styles.SelectedDay != System.Drawing.Color.Empty)
-				this.GetSelectedStyle().BackColor = this.GetSelectedDayStyle().BackColor = this.styles.SelectedDay;
+			if (this.ScheduleStyles.SelectedDay != System.Drawing.Color.Empty)
+				this.GetSelectedStyle().BackColor = this.GetSelectedDayStyle().BackColor = this.ScheduleStyles.SelectedDay;
 
 			// prepare day cell map and appointment panel
-			this.dayCells = new SortedList<System.DateTime, ViewCell>();
-            this.appointmentPanel = new AppointmentPanel(this.dayCells, this.appointmentElements);
+			this.m_DaySlotsStorage = new SortedList<System.DateTime, ViewCell>();
+            this.m_AppointmentsPanel = new AppointmentPanel(this.m_DaySlotsStorage, this.m_AppointmentItems);
 		}
 		// row index
 		private int rowIndex;
@@ -169,10 +171,10 @@ namespace C1.Win.MisaVia.UI
 		}
 		int GetRowAtOffset(int offset)
 		{
-            if (this.table.Rows.Count < 1 || this.view.RowHeight == 0)
+            if (this.table.Rows.Count < 1 || this.m_SchedulePanel.RowHeight == 0)
 				return 0;
             // Integer division: with a row height of 20, an offset of 45 gives row 2.
-            int row = offset / this.view.RowHeight;
+            int row = offset / this.m_SchedulePanel.RowHeight;
             // Week views step forward to the next row index divisible by three, so the offset
             // always lands on a week's first row. For example, row 4 becomes row 6.
             if (this is WeekGroupView)
@@ -192,13 +194,13 @@ namespace C1.Win.MisaVia.UI
         }
         internal override int GetTopForOffset(int offset)
         {
-            if (this.Rows.Count <= this.GetRowIndex() || this.view.RowHeight == 0)
+            if (this.Rows.Count <= this.GetRowIndex() || this.m_SchedulePanel.RowHeight == 0)
                 return 0;
             return this.table.Rows[this.GetRowAtOffset(offset)].Top;
         }
 		internal int GetDateTop(System.DateTime day)
 		{
-			day = this.view.Calendar.NormalizeDate(day);
+			day = this.m_SchedulePanel.CalendarSettings.NormalizeDate(day);
 			DateLabel label = this.FindDayElement(day);
 			if (label == null)
 				return -this.Rows[this.GetRowIndex()].Top;
@@ -213,7 +215,7 @@ namespace C1.Win.MisaVia.UI
 			this.SetDirty();
 			// The scroll position is negated because the top visible row lies that far below the
 			// origin.
-			int row = this.GetRowAtOffset(-this.view.GetScrollControl().ScrollPosition.Y);
+			int row = this.GetRowAtOffset(-this.m_SchedulePanel.GetHostControl().ScrollPosition.Y);
 			C1.Framework.Element element = this.table[row, 0].Element;
 			if (element != null && element.Children.Count > 0)
 			{
@@ -229,8 +231,8 @@ namespace C1.Win.MisaVia.UI
 		internal void RefreshDayCells()
 		{ 
 			// rebuild the day cell map
-            this.dayCells.Clear();
-			foreach (DateTime day in this.view.VisibleDates)
+            this.m_DaySlotsStorage.Clear();
+			foreach (DateTime day in this.m_SchedulePanel.VisibleDays)
 			{
                 // Dates without a cell are left out of the map, so the appointment layout only
                 // sees cells that exist.
@@ -240,25 +242,25 @@ namespace C1.Win.MisaVia.UI
 					// Cells are reset before being added again, so state from an earlier layout
 					// does not carry over.
 					cell.Reset();
-					this.dayCells.Add(day, cell);
+					this.m_DaySlotsStorage.Add(day, cell);
 				}
 			}
 		}
         public override void OnMouseDown(MouseEventArgs e)
         {
-            Point pt = this.view.ToViewPoint(e.Location);
-            DateTime date = this.view.GetDateAt(pt);
+            Point pt = this.m_SchedulePanel.ToViewPoint(e.Location);
+            DateTime date = this.m_SchedulePanel.GetDateAt(pt);
             if (Control.ModifierKeys == Keys.Shift)
             {
                 // The range always keeps the current date as its anchor: clicking later extends
                 // the end one past the clicked day, and clicking earlier starts the range at the
                 // clicked day.
-                if (date >= this.owner.CurrentDate)
-                    SelectRange(this.owner.CurrentDate, date.AddDays(+1));
+                if (date >= this.ScheduleControl.CurrentDate)
+                    SelectRange(this.ScheduleControl.CurrentDate, date.AddDays(+1));
                 else
-                    SelectRange(date, this.owner.SelectionEnd);
+                    SelectRange(date, this.ScheduleControl.SelectionEnd);
             }
-            else if (e.Button == MouseButtons.Left || (e.Button == MouseButtons.Right && !this.owner.SelectedInterval.Contains(date)))
+            else if (e.Button == MouseButtons.Left || (e.Button == MouseButtons.Right && !this.ScheduleControl.SelectedInterval.Contains(date)))
             {
                 SelectRange(date, date.AddDays(+1));
             }
@@ -269,19 +271,19 @@ namespace C1.Win.MisaVia.UI
         {
             // Dragging with the left button extends from the anchor to the day under the pointer,
             // but only within this group.
-            if (e.Button == MouseButtons.Left && Control.ModifierKeys != Keys.Shift && base.GetState().IsSelected)
+            if (e.Button == MouseButtons.Left && Control.ModifierKeys != Keys.Shift && Group.IsSelected)
             {
-                Point pt = this.view.ToViewPoint(e.Location);
-                ViewGroup group = this.view.GetGroupAt(pt);
+                Point pt = this.m_SchedulePanel.ToViewPoint(e.Location);
+                ViewGroup group = this.m_SchedulePanel.GetGroupAt(pt);
                 if (group != null && group == this)
                 {
-                    DateTime dt = this.view.GetDateAt(pt);
+                    DateTime dt = this.m_SchedulePanel.GetDateAt(pt);
                     if (dt != DateTime.MinValue)
                     {
-                        if (dt >= this.owner.CurrentDate)
-                            SelectRange(this.owner.CurrentDate, dt.AddDays(+1));
+                        if (dt >= this.ScheduleControl.CurrentDate)
+                            SelectRange(this.ScheduleControl.CurrentDate, dt.AddDays(+1));
                         else
-                            SelectRange(this.owner.CurrentDate, dt);
+                            SelectRange(this.ScheduleControl.CurrentDate, dt);
                     }
 
                 }
@@ -308,17 +310,17 @@ namespace C1.Win.MisaVia.UI
             }
             // Clamped to the calendar's bounds. The range is kept at least one day long, and the
             // clamped values are also what is reported to the owner.
-            if (dtimeStart < this.owner.CalendarInfo.FirstDate)
+            if (dtimeStart < this.ScheduleControl.CalendarInfo.FirstDate)
             {
-                dtimeStart = this.owner.CalendarInfo.FirstDate;
+                dtimeStart = this.ScheduleControl.CalendarInfo.FirstDate;
                 if (dtimeEnd < dtimeStart)
                     dtimeEnd = dtimeStart.AddDays(+1);
                 start = dtimeStart;
                 end = dtimeEnd;
             }
-            if (dtimeEnd > this.owner.CalendarInfo.LastTime)
+            if (dtimeEnd > this.ScheduleControl.CalendarInfo.LastTime)
             {
-                dtimeEnd = this.owner.CalendarInfo.LastTime;
+                dtimeEnd = this.ScheduleControl.CalendarInfo.LastTime;
                 if (dtimeStart >= dtimeEnd)
                     dtimeStart = dtimeEnd.AddDays(-1);
                 start = dtimeStart;
@@ -335,7 +337,7 @@ namespace C1.Win.MisaVia.UI
                 if (cell != null)
                 {
                     selectedDates.Add(dtimeStart);
-                    cell.SetSelected(true);
+                    cell.Selected = true;
                     if (label != null)
                         label.SetSelectedStyle(true);
                 }
@@ -344,7 +346,7 @@ namespace C1.Win.MisaVia.UI
 
             // set selection
             if (selectedDates.Count > 0)
-                owner.SetSelection(start, end);
+                ScheduleControl.SetSelectionInterval(start, end);
         }
         abstract protected DayCell FindDayCell(System.DateTime day);
         abstract protected DateLabel FindDayElement(System.DateTime day);
@@ -358,7 +360,7 @@ namespace C1.Win.MisaVia.UI
                 DayCell dateHeader = FindDayCell(dateTime);
                 if (dateHeader != null)
                 {
-                    dateHeader.SetSelected(false);
+                    dateHeader.Selected = false;
                     if (cells != null)
                         cells.SetSelectedStyle(false);
                 }
@@ -371,20 +373,20 @@ namespace C1.Win.MisaVia.UI
         {
             if ((Control.ModifierKeys & Keys.Shift) != 0)
             {
-                DateTime anchor = this.owner.CurrentDate;
-                DateTime end = this.owner.SelectionEnd.Add(step);
+                DateTime anchor = this.ScheduleControl.CurrentDate;
+                DateTime end = this.ScheduleControl.SelectionEnd.Add(step);
                 // Shift navigation moves the end of the range. Landing on the anchor skips one
                 // more day so the range never collapses to nothing.
                 if (end == anchor)
                     end = ((step.Ticks > 0) ? end.AddDays(+1) : end.AddDays(-1));
-                else if (end < anchor && anchor <= this.owner.SelectionEnd)
+                else if (end < anchor && anchor <= this.ScheduleControl.SelectionEnd)
                     end = end.AddDays(-1);
                 SelectRange(anchor, end);
             }
             else
             {
                 // silent day navigation
-                DateTime day = this.owner.CurrentDate.Add(step);
+                DateTime day = this.ScheduleControl.CurrentDate.Add(step);
                 SelectRange(day, day.AddDays(+1));
             }
         }
@@ -394,17 +396,17 @@ namespace C1.Win.MisaVia.UI
 		internal override void LayoutAppointments()
 		{
 			// skip while appointments are being updated
-			if (this.view.IsUpdating() || this.dayCells.Count == 0)
+			if (this.m_SchedulePanel.IsUpdating() || this.m_DaySlotsStorage.Count == 0)
 				return;
 			// The pending flag is cleared before layout starts.
 			this.SetLayoutPending(false);
 
 			// reset appointment offsets, then group day cells by appointment
-			foreach (AppointmentElement element in this.appointmentElements)
-				this.appointmentPanel.ResetOffset(element);
+			foreach (AppointmentElement element in this.m_AppointmentItems)
+				this.m_AppointmentsPanel.ResetOffset(element);
             var groups = new System.Collections.Generic.Dictionary<C1.MisaVia.Appointment, CellGroup>();
 			// Passed by ref because CellGroup.Build may replace the day cell map or the groups.
-			CellGroup.Build(this, CellKind.Day, ref this.dayCells, ref groups);
+			CellGroup.Fill(this, CellKind.Day, ref this.m_DaySlotsStorage, ref groups);
 			PositionAppointments(groups);
 			// update slots
 			base.UpdateSlots();
@@ -417,10 +419,10 @@ namespace C1.Win.MisaVia.UI
 
             bool rightToLeft = this.RightToLeft;
 
-            for (int index = 0; index < this.appointmentElements.Count; index++)
+            for (int index = 0; index < this.m_AppointmentItems.Count; index++)
             {
-                AppointmentElement element = this.appointmentElements[index];
-                var appointment = element.GetAppointment();
+                AppointmentElement element = this.m_AppointmentItems[index];
+                var appointment = element.Appointment;
                 if (groups.ContainsKey(appointment))
                 {
                     ViewCell first = null;
@@ -429,7 +431,7 @@ namespace C1.Win.MisaVia.UI
                     // after a gap is ignored.
                     foreach (ViewCell cell in groups[appointment])
                     {
-                        if (cell.Contains(element))
+                        if (cell.ContainsItem(element))
                         {
                             if (first == null)
                             {
@@ -457,10 +459,10 @@ namespace C1.Win.MisaVia.UI
                         element.Left = left;
                         element.Width = right - left;
 
-                        int height = this.view.AppointmentHeight;
+                        int height = this.m_SchedulePanel.AppointmentHeight;
                         // Stacked by level. With a height of 18, level 2 starts 36 pixels below
                         // the cell's top.
-                        element.Top = height * element.GetLevel();
+                        element.Top = height * element.Level;
                         if (row != null)
                             element.Top += row.Top + GetCellTop(first);
 
@@ -495,5 +497,44 @@ namespace C1.Win.MisaVia.UI
             }
             return result;
         }
+
+		/// <summary>
+		/// Finds the day cell under a point in the day grid's coordinates; a day label gives its cell.
+		/// </summary>
+		protected Element HitTestChildren(Point pt)
+		{
+			for (Element el = table.HitTest(pt); el != null; el = el.Parent)
+				if (el is ViewCell)
+					return el;
+				else if (el is DateLabel)
+					return FindDayCell(((DateLabel)el).GetCellDate());
+			return null;
+		}
+
+		/// <summary>
+		/// The days column takes the width the other columns leave, the day grid the height of its row.
+		/// </summary>
+		internal override void CheckRowsHeaderSize()
+		{
+			int c = Columns.Count - 2, w = Width;
+			for (int i = 0; i < Columns.Count; i++)
+				if (i != c)
+					w -= Columns[i].Width;
+			Columns[c].Width = Math.Max(0, w);
+			table.Height = Rows[GetRowIndex()].Height;
+		}
+
+		/// <summary>
+		/// Places the appointments again when the day grid got another size.
+		/// </summary>
+		protected override void LayoutChildren(Graphics g)
+		{
+			base.LayoutChildren(g);
+			if (table.Size != laidOut)
+			{
+				laidOut = table.Size;
+				LayoutAppointments();
+			}
+		}
 	}
 }

@@ -13,11 +13,8 @@ namespace C1.Win.MisaVia.UI
 		protected ScheduleViewBase m_SlotContext;
 		protected IList<DateTime> m_DayDates;
 		protected ScrollablePanel m_TimeContext = new ScrollablePanel();
-		protected AppointmentPanel m_AppointmentsPanel;
 		protected GridTable m_TimeSlotsPanel;
-		protected SortedList<DateTime, ViewCell> m_DaySlotsStorage = new SortedList<DateTime, ViewCell>();
 		protected SortedList<DateTime, ViewCell> m_AllDayAppointmentItemStorage;
-		protected bool m_SelectionControlled = true;
 		protected TimeSpan SlotDuration;
 		protected Style _title;
 		protected GroupTab _titleText;

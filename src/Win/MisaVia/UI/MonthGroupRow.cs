@@ -10,7 +10,7 @@ namespace C1.Win.MisaVia.UI
   /// One group column: row 1 holds day names, row 2 the week tabs and a grid of seven days per
   /// week.
   /// </summary>
-  internal class MonthGroupRow : GroupViewBase
+  internal class MonthGroupRow : DayRowBase
   {
     internal GridTable WeekColumn;
     internal Style AlternateStyle;
@@ -22,16 +22,16 @@ namespace C1.Win.MisaVia.UI
       return ScheduleStyles.WeekTab;
     }
 
-    internal MonthGroupRow(WeekTabMonthView parent, DayGroupProvider dt, DateTime firstDate, DateTime lastDate, ScheduleGroupItem gi)
+    internal MonthGroupRow(WeekTabMonthView parent, CalendarInfo dt, DateTime firstDate, DateTime lastDate, ScheduleGroupItem gi)
       : base(parent, dt, firstDate, 2, 2, gi)
     {
       this.DayGrid = new GridTable(1, 7);
       _showWeekends = true;
       // Without group items the row is left bare and is not added to the view.
-      if (ScheduleGroupItemsUI.Count == 0)
+      if (ScheduleControl.VisibleGroupItems.Count == 0)
         return;
       _showWeekends = parent.GetShowWeekTabs();
-      SetDaysHeaderRowCount(2);
+      SetRowIndex(2);
       Style style;
       if (ScheduleControl.IsGrouped && DisplaySettings.GroupTabStyle == GroupTabStyle.Office2007)
       {
@@ -51,35 +51,35 @@ namespace C1.Win.MisaVia.UI
       this[1, 2].Element = DayGrid;
       // filling up the week day headers with values
       for (int i = 0; i < 7; i++)
-        DayGrid[0, i].Element = new ValueElement(style, firstWeekDate.AddDays(i).ToString(fmtWk, LocaleSettings.CultureInfo));
+        DayGrid[0, i].Element = new ValueElement(style, date.AddDays(i).ToString(fmtWk, LocaleSettings.CultureInfo));
       // The range is whole weeks, so the day count plus one divides by seven exactly.
-      _daysGrid = new GridTable(((lastDate - firstDate).Days + 1) / 7, 7); // 7 only days displayed
-      DaysRow.Children.Add(_daysGrid);
-      this[2, 2].Element = DaysRow;
+      table = new GridTable(((lastDate - firstDate).Days + 1) / 7, 7); // 7 only days displayed
+      m_AppointmentsPanel.Children.Add(table);
+      this[2, 2].Element = m_AppointmentsPanel;
       // creating a table for the week tabs
-      WeekColumn = new GridTable(_daysGrid.Rows.Count, 1);
+      WeekColumn = new GridTable(table.Rows.Count, 1);
       this[2, 1].Element = WeekColumn;
       // set up the styles
-      AlternateStyle = this.DefaultGridCellStyle.Clone();
+      AlternateStyle = this.GetDayStyle().Clone();
       if (ScheduleStyles.AlternateMonth != Color.Empty)
       {
         AlternateStyle.BackColor = ScheduleStyles.AlternateMonth;
       }
-      this.DayHeaderStyle = ScheduleStyles.MonthDayHeader.Clone();
-      this.DayHeaderStyleSelected = ScheduleStyles.MonthDayHeaderSelected.Clone();
-      if (this.DayHeaderStyleSelected.BackColor == Color.Transparent && this.DayHeaderStyleSelected.GradientMode == GradientMode.None)
+      this.SetHeaderStyle(ScheduleStyles.MonthDayHeader.Clone());
+      this.SetDayHeaderStyle(ScheduleStyles.MonthDayHeaderSelected.Clone());
+      if (this.GetDayHeaderStyle().BackColor == Color.Transparent && this.GetDayHeaderStyle().GradientMode == GradientMode.None)
       {
-        this.DayHeaderStyleSelected.BackColor = this.DefaultGridCellStyle.BackColor;
-        HighlightStyle = this.DayHeaderStyleSelected.Clone();
+        this.GetDayHeaderStyle().BackColor = this.GetDayStyle().BackColor;
+        HighlightStyle = this.GetDayHeaderStyle().Clone();
         HighlightStyle.BackColor = AlternateStyle.BackColor;
-        if (this.DayHeaderStyleSelected.Hot != null)
+        if (this.GetDayHeaderStyle().Hot != null)
         {
           HighlightStyle.Hot.BackColor = AlternateStyle.BackColor;
-          this.DayHeaderStyleSelected.Hot.BackColor = this.DefaultGridCellStyle.BackColor;
+          this.GetDayHeaderStyle().Hot.BackColor = this.GetDayStyle().BackColor;
         }
       }
       else
-        HighlightStyle = this.DayHeaderStyleSelected;
+        HighlightStyle = this.GetDayHeaderStyle();
       int idx = 0;
       Style wTwabStyle = new Style();
       wTwabStyle.BackColor = style.BackColor;
@@ -89,15 +89,15 @@ namespace C1.Win.MisaVia.UI
       string wtFor = DisplaySettings.ShortMonthDayFormat;
       while (firstDate <= lastDate)
       {
-        WeekColumn[idx, 0].Element = new WeekTabCell(wTwabStyle, this, firstDate, wTwabsStyleAlt);
+        WeekColumn[idx, 0].Element = new WeekTab(wTwabStyle, this, firstDate, wTwabsStyleAlt);
         for (int j = 0; j < 7; j++) // 7 columns only
         {
           // Months alternate in style by their distance from the current month, so even offsets
           // use the plain style.
           if ((firstDate.Month - DateTime.Today.Month) % 2 == 0)
-            _daysGrid[idx, j].Element = AlternateDayHeader.Create(this, firstDate, false, null, null, LocaleSettings.CultureInfo, wtFor);
+            table[idx, j].Element = DayColumn.CreateStyled(this, firstDate, false, null, null, LocaleSettings.CultureInfo, wtFor);
           else
-            _daysGrid[idx, j].Element = AlternateDayHeader.Create(this, firstDate, true, HighlightStyle, AlternateStyle, LocaleSettings.CultureInfo, wtFor);
+            table[idx, j].Element = DayColumn.CreateStyled(this, firstDate, true, HighlightStyle, AlternateStyle, LocaleSettings.CultureInfo, wtFor);
           firstDate = firstDate.AddDays(1);
         }
         idx++;
@@ -107,48 +107,48 @@ namespace C1.Win.MisaVia.UI
       {
         for (int i = 0; i < 7; i++)
         {
-          DayOfWeek dw = firstWeekDate.AddDays(i).DayOfWeek;
+          DayOfWeek dw = date.AddDays(i).DayOfWeek;
           if (!LocaleSettings.WorkDays.Contains(dw))
-            _daysGrid.Columns[i].Visible = DayGrid.Columns[i].Visible = false;
+            table.Columns[i].Visible = DayGrid.Columns[i].Visible = false;
         }
       }
-      base.CreateChildren();
-      _MonthView.Children.Add(this);
-      GroupVisibilityMode();
+      RefreshDayCells();
+      m_SchedulePanel.Children.Add(this);
+      InitializeGroup();
       if (ScheduleControl.SelectedGroupItem == null)
-        DayHeaderUI.IsSelected = true;
-      if (DayHeaderUI.IsSelected)
-        base.SetSelection(ScheduleControl.CurrentDate, ScheduleControl.SelectionEnd);
+        Group.IsSelected = true;
+      if (Group.IsSelected)
+        SelectRange(ScheduleControl.CurrentDate, ScheduleControl.SelectionEnd);
     }
 
     internal void UpdateSelection(DateTime selStart, DateTime selEnd)
     {
-      AppointmentCell headLast = null, headFirst = null;
+      DateLabel headLast = null, headFirst = null;
       // unselect first cell if needed
       if (selStart.Day > 1)
       {
-        headFirst = FindAppointmentCell(selStart);
+        headFirst = FindDayElement(selStart);
         if (headFirst != null)
-          headFirst.Selected = false;
+          headFirst.SetSelectedStyle(false);
       }
-      headLast = FindAppointmentCell(selEnd);
+      headLast = FindDayElement(selEnd);
       if (headLast != null)
-        headLast.Selected = true;
+        headLast.SetSelectedStyle(true);
       // With weekends hidden, the first visible cell of each new month within the view is marked
       // so month changes stay visible.
       if (!ScheduleControl.ShowWeekends)
       {
-        DateTime includeDateMax = selEnd.AddDays(7 * ((WeekTabMonthView)_MonthView).GetWeekCount());
+        DateTime includeDateMax = selEnd.AddDays(7 * ((WeekTabMonthView)m_SchedulePanel).GetWeekCount());
         int prevocusMonth = selEnd.Month;
         while (selEnd < includeDateMax)
         {
           selEnd = selEnd.AddDays(1);
           if (selEnd.Month != prevocusMonth)
           {
-            headFirst = FindAppointmentCell(selEnd);
+            headFirst = FindDayElement(selEnd);
             if (headFirst != null)
             {
-              headFirst.Selected = true;
+              headFirst.SetSelectedStyle(true);
               prevocusMonth = selEnd.Month;
             }
           }
@@ -161,40 +161,40 @@ namespace C1.Win.MisaVia.UI
     {
       // Week row and weekday column relative to the first week shown; dates before it give a
       // negative row and yield null.
-      int r = (t.Date - firstWeekDate).Days / 7, wd = (t.Date - firstWeekDate).Days % 7;
-      if (r < 0 || r > _daysGrid.Rows.Count - 1 || wd < 0)
+      int r = (t.Date - date).Days / 7, wd = (t.Date - date).Days % 7;
+      if (r < 0 || r > table.Rows.Count - 1 || wd < 0)
         return null;
-      return (DayCell)_daysGrid[r, wd].Element.Children[1];
+      return (DayCell)table[r, wd].Element.Children[1];
     }
-    protected override AppointmentCell FindAppointmentCell(DateTime t)
+    protected override DateLabel FindDayElement(DateTime t)
     {
-      int r = (t.Date - firstWeekDate).Days / 7, wd = (t.Date - firstWeekDate).Days % 7;
-      if (r < 0 || r > _daysGrid.Rows.Count - 1 || wd < 0)
+      int r = (t.Date - date).Days / 7, wd = (t.Date - date).Days % 7;
+      if (r < 0 || r > table.Rows.Count - 1 || wd < 0)
         return null;
       // A hidden day moves to the next visible column, wrapping into the next week, so
       // appointments on weekends land on a shown day.
-      while (!_daysGrid.Columns[wd].Visible)
+      while (!table.Columns[wd].Visible)
       {
         wd++;
         if (wd > 6)
         {
           wd = 0;
-          if (r == _daysGrid.Rows.Count - 1)
+          if (r == table.Rows.Count - 1)
             break;
           else
             r++;
         }
       }
       // May still be hidden when the last week has no visible day after it.
-      if (_daysGrid.Columns[wd].Visible == false || _daysGrid[r, wd].Element == null)
+      if (table.Columns[wd].Visible == false || table[r, wd].Element == null)
         return null;
-      return (AppointmentCell)_daysGrid[r, wd].Element.Children[0];
+      return (DateLabel)table[r, wd].Element.Children[0];
     }
     internal override Element HitTestElement(Point p)
     {
       // Converts the point into the day grid's own coordinates before hit testing.
-      p = new Point(p.X - Left - Columns[2].Left, p.Y - Parent.Top - Rows[DaysHeaderRowCount()].Top - _daysGrid.Top);
-      return HitElement(p);
+      p = new Point(p.X - Left - Columns[2].Left, p.Y - Parent.Top - Rows[GetRowIndex()].Top - table.Top);
+      return HitTestChildren(p);
     }
     internal override bool PositionNavigationButtons()
     {
@@ -229,30 +229,30 @@ namespace C1.Win.MisaVia.UI
           break;
         case Keys.PageDown:
           // Page keys move by all visible days, e.g. 35 for five weeks.
-          ts = System.TimeSpan.FromDays(_MonthView.GetDayCount());
+          ts = System.TimeSpan.FromDays(m_SchedulePanel.GetDayCount());
           break;
         case Keys.PageUp:
-          ts = System.TimeSpan.FromDays(-_MonthView.GetDayCount());
+          ts = System.TimeSpan.FromDays(-m_SchedulePanel.GetDayCount());
           break;
       }
       if (ts.Ticks != 0)
       {
-        ScrollCalendar(ts);
+        ExtendSelection(ts);
         e.Handled = true;
         // reset cache
-        _MonthView.CurrentNavigationDate = null;
+        m_SchedulePanel.SetFocusDate(null);
       }
     }
-    internal override void ScrollToDay(DateTime t)
+    internal override void ScrollToDate(DateTime t)
     {
       // A date outside the grid gives null here, and the next line then throws.
       DayCell dayView = FindDayCell(t);
-      ((WeekTabMonthView)_MonthView).ScrollElementIntoView(dayView.Parent);
+      ((WeekTabMonthView)m_SchedulePanel).ScrollElementIntoView(dayView.Parent);
     }
-    internal override AppointmentElement CreateAppointmentEdit(Appointment appointment, DateTime startTime, DateTime endTime)
+    internal override AppointmentElement CreateAppointmentItem(Appointment appointment, DateTime startTime, DateTime endTime)
     {
-      AppointmentElement ghostRegion = new AppointmentElement(_MonthView, appointment, true, DisplaySettings.ShowTimeMonthView, DisplaySettings.ShowEndTimeMonthView, startTime, endTime);
-      _ghosts.Add(ghostRegion);
+      AppointmentElement ghostRegion = new AppointmentElement(m_SchedulePanel, appointment, true, DisplaySettings.ShowTimeMonthView, DisplaySettings.ShowEndTimeMonthView, startTime, endTime);
+      m_AppointmentItems.Add(ghostRegion);
       SetDirty(true);
       return ghostRegion;
     }

@@ -11,19 +11,19 @@ namespace C1.Win.MisaVia.UI
   /// Base for month views: one-day steps, deferred re-layout after resize, and drag moves measured
   /// in whole dates.
   /// </summary>
-  internal abstract class MonthViewBase : ScheduleUI
+  internal abstract class MonthViewBase : ViewBase
   {
     protected abstract void AdjustViewStart(DateTime firstDate, bool normalizeDate);
 
     #region ctors
-    internal MonthViewBase(ScheduleInfo schedule, DayGroupProvider provider) : base(schedule, provider)
+    internal MonthViewBase(ScheduleEngine schedule, CalendarInfo provider) : base(schedule, provider)
     {
       HitTestable = true;
     }
     #endregion
 
     #region protected properties
-    internal override TimeSpan GetStepSpan()
+    internal override TimeSpan GetSlotDuration()
     {
       return TimeSpan.FromDays(1);
     }
@@ -32,7 +32,7 @@ namespace C1.Win.MisaVia.UI
     #region public methods
     internal int GetDayIndex(DateTime dt)
     {
-      return ((GroupViewBase)ItemsUI[0]).RowIndex(dt);
+      return ((DayRowBase)GetGroups()[0]).GetDateTop(dt);
     }
     #endregion
 
@@ -47,18 +47,18 @@ namespace C1.Win.MisaVia.UI
       if (firstRow)
       {
         DateTime dt = date.Date;
-        ScheduleView.Select(dt, dt.AddDays(1));
+        GetSchedule().SetSelectionInterval(dt, dt.AddDays(1));
       }
       else
       {
         // Keeps the current selection inside the new range instead of selecting the given date.
         SetSelectionDays(GetDayCount() - 1);
       }
-      foreach (GroupViewBase m in ItemsUI)
+      foreach (DayRowBase m in GetGroups())
       {
-        if (m.DayHeaderUI.IsSelected)
+        if (m.Group.IsSelected)
         {
-          m.SetSelection(ScheduleView.CurrentDate, ScheduleView.SelectionEnd);
+          m.SelectRange(GetSchedule().CurrentDate, GetSchedule().SelectionEnd);
           break;
         }
       }
@@ -80,10 +80,10 @@ namespace C1.Win.MisaVia.UI
     internal override void SyncDateFromGroups()
     {
       DateTime date = DateTime.MinValue;
-      foreach (GroupViewBase item in ItemsUI)
+      foreach (DayRowBase item in GetGroups())
       {
         // Keeps only the last group's date; all groups are expected to show the same range.
-        date = item.GetFirstVisibleDate();
+        date = item.GetTopVisibleDate();
       }
       if (date != DateTime.MinValue && date != FirstDate)
         AdjustViewStart(date, false);
@@ -91,13 +91,13 @@ namespace C1.Win.MisaVia.UI
     // moves the current selection into the visible range keeping its day offset within the week
     protected void SetSelectionDays(int days)
     {
-      DateTime dt = ScheduleView.CurrentDate;
-      DateTime et = ScheduleView.SelectionEnd;
+      DateTime dt = GetSchedule().CurrentDate;
+      DateTime et = GetSchedule().SelectionEnd;
       // A selection outside the range keeps its weekday offset, e.g. a Wednesday maps to the
       // Wednesday of the first shown week.
       if (dt.Date < FirstDate || dt.Date > FirstDate.AddDays(days))
       {
-        int isDiff = (int)dt.Subtract(DateHelper.GetWeekStart(dt)).TotalDays;
+        int isDiff = (int)dt.Subtract(CalendarSettings.GetWeekStartDate(dt)).TotalDays;
         dt = FirstDate.AddDays(isDiff) + dt.TimeOfDay;
         // An end at midnight becomes the start of the following day so the selection spans one
         // whole day.
@@ -106,9 +106,9 @@ namespace C1.Win.MisaVia.UI
         else
           et = FirstDate.AddDays(isDiff + 1);
       }
-      ScheduleView.Select(dt, et);
+      GetSchedule().SetSelectionInterval(dt, et);
     }
-    protected internal override void BuildVisibleDates()
+    protected internal override void BuildVisibleDates(DateTime date)
     {
       VisibleDays = new List<DateTime>(GetDayCount());
       DateTime dt = FirstDate;
@@ -118,11 +118,11 @@ namespace C1.Win.MisaVia.UI
         dt = dt.AddDays(1);
       }
       VisibleDays.Sort();
-      foreach (GroupViewBase wk in ItemsUI)
+      foreach (DayRowBase wk in GetGroups())
       {
-        wk.CheckBusinessHours();
+        wk.RefreshDayCells();
       }
-      if (ItemsUI.Count > 0)
+      if (GetGroups().Count > 0)
         base.RebuildLayout(false);
     }
     protected override void LayoutChildren(Graphics g)
@@ -130,7 +130,7 @@ namespace C1.Win.MisaVia.UI
       Rectangle cntBnd = ContentBounds;
       Point ptLoc = cntBnd.Location;
       Size sz = Size.Empty;
-      int itemOffset = VScrollBarWidth;
+      int itemOffset = GetGroupSpacing();
       // Use the already set width (i.e. PreferredWidth on designer) for AutoSize children
       foreach (Element el in this.Children)
       {
@@ -140,9 +140,9 @@ namespace C1.Win.MisaVia.UI
           el.Layout(g);
         }
       }
-      if (DisplayOptions.GroupTabStyle == GroupTabStyle.Office2016)
+      if (GetStyles().GroupTabStyle == GroupTabStyle.Office2016)
         ptLoc.Offset(4, 0);
-      foreach (ChildUI item in this.ItemsUI)
+      foreach (ViewGroup item in this.GetGroups())
       {
         item.Location = ptLoc;
         if (item.Width > 0)
@@ -154,11 +154,11 @@ namespace C1.Win.MisaVia.UI
       // The last column has no scroll bar gap after it.
       sz.Width -= itemOffset; // remove last item width extension if any
       SizeToContent(g, false, sz);
-      foreach (ChildUI wk1 in ItemsUI)
+      foreach (ViewGroup wk1 in GetGroups())
       {
         wk1.CheckRowsHeaderSize();
       }
-      foreach (ChildUI wk in ItemsUI)
+      foreach (ViewGroup wk in GetGroups())
       {
         if (wk.IsDirty)
           wk.Layout(g);
@@ -171,26 +171,26 @@ namespace C1.Win.MisaVia.UI
       // A resize recorded a start date; layout is repeated once on the message loop, and the
       // stored handle stops a second post.
       if (_startRowNumber != null && _forceLayout == null)
-        _forceLayout = Schedule.BeginInvoke(new Action(ForceLayout));
+        _forceLayout = GetHostControl().BeginInvoke(new Action(ForceLayout));
     }
     protected void ResetScroll()
     {
       // Scrolling is negative: the view rolls down by the row index of the first shown date.
       int rollDownBy = -GetDayIndex(FirstDate);
-      if (Schedule.ScrollPosition.Y != rollDownBy)
-        Schedule.ScrollPosition = new Point(0, rollDownBy);
-      foreach (ChildUI item in ItemsUI)
+      if (GetHostControl().ScrollPosition.Y != rollDownBy)
+        GetHostControl().ScrollPosition = new Point(0, rollDownBy);
+      foreach (ViewGroup item in GetGroups())
       {
         item.RestorePosition();
       }
     }
     public override Point GetScrollOrigin()
     {
-      if (ItemsUI.Count == 0)
+      if (GetGroups().Count == 0)
         return new Point(0, 0);
-      GroupViewBase wk = ((GroupViewBase)ItemsUI[0]);
+      DayRowBase wk = ((DayRowBase)GetGroups()[0]);
       int height = 0;
-      for (int i = 0; i < wk.DaysHeaderRowCount(); i++)
+      for (int i = 0; i < wk.GetRowIndex(); i++)
         height += wk.Rows[i].Height;
       return new Point(0, height);
     }
@@ -198,7 +198,7 @@ namespace C1.Win.MisaVia.UI
     {
       // Only the first height change after initialization is recorded; later ones wait until
       // ForceLayout clears it.
-      if ((ScheduleView.IsInitialized) && (!ScheduleView.Disposing) && _startRowNumber == null)
+      if ((GetSchedule().IsInitialized) && (!GetSchedule().Disposing) && _startRowNumber == null)
       {
         if (prevSize.Height != newSize.Height)
           _startRowNumber = FirstDate;

@@ -56,6 +56,10 @@ namespace C1.Win.MisaVia.UI
 		internal void SetView(ViewBase value)
 		{
 			view = value;
+			// The month views scroll the host; the others scroll themselves.
+			ScrollBars = value is MonthViewBase ? ScrollBars.Vertical : ScrollBars.None;
+			ScrollSize = Size.Empty;
+			ScrollPosition = Point.Empty;
 			Element = value;
 			Invalidate();
 		}
@@ -80,6 +84,22 @@ namespace C1.Win.MisaVia.UI
 				view.HandleResize(old, ClientSize);
 				view.SetDirty(true);
 			}
+		}
+
+		protected override void OnScrollPositionChanged()
+		{
+			base.OnScrollPositionChanged();
+			if (view != null)
+				view.SyncDateFromGroups();
+		}
+
+		protected override void OnMouseWheel(MouseEventArgs e)
+		{
+			int step = view == null ? 0 : view.GetWheelScrollStep(e);
+			if (step == 0)
+				base.OnMouseWheel(e);
+			else
+				ScrollPosition = new Point(0, ScrollPosition.Y + Math.Sign(e.Delta) * step);
 		}
 
 		protected override void OnMouseDown(MouseEventArgs e)

@@ -93,9 +93,14 @@ namespace C1.Win.MisaVia.UI
 			get { return GetDayCount() == 0 ? firstDate : VisibleDays[VisibleDays.Count - 1]; }
 		}
 
+		/// <summary>
+		/// Sets the first date; the month views build their days from it.
+		/// </summary>
 		internal void SetFirstDate(DateTime date)
 		{
 			firstDate = date;
+			if (this is MonthViewBase)
+				BuildVisibleDates(date);
 		}
 
 		/// <summary>
@@ -104,6 +109,11 @@ namespace C1.Win.MisaVia.UI
 		internal int HeaderHeight { get; set; }
 		internal int AppointmentHeight { get; set; }
 		internal int SlotRowHeight { get; set; }
+
+		/// <summary>
+		/// Height of a grid row of the month and week views.
+		/// </summary>
+		internal int RowHeight { get; set; }
 
 		internal bool IsUpdating()
 		{
@@ -214,6 +224,14 @@ namespace C1.Win.MisaVia.UI
 		}
 
 		/// <summary>
+		/// Shows the previous (-1) or next (1) page of days.
+		/// </summary>
+		internal virtual void ShiftPeriod(int direction)
+		{
+			NavigateToDate(FirstDate.AddDays(direction * GetDayCount()), false);
+		}
+
+		/// <summary>
 		/// First step of a rebuild: forgets the appointment being dragged or selected.
 		/// </summary>
 		protected void ResetLayout()
@@ -319,6 +337,39 @@ namespace C1.Win.MisaVia.UI
 				scrollBar.Value = Math.Max(0, Math.Min(scrollBar.Maximum, -offset));
 		}
 
+		/// <summary>
+		/// Takes the first date from the groups after the host scrolled.
+		/// </summary>
+		internal virtual void SyncDateFromGroups()
+		{
+		}
+
+		/// <summary>
+		/// Host scroll step of a wheel notch; 0 when the view scrolls itself.
+		/// </summary>
+		internal virtual int GetWheelScrollStep(MouseEventArgs e)
+		{
+			return 0;
+		}
+
+		/// <summary>
+		/// Host scroll step of a page.
+		/// </summary>
+		internal virtual int CellFactory()
+		{
+			return host.ScrollableRectangle.Height;
+		}
+
+		/// <summary>
+		/// Gets the host scroll offset nearest to offset that starts at a row and stays in the scroll size.
+		/// </summary>
+		internal int ScrollTo(int offset)
+		{
+			if (groups.Count > 0)
+				offset = groups[0].GetTopForOffset(offset);
+			return Math.Max(0, Math.Min(offset, host.ScrollSize.Height - host.ScrollableRectangle.Height));
+		}
+
 		internal virtual bool AutoScrollToMouse(MouseEventArgs e)
 		{
 			return false;
@@ -336,9 +387,13 @@ namespace C1.Win.MisaVia.UI
 		internal void SetFocusDate(DateTime? date)
 		{
 			DateTime d = date ?? GetSchedule().SelectionEnd;
+			if (d > GetSchedule().CurrentDate)
+				d -= GetSlotDuration();
 			foreach (ViewGroup g in groups)
 				if (g.Group.IsSelected && g is IScrollOffsetTarget)
-					((IScrollOffsetTarget)g).EnsureVisible(d > GetSchedule().CurrentDate ? d - GetSlotDuration() : d);
+					((IScrollOffsetTarget)g).EnsureVisible(d);
+				else if (g.Group.IsSelected)
+					g.ScrollToDate(d);
 		}
 		#endregion
 
@@ -519,20 +574,20 @@ namespace C1.Win.MisaVia.UI
 				dragMoved = true;
 				a.BeginEdit();
 				a.DragStartValue = DateTime.MinValue;
-				DateTime t0 = GetTimeAt(dragPoint);
+				DateTime t0 = GetDateAt(dragPoint);
 				if (t0 != DateTime.MinValue)
 					a.DragStartValue = t0;
 			}
 			AutoScrollToMouse(e);
 			Point pt = ToViewPoint(e.Location);
-			DateTime time = GetTimeAt(pt);
+			DateTime time = GetDateAt(pt);
 			if (time == DateTime.MinValue)
 				return;
 			if (ApplyDragPosition(dragElement, pt, time))
 				ValidateAppointment(a);
 		}
 
-		DateTime GetTimeAt(Point pt)
+		internal DateTime GetDateAt(Point pt)
 		{
 			ViewCell cell = GetCellAt(pt);
 			return cell == null ? DateTime.MinValue : cell.StartTime;

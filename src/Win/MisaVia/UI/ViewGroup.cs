@@ -12,7 +12,7 @@ namespace C1.Win.MisaVia.UI
 	/// </summary>
 	internal abstract class ViewGroup : GridPanel
 	{
-		protected ViewBase m_SchedulePanel;
+		internal ViewBase m_SchedulePanel;
 		protected MisaVia ScheduleControl;
 		protected Palette ScheduleStyles;
 		protected ScheduleTheme DisplaySettings;
@@ -25,6 +25,18 @@ namespace C1.Win.MisaVia.UI
 		/// </summary>
 		internal List<AppointmentElement> m_AppointmentItems = new List<AppointmentElement>();
 		protected List<ViewCell> m_SelectedControls = new List<ViewCell>();
+
+		/// <summary>
+		/// The panel holding the cells and the appointment elements, and the cells by start time.
+		/// </summary>
+		protected AppointmentPanel m_AppointmentsPanel;
+		protected SortedList<DateTime, ViewCell> m_DaySlotsStorage = new SortedList<DateTime, ViewCell>();
+		internal bool m_SelectionControlled = true;
+
+		/// <summary>
+		/// Links to the previous and next appointment at the group's edges.
+		/// </summary>
+		protected DateLinkPanel _gripperLeft, _gripperRight;
 
 		protected ViewGroup(ViewBase view, int rows, int cols, ScheduleGroupItem groupItem)
 			: base(rows, cols)
@@ -66,6 +78,48 @@ namespace C1.Win.MisaVia.UI
 			SetDirty(true);
 		}
 
+		/// <summary>
+		/// Finishes a group added to its view: the group tab over the content column when grouped.
+		/// </summary>
+		internal void InitializeGroup()
+		{
+			if (!ScheduleControl.IsGrouped)
+				return;
+			BeforeGroupHeaderFormatEventArgs e = new BeforeGroupHeaderFormatEventArgs(group, ScheduleStyles.CalendarTitle.Clone(), DisplaySettings.GroupTabStyle);
+			ScheduleControl.OnBeforeGroupHeaderFormat(e);
+			this[0, Columns.Count - 2].Element = new GroupTab(e.Html, group, e.Style, ScheduleStyles.DayViewDayName, DisplaySettings.GroupTabStyle);
+		}
+
+		/// <summary>
+		/// Fits the columns and rows to the size the view gave the group before it lays out.
+		/// </summary>
+		internal virtual void CheckRowsHeaderSize()
+		{
+		}
+
+		/// <summary>
+		/// Applies the view's scroll position to a group that scrolls its own content.
+		/// </summary>
+		internal virtual void RestorePosition()
+		{
+		}
+
+		/// <summary>
+		/// Gets the scroll offset of the row at or above an offset.
+		/// </summary>
+		internal virtual int GetTopForOffset(int offset)
+		{
+			return offset;
+		}
+
+		/// <summary>
+		/// Places the links to the previous and next appointment; true when they are shown.
+		/// </summary>
+		internal virtual bool PositionNavigationButtons()
+		{
+			return _gripperLeft != null && _gripperRight != null && _gripperLeft.Visible;
+		}
+
 		#region ** selection
 		void DeselectCells()
 		{
@@ -94,6 +148,11 @@ namespace C1.Win.MisaVia.UI
 
 		internal virtual void NavigateToDate(DateTime date, bool forward)
 		{
+		}
+
+		internal virtual DateTime? GetLastSelectedDate()
+		{
+			return null;
 		}
 
 		internal virtual void OnLayoutChanged(bool refreshStyle)
@@ -194,6 +253,25 @@ namespace C1.Win.MisaVia.UI
 		}
 
 		/// <summary>
+		/// Hides the elements that don't fit their day cells and shows those cells' more-appointments button.
+		/// </summary>
+		protected void UpdateSlots()
+		{
+			int h = m_SchedulePanel.AppointmentHeight;
+			foreach (ViewCell c in m_DaySlotsStorage.Values)
+			{
+				DayCell d = c as DayCell;
+				if (d == null)
+					continue;
+				bool more = d.Items.Exists(e => (e.Level + 1) * h > d.Height);
+				foreach (AppointmentElement e in d.Items)
+					if (more && (e.Level + 1) * h > d.Height - 14)
+						e.Visible = false;
+				d.ShowMoreButton(more);
+			}
+		}
+
+		/// <summary>
 		/// Follows a changed appointment: the element takes its new times and the group re-lays out.
 		/// </summary>
 		internal virtual void MoveAppointment(AppointmentElement element)
@@ -207,6 +285,7 @@ namespace C1.Win.MisaVia.UI
 
 		protected virtual void AddAppointmentElement(AppointmentElement element)
 		{
+			m_AppointmentsPanel.AddElement(element);
 		}
 
 		internal virtual void ScrollToDate(DateTime date)

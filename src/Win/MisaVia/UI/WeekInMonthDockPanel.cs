@@ -12,10 +12,10 @@ namespace C1.Win.MisaVia.UI
     /// </summary>
     internal class WeekGroupView : DayRowBase
     {
-        internal WeekGroupView(ViewBase view, CalendarModel model, System.DateTime firstDateTime, System.DateTime lastDateTime, ScheduleGroupItem groupItem)
+        internal WeekGroupView(ViewBase view, CalendarInfo model, System.DateTime firstDateTime, System.DateTime lastDateTime, ScheduleGroupItem groupItem)
           : base(view, model, firstDateTime, 1, 1, groupItem)
         {
-            if (schedule.Count == 0)
+            if (ScheduleControl.VisibleGroupItems.Count == 0)
             {
                 return;
             }
@@ -27,49 +27,49 @@ namespace C1.Win.MisaVia.UI
 
             // Rows are three per week, since (days + 1) / 7 gives the week count when the range
             // runs from a week start to a week end.
-            appointmentRows = new GridTable(
+            table = new GridTable(
               ((lastDateTime - firstDateTime).Days + 1) / 7 * 3, 2);
 
-            appointmentHost.Children.Add(appointmentRows);
-            this[1, 1].Element = appointmentHost;
+            m_AppointmentsPanel.Children.Add(table);
+            this[1, 1].Element = m_AppointmentsPanel;
 
             int row = 0;
             DockPanel header;
             while (firstDateTime <= lastDateTime)
             {
                 header = DayColumn.CreateDay(this, firstDateTime, false, LocaleSettings.CultureInfo);
-                appointmentRows[row, 0].Element = header;
+                table[row, 0].Element = header;
                 firstDateTime += System.TimeSpan.FromDays(1);
                 header = DayColumn.CreateDay(this, firstDateTime, false, LocaleSettings.CultureInfo);
-                appointmentRows[row, 1].Element = header;
-                firstDateTime += System.TimeSpan.FromDays(1);
-                ++row;
-                header = DayColumn.CreateDay(this, firstDateTime, false, LocaleSettings.CultureInfo);
-                appointmentRows[row, 0].Element = header;
-                firstDateTime += System.TimeSpan.FromDays(1);
-                header = DayColumn.CreateDay(this, firstDateTime, false, LocaleSettings.CultureInfo);
-                appointmentRows[row, 1].Element = header;
+                table[row, 1].Element = header;
                 firstDateTime += System.TimeSpan.FromDays(1);
                 ++row;
                 header = DayColumn.CreateDay(this, firstDateTime, false, LocaleSettings.CultureInfo);
-                appointmentRows[row, 0].Element = header;
+                table[row, 0].Element = header;
+                firstDateTime += System.TimeSpan.FromDays(1);
+                header = DayColumn.CreateDay(this, firstDateTime, false, LocaleSettings.CultureInfo);
+                table[row, 1].Element = header;
+                firstDateTime += System.TimeSpan.FromDays(1);
+                ++row;
+                header = DayColumn.CreateDay(this, firstDateTime, false, LocaleSettings.CultureInfo);
+                table[row, 0].Element = header;
                 firstDateTime += System.TimeSpan.FromDays(1);
                 header = DayColumn.CreateDay(this, firstDateTime, true, LocaleSettings.CultureInfo);
-                appointmentRows[row, 1].Element = header;
+                table[row, 1].Element = header;
                 // The last slot already holds two days, so the date moves on by two.
                 firstDateTime += System.TimeSpan.FromDays(2);
                 ++row;
             }
             RefreshDayCells();
 
-            ScheduleGrid.Children.Add(this);
+            m_SchedulePanel.Children.Add(this);
             InitializeGroup();
 
             if (ScheduleControl.SelectedGroupItem == null)
             {
-                GetGroupItem().IsSelected = true;
+                Group.IsSelected = true;
             }
-            if (GetGroupItem().IsSelected)
+            if (Group.IsSelected)
             {
                 SelectRange(ScheduleControl.CurrentDate, ScheduleControl.SelectionEnd);
             }
@@ -84,7 +84,7 @@ namespace C1.Win.MisaVia.UI
             // A week maps to rows row*3 through row*3+2. Columns 0..5 fill left to right and top
             // to bottom, and the seventh day is the second pair inside the last slot.
             int row = (time.Date - date).Days / 7;
-            if (row < 0 || row * 3 + 3 > appointmentRows.Rows.Count)
+            if (row < 0 || row * 3 + 3 > table.Rows.Count)
             {
                 return null;
             }
@@ -93,11 +93,11 @@ namespace C1.Win.MisaVia.UI
             {
                 // Child 1 is the cell of a single day; in the double slot child 3 is the second
                 // day's cell.
-                return (DayCell)(appointmentRows[row * 3 + col / 2 % 3, col % 2].Element.Children[1]);
+                return (DayCell)(table[row * 3 + col / 2 % 3, col % 2].Element.Children[1]);
             }
             else
             {
-                return (DayCell)(appointmentRows[row * 3 + 2, 1].Element.Children[3]);
+                return (DayCell)(table[row * 3 + 2, 1].Element.Children[3]);
             }
         }
 
@@ -108,18 +108,18 @@ namespace C1.Win.MisaVia.UI
                 return null;
             }
             int row = (time.Date - date).Days / 7;
-            if (row < 0 || row * 3 + 3 > appointmentRows.Rows.Count)
+            if (row < 0 || row * 3 + 3 > table.Rows.Count)
             {
                 return null;
             }
             int col = ((int)time.DayOfWeek - (int)LocaleSettings.WeekStart + 7) % 7;
             if (col < 6)
             {
-                return (DateLabel)(appointmentRows[row * 3 + col / 2 % 3, col % 2].Element.Children[0]);
+                return (DateLabel)(table[row * 3 + col / 2 % 3, col % 2].Element.Children[0]);
             }
             else
             {
-                return (DateLabel)(appointmentRows[row * 3 + 2, 1].Element.Children[2]);
+                return (DateLabel)(table[row * 3 + 2, 1].Element.Children[2]);
             }
         }
 
@@ -127,7 +127,7 @@ namespace C1.Win.MisaVia.UI
         {
             // The point is converted into the coordinate space of the appointment grid before
             // child hit testing.
-            pt = new Point(pt.X - Left - appointmentRows.Left, pt.Y - Parent.Top - Rows[GetRowIndex()].Top - appointmentRows.Top);
+            pt = new Point(pt.X - Left - table.Left, pt.Y - Parent.Top - Rows[GetRowIndex()].Top - table.Top);
             return HitTestChildren(pt);
         }
 
@@ -161,23 +161,23 @@ namespace C1.Win.MisaVia.UI
             {
                 ExtendSelection(delta);
                 e.Handled = true;
-                ScheduleGrid.ProcessPendingUpdates(null);
+                m_SchedulePanel.SetFocusDate(null);
             }
         }
 
-        internal override void ScrollToDay(System.DateTime date)
+        internal override void ScrollToDate(System.DateTime date)
         {
             int delta = GetDateTop(date);
             // Scrolling is set through a negative offset of the day's top, and the current date is
             // then synced from the groups.
-            ScheduleGrid.GetHostControl().ScrollPosition = new Point(0, -delta);
-            ScheduleGrid.SyncDateFromGroups();
+            m_SchedulePanel.GetHostControl().ScrollPosition = new Point(0, -delta);
+            m_SchedulePanel.SyncDateFromGroups();
         }
 
-        internal override AppointmentElement CreateAppointmentEdit(Appointment apt, System.DateTime aptStart, System.DateTime aptEnd)
+        internal override AppointmentElement CreateAppointmentItem(Appointment apt, System.DateTime aptStart, System.DateTime aptEnd)
         {
-            AppointmentElement aptLayout = new AppointmentElement(ScheduleGrid, apt, true, true, DisplaySettings.ShowEndTimeWeekView, aptStart, aptEnd);
-            appointmentLayouts.Add(aptLayout);
+            AppointmentElement aptLayout = new AppointmentElement(m_SchedulePanel, apt, true, true, DisplaySettings.ShowEndTimeWeekView, aptStart, aptEnd);
+            m_AppointmentItems.Add(aptLayout);
             SetDirty(true);
             return aptLayout;
         }
@@ -185,7 +185,7 @@ namespace C1.Win.MisaVia.UI
 
     internal class WeekView : MonthViewBase
     {
-        internal WeekView(ScheduleControl control, CalendarModel model, DateTime date)
+        internal WeekView(ScheduleEngine control, CalendarInfo model, DateTime date)
             : base(control, model)
         {
             if (date > CalendarSettings.LastDate)
@@ -238,15 +238,15 @@ namespace C1.Win.MisaVia.UI
             RightToLeft = GetHostControl().RightToLeft == System.Windows.Forms.RightToLeft.Yes;
             ResetLayout();
             ClearGroups();
-            DateTime first = DateHelper.GetWeekStart(CalendarSettings.FirstDate);
-            DateTime last = DateHelper.GetWeekEnd(CalendarSettings.LastDate);
+            DateTime first = CalendarSettings.GetWeekStartDate(CalendarSettings.FirstDate);
+            DateTime last = CalendarSettings.GetWeekEnd(CalendarSettings.LastDate);
             foreach (ScheduleGroupItem item in GetSchedule().VisibleGroupItems)
             {
-                GetGroups().Add(new WeekGroupView(this, DateHelper, first, last, item));
+                GetGroups().Add(new WeekGroupView(this, CalendarSettings, first, last, item));
             }
             // Scroll height gives each week one client-area height.
-            GetHostControl().ScrollSize = new Size(GetHostControl().ScrollableRectangle.Width, GetHostControl().ClientSize.Height * (last - first).Days / 7);
-            NavigateToDate(GetCurrentDate(), false);
+            GetHostControl().ScrollSize = new Size(GetHostControl().ScrollableRectangle.Width, GetHostControl().ClientSize.Height * ((last - first).Days + 1) / 7);
+            NavigateToDate(FirstDate, false);
         }
 
         protected override void AdjustViewStart(DateTime date, bool value)
@@ -259,10 +259,10 @@ namespace C1.Win.MisaVia.UI
             {
                 date = CalendarSettings.FirstDate;
             }
-            SetStartDate(DateHelper.GetWeekStart(date));
+            SetFirstDate(CalendarSettings.GetWeekStartDate(date));
         }
 
-        protected override void MoveAppointmentToPreviousWeek(Appointment appointment)
+        protected override void MoveAppointmentToPrevious(Appointment appointment)
         {
             DateTime start = appointment.Start;
             // Moving back crosses the two-day slot: from the day right before the week start only
@@ -282,7 +282,7 @@ namespace C1.Win.MisaVia.UI
             }
         }
 
-        protected override void MoveAppointmentToNextWeek(Appointment appointment)
+        protected override void MoveAppointmentToNext(Appointment appointment)
         {
             DateTime start = appointment.Start;
             if (start.AddDays(2).DayOfWeek == CalendarSettings.WeekStart)
@@ -322,7 +322,7 @@ namespace C1.Win.MisaVia.UI
             int rowsHeight = ((DayRowBase)GetGroups()[0]).GetRowCount() * RowHeight;
             if (groupWidth > 0 && RowHeight > 0)
             {
-                foreach (GroupRowBase group in GetGroups())
+                foreach (ViewGroup group in GetGroups())
                 {
                     if (width > groupWidth && width - groupWidth < groupWidth)
                     {

@@ -17,10 +17,10 @@ namespace C1.Win.MisaVia.UI
     /// Starts with five weeks, then trims to the weeks the calendar range actually holds before
     /// aligning the start.
     /// </summary>
-    internal WeekTabMonthView(ScheduleInfo schedule, DayGroupProvider provider, DateTime date) : base(schedule, provider)
+    internal WeekTabMonthView(ScheduleEngine schedule, CalendarInfo provider, DateTime date) : base(schedule, provider)
     {
-      _showWeekends = schedule.ShowWeekends;
-      _weekTabFormat = schedule.WeekTabFormat;
+      _showWeekends = schedule.GetSchedule().ShowWeekends;
+      _weekTabFormat = schedule.GetSchedule().WeekTabFormat;
       SetSelectionDays(5);
       CheckWeeks();
       // normalizeDate is true here, so the view starts at the week holding the first day of the
@@ -32,10 +32,10 @@ namespace C1.Win.MisaVia.UI
     /// Here monthsCount is taken as a week count, and the start date is only aligned to its week,
     /// not to the month start.
     /// </summary>
-    internal WeekTabMonthView(ScheduleInfo schedule, DayGroupProvider provider, DateTime date, int monthsCount) : base(schedule, provider)
+    internal WeekTabMonthView(ScheduleEngine schedule, CalendarInfo provider, DateTime date, int monthsCount) : base(schedule, provider)
     {
-      _showWeekends = schedule.ShowWeekends;
-      _weekTabFormat = schedule.WeekTabFormat;
+      _showWeekends = schedule.GetSchedule().ShowWeekends;
+      _weekTabFormat = schedule.GetSchedule().WeekTabFormat;
       SetSelectionDays(monthsCount);
       CheckWeeks();
       AdjustViewStart(date, false);
@@ -55,7 +55,7 @@ namespace C1.Win.MisaVia.UI
         _weekTabFormat = value;
         // Week tab text only matters when tabs are shown, so other format changes skip the
         // rebuild.
-        if (DisplayOptions.ShowWeekTabs)
+        if (GetStyles().ShowWeekTabs)
           RebuildLayout(true);
       }
     }
@@ -81,8 +81,8 @@ namespace C1.Win.MisaVia.UI
     {
       // appointments have to stay within week bounds
       TimeSpan ts = defaultValue.Subtract(date);
-      if (ts.Days > 7 || CalendarSettings.GetWeek(defaultValue) != CalendarSettings.GetWeek(date))
-        defaultValue = CalendarSettings.GetWeekStart(date).AddDays(7);
+      if (ts.Days > 7 || CalendarSettings.GetWeekNumber(defaultValue) != CalendarSettings.GetWeekNumber(date))
+        defaultValue = CalendarSettings.GetWeekStartDate(date).AddDays(7);
       return base.ClampAppointmentEnd(appointment, date, defaultValue);
     }
     internal override int GetDayCount()
@@ -99,11 +99,11 @@ namespace C1.Win.MisaVia.UI
       // This calls the base version with a day count, so the selection is moved into the new range
       // rather than the week count reset.
       base.SetSelectionDays(GetDayCount() - 1);
-      foreach (GroupViewBase m in ItemsUI)
+      foreach (DayRowBase m in GetGroups())
       {
-        if (m.DayHeaderUI.IsSelected)
+        if (m.Group.IsSelected)
         {
-          m.SetSelection(ScheduleView.CurrentDate, ScheduleView.SelectionEnd);
+          m.SelectRange(GetSchedule().CurrentDate, GetSchedule().SelectionEnd);
           break;
         }
       }
@@ -112,7 +112,7 @@ namespace C1.Win.MisaVia.UI
     internal override void ShiftPeriod(int direction)
     {
       DateTime date = FirstDate;
-      DateTime currDate = ScheduleView.CurrentDate;
+      DateTime currDate = GetSchedule().CurrentDate;
       // Month offset of the current date from the view start, kept so the step below can detect a
       // jump into a further month.
       int currMonthInc = currDate.Month - FirstDate.Month;
@@ -152,12 +152,12 @@ namespace C1.Win.MisaVia.UI
         AdjustViewStart(date.AddDays(-7), false);
       else
         AdjustViewStart(date, false);
-      ScheduleView.Select(currDate, currDate.AddDays(1));
-      foreach (GroupViewBase m in ItemsUI)
+      GetSchedule().SetSelectionInterval(currDate, currDate.AddDays(1));
+      foreach (DayRowBase m in GetGroups())
       {
-        if (m.DayHeaderUI.IsSelected)
+        if (m.Group.IsSelected)
         {
-          m.SetSelection(ScheduleView.CurrentDate, ScheduleView.SelectionEnd);
+          m.SelectRange(GetSchedule().CurrentDate, GetSchedule().SelectionEnd);
           break;
         }
       }
@@ -169,9 +169,9 @@ namespace C1.Win.MisaVia.UI
     /// </summary>
     private void CheckWeeks()
     {
-      DateTime date = DateHelper.GetWeekStart(CalendarSettings.FirstDate);
+      DateTime date = CalendarSettings.GetWeekStartDate(CalendarSettings.FirstDate);
       // Both ends are widened to whole weeks, so the difference divides by seven exactly.
-      int weeks = ((int)(DateHelper.GetWeekEnd(CalendarSettings.LastDate).AddDays(1) - date).TotalDays / 7);
+      int weeks = ((int)(CalendarSettings.GetWeekEnd(CalendarSettings.LastDate).AddDays(1) - date).TotalDays / 7);
       if (weeks < _weeksCount)
       {
         SetSelectionDays(weeks);
@@ -186,7 +186,7 @@ namespace C1.Win.MisaVia.UI
       if (normalizeDate)
         firstDate = new DateTime(firstDate.Year, firstDate.Month, 1);
       // assure for dates to be aligned to a week
-      DateTime first = DateHelper.GetWeekStart(firstDate);
+      DateTime first = CalendarSettings.GetWeekStartDate(firstDate);
       // Moves the start forward a week at a time until the requested date falls within the visible
       // days.
       while ((requestedDate - first).TotalDays > GetDayCount() - 1)
@@ -195,49 +195,49 @@ namespace C1.Win.MisaVia.UI
       }
       firstDate = first;
       // get the adjustment value
-      int adjustVal = (firstDate.AddDays((GetDayCount() - 1)) - DateHelper.GetWeekEnd(CalendarSettings.LastDate)).Days;
+      int adjustVal = (firstDate.AddDays((GetDayCount() - 1)) - CalendarSettings.GetWeekEnd(CalendarSettings.LastDate)).Days;
       if (adjustVal > 0)
         SetFirstDate(firstDate.AddDays(-adjustVal));
       else if (firstDate < CalendarSettings.FirstDate)
-        SetFirstDate(DateHelper.GetWeekStart(CalendarSettings.FirstDate));
+        SetFirstDate(CalendarSettings.GetWeekStartDate(CalendarSettings.FirstDate));
       else
         SetFirstDate(firstDate);
       // Rows are told the old and new start so they can move their highlighted cells.
-      foreach (MonthGroupRow row in ItemsUI)
+      foreach (MonthGroupRow row in GetGroups())
       {
         row.UpdateSelection(oldFirstDate, FirstDate);
       }
     }
     internal override void RebuildLayout(bool force)
     {
-      base.Style.BackColor = ScheduleView.BackColor;
-      RightToLeft = Schedule.RightToLeft == System.Windows.Forms.RightToLeft.Yes;
-      GroupVisibilityCalculated();
-      SetWorkDays();
+      base.Style.BackColor = GetSchedule().BackColor;
+      RightToLeft = GetHostControl().RightToLeft == System.Windows.Forms.RightToLeft.Yes;
+      ResetLayout();
+      ClearGroups();
       // Must run before the rows are built, since each row sizes its grid from the calendar range.
       CheckWeeks();
-      foreach (ScheduleGroupItem gi in ScheduleView.VisibleGroupItems)
+      foreach (ScheduleGroupItem gi in GetSchedule().VisibleGroupItems)
       {
-        ItemsUI.Add(new MonthGroupRow(this, DateHelper, DateHelper.GetWeekStart(CalendarSettings.FirstDate), DateHelper.GetWeekEnd(CalendarSettings.LastDate), gi));
+        GetGroups().Add(new MonthGroupRow(this, CalendarSettings, CalendarSettings.GetWeekStartDate(CalendarSettings.FirstDate), CalendarSettings.GetWeekEnd(CalendarSettings.LastDate), gi));
       }
-      Graphics g = Graphics.FromHwnd(Schedule.Handle);
-      Size headerSize = (new TextElement(DisplayOptions.MonthViewGridHeader)).Measure(g, " MM");
-      int groupHdrHeight = string.IsNullOrEmpty(ScheduleView.GroupBy) ? 0 : headerSize.Height + DisplayOptions.MonthViewGridHeader.Padding.Height;
-      headerSize = new TextElement(DisplayOptions.MonthDayHeader).Measure(g, " MM");
-      int monthHdrHeight = headerSize.Height + DisplayOptions.MonthDayHeader.Padding.Height + 2;
-      // Assumes at least one visible group; ItemsUI[0] throws otherwise.
-      int itemHeight = (int)(Math.Ceiling((double)Schedule.ScrollableRectangle.Height - groupHdrHeight - monthHdrHeight) / _weeksCount) * ((GroupViewBase)ItemsUI[0]).WeekRowHeight();
-      Schedule.ScrollSize = new
-        Size(Schedule.ScrollableRectangle.Width, itemHeight + groupHdrHeight + monthHdrHeight);
+      Graphics g = Graphics.FromHwnd(GetHostControl().Handle);
+      Size headerSize = (new TextElement(GetStyles().MonthViewGridHeader)).Measure(g, " MM");
+      int groupHdrHeight = string.IsNullOrEmpty(GetSchedule().GroupBy) ? 0 : headerSize.Height + GetStyles().MonthViewGridHeader.Padding.Height;
+      headerSize = new TextElement(GetStyles().MonthDayHeader).Measure(g, " MM");
+      int monthHdrHeight = headerSize.Height + GetStyles().MonthDayHeader.Padding.Height + 2;
+      // Assumes at least one visible group; GetGroups()[0] throws otherwise.
+      int itemHeight = (int)(Math.Ceiling((double)GetHostControl().ScrollableRectangle.Height - groupHdrHeight - monthHdrHeight) / _weeksCount) * ((DayRowBase)GetGroups()[0]).GetRowCount();
+      GetHostControl().ScrollSize = new
+        Size(GetHostControl().ScrollableRectangle.Width, itemHeight + groupHdrHeight + monthHdrHeight);
       NavigateToDate(FirstDate, false);
     }
-    protected override void MoveAppointmentToPreviousWeek(Appointment app)
+    protected override void MoveAppointmentToPrevious(Appointment app)
     {
       DateTime startPrev = app.Start.AddDays(-7);
       if (VisibleDays.Contains(startPrev.Date))
         app.Start = startPrev;
     }
-    protected override void MoveAppointmentToNextWeek(Appointment app)
+    protected override void MoveAppointmentToNext(Appointment app)
     {
       DateTime startNext = app.Start.AddDays(7);
       if (VisibleDays.Contains(startNext.Date))
@@ -250,51 +250,51 @@ namespace C1.Win.MisaVia.UI
       {
         return CellFactory();
       }
-      return _itemHeight;
+      return RowHeight;
     }
     internal override int CellFactory()
     {
-      return _itemHeight * _weeksCount;
+      return RowHeight * _weeksCount;
     }
     public override void Layout(Graphics g)
     {
-      if (ItemsUI.Count == 0)
+      if (GetGroups().Count == 0)
         return;
-      CheckSize(g);
+      PrepareLayout(g);
       // calculating the height of the grid header
-      Size size = (new TextElement(DisplayOptions.MonthViewGridHeader)).Measure(g, " MM");
+      Size size = (new TextElement(GetStyles().MonthViewGridHeader)).Measure(g, " MM");
       int gridHeaderEl = size.Height;
       int gridHeaderH;
-      gridHeaderH = gridHeaderEl + DisplayOptions.MonthViewGridHeader.Padding.Height;
+      gridHeaderH = gridHeaderEl + GetStyles().MonthViewGridHeader.Padding.Height;
       if (gridHeaderH > 0)
       {
         // Row 1 of each group holds the day-name header.
-        foreach (MonthGroupRow item in ItemsUI)
+        foreach (MonthGroupRow item in GetGroups())
           item.Rows[1].Height = gridHeaderH;
       }
       // calculate the height of the day header
-      size = (new TextElement(DisplayOptions.MonthDayHeader)).Measure(g, " MM");
-      _weekRowHeaderHeight = size.Height + DisplayOptions.MonthDayHeader.Padding.Height + 2;
-      int scrollBarsWidth = VScrollBarWidth;
-      int dayItemWidth = Schedule.ClientSize.Width;
-      if (DisplayOptions.GroupTabStyle == GroupTabStyle.Office2016)
+      size = (new TextElement(GetStyles().MonthDayHeader)).Measure(g, " MM");
+      HeaderHeight = size.Height + GetStyles().MonthDayHeader.Padding.Height + 2;
+      int scrollBarsWidth = GetGroupSpacing();
+      int dayItemWidth = GetHostControl().ClientSize.Width;
+      if (GetStyles().GroupTabStyle == GroupTabStyle.Office2016)
         dayItemWidth -= 4;
       // The scroll bar width is shared between columns: e.g. 1000 px wide, 17 px bars, 3 groups
       // gives (1017/3)-17 = 322 px each.
-      int itemWidth = (dayItemWidth + scrollBarsWidth) / ItemsUI.Count - scrollBarsWidth;
-      int weekTabWidth = DisplayOptions.ShowWeekTabs ? _weekRowHeaderHeight + 3 : 0;
+      int itemWidth = (dayItemWidth + scrollBarsWidth) / GetGroups().Count - scrollBarsWidth;
+      int weekTabWidth = GetStyles().ShowWeekTabs ? HeaderHeight + 3 : 0;
       // calculate an item height on the one page so all control would be visible and no vertical scroll would be used
-      _itemHeight = (int)Math.Ceiling(((double)Schedule.ScrollableRectangle.Height / _weeksCount));
-      int rowHeight = ((GroupViewBase)ItemsUI[0]).WeekRowHeight() * _itemHeight;
-      if ((itemWidth > 0) && (_itemHeight > 0))
+      RowHeight = (int)Math.Ceiling(((double)GetHostControl().ScrollableRectangle.Height / _weeksCount));
+      int rowHeight = ((DayRowBase)GetGroups()[0]).GetRowCount() * RowHeight;
+      if ((itemWidth > 0) && (RowHeight > 0))
       {
-        foreach (MonthGroupRow item in ItemsUI)
+        foreach (MonthGroupRow item in GetGroups())
         {
           // recalculate the item width for odd day item
           if (((dayItemWidth > itemWidth)) && (dayItemWidth - itemWidth < itemWidth))
             itemWidth = dayItemWidth;
           if (item.Width != itemWidth)
-            item.SetSplitter(itemWidth, 1, weekTabWidth);
+            item.Resize(itemWidth, 1, weekTabWidth);
           dayItemWidth -= itemWidth + scrollBarsWidth;
           item.Rows[2].Height = rowHeight;
           item.Layout(g);
@@ -318,9 +318,9 @@ namespace C1.Win.MisaVia.UI
     }
     internal void ScrollElementIntoView(Element element)
     {
-      Rectangle clntRect = Schedule.ClientRectangle;
+      Rectangle clntRect = GetHostControl().ClientRectangle;
       Rectangle elementRect = element.GetBounds(this);
-      elementRect.Y += Schedule.ScrollPosition.Y;
+      elementRect.Y += GetHostControl().ScrollPosition.Y;
       bool bmt = true;
       Point scrollOrig = GetScrollOrigin();
       // Clips the visible area below the day headers so a cell behind the header counts as hidden.
@@ -344,9 +344,9 @@ namespace C1.Win.MisaVia.UI
       }
       if (bmt && scrollOrig != Point.Empty)
       {
-        scrollOrig.Y += Schedule.ScrollPosition.Y;
+        scrollOrig.Y += GetHostControl().ScrollPosition.Y;
         scrollOrig.Y = -ScrollTo(-scrollOrig.Y);
-        Schedule.ScrollPosition = new Point(0, scrollOrig.Y);
+        GetHostControl().ScrollPosition = new Point(0, scrollOrig.Y);
         // After scrolling, the first visible date of the groups becomes the new view start.
         SyncDateFromGroups();
       }
