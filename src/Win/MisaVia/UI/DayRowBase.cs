@@ -19,7 +19,6 @@ namespace C1.Win.MisaVia.UI
 		protected System.Collections.Generic.List<DateTime> selectedDates;
 		protected DateTime date;
 		protected GridTable table;
-		Size laidOut;
 
         // styles
         private C1.Framework.Style dayStyle;
@@ -427,11 +426,11 @@ namespace C1.Win.MisaVia.UI
                 {
                     ViewCell first = null;
                     ViewCell last = null;
-                    // Only the first unbroken run of cells holding the element is used. Anything
+                    // Only the first unbroken run of cells holding the element in one row is used. Anything
                     // after a gap is ignored.
                     foreach (ViewCell cell in groups[appointment])
                     {
-                        if (cell.ContainsItem(element))
+                        if (cell.ContainsItem(element) && (first == null || cell.Parent.Parent == first.Parent.Parent))
                         {
                             if (first == null)
                             {
@@ -525,16 +524,12 @@ namespace C1.Win.MisaVia.UI
 		}
 
 		/// <summary>
-		/// Places the appointments again when the day grid got another size.
+		/// Places the appointments over the cells as laid out now.
 		/// </summary>
 		protected override void LayoutChildren(Graphics g)
 		{
 			base.LayoutChildren(g);
-			if (table.Size != laidOut)
-			{
-				laidOut = table.Size;
-				LayoutAppointments();
-			}
+			LayoutAppointments();
 		}
 	}
 }

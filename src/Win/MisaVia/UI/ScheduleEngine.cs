@@ -13,6 +13,7 @@ namespace C1.Win.MisaVia.UI
 	{
 		MisaVia schedule;
 		ViewBase view;
+		bool painting;
 
 		internal ScheduleEngine(MisaVia schedule)
 		{
@@ -43,6 +44,14 @@ namespace C1.Win.MisaVia.UI
 
 		internal Palette Palette { get; set; }
 
+		/// <summary>
+		/// Gets the size of the client area without the scroll bars.
+		/// </summary>
+		internal new Size ClientSize
+		{
+			get { return InnerRectangle.Size; }
+		}
+
 		internal ScheduleTheme GetStyles()
 		{
 			return schedule.Theme;
@@ -58,7 +67,6 @@ namespace C1.Win.MisaVia.UI
 			view = value;
 			// The month views scroll the host; the others scroll themselves.
 			ScrollBars = value is MonthViewBase ? ScrollBars.Vertical : ScrollBars.None;
-			ScrollSize = Size.Empty;
 			ScrollPosition = Point.Empty;
 			Element = value;
 			Invalidate();
@@ -86,11 +94,30 @@ namespace C1.Win.MisaVia.UI
 			}
 		}
 
+		/// <summary>
+		/// A scroll by the user (not by the view's layout) moves the view's first date.
+		/// </summary>
 		protected override void OnScrollPositionChanged()
 		{
 			base.OnScrollPositionChanged();
-			if (view != null)
+			if (view != null && !painting)
+			{
 				view.SyncDateFromGroups();
+				view.SetDirty(true);
+			}
+		}
+
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			painting = true;
+			try
+			{
+				base.OnPaint(e);
+			}
+			finally
+			{
+				painting = false;
+			}
 		}
 
 		protected override void OnMouseWheel(MouseEventArgs e)

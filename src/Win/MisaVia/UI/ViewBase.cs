@@ -219,8 +219,13 @@ namespace C1.Win.MisaVia.UI
 			SetDirty(true);
 		}
 
+		/// <summary>
+		/// Views that scroll the host rebuild their rows for a new page height.
+		/// </summary>
 		internal virtual void HandleResize(Size oldSize, Size newSize)
 		{
+			if (host.ScrollBars != ScrollBars.None && oldSize.Height != newSize.Height)
+				RebuildLayout(false);
 		}
 
 		/// <summary>
