@@ -19,6 +19,7 @@ namespace C1.Win.MisaVia.UI
 		protected System.Collections.Generic.List<DateTime> selectedDates;
 		protected DateTime date;
 		protected GridTable table;
+		int scrollY;
 
         // styles
         private C1.Framework.Style dayStyle;
@@ -524,12 +525,23 @@ namespace C1.Win.MisaVia.UI
 		}
 
 		/// <summary>
-		/// Places the appointments over the cells as laid out now.
+		/// Fits the grid, lays out the days shown at the host's scroll position, then places the appointments over them.
 		/// </summary>
 		protected override void LayoutChildren(Graphics g)
 		{
+			scrollY = m_SchedulePanel.GetHostControl().ScrollPosition.Y;
+			CheckRowsHeaderSize();
 			base.LayoutChildren(g);
 			LayoutAppointments();
+		}
+
+		/// <summary>
+		/// After a scroll the days that came into view get laid out.
+		/// </summary>
+		internal override void RestorePosition()
+		{
+			if (scrollY != m_SchedulePanel.GetHostControl().ScrollPosition.Y)
+				SetDirty();
 		}
 	}
 }

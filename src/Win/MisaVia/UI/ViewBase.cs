@@ -599,13 +599,13 @@ namespace C1.Win.MisaVia.UI
 		}
 
 		/// <summary>
-		/// Keeps a moved appointment within the view's rules and shows it at its new place.
+		/// Keeps a moved appointment within the view's rules (its end at most the clamped end) and shows it at its new place.
 		/// </summary>
 		void ValidateAppointment(Appointment a)
 		{
 			a.Start = AdjustAppointmentStart(a, a.Start);
 			DateTime end = ClampAppointmentEnd(a, a.Start, a.End);
-			if (end != a.End)
+			if (end < a.End)
 				a.End = end;
 			foreach (ViewGroup g in groups)
 				foreach (AppointmentElement el in g.m_AppointmentItems.ToArray())

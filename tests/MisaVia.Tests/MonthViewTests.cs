@@ -1,0 +1,212 @@
+using System;
+using System.Drawing;
+using System.Globalization;
+using System.Reflection;
+using System.Windows.Forms;
+using C1.Framework;
+using C1.MisaVia;
+using C1.Win.MisaVia;
+using C1.Win.MisaVia.UI;
+using Xunit;
+
+namespace MisaVia.Tests
+{
+	public class MonthViewTests
+	{
+		// The 10th of the month after next: inside the default calendar range, not today.
+		static readonly DateTime Day = new DateTime(DateTime.Today.AddMonths(2).Year, DateTime.Today.AddMonths(2).Month, 10);
+
+		static C1.Win.MisaVia.MisaVia Create(Form form, ScheduleViewEnum type)
+		{
+			var m = new C1.Win.MisaVia.MisaVia();
+			m.Dock = DockStyle.Fill;
+			m.CalendarInfo.CultureInfo = new CultureInfo("en-US");
+			m.CalendarInfo.WeekStart = DayOfWeek.Sunday;
+			form.Size = new Size(800, 600);
+			form.Controls.Add(m);
+			form.Show();
+			m.GoToDate(Day);
+			m.WeekViewStyle = WeekViewStyleEnum.Office2003;
+			m.ViewType = type;
+			return m;
+		}
+
+		static DateTime WeekStart(DateTime d)
+		{
+			return d.AddDays(-(int)d.DayOfWeek);
+		}
+
+		static ScheduleEngine Engine(C1.Win.MisaVia.MisaVia m)
+		{
+			return (ScheduleEngine)m.Controls[0];
+		}
+
+		static void Paint(C1.Win.MisaVia.MisaVia m)
+		{
+			ScheduleEngine e = Engine(m);
+			using (Bitmap b = new Bitmap(e.Width, e.Height))
+				e.DrawToBitmap(b, new Rectangle(Point.Empty, e.Size));
+		}
+
+		static Appointment Add(C1.Win.MisaVia.MisaVia m, DateTime start, double hours)
+		{
+			var a = new Appointment();
+			a.Start = start;
+			a.Duration = TimeSpan.FromHours(hours);
+			m.DataStorage.AppointmentStorage.Appointments.Add(a);
+			return a;
+		}
+
+		static object Call(object target, string name, params object[] args)
+		{
+			MethodInfo mi = target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic);
+			return mi.Invoke(target, args);
+		}
+
+		static void Mouse(C1.Win.MisaVia.MisaVia m, Point p, int kind)
+		{
+			m.View.OnHostMouse(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0), kind);
+		}
+
+		[Fact]
+		public void MonthViewShowsWeeksAndDragsByDays()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.MonthView);
+				Appointment a = Add(m, Day.AddHours(9), 1);
+				Paint(m);
+				Assert.IsType<WeekTabMonthView>(m.View);
+				Assert.Equal(WeekStart(Day.AddDays(1 - Day.Day)), m.View.FirstDate);
+				Assert.Equal(35, m.View.VisibleDays.Count);
+				ScheduleEngine e = Engine(m);
+				Rectangle r = e.GetBounds(m.View.GetAppointmentElements(a)[0]);
+				Assert.True(r.Width > 50);
+				Point p = new Point(r.X + 5, r.Y + 5);
+				Mouse(m, p, 0);
+				Mouse(m, new Point(p.X + 2 * r.Width, p.Y), 1);
+				Mouse(m, new Point(p.X + 2 * r.Width, p.Y), 2);
+				Assert.Equal(Day.AddDays(2).AddHours(9), a.Start);
+				Assert.Equal(TimeSpan.FromHours(1), a.Duration);
+			}
+		}
+
+		[Fact]
+		public void Office2003WeekViewShowsTheWeekInDayBoxes()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.WeekView);
+				Appointment a = Add(m, Day.AddHours(9), 1);
+				Paint(m);
+				Assert.IsType<WeekView>(m.View);
+				Assert.Equal(WeekStart(Day), m.View.FirstDate);
+				Assert.Equal(7, m.View.VisibleDays.Count);
+				Assert.True(m.View.GetAppointmentElements(a)[0].Visible);
+			}
+		}
+
+		[Fact]
+		public void FullDayShowsTheMoreAppointmentsButton()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.MonthView);
+				for (int i = 0; i < 8; i++)
+					Add(m, Day.AddHours(8 + i), 1);
+				Paint(m);
+				var more = (MoreAppointmentsButton)FindCell(m, Day).Children[0];
+				Assert.True(more.Visible);
+				Assert.Contains(m.DataStorage.AppointmentStorage.Appointments, ap => !m.View.GetAppointmentElements(ap)[0].Visible);
+				more.OnClick(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+				Assert.Equal(ScheduleViewEnum.DayView, m.ViewType);
+				Assert.Equal(new[] { Day }, m.SelectedDates);
+			}
+		}
+
+		static ViewCell FindCell(C1.Win.MisaVia.MisaVia m, DateTime d)
+		{
+			return (ViewCell)Call(m.View.GetGroups()[0], "FindDayCell", d);
+		}
+
+		[Fact]
+		public void MonthKeepsItsPagesFullAndWithinTheCalendar()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.MonthView);
+				var v = (WeekTabMonthView)m.View;
+				m.GoToDate(Day.AddDays(20));
+				Assert.Equal(WeekStart(Day.AddDays(20)), v.FirstDate);
+				m.GoToDate(m.CalendarInfo.LastDate);
+				Assert.Equal(WeekStart(m.CalendarInfo.LastDate).AddDays(-28), v.FirstDate);
+				Assert.Equal(5, v.GetWeekCount());
+				m.CalendarInfo.FirstDate = Day;
+				m.CalendarInfo.LastDate = Day.AddDays(10);
+				int weeks = (WeekStart(Day.AddDays(10)).AddDays(7) - WeekStart(Day)).Days / 7;
+				Assert.Equal(weeks, ((WeekTabMonthView)m.View).GetWeekCount());
+				Assert.Equal(7 * weeks, m.View.VisibleDays.Count);
+			}
+		}
+
+		[Theory]
+		[InlineData(WeekTabFormat.WeekNumber, null)]
+		[InlineData(WeekTabFormat.MonthAndWeekDay, "MMM d")]
+		[InlineData(WeekTabFormat.DateRange, "M/d")]
+		public void WeekTabsShowTheirFormat(WeekTabFormat format, string pattern)
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.MonthView);
+				m.WeekTabFormat = format;
+				var row = (MonthGroupRow)m.View.GetGroups()[0];
+				DateTime ws = WeekStart(Day);
+				int i = (ws - WeekStart(m.CalendarInfo.FirstDate)).Days / 7;
+				string text = ((LabelElement)row.WeekColumn[i, 0].Element.Children[0]).Value;
+				CultureInfo c = m.CalendarInfo.CultureInfo;
+				string expected = pattern == null ? m.CalendarInfo.GetWeekNumber(ws).ToString() : ws.Month == ws.AddDays(6).Month
+					? ws.ToString(pattern, c) + " - " + ws.AddDays(6).Day : ws.ToString(pattern, c) + " - " + ws.AddDays(6).ToString(pattern, c);
+				Assert.Equal(expected, text);
+			}
+		}
+
+		[Fact]
+		public void SelectRangeOrdersClampsAndMovesByKeys()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.MonthView);
+				var g = (DayRowBase)m.View.GetGroups()[0];
+				g.SelectRange(Day.AddDays(3), Day);
+				Assert.True(FindCell(m, Day).Selected && FindCell(m, Day.AddDays(3)).Selected);
+				Assert.Equal(Day, m.SelectedInterval.Start);
+				g.OnKeyDown(new KeyEventArgs(Keys.Down));
+				Assert.Equal(Day.AddDays(10), m.CurrentDate);
+				Assert.False(FindCell(m, Day).Selected);
+				m.CalendarInfo.FirstDate = Day;
+				g = (DayRowBase)m.View.GetGroups()[0];
+				g.SelectRange(Day.AddDays(-2), Day.AddDays(1));
+				Assert.Equal(Day, m.CurrentDate);
+				Assert.Equal(Day.AddDays(1), m.SelectionEnd);
+			}
+		}
+
+		[Fact]
+		public void ViewsClampMovedMultiDayAppointments()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.MonthView);
+				Appointment a = Add(m, Day, 24);
+				DateTime ws = WeekStart(Day).AddDays(7);
+				// Month view: within the week.
+				Assert.Equal(ws.AddDays(7), Call(m.View, "ClampAppointmentEnd", a, ws.AddDays(3), ws.AddDays(9)));
+				Assert.Equal(ws.AddDays(5), Call(m.View, "ClampAppointmentEnd", a, ws.AddDays(3), ws.AddDays(5)));
+				m.ViewType = ScheduleViewEnum.WeekView;
+				// Week view: two days from the first and third day of the week, else one.
+				Assert.Equal(ws.AddDays(2), Call(m.View, "ClampAppointmentEnd", a, ws, ws.AddDays(3)));
+				Assert.Equal(ws.AddDays(2), Call(m.View, "ClampAppointmentEnd", a, ws.AddDays(1), ws.AddDays(3).AddHours(2)));
+			}
+		}
+	}
+}
