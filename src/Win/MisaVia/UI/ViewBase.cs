@@ -387,7 +387,7 @@ namespace C1.Win.MisaVia.UI
 		}
 
 		/// <summary>
-		/// Remembers the date keyboard navigation ended on and keeps the selection end in view.
+		/// Keeps the date keyboard navigation ended on (by default the selection end) in view.
 		/// </summary>
 		internal void SetFocusDate(DateTime? date)
 		{
@@ -397,8 +397,12 @@ namespace C1.Win.MisaVia.UI
 			foreach (ViewGroup g in groups)
 				if (g.Group.IsSelected && g is IScrollOffsetTarget)
 					((IScrollOffsetTarget)g).EnsureVisible(d);
-				else if (g.Group.IsSelected)
+				else if (g.Group.IsSelected && !VisibleDays.Contains(d.Date))
+				{
 					g.ScrollToDate(d);
+					if (!VisibleDays.Contains(d.Date))
+						NavigateToDate(d.Date, false);
+				}
 		}
 		#endregion
 
