@@ -13,6 +13,7 @@ namespace C1.Win.MisaVia.UI
 	{
 		MisaVia schedule;
 		ViewBase view;
+		bool painting;
 
 		internal ScheduleEngine(MisaVia schedule)
 		{
@@ -43,6 +44,14 @@ namespace C1.Win.MisaVia.UI
 
 		internal Palette Palette { get; set; }
 
+		/// <summary>
+		/// Gets the size of the client area without the scroll bars.
+		/// </summary>
+		internal new Size ClientSize
+		{
+			get { return InnerRectangle.Size; }
+		}
+
 		internal ScheduleTheme GetStyles()
 		{
 			return schedule.Theme;
@@ -56,6 +65,9 @@ namespace C1.Win.MisaVia.UI
 		internal void SetView(ViewBase value)
 		{
 			view = value;
+			// The month views scroll the host; the others scroll themselves.
+			ScrollBars = value is MonthViewBase ? ScrollBars.Vertical : ScrollBars.None;
+			ScrollPosition = Point.Empty;
 			Element = value;
 			Invalidate();
 		}
@@ -80,6 +92,41 @@ namespace C1.Win.MisaVia.UI
 				view.HandleResize(old, ClientSize);
 				view.SetDirty(true);
 			}
+		}
+
+		/// <summary>
+		/// A scroll by the user (not by the view's layout) moves the view's first date.
+		/// </summary>
+		protected override void OnScrollPositionChanged()
+		{
+			base.OnScrollPositionChanged();
+			if (view != null && !painting)
+			{
+				view.SyncDateFromGroups();
+				view.SetDirty(true);
+			}
+		}
+
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			painting = true;
+			try
+			{
+				base.OnPaint(e);
+			}
+			finally
+			{
+				painting = false;
+			}
+		}
+
+		protected override void OnMouseWheel(MouseEventArgs e)
+		{
+			int step = view == null ? 0 : view.GetWheelScrollStep(e);
+			if (step == 0)
+				base.OnMouseWheel(e);
+			else
+				ScrollPosition = new Point(0, ScrollPosition.Y + Math.Sign(e.Delta) * step);
 		}
 
 		protected override void OnMouseDown(MouseEventArgs e)
