@@ -93,9 +93,14 @@ namespace C1.Win.MisaVia.UI
 			get { return GetDayCount() == 0 ? firstDate : VisibleDays[VisibleDays.Count - 1]; }
 		}
 
+		/// <summary>
+		/// Sets the first date; the month views build their days from it.
+		/// </summary>
 		internal void SetFirstDate(DateTime date)
 		{
 			firstDate = date;
+			if (this is MonthViewBase)
+				BuildVisibleDates(date);
 		}
 
 		/// <summary>
@@ -104,6 +109,11 @@ namespace C1.Win.MisaVia.UI
 		internal int HeaderHeight { get; set; }
 		internal int AppointmentHeight { get; set; }
 		internal int SlotRowHeight { get; set; }
+
+		/// <summary>
+		/// Height of a grid row of the month and week views.
+		/// </summary>
+		internal int RowHeight { get; set; }
 
 		internal bool IsUpdating()
 		{
@@ -208,8 +218,21 @@ namespace C1.Win.MisaVia.UI
 			SetDirty(true);
 		}
 
+		/// <summary>
+		/// Views that scroll the host rebuild their rows for a new page height.
+		/// </summary>
 		internal virtual void HandleResize(Size oldSize, Size newSize)
 		{
+			if (host.ScrollBars != ScrollBars.None && oldSize.Height != newSize.Height)
+				RebuildLayout(false);
+		}
+
+		/// <summary>
+		/// Shows the previous (-1) or next (1) page of days.
+		/// </summary>
+		internal virtual void ShiftPeriod(int direction)
+		{
+			NavigateToDate(FirstDate.AddDays(direction * GetDayCount()), false);
 		}
 
 		/// <summary>
@@ -325,6 +348,39 @@ namespace C1.Win.MisaVia.UI
 				scrollBar.Value = Math.Max(0, Math.Min(scrollBar.Maximum, -offset));
 		}
 
+		/// <summary>
+		/// Takes the first date from the groups after the host scrolled.
+		/// </summary>
+		internal virtual void SyncDateFromGroups()
+		{
+		}
+
+		/// <summary>
+		/// Host scroll step of a wheel notch; 0 when the view scrolls itself.
+		/// </summary>
+		internal virtual int GetWheelScrollStep(MouseEventArgs e)
+		{
+			return 0;
+		}
+
+		/// <summary>
+		/// Host scroll step of a page.
+		/// </summary>
+		internal virtual int CellFactory()
+		{
+			return host.ScrollableRectangle.Height;
+		}
+
+		/// <summary>
+		/// Gets the host scroll offset nearest to offset that starts at a row and stays in the scroll size.
+		/// </summary>
+		internal int ScrollTo(int offset)
+		{
+			if (groups.Count > 0)
+				offset = groups[0].GetTopForOffset(offset);
+			return Math.Max(0, Math.Min(offset, host.ScrollSize.Height - host.ScrollableRectangle.Height));
+		}
+
 		internal virtual bool AutoScrollToMouse(MouseEventArgs e)
 		{
 			return false;
@@ -337,14 +393,22 @@ namespace C1.Win.MisaVia.UI
 		}
 
 		/// <summary>
-		/// Remembers the date keyboard navigation ended on and keeps the selection end in view.
+		/// Keeps the date keyboard navigation ended on (by default the selection end) in view.
 		/// </summary>
 		internal void SetFocusDate(DateTime? date)
 		{
 			DateTime d = date ?? GetSchedule().SelectionEnd;
+			if (d > GetSchedule().CurrentDate)
+				d -= GetSlotDuration();
 			foreach (ViewGroup g in groups)
 				if (g.Group.IsSelected && g is IScrollOffsetTarget)
-					((IScrollOffsetTarget)g).EnsureVisible(d > GetSchedule().CurrentDate ? d - GetSlotDuration() : d);
+					((IScrollOffsetTarget)g).EnsureVisible(d);
+				else if (g.Group.IsSelected && !VisibleDays.Contains(d.Date))
+				{
+					g.ScrollToDate(d);
+					if (!VisibleDays.Contains(d.Date))
+						NavigateToDate(d.Date, false);
+				}
 		}
 		#endregion
 
@@ -557,13 +621,13 @@ namespace C1.Win.MisaVia.UI
 				dragMoved = true;
 				a.BeginEdit();
 				a.DragStartValue = DateTime.MinValue;
-				DateTime t0 = GetTimeAt(dragPoint);
+				DateTime t0 = GetDateAt(dragPoint);
 				if (t0 != DateTime.MinValue)
 					a.DragStartValue = t0;
 			}
 			AutoScrollToMouse(e);
 			Point pt = ToViewPoint(e.Location);
-			DateTime time = GetTimeAt(pt);
+			DateTime time = GetDateAt(pt);
 			if (time == DateTime.MinValue)
 				return;
 			dragElements = new List<AppointmentElement>(GetGroupAt(pt).m_AppointmentItems);
@@ -571,20 +635,20 @@ namespace C1.Win.MisaVia.UI
 				ValidateAppointment(a);
 		}
 
-		DateTime GetTimeAt(Point pt)
+		internal DateTime GetDateAt(Point pt)
 		{
 			ViewCell cell = GetCellAt(pt);
 			return cell == null ? DateTime.MinValue : cell.StartTime;
 		}
 
 		/// <summary>
-		/// Keeps a moved appointment within the view's rules and shows it at its new place.
+		/// Keeps a moved appointment within the view's rules (its end at most the clamped end) and shows it at its new place.
 		/// </summary>
 		void ValidateAppointment(Appointment a)
 		{
 			a.Start = AdjustAppointmentStart(a, a.Start);
 			DateTime end = ClampAppointmentEnd(a, a.Start, a.End);
-			if (end != a.End)
+			if (end < a.End)
 				a.End = end;
 			foreach (ViewGroup g in groups)
 				foreach (AppointmentElement el in g.m_AppointmentItems.ToArray())
