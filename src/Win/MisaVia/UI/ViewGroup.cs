@@ -238,6 +238,14 @@ namespace C1.Win.MisaVia.UI
 		{
 			if (_gripperLeft == null || Parent == null)
 				return false;
+			if (Parent == m_SchedulePanel)
+			{
+				// Only the part the host shows: views that scroll the host have tall groups.
+				ScheduleEngine host = m_SchedulePanel.GetHostControl();
+				Rectangle v = host.ScrollableRectangle;
+				v.Offset(-host.ScrollPosition.X - Parent.Left, -host.ScrollPosition.Y - Parent.Top);
+				area.Intersect(v);
+			}
 			bool show = area.Height >= 80 && area.Width >= 60;
 			int h = Math.Min(area.Height - 20, 200), top = area.Top + (area.Height - h) / 2;
 			DateLinkPanel left = RightToLeft ? _gripperRight : _gripperLeft, right = RightToLeft ? _gripperLeft : _gripperRight;
