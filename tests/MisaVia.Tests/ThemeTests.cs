@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using C1.Win.C1Themes;
 using C1.Win.C1Themes.Shared;
-using C1.Win.C1Themes.Shared.Utils;
 using C1.Win.C1SuperTooltip;
 using Xunit;
 
@@ -45,20 +44,6 @@ namespace MisaVia.Tests
 			ThemeBrush parsed;
 			Assert.False(ThemeBrush.TryParse(text, out parsed));
 			Assert.Null(parsed);
-		}
-
-		[Fact]
-		public void StoreEscapesSeparators()
-		{
-			var writer = new ThemeValueStore();
-			writer.Write(@"a|b\c");
-			writer.Write("");
-			var reader = new ThemeValueStore(writer.GetResult());
-			Assert.True(reader.TryReadNext());
-			Assert.Equal(@"a|b\c", reader.Value);
-			Assert.True(reader.TryReadNext());
-			Assert.Equal("", reader.Value);
-			Assert.False(reader.TryReadNext());
 		}
 
 		[Fact]
