@@ -232,7 +232,6 @@ namespace C1.Win.MisaVia.UI
 		/// </summary>
 		internal virtual void ShiftPeriod(int direction)
 		{
-			NavigateToDate(FirstDate.AddDays(direction * GetDayCount()), false);
 		}
 
 		/// <summary>
