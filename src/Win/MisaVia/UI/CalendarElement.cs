@@ -225,11 +225,6 @@ namespace C1.Win.MisaVia.UI
 			_owner.Invalidate();
 		}
 
-		public new Point PointToClient(Point screen)
-		{
-			return _owner.PointToClient(screen);
-		}
-
 		/// <summary>
 		/// The day under the point (client coordinates), this element elsewhere inside, else null.
 		/// </summary>
