@@ -87,16 +87,6 @@ namespace C1.Framework
 		{
 			this.direction = direction;
 		}
-
-		public TextDirection TextDirection
-		{
-			get { return direction; }
-			set
-			{
-				direction = value;
-				SetDirty();
-			}
-		}
 	}
 
 	/// <summary>
