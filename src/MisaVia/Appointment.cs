@@ -229,13 +229,13 @@ namespace C1.MisaVia
 			{
 				if (!_reminderSet)
 					return null;
-				return _reminder ?? (_reminder = new Reminder(this));
+				return _reminder ?? (_reminder = new Reminder());
 			}
 		}
 
 		internal void UpdateFollowingReminder()
 		{
-			_reminder = _reminderSet ? new Reminder(this) : null;
+			_reminder = _reminderSet ? new Reminder() : null;
 		}
 
 		#endregion
@@ -425,19 +425,8 @@ namespace C1.MisaVia
 	/// </summary>
 	public class Reminder
 	{
-		internal Reminder(Appointment appointment)
+		internal Reminder()
 		{
-			Appointment = appointment;
-		}
-
-		public Appointment Appointment { get; private set; }
-
-		/// <summary>
-		/// Gets the time the reminder is due.
-		/// </summary>
-		public DateTime NotifyTime
-		{
-			get { return Appointment.Start - Appointment.ReminderTimeBeforeStart; }
 		}
 	}
 

@@ -120,7 +120,8 @@ END:VCALENDAR
 			Appointment day = storage.AppointmentStorage.Appointments.Single(a => a.Subject == "May Day");
 			Assert.True(day.AllDayEvent);
 			Assert.Equal(new DateTime(2026, 5, 2), day.End);
-			Assert.Equal(day.Start.AddMinutes(-30), day.Reminder.NotifyTime);
+			Assert.NotNull(day.Reminder);
+			Assert.Equal(TimeSpan.FromMinutes(30), day.ReminderTimeBeforeStart);
 			Appointment series = storage.AppointmentStorage.Appointments.Single(a => a.Subject == "Stand-up");
 			Assert.Equal(StatusTypeEnum.Free, series.BusyStatus.StatusType);
 			var shown = storage.GetAppointments(new DateTime(2026, 5, 4), new DateTime(2026, 5, 8))
