@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Reflection;
 using System.Windows.Forms;
 using C1.MisaVia;
 using C1.Win.MisaVia;
 using C1.Win.MisaVia.UI;
 using Xunit;
+using static MisaVia.Tests.Views;
 
 namespace MisaVia.Tests
 {
@@ -15,55 +15,14 @@ namespace MisaVia.Tests
 		// A Monday (not today), so the day has working hours (7:00 to 19:00 by default).
 		static readonly DateTime Day = Monday(DateTime.Today.AddDays(7));
 
-		static DateTime Monday(DateTime d)
-		{
-			while (d.DayOfWeek != DayOfWeek.Monday)
-				d = d.AddDays(1);
-			return d;
-		}
-
 		static C1.Win.MisaVia.MisaVia Create(Form form)
 		{
-			var m = new C1.Win.MisaVia.MisaVia();
-			m.Dock = DockStyle.Fill;
-			form.Size = new Size(800, 600);
-			form.Controls.Add(m);
-			form.Show();
-			m.GoToDate(Day);
-			return m;
-		}
-
-		static ScheduleEngine Engine(C1.Win.MisaVia.MisaVia m)
-		{
-			return (ScheduleEngine)m.Controls[0];
-		}
-
-		// Lays out and paints the view the way the host does.
-		static void Paint(C1.Win.MisaVia.MisaVia m)
-		{
-			ScheduleEngine e = Engine(m);
-			using (Bitmap b = new Bitmap(e.Width, e.Height))
-				e.DrawToBitmap(b, new Rectangle(Point.Empty, e.Size));
+			return Show(form, new C1.Win.MisaVia.MisaVia(), Day);
 		}
 
 		static IScrollOffsetTarget Group(C1.Win.MisaVia.MisaVia m, int i = 0)
 		{
 			return (IScrollOffsetTarget)m.View.GetGroups()[i];
-		}
-
-		static Appointment Add(C1.Win.MisaVia.MisaVia m, DateTime start, double hours)
-		{
-			var a = new Appointment();
-			a.Start = start;
-			a.Duration = TimeSpan.FromHours(hours);
-			m.DataStorage.AppointmentStorage.Appointments.Add(a);
-			return a;
-		}
-
-		static object Call(object target, string name, params object[] args)
-		{
-			MethodInfo mi = target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic);
-			return mi.Invoke(target, args);
 		}
 
 		[Fact]

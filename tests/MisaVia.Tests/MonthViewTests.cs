@@ -1,13 +1,13 @@
 using System;
 using System.Drawing;
 using System.Globalization;
-using System.Reflection;
 using System.Windows.Forms;
 using C1.Framework;
 using C1.MisaVia;
 using C1.Win.MisaVia;
 using C1.Win.MisaVia.UI;
 using Xunit;
+using static MisaVia.Tests.Views;
 
 namespace MisaVia.Tests
 {
@@ -19,13 +19,9 @@ namespace MisaVia.Tests
 		static C1.Win.MisaVia.MisaVia Create(Form form, ScheduleViewEnum type)
 		{
 			var m = new C1.Win.MisaVia.MisaVia();
-			m.Dock = DockStyle.Fill;
 			m.CalendarInfo.CultureInfo = new CultureInfo("en-US");
 			m.CalendarInfo.WeekStart = DayOfWeek.Sunday;
-			form.Size = new Size(800, 600);
-			form.Controls.Add(m);
-			form.Show();
-			m.GoToDate(Day);
+			Show(form, m, Day);
 			m.WeekViewStyle = WeekViewStyleEnum.Office2003;
 			m.ViewType = type;
 			return m;
@@ -34,33 +30,6 @@ namespace MisaVia.Tests
 		static DateTime WeekStart(DateTime d)
 		{
 			return d.AddDays(-(int)d.DayOfWeek);
-		}
-
-		static ScheduleEngine Engine(C1.Win.MisaVia.MisaVia m)
-		{
-			return (ScheduleEngine)m.Controls[0];
-		}
-
-		static void Paint(C1.Win.MisaVia.MisaVia m)
-		{
-			ScheduleEngine e = Engine(m);
-			using (Bitmap b = new Bitmap(e.Width, e.Height))
-				e.DrawToBitmap(b, new Rectangle(Point.Empty, e.Size));
-		}
-
-		static Appointment Add(C1.Win.MisaVia.MisaVia m, DateTime start, double hours)
-		{
-			var a = new Appointment();
-			a.Start = start;
-			a.Duration = TimeSpan.FromHours(hours);
-			m.DataStorage.AppointmentStorage.Appointments.Add(a);
-			return a;
-		}
-
-		static object Call(object target, string name, params object[] args)
-		{
-			MethodInfo mi = target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic);
-			return mi.Invoke(target, args);
 		}
 
 		static void Mouse(C1.Win.MisaVia.MisaVia m, Point p, int kind)

@@ -7,6 +7,7 @@ using C1.MisaVia;
 using C1.Win.MisaVia;
 using C1.Win.MisaVia.UI;
 using Xunit;
+using static MisaVia.Tests.Views;
 
 namespace MisaVia.Tests
 {
@@ -15,46 +16,11 @@ namespace MisaVia.Tests
 		// A Monday a week or more ahead: working day, not today.
 		static readonly DateTime Day = Monday(DateTime.Today.AddDays(7));
 
-		static DateTime Monday(DateTime d)
-		{
-			while (d.DayOfWeek != DayOfWeek.Monday)
-				d = d.AddDays(1);
-			return d;
-		}
-
 		static C1.Win.MisaVia.MisaVia Create(Form form, ScheduleViewEnum type)
 		{
-			var m = new C1.Win.MisaVia.MisaVia { Dock = DockStyle.Fill };
-			form.Size = new Size(800, 600);
-			form.Controls.Add(m);
-			form.Show();
-			m.GoToDate(Day);
+			var m = Show(form, new C1.Win.MisaVia.MisaVia(), Day);
 			m.ViewType = type;
 			return m;
-		}
-
-		static ScheduleEngine Engine(C1.Win.MisaVia.MisaVia m)
-		{
-			return (ScheduleEngine)m.Controls[0];
-		}
-
-		static void Paint(C1.Win.MisaVia.MisaVia m)
-		{
-			ScheduleEngine e = Engine(m);
-			using (Bitmap b = new Bitmap(e.Width, e.Height))
-				e.DrawToBitmap(b, new Rectangle(Point.Empty, e.Size));
-		}
-
-		static Appointment Add(C1.Win.MisaVia.MisaVia m, DateTime start, double hours)
-		{
-			var a = new Appointment { Start = start, Duration = TimeSpan.FromHours(hours) };
-			m.DataStorage.AppointmentStorage.Appointments.Add(a);
-			return a;
-		}
-
-		static object Call(object target, string name, params object[] args)
-		{
-			return target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
 		}
 
 		static object Field(object target, string name)
