@@ -333,6 +333,14 @@ namespace C1.MisaVia
 		}
 
 		// an occurrence of this master on the given start
+		/// <summary>
+		/// True when the appointment overlaps start..end, or starts at start.
+		/// </summary>
+		internal bool Overlaps(DateTime start, DateTime end)
+		{
+			return Start < end && End > start || Start == start;
+		}
+
 		internal Appointment CreateOccurrence(DateTime start)
 		{
 			Appointment a = Clone();

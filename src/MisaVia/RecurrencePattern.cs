@@ -178,15 +178,15 @@ namespace C1.MisaVia
 			foreach (Appointment a in Exceptions)
 			{
 				skip.Add(GetOriginalDate(a));
-				if (a.Start < end && a.End > start || a.Start == start)
+				if (a.Overlaps(start, end))
 					list.Add(a);
 			}
 			DateTime from = start.Date - master.Duration - TimeSpan.FromDays(1);
 			foreach (DateTime d in GetInclusiveDates(from, end, info))
 			{
-				DateTime s = d + master.Start.TimeOfDay;
-				if (!skip.Contains(d) && s < end && (s + master.Duration > start || s == start))
-					list.Add(master.CreateOccurrence(s));
+				Appointment o = skip.Contains(d) ? null : master.CreateOccurrence(d + master.Start.TimeOfDay);
+				if (o != null && o.Overlaps(start, end))
+					list.Add(o);
 			}
 			return list;
 		}

@@ -307,7 +307,7 @@ namespace C1.MisaVia
 			{
 				if (a.IsRecurring)
 					list.AddRange(a.GetRecurrencePattern().GetOccurrences(start, end, _info));
-				else if (a.Start < end && a.End > start || a.Start == start)
+				else if (a.Overlaps(start, end))
 					list.Add(a);
 			}
 			list.Sort((x, y) => x.Start.CompareTo(y.Start));
