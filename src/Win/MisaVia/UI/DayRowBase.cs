@@ -503,12 +503,8 @@ namespace C1.Win.MisaVia.UI
 		/// </summary>
 		protected Element HitTestChildren(Point pt)
 		{
-			for (Element el = table.HitTest(pt); el != null; el = el.Parent)
-				if (el is ViewCell)
-					return el;
-				else if (el is DateLabel)
-					return FindDayCell(((DateLabel)el).GetCellDate());
-			return null;
+			Element el = HitTestCell(table, pt);
+			return el is DateLabel ? FindDayCell(((DateLabel)el).GetCellDate()) : el;
 		}
 
 		/// <summary>

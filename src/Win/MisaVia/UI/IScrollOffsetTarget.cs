@@ -139,14 +139,11 @@ namespace C1.Win.MisaVia.UI
 		}
 
 		/// <summary>
-		/// Finds the cell under a point in the coordinates of the scrolled slot content.
+		/// Finds the cell under a point in the coordinates of the scrolled slot content (time cells only).
 		/// </summary>
 		protected Element HitTestChildren(Point pt)
 		{
-			for (Element el = m_TimeSlotsPanel.HitTest(pt); el != null; el = el.Parent)
-				if (el is ViewCell)
-					return el;
-			return null;
+			return HitTestCell(m_TimeSlotsPanel, pt);
 		}
 	}
 }

@@ -352,5 +352,16 @@ namespace C1.Win.MisaVia.UI
 		{
 			return HitTest(pt);
 		}
+
+		/// <summary>
+		/// The first cell or day label up from the element area hits at pt (area's coordinates), or null.
+		/// </summary>
+		protected static Element HitTestCell(Element area, Point pt)
+		{
+			for (Element el = area.HitTest(pt); el != null; el = el.Parent)
+				if (el is ViewCell || el is DateLabel)
+					return el;
+			return null;
+		}
 	}
 }
