@@ -10,7 +10,7 @@ namespace C1.Win.MisaVia.UI
 	public class CalendarTheme : BaseTheme
 	{
 		private static readonly string[] _styleNames = { "Header", "DayHeader", "Day", "DaySelected", "DaySelectedBold", "DayWeekend", "DayToday", "DayBold", "DayTrail" };
-		private static readonly Dictionary<VisualStyle, CalendarTheme> _themes = new Dictionary<VisualStyle, CalendarTheme>();
+		private static readonly ThemeRegistry _registry = new ThemeRegistry();
 		// Per style: header back, header text, borders, selected days, non-working days, today, hot button.
 		private static readonly Dictionary<VisualStyle, int[]> _colors = new Dictionary<VisualStyle, int[]>
 		{
@@ -43,13 +43,13 @@ namespace C1.Win.MisaVia.UI
 		{
 			if (style == VisualStyle.Custom)
 				return System.Clone();
-			lock (_themes)
+			lock (_registry.GetSyncRoot())
 			{
-				CalendarTheme theme;
-				if (!_themes.TryGetValue(style, out theme))
+				CalendarTheme theme = _registry.GetTheme(DefaultThemeNames[style]) as CalendarTheme;
+				if (theme == null)
 				{
 					theme = Create(style);
-					_themes.Add(style, theme);
+					_registry.Add(theme);
 				}
 				return theme;
 			}
