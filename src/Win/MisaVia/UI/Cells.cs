@@ -186,6 +186,7 @@ namespace C1.Win.MisaVia.UI
 	{
 		Appointment appointment;
 		bool selected;
+		Color border;
 
 		internal AppointmentElement(ViewBase view, Appointment appointment, bool showAtHeader, bool showStartTime, bool showEndTime, DateTime start, DateTime end)
 			: base(new Style())
@@ -195,7 +196,7 @@ namespace C1.Win.MisaVia.UI
 			SetTimes(start, end);
 			Palette p = view.GetHostControl().Palette;
 			Style.BackColor = appointment.Label != null && !appointment.Label.Color.IsEmpty ? appointment.Label.Color : Color.White;
-			Style.BorderColor = p.Border.IsEmpty ? Color.Gray : p.Border;
+			Style.BorderColor = border = p.Border.IsEmpty ? Color.Gray : p.Border;
 			Style.Border = new Thickness(1);
 			Style.Padding = new Thickness(7, 1, 2, 1);
 			Style.ForeColor = Color.Black;
@@ -252,7 +253,7 @@ namespace C1.Win.MisaVia.UI
 			{
 				selected = value;
 				Style.Border = new Thickness(value ? 2 : 1);
-				Style.BorderColor = value ? Color.Black : Color.Gray;
+				Style.BorderColor = value ? Color.Black : border;
 				SetDirty(true);
 			}
 		}
