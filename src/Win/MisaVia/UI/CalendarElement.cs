@@ -575,6 +575,7 @@ namespace C1.Win.MisaVia.UI
 		private void ShowMonthList(int block)
 		{
 			ContextMenuStrip menu = new ContextMenuStrip();
+			Font bold = new Font(menu.Font, FontStyle.Bold);
 			DateTime month = _firstMonth.AddMonths(block);
 			int n = _owner.DropDownMonthCount;
 			for (int i = -n / 2; i < n - n / 2; i++)
@@ -583,10 +584,10 @@ namespace C1.Win.MisaVia.UI
 				if (m.AddMonths(1) <= _info.FirstDate.Date || m > _info.LastDate)
 					continue;
 				ToolStripItem item = menu.Items.Add(CalendarInfo.GetMonthName(m.Month, _info.CultureInfo) + " " + m.ToString("yyyy", _info.CultureInfo));
-				item.Font = i == 0 ? new Font(menu.Font, FontStyle.Bold) : menu.Font;
+				item.Font = i == 0 ? bold : menu.Font;
 				item.Click += delegate { Navigate((m.Year - month.Year) * 12 + m.Month - month.Month); };
 			}
-			menu.Closed += delegate { _owner.BeginInvoke(new MethodInvoker(menu.Dispose)); };
+			menu.Closed += delegate { _owner.BeginInvoke(new MethodInvoker(delegate { menu.Dispose(); bold.Dispose(); })); };
 			Rectangle h = _headers[block];
 			menu.Show(_owner, new Point(h.X + h.Width / 2 - menu.Width / 2, h.Y + _headH));
 		}
