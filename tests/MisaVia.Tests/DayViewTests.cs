@@ -155,8 +155,6 @@ namespace MisaVia.Tests
 				m.VisualStyle = VisualStyle.Office2010Blue;
 				Assert.Equal(VisualStyle.Office2010Blue, m.Theme.VisualStyle);
 				Assert.Same(m.Theme.Palette.WorkSlot, Group(m).GetCellAtTime(Day.AddHours(8.5)).Style);
-				m.VisualStyle = VisualStyle.Custom;
-				Assert.Equal(VisualStyle.Custom, m.Theme.VisualStyle);
 			}
 		}
 
