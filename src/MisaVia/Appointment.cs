@@ -400,10 +400,21 @@ namespace C1.MisaVia
 		/// </summary>
 		public override void EndEdit()
 		{
+			DateTime original = LastAcceptedStart;
 			_saved = null;
 			DragStartValue = DateTime.MinValue;
 			CloseEdit();
+			// A changed occurrence becomes an exception of its series, in place of the one on its original date.
+			if (RecurrenceState == RecurrenceStateEnum.Occurrence && ParentRecurrence != null)
+			{
+				outlookShare = new RecurrenceInfo();
+				outlookShare.recurrenceOriginalDate = original;
+				RecurrenceState = RecurrenceStateEnum.Exception;
+				ParentRecurrence.GetRecurrencePattern().Exceptions.Add(this);
+			}
 			OnChanged("");
+			if (ParentRecurrence != null)
+				ParentRecurrence.OnChanged("");
 		}
 
 		/// <summary>

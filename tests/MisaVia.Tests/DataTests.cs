@@ -159,5 +159,23 @@ END:VCALENDAR
 			Assert.Equal(new[] { "01-30 17", "01-31 08", "02-27 17", "03-27 17", "03-31 08", "05-31 08" }, starts);
 			Assert.Equal(new DateTime(2026, 3, 27), p.PatternEndDate);
 		}
+
+		[Fact]
+		public void MovedOccurrenceBecomesAnExceptionOfItsSeries()
+		{
+			var storage = new MisaViaStorage();
+			var daily = new Appointment { Start = new DateTime(2026, 3, 2, 8, 0, 0), Duration = TimeSpan.FromHours(1) };
+			daily.GetRecurrencePattern().RecurrenceType = RecurrenceTypeEnum.Daily;
+			storage.AppointmentStorage.Appointments.Add(daily);
+			Appointment tuesday = storage.GetAppointments(new DateTime(2026, 3, 3), new DateTime(2026, 3, 4)).Single();
+			tuesday.BeginEdit();
+			tuesday.Start = new DateTime(2026, 3, 3, 14, 0, 0);
+			tuesday.EndEdit();
+
+			var starts = storage.GetAppointments(new DateTime(2026, 3, 2), new DateTime(2026, 3, 5))
+				.Select(a => a.Start.ToString("dd HH")).ToArray();
+			Assert.Equal(new[] { "02 08", "03 14", "04 08" }, starts);
+			Assert.Equal(RecurrenceStateEnum.Exception, tuesday.RecurrenceState);
+		}
 	}
 }
