@@ -218,7 +218,8 @@ namespace C1.Win.MisaVia
 			switch (viewType)
 			{
 				case ScheduleViewEnum.TimeLineView:
-					view = new TimeLineView2(engine, info, new DateTime[] { currentDate.Date }, timeLineStyle);
+					// The time line shows the selected days.
+					view = new TimeLineView2(engine, info, (DateTime[])selectedDates.Clone(), timeLineStyle);
 					break;
 				case ScheduleViewEnum.WorkWeekView:
 					view = new GroupedScheduleView(engine, info, currentDate, GroupedScheduleView.ViewMode.WorkWeek);

@@ -413,6 +413,7 @@ namespace C1.Win.MisaVia.UI
 				head.Render(g, h);
 				Draw(g, CalendarInfo.GetMonthName(month.Month, _info.CultureInfo) + " " + month.ToString("yyyy", _info.CultureInfo), FontOf(head), head.ForeColor, h);
 				Rectangle n = new Rectangle(h.X, h.Bottom, h.Width, _namesH);
+				names.Render(g, n);
 				using (Pen p = new Pen(First(s => s.BorderColor, names, common)))
 					g.DrawLine(p, n.X, n.Bottom - 1, n.Right, n.Bottom - 1);
 			}
