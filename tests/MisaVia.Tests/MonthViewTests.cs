@@ -32,11 +32,6 @@ namespace MisaVia.Tests
 			return d.AddDays(-(int)d.DayOfWeek);
 		}
 
-		static void Mouse(C1.Win.MisaVia.MisaVia m, Point p, int kind)
-		{
-			m.View.OnHostMouse(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0), kind);
-		}
-
 		[Fact]
 		public void MonthViewShowsWeeksAndDragsByDays()
 		{

@@ -50,6 +50,12 @@ namespace MisaVia.Tests
 			return a;
 		}
 
+		// A left button press (0), move (1) or release (2) at p, as the host passes it to the view.
+		internal static void Mouse(C1.Win.MisaVia.MisaVia m, Point p, int kind)
+		{
+			m.View.OnHostMouse(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0), kind);
+		}
+
 		internal static object Call(object target, string name, params object[] args)
 		{
 			return target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);

@@ -54,6 +54,29 @@ namespace MisaVia.Tests
 		}
 
 		[Fact]
+		public void AllDayDragInTheHeaderTakesTheDayUnderThePointerAndLeavesTheTimeAreaStill()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.WeekView);
+				Appointment a = Add(m, Day, 24);
+				a.AllDayEvent = true;
+				Paint(m);
+				int scroll = m.View.GetMainScrollOffset();
+				Rectangle r = Engine(m).GetBounds(m.View.GetAppointmentElements(a)[0]);
+				Mouse(m, new Point(r.X + 5, r.Y + 5), 0);
+				Mouse(m, new Point(r.Right + 5, r.Bottom + 10), 1);
+				// Over the day names: the time slots hidden under the header don't count.
+				Mouse(m, new Point(r.Right + r.Width + 5, r.Y - 10), 1);
+				Mouse(m, new Point(r.Right + r.Width + 5, r.Y - 10), 2);
+				Assert.Equal(Day.AddDays(1), a.Start);
+				Assert.Equal(TimeSpan.FromDays(1), a.Duration);
+				Assert.True(a.AllDayEvent);
+				Assert.Equal(scroll, m.View.GetMainScrollOffset());
+			}
+		}
+
+		[Fact]
 		public void WorkWeekWithoutWorkingDaysFallsBackToTheWorkDays()
 		{
 			using (Form f = new Form())

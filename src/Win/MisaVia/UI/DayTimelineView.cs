@@ -1213,6 +1213,8 @@ namespace C1.Win.MisaVia.UI
 			for( Element el = m_DaySlotsElementsPanel.HitTest( pt2 ); el != null; el = el.Parent )
 				if( el is ViewCell )
 					return (ViewCell)el;
+			if( pt.Y < m_TimeContext.Parent.Top )
+				return null; // above the time area its hidden slots don't count
 			Point pt1 = new Point(
 				pt.X - Left - m_TimeContext.Left, 
 				pt.Y - m_TimeContext.Parent.Top - 

@@ -624,7 +624,9 @@ namespace C1.Win.MisaVia.UI
 				if (t0 != DateTime.MinValue)
 					a.DragStartValue = t0;
 			}
-			AutoScrollToMouse(e);
+			// A drag that began in the fixed header (the all-day area) leaves the area under it still.
+			if (host.ScrollableRectangle.Contains(dragPoint))
+				AutoScrollToMouse(e);
 			Point pt = ToViewPoint(e.Location);
 			DateTime time = GetDateAt(pt);
 			if (time == DateTime.MinValue)
