@@ -135,6 +135,22 @@ namespace MisaVia.Tests
 		}
 
 		[Fact]
+		public void TimeLineKeysMoveFromTheClickedSlot()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.TimeLineView);
+				Paint(m);
+				var click = new MouseEventArgs(MouseButtons.Left, 1, 400, Engine(m).GetBounds(m.View.GetGroups()[0]).Y + 50, 0);
+				ViewCell c = m.View.GetCellAt(m.View.ToViewPoint(click.Location));
+				Call(Engine(m), "OnMouseDown", click);
+				Call(Engine(m), "OnMouseUp", click);
+				Call(Engine(m), "OnKeyDown", new KeyEventArgs(Keys.Right));
+				Assert.Equal(c.EndTime, m.CurrentDate);
+			}
+		}
+
+		[Fact]
 		public void TimeLineKeepsTheMinimumAppointmentWidth()
 		{
 			using (Form f = new Form())

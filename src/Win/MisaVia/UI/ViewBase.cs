@@ -570,7 +570,9 @@ namespace C1.Win.MisaVia.UI
 					ViewGroup g = GetGroupAt(pt);
 					g.Group.IsSelected = true;
 					g.HandleCellMouseDown(cell, e.Button);
-					g.Focus();
+					// The host focused the pressed cell when it takes focus (time line slots); it keeps it.
+					if (!g.ContainsFocus)
+						g.Focus();
 					selecting = e.Button == MouseButtons.Left;
 				}
 				return;
