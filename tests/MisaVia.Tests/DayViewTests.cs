@@ -126,6 +126,24 @@ namespace MisaVia.Tests
 		}
 
 		[Fact]
+		public void KeysMoveTheClickedAppointment()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f);
+				Appointment a = Add(m, Day.AddHours(9), 1);
+				Paint(m);
+				Rectangle r = Engine(m).GetBounds(m.View.GetAppointmentElements(a)[0]);
+				var click = new MouseEventArgs(MouseButtons.Left, 1, r.X + 20, r.Y + 5, 0);
+				Call(Engine(m), "OnMouseDown", click);
+				Call(Engine(m), "OnMouseUp", click);
+				Call(Engine(m), "OnKeyDown", new KeyEventArgs(Keys.Down));
+				Call(Engine(m), "OnKeyDown", new KeyEventArgs(Keys.Down));
+				Assert.Equal(Day.AddHours(10), a.Start);
+			}
+		}
+
+		[Fact]
 		public void BeforeTimeFormatChangesWorkTimeAndBackground()
 		{
 			using (Form f = new Form())

@@ -202,13 +202,19 @@ namespace C1.Win.MisaVia.UI
 		internal void RefreshAppointments()
 		{
 			Appointment selected = selectedElement == null ? null : selectedElement.Appointment;
+			bool focused = selected != null && selectedElement.ContainsFocus;
 			dragElements.Clear();
 			selectedElement = null;
 			foreach (ViewGroup g in groups)
 				g.OnListChanged();
 			if (selected != null)
 				foreach (AppointmentElement e in GetAppointmentElements(selected))
+				{
 					SelectElement(e);
+					// The new element takes the focus too, so the keys keep moving the appointment.
+					if (focused)
+						e.Focus();
+				}
 			SetDirty(true);
 		}
 
