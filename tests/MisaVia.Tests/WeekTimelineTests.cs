@@ -246,6 +246,31 @@ namespace MisaVia.Tests
 		}
 
 		[Fact]
+		public void DragToTheTimeSlotsOfAnotherGroupMovesTheAppointmentThere()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.DayView);
+				var r1 = new Resource { Text = "Room 1" };
+				var r2 = new Resource { Text = "Room 2" };
+				m.DataStorage.ResourceStorage.Resources.Add(r1);
+				m.DataStorage.ResourceStorage.Resources.Add(r2);
+				Appointment a = Add(m, Day.AddHours(9), 1);
+				a.Resources.Add(r1);
+				m.GroupBy = "Resources";
+				Paint(m);
+				Rectangle r = Engine(m).GetBounds(m.View.GetAppointmentElements(a)[0]);
+				int dx = Engine(m).GetBounds(m.View.GetGroups()[1]).X - Engine(m).GetBounds(m.View.GetGroups()[0]).X;
+				Mouse(m, new Point(r.X + 10, r.Y + 5), 0);
+				Mouse(m, new Point(r.X + 10 + dx, r.Y + 5 + 2 * m.View.SlotRowHeight), 1);
+				Mouse(m, new Point(r.X + 10 + dx, r.Y + 5 + 2 * m.View.SlotRowHeight), 2);
+				Assert.Equal(new[] { r2 }, a.Resources);
+				Assert.Equal(Day.AddHours(10), a.Start);
+				Assert.Single(m.View.GetGroups()[1].m_AppointmentItems);
+			}
+		}
+
+		[Fact]
 		public void AppointmentLinksShowWhileNoneIsInViewAndGoToTheNearest()
 		{
 			using (Form f = new Form())

@@ -19,6 +19,7 @@ namespace C1.Win.MisaVia.UI
 		int updating;
 		bool scrollPending = true;
 		AppointmentElement dragElement, selectedElement;
+		ViewGroup dragGroup;
 		Point dragPoint;
 		bool dragMoved, selecting;
 
@@ -639,7 +640,8 @@ namespace C1.Win.MisaVia.UI
 			DateTime time = GetDateAt(pt);
 			if (time == DateTime.MinValue)
 				return;
-			dragElements = new List<AppointmentElement>(GetGroupAt(pt).m_AppointmentItems);
+			dragGroup = GetGroupAt(pt);
+			dragElements = new List<AppointmentElement>(dragGroup.m_AppointmentItems);
 			if (ApplyDragPosition(dragElement, pt, time))
 				ValidateAppointment(a);
 		}
@@ -668,11 +670,17 @@ namespace C1.Win.MisaVia.UI
 		void EndDrag()
 		{
 			Appointment a = dragElement.Appointment;
+			// A drop on the cells of another group moves the appointment to that group's owner.
+			BaseObject owner = dragGroup == null ? null : dragGroup.GetOwner();
+			bool ownerChanged = dragMoved && owner != null && !dragGroup.m_AppointmentItems.Contains(dragElement);
+			if (ownerChanged)
+				MoveAppointmentToGroup(a, owner);
 			dragElement = null;
+			dragGroup = null;
 			if (dragMoved)
 			{
 				CancelAppointmentEventArgs ce = new CancelAppointmentEventArgs(a);
-				GetSchedule().OnAppointmentMoving(this, ce, null, true, false);
+				GetSchedule().OnAppointmentMoving(this, ce, owner, a.Start != a.LastAcceptedStart || a.Duration != a.LastAcceptedDuration, ownerChanged);
 				if (ce.Cancel)
 				{
 					a.CancelEdit();
