@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
@@ -52,6 +53,33 @@ namespace MisaVia.Tests
 				Mouse(m, new Point(p.X + 2 * r.Width, p.Y), 2);
 				Assert.Equal(Day.AddDays(2).AddHours(9), a.Start);
 				Assert.Equal(TimeSpan.FromHours(1), a.Duration);
+			}
+		}
+
+		[Fact]
+		public void DragsAndWeekTabPressesSelectNoOtherDays()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.MonthView);
+				Appointment a = Add(m, Day.AddHours(9), 1);
+				Paint(m);
+				ScheduleEngine e = Engine(m);
+				Action<string, Rectangle, int> host = (name, r, dx) => Call(e, name, new MouseEventArgs(MouseButtons.Left, 1, r.X + 5 + dx, r.Y + 5, 0));
+				Rectangle b = e.GetBounds(m.View.GetAppointmentElements(a)[0]);
+				host("OnMouseDown", b, 0);
+				host("OnMouseMove", b, 2 * b.Width);
+				host("OnMouseUp", b, 2 * b.Width);
+				Assert.Equal(Day.AddDays(2).AddHours(9), a.Start);
+				Assert.Equal(Day.AddDays(1), m.SelectionEnd);
+				// A week tab selects its week, and no day before that.
+				var first = new List<DateTime>();
+				m.SelectionChanged += (s, ev) => first.Add(ev.Selection[0]);
+				var row = (MonthGroupRow)m.View.GetGroups()[0];
+				b = e.GetBounds(row.WeekColumn[(WeekStart(Day) - WeekStart(m.CalendarInfo.FirstDate)).Days / 7, 0].Element);
+				host("OnMouseDown", b, 0);
+				host("OnMouseUp", b, 0);
+				Assert.Equal(WeekStart(Day), first[0]);
 			}
 		}
 

@@ -250,6 +250,12 @@ namespace C1.Win.MisaVia.UI
         {
             Point pt = this.m_SchedulePanel.ToViewPoint(e.Location);
             DateTime date = this.m_SchedulePanel.GetDateAt(pt);
+            // A press off the day cells (a week tab, a header) selects nothing here.
+            if (date == DateTime.MinValue)
+            {
+                base.OnMouseDown(e);
+                return;
+            }
             if (Control.ModifierKeys == Keys.Shift)
             {
                 // The range always keeps the current date as its anchor: clicking later extends
@@ -270,8 +276,8 @@ namespace C1.Win.MisaVia.UI
         public override void OnMouseUp(MouseEventArgs e)
         {
             // Dragging with the left button extends from the anchor to the day under the pointer,
-            // but only within this group.
-            if (e.Button == MouseButtons.Left && Control.ModifierKeys != Keys.Shift && Group.IsSelected)
+            // but only within this group, and not when the press started an appointment drag.
+            if (e.Button == MouseButtons.Left && Control.ModifierKeys != Keys.Shift && Group.IsSelected && !this.m_SchedulePanel.IsDragging)
             {
                 Point pt = this.m_SchedulePanel.ToViewPoint(e.Location);
                 ViewGroup group = this.m_SchedulePanel.GetGroupAt(pt);
