@@ -144,6 +144,25 @@ namespace MisaVia.Tests
 		}
 
 		[Fact]
+		public void DragHeldAtTheBottomEdgeKeepsScrolling()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f);
+				Appointment a = Add(m, Day.AddHours(9), 1);
+				Paint(m);
+				Rectangle r = Engine(m).GetBounds(m.View.GetAppointmentElements(a)[0]);
+				Mouse(m, new Point(r.X + 10, r.Y + 5), 0);
+				Mouse(m, new Point(r.X + 10, Engine(m).ScrollableRectangle.Bottom - 2), 1);
+				int once = m.View.GetMainScrollOffset();
+				for (DateTime until = DateTime.Now.AddMilliseconds(500); DateTime.Now < until; System.Threading.Thread.Sleep(10))
+					Application.DoEvents();
+				Assert.True(m.View.GetMainScrollOffset() <= once - 2 * m.View.AppointmentHeight);
+				Mouse(m, new Point(r.X + 10, Engine(m).ScrollableRectangle.Bottom - 2), 2);
+			}
+		}
+
+		[Fact]
 		public void BeforeTimeFormatChangesWorkTimeAndBackground()
 		{
 			using (Form f = new Form())

@@ -14,6 +14,8 @@ namespace C1.Win.MisaVia.UI
 		MisaVia schedule;
 		ViewBase view;
 		bool painting;
+		Timer scrollTimer;
+		MouseEventArgs scrollArgs;
 
 		internal ScheduleEngine(MisaVia schedule)
 		{
@@ -83,6 +85,26 @@ namespace C1.Win.MisaVia.UI
 			bar.Style = s;
 		}
 
+		/// <summary>
+		/// While the pointer holds still where the drag scrolled the view, the drag step is repeated every 100 ms.
+		/// </summary>
+		internal void RepeatAutoScroll(MouseEventArgs e)
+		{
+			if (scrollTimer == null)
+			{
+				scrollTimer = new Timer();
+				scrollTimer.Interval = 100;
+				scrollTimer.Tick += (s, a) =>
+				{
+					scrollTimer.Stop();
+					if (view != null && view.IsDragging)
+						view.OnHostMouse(scrollArgs, 1);
+				};
+			}
+			scrollArgs = e;
+			scrollTimer.Start();
+		}
+
 		protected override void OnSizeChanged(EventArgs e)
 		{
 			Size old = view == null ? Size.Empty : view.Size;
@@ -140,7 +162,12 @@ namespace C1.Win.MisaVia.UI
 		{
 			base.OnMouseMove(e);
 			if (view != null && e.Button == MouseButtons.Left)
+			{
+				// A move replaces the pending repeat of the last one.
+				if (scrollTimer != null)
+					scrollTimer.Stop();
 				view.OnHostMouse(e, 1);
+			}
 		}
 
 		protected override void OnMouseUp(MouseEventArgs e)

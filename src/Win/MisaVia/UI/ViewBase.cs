@@ -634,8 +634,8 @@ namespace C1.Win.MisaVia.UI
 					a.DragStartValue = t0;
 			}
 			// A drag that began in the fixed header (the all-day area) leaves the area under it still.
-			if (host.ScrollableRectangle.Contains(dragPoint))
-				AutoScrollToMouse(e);
+			if (host.ScrollableRectangle.Contains(dragPoint) && AutoScrollToMouse(e))
+				host.RepeatAutoScroll(e);
 			Point pt = ToViewPoint(e.Location);
 			DateTime time = GetDateAt(pt);
 			if (time == DateTime.MinValue)
