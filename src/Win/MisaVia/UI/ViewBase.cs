@@ -633,6 +633,18 @@ namespace C1.Win.MisaVia.UI
 				if (t0 != DateTime.MinValue)
 					a.DragStartValue = t0;
 			}
+			if (!host.ClientRectangle.Contains(e.Location))
+			{
+				// Out of the client area the drag goes on as drag and drop (onto a linked calendar),
+				// with the appointment as it was, in its open edit; the drop target ends the edit.
+				a.CancelEdit();
+				a.BeginEdit();
+				dragMoved = false;
+				EndDrag();
+				if (host.DoDragDrop(a, DragDropEffects.Move) == DragDropEffects.None)
+					a.CancelEdit();
+				return;
+			}
 			// A drag that began in the fixed header (the all-day area) leaves the area under it still.
 			if (host.ScrollableRectangle.Contains(dragPoint) && AutoScrollToMouse(e))
 				host.RepeatAutoScroll(e);
