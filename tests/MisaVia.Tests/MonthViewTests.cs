@@ -48,6 +48,13 @@ namespace MisaVia.Tests
 				Rectangle r = e.GetBounds(m.View.GetAppointmentElements(a)[0]);
 				Assert.True(r.Width > 50);
 				Point p = new Point(r.X + 5, r.Y + 5);
+				// A press that moves less than 4 px (the host is scrolled here) is no drag.
+				int moves = 0;
+				m.AppointmentMoving += (s, ev) => moves++;
+				Mouse(m, p, 0);
+				Mouse(m, new Point(p.X + 1, p.Y + 1), 1);
+				Mouse(m, new Point(p.X + 1, p.Y + 1), 2);
+				Assert.Equal(0, moves);
 				Mouse(m, p, 0);
 				Mouse(m, new Point(p.X + 2 * r.Width, p.Y), 1);
 				Mouse(m, new Point(p.X + 2 * r.Width, p.Y), 2);

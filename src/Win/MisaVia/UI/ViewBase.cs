@@ -20,7 +20,7 @@ namespace C1.Win.MisaVia.UI
 		bool scrollPending = true;
 		AppointmentElement dragElement, selectedElement;
 		ViewGroup dragGroup;
-		Point dragPoint;
+		Point dragPoint; // the press, in host client coordinates
 		bool dragMoved, selecting;
 
 		/// <summary>
@@ -566,7 +566,7 @@ namespace C1.Win.MisaVia.UI
 					if (e.Button == MouseButtons.Left)
 					{
 						dragElement = ae;
-						dragPoint = pt;
+						dragPoint = e.Location;
 						dragMoved = false;
 					}
 					return;
@@ -629,7 +629,7 @@ namespace C1.Win.MisaVia.UI
 				dragMoved = true;
 				a.BeginEdit();
 				a.DragStartValue = DateTime.MinValue;
-				DateTime t0 = GetDateAt(dragPoint);
+				DateTime t0 = GetDateAt(ToViewPoint(dragPoint));
 				if (t0 != DateTime.MinValue)
 					a.DragStartValue = t0;
 			}
