@@ -54,6 +54,29 @@ namespace MisaVia.Tests
 		}
 
 		[Fact]
+		public void AllDayDragInTheHeaderTakesTheDayUnderThePointerAndLeavesTheTimeAreaStill()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.WeekView);
+				Appointment a = Add(m, Day, 24);
+				a.AllDayEvent = true;
+				Paint(m);
+				int scroll = m.View.GetMainScrollOffset();
+				Rectangle r = Engine(m).GetBounds(m.View.GetAppointmentElements(a)[0]);
+				Mouse(m, new Point(r.X + 5, r.Y + 5), 0);
+				Mouse(m, new Point(r.Right + 5, r.Bottom + 10), 1);
+				// Over the day names: the time slots hidden under the header don't count.
+				Mouse(m, new Point(r.Right + r.Width + 5, r.Y - 10), 1);
+				Mouse(m, new Point(r.Right + r.Width + 5, r.Y - 10), 2);
+				Assert.Equal(Day.AddDays(1), a.Start);
+				Assert.Equal(TimeSpan.FromDays(1), a.Duration);
+				Assert.True(a.AllDayEvent);
+				Assert.Equal(scroll, m.View.GetMainScrollOffset());
+			}
+		}
+
+		[Fact]
 		public void WorkWeekWithoutWorkingDaysFallsBackToTheWorkDays()
 		{
 			using (Form f = new Form())
@@ -108,6 +131,22 @@ namespace MisaVia.Tests
 				// Going back counts from the last shown day.
 				m.View.BuildVisibleDates(Day.AddDays(6));
 				Assert.Equal(new List<DateTime> { Day.AddDays(4), Day.AddDays(7) }, m.View.VisibleDays);
+			}
+		}
+
+		[Fact]
+		public void TimeLineKeysMoveFromTheClickedSlot()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.TimeLineView);
+				Paint(m);
+				var click = new MouseEventArgs(MouseButtons.Left, 1, 400, Engine(m).GetBounds(m.View.GetGroups()[0]).Y + 50, 0);
+				ViewCell c = m.View.GetCellAt(m.View.ToViewPoint(click.Location));
+				Call(Engine(m), "OnMouseDown", click);
+				Call(Engine(m), "OnMouseUp", click);
+				Call(Engine(m), "OnKeyDown", new KeyEventArgs(Keys.Right));
+				Assert.Equal(c.EndTime, m.CurrentDate);
 			}
 		}
 
@@ -202,6 +241,31 @@ namespace MisaVia.Tests
 				}
 				Assert.Equal(new[] { r2 }, a.Resources);
 				Assert.Empty(m.View.GetGroups()[0].m_AppointmentItems);
+				Assert.Single(m.View.GetGroups()[1].m_AppointmentItems);
+			}
+		}
+
+		[Fact]
+		public void DragToTheTimeSlotsOfAnotherGroupMovesTheAppointmentThere()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.DayView);
+				var r1 = new Resource { Text = "Room 1" };
+				var r2 = new Resource { Text = "Room 2" };
+				m.DataStorage.ResourceStorage.Resources.Add(r1);
+				m.DataStorage.ResourceStorage.Resources.Add(r2);
+				Appointment a = Add(m, Day.AddHours(9), 1);
+				a.Resources.Add(r1);
+				m.GroupBy = "Resources";
+				Paint(m);
+				Rectangle r = Engine(m).GetBounds(m.View.GetAppointmentElements(a)[0]);
+				int dx = Engine(m).GetBounds(m.View.GetGroups()[1]).X - Engine(m).GetBounds(m.View.GetGroups()[0]).X;
+				Mouse(m, new Point(r.X + 10, r.Y + 5), 0);
+				Mouse(m, new Point(r.X + 10 + dx, r.Y + 5 + 2 * m.View.SlotRowHeight), 1);
+				Mouse(m, new Point(r.X + 10 + dx, r.Y + 5 + 2 * m.View.SlotRowHeight), 2);
+				Assert.Equal(new[] { r2 }, a.Resources);
+				Assert.Equal(Day.AddHours(10), a.Start);
 				Assert.Single(m.View.GetGroups()[1].m_AppointmentItems);
 			}
 		}

@@ -19,7 +19,8 @@ namespace C1.Win.MisaVia.UI
 		int updating;
 		bool scrollPending = true;
 		AppointmentElement dragElement, selectedElement;
-		Point dragPoint;
+		ViewGroup dragGroup;
+		Point dragPoint; // the press, in host client coordinates
 		bool dragMoved, selecting;
 
 		/// <summary>
@@ -202,13 +203,19 @@ namespace C1.Win.MisaVia.UI
 		internal void RefreshAppointments()
 		{
 			Appointment selected = selectedElement == null ? null : selectedElement.Appointment;
+			bool focused = selected != null && selectedElement.ContainsFocus;
 			dragElements.Clear();
 			selectedElement = null;
 			foreach (ViewGroup g in groups)
 				g.OnListChanged();
 			if (selected != null)
 				foreach (AppointmentElement e in GetAppointmentElements(selected))
+				{
 					SelectElement(e);
+					// The new element takes the focus too, so the keys keep moving the appointment.
+					if (focused)
+						e.Focus();
+				}
 			SetDirty(true);
 		}
 
@@ -559,7 +566,7 @@ namespace C1.Win.MisaVia.UI
 					if (e.Button == MouseButtons.Left)
 					{
 						dragElement = ae;
-						dragPoint = pt;
+						dragPoint = e.Location;
 						dragMoved = false;
 					}
 					return;
@@ -570,7 +577,9 @@ namespace C1.Win.MisaVia.UI
 					ViewGroup g = GetGroupAt(pt);
 					g.Group.IsSelected = true;
 					g.HandleCellMouseDown(cell, e.Button);
-					g.Focus();
+					// The host focused the pressed cell when it takes focus (time line slots); it keeps it.
+					if (!g.ContainsFocus)
+						g.Focus();
 					selecting = e.Button == MouseButtons.Left;
 				}
 				return;
@@ -620,16 +629,31 @@ namespace C1.Win.MisaVia.UI
 				dragMoved = true;
 				a.BeginEdit();
 				a.DragStartValue = DateTime.MinValue;
-				DateTime t0 = GetDateAt(dragPoint);
+				DateTime t0 = GetDateAt(ToViewPoint(dragPoint));
 				if (t0 != DateTime.MinValue)
 					a.DragStartValue = t0;
 			}
-			AutoScrollToMouse(e);
+			if (!host.ClientRectangle.Contains(e.Location))
+			{
+				// Out of the client area the drag goes on as drag and drop (onto a linked calendar),
+				// with the appointment as it was, in its open edit; the drop target ends the edit.
+				a.CancelEdit();
+				a.BeginEdit();
+				dragMoved = false;
+				EndDrag();
+				if (host.DoDragDrop(a, DragDropEffects.Move) == DragDropEffects.None)
+					a.CancelEdit();
+				return;
+			}
+			// A drag that began in the fixed header (the all-day area) leaves the area under it still.
+			if (host.ScrollableRectangle.Contains(dragPoint) && AutoScrollToMouse(e))
+				host.RepeatAutoScroll(e);
 			Point pt = ToViewPoint(e.Location);
 			DateTime time = GetDateAt(pt);
 			if (time == DateTime.MinValue)
 				return;
-			dragElements = new List<AppointmentElement>(GetGroupAt(pt).m_AppointmentItems);
+			dragGroup = GetGroupAt(pt);
+			dragElements = new List<AppointmentElement>(dragGroup.m_AppointmentItems);
 			if (ApplyDragPosition(dragElement, pt, time))
 				ValidateAppointment(a);
 		}
@@ -658,11 +682,17 @@ namespace C1.Win.MisaVia.UI
 		void EndDrag()
 		{
 			Appointment a = dragElement.Appointment;
+			// A drop on the cells of another group moves the appointment to that group's owner.
+			BaseObject owner = dragGroup == null ? null : dragGroup.GetOwner();
+			bool ownerChanged = dragMoved && owner != null && !dragGroup.m_AppointmentItems.Contains(dragElement);
+			if (ownerChanged)
+				MoveAppointmentToGroup(a, owner);
 			dragElement = null;
+			dragGroup = null;
 			if (dragMoved)
 			{
 				CancelAppointmentEventArgs ce = new CancelAppointmentEventArgs(a);
-				GetSchedule().OnAppointmentMoving(this, ce, null, true, false);
+				GetSchedule().OnAppointmentMoving(this, ce, owner, a.Start != a.LastAcceptedStart || a.Duration != a.LastAcceptedDuration, ownerChanged);
 				if (ce.Cancel)
 				{
 					a.CancelEdit();
