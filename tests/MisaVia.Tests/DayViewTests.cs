@@ -84,12 +84,17 @@ namespace MisaVia.Tests
 				g.OnKeyDown(new KeyEventArgs(Keys.Down));
 				Assert.Equal(Day.AddHours(9.5), m.CurrentDate);
 				Assert.Equal(Day.AddHours(10), m.SelectionEnd);
+				Paint(m);
+				g.OnKeyDown(new KeyEventArgs(Keys.PageDown));
+				Assert.True(m.CurrentDate > Day.AddHours(10));
 				g.OnKeyDown(new KeyEventArgs(Keys.Right));
-				Assert.Equal(Day.AddDays(1).AddHours(9.5), m.CurrentDate);
 				Assert.Equal(Day.AddDays(1), m.View.FirstDate);
-				m.ShowDates(new[] { Day.AddDays(3), Day.AddDays(4) });
+				// The dates shown are the dates selected; a date out of the calendar's range is pulled in.
+				m.ShowDates(new[] { Day.AddDays(5), Day.AddDays(3) });
 				Assert.Equal(2, m.View.GetDayCount());
-				Assert.Equal(new[] { Day.AddDays(3), Day.AddDays(4) }, m.SelectedDates);
+				Assert.Equal(new[] { Day.AddDays(3), Day.AddDays(5) }, m.SelectedDates);
+				m.GoToDate(m.CalendarInfo.LastDate.AddYears(1));
+				Assert.Equal(new[] { m.CalendarInfo.LastDate }, m.SelectedDates);
 				Assert.True(changes >= 2);
 			}
 		}
@@ -159,6 +164,31 @@ namespace MisaVia.Tests
 					Application.DoEvents();
 				Assert.True(m.View.GetMainScrollOffset() <= once - 2 * m.View.AppointmentHeight);
 				Mouse(m, new Point(r.X + 10, Engine(m).ScrollableRectangle.Bottom - 2), 2);
+			}
+		}
+
+		[Fact]
+		public void DragKeepsTheLengthItBeganWith()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f);
+				Appointment a = Add(m, Day.AddHours(21), 2);
+				Paint(m);
+				m.View.OnScrollChanged(-10000);
+				Paint(m);
+				Func<double, Point> at = h =>
+				{
+					Rectangle c = Engine(m).GetBounds(Group(m).GetCellAtTime(Day.AddHours(h)));
+					return new Point(c.X + 10, c.Y + 5);
+				};
+				Mouse(m, at(21), 0);
+				Mouse(m, at(23), 1);
+				Assert.Equal(Day.AddDays(1), a.End);
+				Mouse(m, at(21.5), 1);
+				Mouse(m, at(21.5), 2);
+				Assert.Equal(Day.AddHours(21.5), a.Start);
+				Assert.Equal(TimeSpan.FromHours(2), a.Duration);
 			}
 		}
 

@@ -276,7 +276,7 @@ namespace C1.Win.MisaVia
 				engine.SetView(new TimeLineView2(engine, CalendarInfo, list.ToArray(), timeLineStyle));
 			else
 				engine.SetView(new GroupedScheduleView(engine, CalendarInfo, list.ToArray()));
-			UpdateSelectedDates();
+			UpdateSelectedDates(list);
 		}
 
 		/// <summary>
@@ -284,6 +284,7 @@ namespace C1.Win.MisaVia
 		/// </summary>
 		public void GoToDate(DateTime date)
 		{
+			date = CalendarInfo.NormalizeDate(date);
 			SetSelectionInterval(date.Date, date.Date.AddDays(1));
 			if (View is GroupedScheduleView && ((GroupedScheduleView)View).GetViewMode() == GroupedScheduleView.ViewMode.Day && View.GetDayCount() > 1)
 				CreateView();
@@ -328,12 +329,16 @@ namespace C1.Win.MisaVia
 			UpdateSelectedDates();
 		}
 
-		void UpdateSelectedDates()
+		// the days of the selected interval, or the days ShowDates shows
+		void UpdateSelectedDates(List<DateTime> list = null)
 		{
 			DateRange r = SelectedInterval;
-			List<DateTime> list = new List<DateTime>();
-			for (DateTime d = r.Start.Date; d < r.End || d == r.Start.Date; d = d.AddDays(1))
-				list.Add(d);
+			if (list == null)
+			{
+				list = new List<DateTime>();
+				for (DateTime d = r.Start.Date; d < r.End || d == r.Start.Date; d = d.AddDays(1))
+					list.Add(d);
+			}
 			if (list.Count == selectedDates.Length && list[0] == selectedDates[0] && list[list.Count - 1] == selectedDates[selectedDates.Length - 1])
 				return;
 			selectedDates = list.ToArray();

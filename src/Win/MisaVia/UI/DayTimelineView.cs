@@ -1036,7 +1036,7 @@ namespace C1.Win.MisaVia.UI
 					break;
 				case Keys.PageDown:
 				{
-					if (daytime < m_SlotContext.LastDate().TimeOfDay )
+					if (daytime < m_SlotContext.LastDate() - m_SlotContext.FirstDate().Date )
 					{
 						int n = m_TimeContext.Bounds.Height/m_SchedulePanel.SlotRowHeight;
 						double n2 = SlotDuration.TotalMinutes*n;

@@ -654,7 +654,10 @@ namespace C1.Win.MisaVia.UI
 				return;
 			dragGroup = GetGroupAt(pt);
 			dragElements = new List<AppointmentElement>(dragGroup.m_AppointmentItems);
-			if (ApplyDragPosition(dragElement, pt, time))
+			// Each step starts from the length the drag began with, so a clamp on the way isn't kept.
+			TimeSpan length = a.Duration;
+			a.Duration = a.LastAcceptedDuration;
+			if (ApplyDragPosition(dragElement, pt, time) || a.Duration != length)
 				ValidateAppointment(a);
 		}
 
