@@ -211,7 +211,7 @@ namespace MisaVia.Tests
 		}
 
 		[Fact]
-		public void DragToTheAllDayAreaOfAnotherGroupMovesTheAppointmentThere()
+		public void DragsToAnotherGroupMoveTheAppointmentThere()
 		{
 			using (Form f = new Form())
 			{
@@ -224,49 +224,35 @@ namespace MisaVia.Tests
 				a.Resources.Add(r1);
 				m.GroupBy = "Resources";
 				Paint(m);
+				// Into the time slots of Room 2.
 				ScheduleEngine e = Engine(m);
-				Rectangle from = e.GetBounds(m.View.GetAppointmentElements(a)[0]), to = e.GetBounds(m.View.GetGroups()[1].Rows[2]);
-				// Under Mono, Control.MouseButtons reports the X mouse state: hold the left button.
-				FieldInfo state = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("MouseState", BindingFlags.Static | BindingFlags.NonPublic);
-				state.SetValue(null, MouseButtons.Left);
-				try
-				{
-					m.View.OnHostMouse(new MouseEventArgs(MouseButtons.Left, 1, from.X + 10, from.Y + 5, 0), 0);
-					m.View.OnHostMouse(new MouseEventArgs(MouseButtons.Left, 0, to.X + 20, to.Y + 5, 0), 1);
-					m.View.OnHostMouse(new MouseEventArgs(MouseButtons.Left, 0, to.X + 20, to.Y + 5, 0), 2);
-				}
-				finally
-				{
-					state.SetValue(null, MouseButtons.None);
-				}
-				Assert.Equal(new[] { r2 }, a.Resources);
-				Assert.Empty(m.View.GetGroups()[0].m_AppointmentItems);
-				Assert.Single(m.View.GetGroups()[1].m_AppointmentItems);
-			}
-		}
-
-		[Fact]
-		public void DragToTheTimeSlotsOfAnotherGroupMovesTheAppointmentThere()
-		{
-			using (Form f = new Form())
-			{
-				var m = Create(f, ScheduleViewEnum.DayView);
-				var r1 = new Resource { Text = "Room 1" };
-				var r2 = new Resource { Text = "Room 2" };
-				m.DataStorage.ResourceStorage.Resources.Add(r1);
-				m.DataStorage.ResourceStorage.Resources.Add(r2);
-				Appointment a = Add(m, Day.AddHours(9), 1);
-				a.Resources.Add(r1);
-				m.GroupBy = "Resources";
-				Paint(m);
-				Rectangle r = Engine(m).GetBounds(m.View.GetAppointmentElements(a)[0]);
-				int dx = Engine(m).GetBounds(m.View.GetGroups()[1]).X - Engine(m).GetBounds(m.View.GetGroups()[0]).X;
+				Rectangle r = e.GetBounds(m.View.GetAppointmentElements(a)[0]);
+				int dx = e.GetBounds(m.View.GetGroups()[1]).X - e.GetBounds(m.View.GetGroups()[0]).X;
 				Mouse(m, new Point(r.X + 10, r.Y + 5), 0);
 				Mouse(m, new Point(r.X + 10 + dx, r.Y + 5 + 2 * m.View.SlotRowHeight), 1);
 				Mouse(m, new Point(r.X + 10 + dx, r.Y + 5 + 2 * m.View.SlotRowHeight), 2);
 				Assert.Equal(new[] { r2 }, a.Resources);
 				Assert.Equal(Day.AddHours(10), a.Start);
 				Assert.Single(m.View.GetGroups()[1].m_AppointmentItems);
+				// Back into the all-day area of Room 1 (the header branch of the first commit).
+				Paint(m);
+				Rectangle from = e.GetBounds(m.View.GetAppointmentElements(a)[0]), to = e.GetBounds(m.View.GetGroups()[0].Rows[2]);
+				// Under Mono, Control.MouseButtons reports the X mouse state: hold the left button.
+				FieldInfo state = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("MouseState", BindingFlags.Static | BindingFlags.NonPublic);
+				state.SetValue(null, MouseButtons.Left);
+				try
+				{
+					Mouse(m, new Point(from.X + 10, from.Y + 5), 0);
+					Mouse(m, new Point(to.X + 20, to.Y + 5), 1);
+					Mouse(m, new Point(to.X + 20, to.Y + 5), 2);
+				}
+				finally
+				{
+					state.SetValue(null, MouseButtons.None);
+				}
+				Assert.Equal(new[] { r1 }, a.Resources);
+				Assert.Empty(m.View.GetGroups()[1].m_AppointmentItems);
+				Assert.Single(m.View.GetGroups()[0].m_AppointmentItems);
 			}
 		}
 
