@@ -248,7 +248,7 @@ namespace C1.Framework
 
 		public bool Visible { get { return Has(ElementFlags.Visible); } set { SetFlags(ElementFlags.Visible, value); } }
 		public bool Enabled { get { return Has(ElementFlags.Enabled); } set { SetFlags(ElementFlags.Enabled, value); } }
-		public bool RightToLeft { get { return Has(ElementFlags.RightToLeft); } set { SetFlags(ElementFlags.RightToLeft, value); } }
+		public bool RightToLeft { get { return Has(ElementFlags.RightToLeft) || parent != null && parent.RightToLeft; } set { SetFlags(ElementFlags.RightToLeft, value); } }
 		public bool Focusable { get { return Has(ElementFlags.Focusable); } set { SetFlags(ElementFlags.Focusable, value); } }
 		public bool HitTestable { get { return Has(ElementFlags.HitTestable); } set { SetFlags(ElementFlags.HitTestable, value); } }
 		public bool ShowFocusRectangle { get { return Has(ElementFlags.ShowFocusRectangle); } set { SetFlags(ElementFlags.ShowFocusRectangle, value); } }

@@ -54,6 +54,26 @@ namespace MisaVia.Tests
 		}
 
 		[Fact]
+		public void RightToLeftMirrorsTheDayColumnsAndLeftMovesToTheDayOnTheLeft()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.WeekView);
+				m.RightToLeft = RightToLeft.Yes;
+				Paint(m);
+				var g = (IScrollOffsetTarget)m.View.GetGroups()[0];
+				TimeSpan t = TimeSpan.FromHours(9);
+				Rectangle first = Engine(m).GetBounds(g.FindCellAt(t)), second = Engine(m).GetBounds(g.FindCellAt(t.Add(TimeSpan.FromDays(1))));
+				Assert.True(first.Left > second.Left);
+				var click = new MouseEventArgs(MouseButtons.Left, 1, second.X + 5, second.Y + 5, 0);
+				Call(Engine(m), "OnMouseDown", click);
+				Call(Engine(m), "OnMouseUp", click);
+				Call(Engine(m), "OnKeyDown", new KeyEventArgs(Keys.Left));
+				Assert.True(Engine(m).GetBounds(g.FindCellAt(m.CurrentDate - m.View.FirstDate)).Right <= second.Left);
+			}
+		}
+
+		[Fact]
 		public void AllDayDragInTheHeaderTakesTheDayUnderThePointerAndLeavesTheTimeAreaStill()
 		{
 			using (Form f = new Form())

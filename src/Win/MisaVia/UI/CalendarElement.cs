@@ -435,14 +435,15 @@ namespace C1.Win.MisaVia.UI
 			if (r == _hot && s.Hot != null)
 				s = s.Hot;
 			s.Render(g, r);
-			Image image = previous ? _theme.ImagePrevious : _theme.ImageNext;
+			// In a mirrored layout the previous button is on the right and points right.
+			bool left = previous ^ (_rtlLayout && _rtl == System.Windows.Forms.RightToLeft.Yes);
+			Image image = left ? _theme.ImagePrevious : _theme.ImageNext;
 			if (image != null)
 			{
 				g.DrawImage(image, r.X + (r.Width - image.Width) / 2, r.Y + (r.Height - image.Height) / 2, image.Width, image.Height);
 				return;
 			}
 			// The symbol fonts for the theme glyphs may be missing, so the arrows are drawn as triangles.
-			bool left = previous ^ (_rtlLayout && _rtl == System.Windows.Forms.RightToLeft.Yes);
 			int cx = r.X + r.Width / 2, cy = r.Y + r.Height / 2, a = Math.Max(3, r.Height / 4);
 			Point[] pts = left
 				? new[] { new Point(cx - a / 2 - 1, cy), new Point(cx + a / 2, cy - a), new Point(cx + a / 2, cy + a) }
