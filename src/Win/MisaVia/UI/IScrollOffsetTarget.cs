@@ -114,7 +114,8 @@ namespace C1.Win.MisaVia.UI
 			if (c == null)
 				return;
 			Rectangle r = c.GetBounds(m_AppointmentsPanel);
-			m_SchedulePanel.OnScrollChanged(IsVertical ? -r.Top : -r.Left);
+			// Right to left, the first slot is the one at the right edge.
+			m_SchedulePanel.OnScrollChanged(IsVertical ? -r.Top : RightToLeft ? m_TimeContext.ContentBounds.Width - r.Right : -r.Left);
 		}
 
 		/// <summary>
