@@ -70,6 +70,13 @@ namespace MisaVia.Tests
 				Call(Engine(m), "OnMouseUp", click);
 				Call(Engine(m), "OnKeyDown", new KeyEventArgs(Keys.Left));
 				Assert.True(Engine(m).GetBounds(g.FindCellAt(m.CurrentDate - m.View.FirstDate)).Right <= second.Left);
+				// The time line opens with the first visible time at its right edge.
+				m.ViewType = ScheduleViewEnum.TimeLineView;
+				Paint(m);
+				Paint(m);
+				var row = (GroupDayRow)m.View.GetGroups()[0];
+				Rectangle start = Engine(m).GetBounds(row.GetCellAtTime(m.View.FirstDate.Add(m.CalendarInfo.StartDayTime)));
+				Assert.Equal(Engine(m).GetBounds((C1.Framework.Element)Field(row, "m_TimeContext")).Right, start.Right);
 			}
 		}
 
