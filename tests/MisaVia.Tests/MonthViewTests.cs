@@ -106,6 +106,41 @@ namespace MisaVia.Tests
 		}
 
 		[Fact]
+		public void AppointmentCrossingRowsShowsAPieceInEachRow()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.MonthView);
+				DateTime sat = WeekStart(Day).AddDays(6);
+				Appointment a = Add(m, sat.AddHours(-14), 74);
+				Appointment own = Add(m, sat.AddDays(2).AddHours(14), 1);
+				Paint(m);
+				ScheduleEngine e = Engine(m);
+				List<AppointmentElement> pieces = m.View.GetAppointmentElements(a);
+				Assert.Equal(2, pieces.Count);
+				Rectangle r = e.GetBounds(pieces[1]);
+				Assert.True(e.GetBounds(FindCell(m, sat.AddDays(1))).Contains(r.Location));
+				// Monday's own appointment takes the first lane that the piece leaves free.
+				Assert.Equal(1, m.View.GetAppointmentElements(own)[0].Level);
+				// A drag of the second piece by one day moves the appointment (cut at the end of its week).
+				Point p = new Point(r.X + 5, r.Y + 5);
+				Mouse(m, p, 0);
+				Mouse(m, new Point(p.X + r.Width / 2, p.Y), 1);
+				Mouse(m, new Point(p.X + r.Width / 2, p.Y), 2);
+				Assert.Equal(sat.AddHours(10), a.Start);
+				// Office 2003 week view: Friday and Saturday share a box, one over the other.
+				m.ViewType = ScheduleViewEnum.WeekView;
+				a.Start = sat.AddHours(-14);
+				a.Duration = TimeSpan.FromDays(1);
+				m.View.RefreshAppointments();
+				Paint(m);
+				pieces = m.View.GetAppointmentElements(a);
+				Assert.Equal(2, pieces.Count);
+				Assert.True(Engine(m).GetBounds(FindCell(m, sat)).Contains(Engine(m).GetBounds(pieces[1]).Location));
+			}
+		}
+
+		[Fact]
 		public void FullDayShowsTheMoreAppointmentsButton()
 		{
 			using (Form f = new Form())

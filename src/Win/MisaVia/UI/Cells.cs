@@ -379,19 +379,23 @@ namespace C1.Win.MisaVia.UI
 			foreach (AppointmentElement e in items)
 			{
 				DateTime end = e.EndTime > e.StartTime ? e.EndTime : e.StartTime.AddTicks(1);
-				CellGroup cg = new CellGroup();
+				List<ViewCell> cells = new List<ViewCell>();
 				foreach (ViewCell c in map.Values)
 					if (c.StartTime < end && e.StartTime < c.EndTime)
-						cg.cells.Add(c);
-				if (cg.cells.Count == 0)
+						cells.Add(c);
+				if (cells.Count == 0)
 					continue;
 				int level = 0;
-				while (cg.cells.Exists(c => c.Items.Exists(i => i.Level == level)))
+				while (cells.Exists(c => c.Items.Exists(i => i.Level == level)))
 					level++;
 				e.Level = level;
-				foreach (ViewCell c in cg.cells)
+				foreach (ViewCell c in cells)
 					c.Items.Add(e);
-				groups[e.Appointment] = cg;
+				// The pieces of one appointment (one a grid row) add their cells to its group in time order.
+				CellGroup cg;
+				if (!groups.TryGetValue(e.Appointment, out cg))
+					groups[e.Appointment] = cg = new CellGroup();
+				cg.cells.AddRange(cells);
 			}
 			foreach (CellGroup cg in groups.Values)
 				foreach (ViewCell c in cg.cells)

@@ -433,11 +433,11 @@ namespace C1.Win.MisaVia.UI
                 {
                     ViewCell first = null;
                     ViewCell last = null;
-                    // Only the first unbroken run of cells holding the element in one row is used. Anything
+                    // Only the first unbroken run of cells holding the element is used. Anything
                     // after a gap is ignored.
                     foreach (ViewCell cell in groups[appointment])
                     {
-                        if (cell.ContainsItem(element) && (first == null || cell.Parent.Parent == first.Parent.Parent))
+                        if (cell.ContainsItem(element))
                         {
                             if (first == null)
                             {
@@ -503,6 +503,36 @@ namespace C1.Win.MisaVia.UI
             }
             return result;
         }
+
+		/// <summary>
+		/// A piece ends where its grid row ends, or where the next day lies below the last one in a shared box.
+		/// </summary>
+		internal override DateTime GetPieceEnd(DateTime start, DateTime end)
+		{
+			DayCell cell = FindDayCell(start);
+			for (DateTime d = start.Date.AddDays(1); cell != null && d < end; d = d.AddDays(1))
+			{
+				DayCell next = FindDayCell(d);
+				if (next != null && (next.Parent.Parent != cell.Parent.Parent || next.Parent == cell.Parent))
+					return d;
+				cell = next ?? cell;
+			}
+			return end;
+		}
+
+		/// <summary>
+		/// A moved appointment is cut into pieces again: the first of its elements takes the first piece, the others go.
+		/// </summary>
+		internal override void MoveAppointment(AppointmentElement element)
+		{
+			// Called for each element of the appointment; the first call made them all again.
+			if (!m_AppointmentItems.Contains(element))
+				return;
+			foreach (AppointmentElement e in m_AppointmentItems.FindAll(i => i.Appointment == element.Appointment && i != element))
+				DeleteAppointmentItem(e);
+			AddPieces(element.Appointment, element);
+			LayoutAppointments();
+		}
 
 		/// <summary>
 		/// Finds the day cell under a point in the day grid's coordinates; a day label gives its cell.

@@ -19,7 +19,7 @@ namespace C1.Win.MisaVia.UI
 		int updating;
 		bool scrollPending = true;
 		AppointmentElement dragElement, selectedElement;
-		ViewGroup dragGroup;
+		ViewGroup dragGroup, dragOrigin; // under the pointer; holding the pressed element
 		Point dragPoint; // the press, in host client coordinates
 		bool dragMoved, selecting;
 
@@ -490,7 +490,7 @@ namespace C1.Win.MisaVia.UI
 				if (item.Owner == owner && owner != null)
 				{
 					foreach (ViewGroup g in groups)
-						if (g.Group != item && g.m_AppointmentItems.Contains(dragElement))
+						if (g.Group != item && g == dragOrigin)
 							g.Group.RemoveFrom(appointment);
 					item.AddTo(appointment);
 				}
@@ -566,6 +566,7 @@ namespace C1.Win.MisaVia.UI
 					if (e.Button == MouseButtons.Left)
 					{
 						dragElement = ae;
+						dragOrigin = groups.Find(g => g.m_AppointmentItems.Contains(ae));
 						dragPoint = e.Location;
 						dragMoved = false;
 					}
@@ -687,7 +688,7 @@ namespace C1.Win.MisaVia.UI
 			Appointment a = dragElement.Appointment;
 			// A drop on the cells of another group moves the appointment to that group's owner.
 			BaseObject owner = dragGroup == null ? null : dragGroup.GetOwner();
-			bool ownerChanged = dragMoved && owner != null && !dragGroup.m_AppointmentItems.Contains(dragElement);
+			bool ownerChanged = dragMoved && owner != null && dragGroup != dragOrigin;
 			if (ownerChanged)
 				MoveAppointmentToGroup(a, owner);
 			dragElement = null;

@@ -183,18 +183,13 @@ namespace C1.Win.MisaVia.UI
 		{
 			foreach (AppointmentElement e in m_AppointmentItems.ToArray())
 				DeleteAppointmentItem(e);
-			DateTime first = m_SchedulePanel.FirstDate;
 			List<Appointment> list = m_SchedulePanel.GetAppointments(group);
 			SetLayoutPending(true);
 			m_SchedulePanel.BeginUpdate();
 			try
 			{
 				foreach (Appointment a in list)
-				{
-					AppointmentElement e = CreateAppointmentItem(a, a.Start < first ? first : a.Start, a.End);
-					if (e != null)
-						AddAppointmentElement(e);
-				}
+					AddPieces(a, null);
 			}
 			finally
 			{
@@ -203,6 +198,35 @@ namespace C1.Win.MisaVia.UI
 			if (layoutPending)
 				LayoutAppointments();
 			UpdateLinks();
+		}
+
+		/// <summary>
+		/// Adds the appointment's elements, one for each piece that GetPieceEnd cuts; a given element takes the first piece.
+		/// </summary>
+		protected void AddPieces(Appointment a, AppointmentElement element)
+		{
+			DateTime end = m_SchedulePanel.FirstDate;
+			for (DateTime start = a.Start < end ? end : a.Start; ; start = end)
+			{
+				end = GetPieceEnd(start, a.End);
+				if (element == null)
+					element = CreateAppointmentItem(a, start, end);
+				else
+					element.SetTimes(start, end);
+				if (element != null)
+					AddAppointmentElement(element);
+				element = null;
+				if (end >= a.End)
+					return;
+			}
+		}
+
+		/// <summary>
+		/// Gets the end of the piece of an appointment that begins at start; here one piece holds it all.
+		/// </summary>
+		internal virtual DateTime GetPieceEnd(DateTime start, DateTime end)
+		{
+			return end;
 		}
 
 		/// <summary>
