@@ -215,6 +215,38 @@ namespace MisaVia.Tests
 		}
 
 		[Fact]
+		public void SelectedGroupShowsOnItsTabThroughRebuildsAndTabPresses()
+		{
+			using (Form f = new Form())
+			{
+				var m = Create(f, ScheduleViewEnum.WeekView);
+				foreach (string name in new[] { "Ann", "Bob" })
+					m.DataStorage.ContactStorage.Contacts.Add(new Contact { Text = name });
+				m.GroupBy = "Contacts";
+				Func<int, bool> hot = i => ((C1.Framework.Element)Field(Field(m.View.GetGroups()[i], "_titleText"), "htmlElement")).IsHot;
+				Assert.True(hot(0));
+				ScheduleGroupItem bob = m.VisibleGroupItems[1];
+				m.SelectedGroupItem = bob;
+				Assert.True(hot(1) && !hot(0));
+				m.ViewType = ScheduleViewEnum.TimeLineView;
+				Assert.True(bob.IsSelected && hot(1) && !hot(0));
+				// Scrolled across, a press on Bob's tab takes no slot hidden under it, and the keys go on from the slot.
+				Paint(m);
+				ScheduleEngine e = Engine(m);
+				Call(e, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 400, 300, -120));
+				Paint(m);
+				Rectangle tab = e.GetBounds((C1.Framework.Element)Field(m.View.GetGroups()[1], "_titleText"));
+				Action<int> press = x => Call(e, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, x, tab.Y + 10, 0));
+				press(tab.Right + 100);
+				DateTime slot = m.CurrentDate;
+				press(tab.X + 5);
+				Assert.Equal(slot, m.CurrentDate);
+				Call(e, "OnKeyDown", new KeyEventArgs(Keys.Right));
+				Assert.Equal(slot + m.CalendarInfo.TimeScale, m.CurrentDate);
+			}
+		}
+
+		[Fact]
 		public void TimeLineScrollsAcrossByWheelAndItsRowsByTheBar()
 		{
 			using (Form f = new Form())

@@ -411,8 +411,12 @@ namespace C1.Win.MisaVia
 			}
 		}
 
+		/// <summary>
+		/// Makes the group items anew; an item of an owner still shown is kept, and so is the selection, else the first item is selected.
+		/// </summary>
 		void BuildGroupItems()
 		{
+			List<ScheduleGroupItem> old = new List<ScheduleGroupItem>(visibleGroupItems);
 			visibleGroupItems.Clear();
 			System.Collections.IEnumerable objects = null;
 			switch (groupBy)
@@ -424,11 +428,11 @@ namespace C1.Win.MisaVia
 			}
 			if (objects != null)
 				foreach (BaseObject o in objects)
-					visibleGroupItems.Add(new ScheduleGroupItem(this, o));
+					visibleGroupItems.Add(old.Find(i => i.Owner == o) ?? new ScheduleGroupItem(this, o));
 			if (visibleGroupItems.Count == 0)
-				visibleGroupItems.Add(new ScheduleGroupItem(this, null));
+				visibleGroupItems.Add(old.Find(i => i.Owner == null) ?? new ScheduleGroupItem(this, null));
 			if (!visibleGroupItems.Contains(selectedGroupItem))
-				selectedGroupItem = null;
+				selectedGroupItem = visibleGroupItems[0];
 		}
 		#endregion
 

@@ -902,6 +902,9 @@ namespace C1.Win.MisaVia.UI
 
 		internal override Element HitTestElement(Point point)
 		{
+			// Off the shown slot area (on the group tab) no slot is hit, not even one scrolled under the tab.
+			if (!m_TimeContext.GetBounds(m_SchedulePanel).Contains(point))
+				return null;
 			// In right-to-left layout the content is right-aligned, so the hidden width is added
 			// back before the hit test.
 			int x = RightToLeft

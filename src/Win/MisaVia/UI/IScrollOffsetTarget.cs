@@ -17,7 +17,6 @@ namespace C1.Win.MisaVia.UI
 		protected SortedList<DateTime, ViewCell> m_AllDayAppointmentItemStorage;
 		protected TimeSpan SlotDuration;
 		protected Style _title;
-		protected GroupTab _titleText;
 
 		protected IScrollOffsetTarget(ViewBase view, IList<DateTime> dates, ScheduleViewBase ruler, ScheduleGroupItem group, int rows, int cols)
 			: base(view, rows, cols, group)

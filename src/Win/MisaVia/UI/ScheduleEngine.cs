@@ -153,9 +153,15 @@ namespace C1.Win.MisaVia.UI
 
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
+			Element focus = FocusedElement;
 			base.OnMouseDown(e);
-			if (view != null)
-				view.OnHostMouse(e, 0);
+			if (view == null)
+				return;
+			view.OnHostMouse(e, 0);
+			// A press on a group tab leaves the focus where it was (a time line slot), so the keys go on from there.
+			Element hit = view.HitTest(ClientToRoot(e.Location));
+			if (hit is GroupTab || hit != null && hit.GetParentOfType(typeof(GroupTab)) != null)
+				SetFocusedElement(focus);
 		}
 
 		protected override void OnMouseMove(MouseEventArgs e)

@@ -19,6 +19,7 @@ namespace C1.Win.MisaVia.UI
 		protected CalendarInfo LocaleSettings;
 		ScheduleGroupItem group;
 		bool layoutPending;
+		protected GroupTab _titleText;
 
 		/// <summary>
 		/// The group's appointment elements and selected cells.
@@ -87,7 +88,7 @@ namespace C1.Win.MisaVia.UI
 				return;
 			BeforeGroupHeaderFormatEventArgs e = new BeforeGroupHeaderFormatEventArgs(group, ScheduleStyles.CalendarTitle.Clone(), DisplaySettings.GroupTabStyle);
 			ScheduleControl.OnBeforeGroupHeaderFormat(e);
-			this[0, Columns.Count - 2].Element = new GroupTab(e.Html, group, e.Style, ScheduleStyles.DayViewDayName, DisplaySettings.GroupTabStyle);
+			this[0, Columns.Count - 2].Element = _titleText = new GroupTab(e.Html, group, e.Style, ScheduleStyles.DayViewDayName, DisplaySettings.GroupTabStyle);
 		}
 
 		/// <summary>
@@ -159,19 +160,9 @@ namespace C1.Win.MisaVia.UI
 		{
 			if (group != null && !group.IsSelected)
 				ClearSelection();
-			UpdateTabs(this);
+			if (_titleText != null)
+				_titleText.UpdateSelection();
 			SetDirty(true);
-		}
-
-		static void UpdateTabs(Element e)
-		{
-			foreach (Element c in e.Children)
-			{
-				if (c is GroupTab)
-					((GroupTab)c).UpdateSelection();
-				else if (!(c is AppointmentElement))
-					UpdateTabs(c);
-			}
 		}
 		#endregion
 
