@@ -20,7 +20,6 @@ static class Program
 		C1Calendar calendar = new C1Calendar();
 		calendar.Dock = DockStyle.Left;
 		calendar.CalendarDimensions = 3;
-		calendar.Width = 0; // grows to the measured width of one month
 		calendar.Schedule = schedule;
 		form.Controls.Add(calendar);
 		if (args.Length > 0)

@@ -132,6 +132,35 @@ namespace MisaVia.Tests
 		}
 
 		[Fact]
+		public void CalendarGrowsToItsMeasuredMonths()
+		{
+			using (Form f = new Form())
+			{
+				C1Calendar c = new C1Calendar();
+				f.Controls.Add(c);
+				f.Show();
+				CalendarElement e = (CalendarElement)c.Element;
+				Func<Size> measured = () =>
+				{
+					using (Bitmap b = new Bitmap(c.Width, c.Height))
+						c.DrawToBitmap(b, new Rectangle(Point.Empty, c.Size));
+					return new Size(e.WrapWidth + c.Theme.Common.Border.Width, e.WrapHeight + c.Theme.Common.Border.Height);
+				};
+				Size m = measured();
+				Assert.Equal(Math.Max(200, m.Width), c.Width);
+				c.Font = new Font(c.Font.FontFamily, c.Font.Size * 1.5f);
+				m = measured();
+				Assert.True(m.Width > 200 && m.Height > 180);
+				Assert.Equal(m, c.Size);
+				// A calendar already larger keeps its size.
+				c.Width = m.Width + 50;
+				c.Font = new Font(c.Font.FontFamily, c.Font.Size / 1.5f);
+				measured();
+				Assert.Equal(m.Width + 50, c.Width);
+			}
+		}
+
+		[Fact]
 		public void AppThemeSetsStyleOrCustomStyles()
 		{
 			using (C1Calendar c = Create())

@@ -638,6 +638,13 @@ namespace C1.Win.MisaVia
 			}
 			base.SetBoundsCore(x, y, width, height, specified);
 		}
+		/// <summary>
+		/// Sets the bounds again once the months are measured anew, so that SetBoundsCore keeps the control at least DefaultSize.
+		/// </summary>
+		internal void FitToMonths()
+		{
+			Size = new Size(AdjustWidth(Width), AdjustHeight(Height));
+		}
 		private int AdjustHeight(int height)
 		{
 			if (MinimumSize.Height > 0)

@@ -59,6 +59,7 @@ namespace C1.Win.MisaVia.UI
 		private int _dims = 1, _offset, _count = 1, _wrapW, _wrapH, _cellW, _cellH, _headH, _namesH, _weekW;
 		private DateTime _firstMonth, _anchor, _shownStart, _shownEnd, _tipDate;
 		private Rectangle _prev, _next, _hot;
+		private Size _fitted;
 		private readonly List<DayElement> _days = new List<DayElement>();
 		private readonly List<Rectangle> _headers = new List<Rectangle>();
 		private readonly List<KeyValuePair<Rectangle, DateTime>> _weeks = new List<KeyValuePair<Rectangle, DateTime>>();
@@ -308,6 +309,12 @@ namespace C1.Win.MisaVia.UI
 			_weekW = _showWeekNumbers ? _measure.MeasureString("00", names).ToSize().Width + 6 : 0;
 			_wrapW = _weekW + 7 * _cellW + 4;
 			_wrapH = _headH + _namesH + 6 * _cellH + 4;
+			// Months measured to another size: the control grows to them through its SetBoundsCore.
+			if (_owner.initialized && _fitted != new Size(_wrapW, _wrapH))
+			{
+				_fitted = new Size(_wrapW, _wrapH);
+				_owner.FitToMonths();
+			}
 		}
 
 		private Rectangle ContentArea()
