@@ -45,6 +45,12 @@ namespace MisaVia.Tests
 				// Slots ending on the hour take the plain work or free style.
 				Assert.Same(p.WorkSlot, Group(m).GetCellAtTime(Day.AddHours(8.5)).Style);
 				Assert.Same(p.FreeSlot, Group(m).GetCellAtTime(Day.AddHours(3.5)).Style);
+				// An edit of the shown Custom theme restyles the view at once.
+				m.VisualStyle = VisualStyle.Custom;
+				p = m.Theme.Palette;
+				p.WorkHour = Color.Coral;
+				m.Theme.Palette = p;
+				Assert.Equal(Color.Coral, Group(m).GetCellAtTime(Day.AddHours(8.5)).Style.BackColor);
 			}
 		}
 

@@ -39,7 +39,7 @@ namespace C1.Win.MisaVia
 			engine = new ScheduleEngine(this);
 			engine.Dock = DockStyle.Fill;
 			Controls.Add(engine);
-			theme = ScheduleTheme.GetTheme(VisualStyle.System);
+			Theme = ScheduleTheme.GetTheme(VisualStyle.System);
 			SetStorage(new MisaViaStorage());
 			initialized = true;
 			CreateView();
@@ -113,10 +113,25 @@ namespace C1.Win.MisaVia
 			{
 				if (value != null && value != theme)
 				{
+					// One handler, on the theme shown: an edit of it restyles the view.
+					if (theme != null)
+						theme.ThemeChanged -= theme_ThemeChanged;
 					theme = value;
+					theme.ThemeChanged += theme_ThemeChanged;
 					CreateView();
 				}
 			}
+		}
+
+		void theme_ThemeChanged(object sender, PropertyChangedEventArgs e)
+		{
+			CreateView();
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			theme.ThemeChanged -= theme_ThemeChanged;
+			base.Dispose(disposing);
 		}
 
 		public VisualStyle VisualStyle
