@@ -56,11 +56,18 @@ namespace C1.MisaVia
 		internal DayOfWeek WeekStart { get; set; }
 
 		/// <summary>
-		/// Gets or sets the last date; with a count it is the date of the last occurrence.
+		/// Gets or sets the last date; with a count it is the date of the last occurrence, worked out from the pattern as it is now.
 		/// </summary>
 		public DateTime PatternEndDate
 		{
-			get { return _endDate; }
+			get
+			{
+				DateTime end = _endDate;
+				if (_occurrences > 0)
+					foreach (DateTime d in GetDates(DateTime.MaxValue.Date))
+						end = d;
+				return end;
+			}
 			set
 			{
 				_endDate = value.Date;
@@ -80,11 +87,6 @@ namespace C1.MisaVia
 				_occurrences = value;
 				NoEndDate = false;
 				_endDate = DateTime.MaxValue.Date;
-				if (value > 0)
-				{
-					foreach (DateTime d in GetDates(DateTime.MaxValue.Date))
-						_endDate = d;
-				}
 			}
 		}
 
@@ -200,12 +202,10 @@ namespace C1.MisaVia
 		}
 
 		/// <summary>
-		/// Brings the end of a counted series up to date and notifies the parent appointment.
+		/// Notifies the parent appointment of the changed pattern.
 		/// </summary>
 		internal void OnPatternChanged()
 		{
-			if (_occurrences > 0)
-				Occurrences = _occurrences;
 			ParentAppointment.OnChanged("RecurrencePattern");
 		}
 

@@ -37,9 +37,10 @@ namespace MisaVia.Tests
 			single.Links.Add(ann);
 			var weekly = new Appointment { Subject = "Sync", Start = new DateTime(2026, 3, 2, 14, 0, 0) };
 			RecurrencePattern p = weekly.GetRecurrencePattern();
-			p.Interval = 2;
-			p.DayOfWeekMask = WeekDaysEnum.Monday | WeekDaysEnum.Thursday;
+			// The count holds for the pattern changed after it.
 			p.Occurrences = 8;
+			p.Interval = 3;
+			p.DayOfWeekMask = WeekDaysEnum.Monday | WeekDaysEnum.Thursday;
 			var removed = weekly.Clone();
 			removed.Start = new DateTime(2026, 3, 5, 14, 0, 0);
 			p.RemovedOccurrences.Add(removed);
