@@ -1,17 +1,13 @@
 // Stand-in for the maker's licence check (C1.Util.Licensing.ProviderInfo). No licence key exists
-// in this build, so the check always refuses and reports the type as unlicensed.
+// in this build, so the check always refuses: its result carries no licence.
 using System;
 
 namespace C1.Util.Licensing
 {
 	public sealed class ProviderInfo
 	{
-		public readonly Type Type;
-		public readonly bool Licensed;
-
-		private ProviderInfo(Type type)
+		private ProviderInfo()
 		{
-			Type = type;
 		}
 
 		/// <summary>
@@ -19,7 +15,7 @@ namespace C1.Util.Licensing
 		/// </summary>
 		public static object Validate(Type type, object instance)
 		{
-			return new ProviderInfo(type);
+			return new ProviderInfo();
 		}
 	}
 }

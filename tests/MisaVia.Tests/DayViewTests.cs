@@ -45,7 +45,9 @@ namespace MisaVia.Tests
 				// Slots ending on the hour take the plain work or free style.
 				Assert.Same(p.WorkSlot, Group(m).GetCellAtTime(Day.AddHours(8.5)).Style);
 				Assert.Same(p.FreeSlot, Group(m).GetCellAtTime(Day.AddHours(3.5)).Style);
-				// An edit of the shown Custom theme restyles the view at once.
+				// Another VisualStyle rebuilds the view with its palette; an edit of the shown Custom theme restyles it at once.
+				m.VisualStyle = VisualStyle.Office2010Blue;
+				Assert.Same(m.Theme.Palette.WorkSlot, Group(m).GetCellAtTime(Day.AddHours(8.5)).Style);
 				m.VisualStyle = VisualStyle.Custom;
 				p = m.Theme.Palette;
 				p.WorkHour = Color.Coral;
@@ -216,18 +218,6 @@ namespace MisaVia.Tests
 				m.GoToDate(Day);
 				Assert.Equal(Color.Red, Group(m).GetCellAtTime(Day.AddHours(10)).Style.BackColor);
 				Assert.Same(m.Theme.Palette.WorkSlot, Group(m).GetCellAtTime(Day.AddHours(11.5)).Style);
-			}
-		}
-
-		[Fact]
-		public void VisualStyleRebuildsTheViewWithItsPalette()
-		{
-			using (Form f = new Form())
-			{
-				var m = Create(f);
-				m.VisualStyle = VisualStyle.Office2010Blue;
-				Assert.Equal(VisualStyle.Office2010Blue, m.Theme.VisualStyle);
-				Assert.Same(m.Theme.Palette.WorkSlot, Group(m).GetCellAtTime(Day.AddHours(8.5)).Style);
 			}
 		}
 

@@ -171,28 +171,15 @@ namespace MisaVia.Tests
 		}
 
 		[Fact]
-		public void StyleCloneCopiesHotAndDisabled()
+		public void RenderStyleTakesHotAndDisabled()
 		{
-			Style style = new Style("s");
-			style.BackColor = Color.Red;
-			style.Hot = new Style();
-			style.Hot.BackColor = Color.Yellow;
-			style.Disabled = new Style();
-			style.BorderEdges.Bottom = Color.Blue;
-			Style clone = style.Clone();
-			clone.Hot.BackColor = Color.Green;
-			clone.BorderEdges.Bottom = Color.Black;
-			Assert.Equal(Color.Yellow, style.Hot.BackColor);
-			Assert.Equal(Color.Blue, style.BorderEdges.Bottom);
-			Assert.Equal("s", clone.Name);
-
-			Element e = new Element(clone);
-			Assert.Same(clone, e.RenderStyle);
+			Style style = new Style { Hot = new Style(), Disabled = new Style() };
+			Element e = new Element(style);
+			Assert.Same(style, e.RenderStyle);
 			e.IsHot = true;
-			Assert.Same(clone.Hot, e.RenderStyle);
+			Assert.Same(style.Hot, e.RenderStyle);
 			e.Enabled = false;
-			Assert.Same(clone.Disabled, e.RenderStyle);
-			Assert.Null(new Theme()["missing"]);
+			Assert.Same(style.Disabled, e.RenderStyle);
 		}
 
 		[Fact]

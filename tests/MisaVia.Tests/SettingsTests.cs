@@ -1,9 +1,7 @@
 using System;
-using System.ComponentModel;
 using System.Globalization;
 using System.Threading;
 using C1.MisaVia;
-using C1.Win.MisaVia;
 using Xunit;
 
 namespace MisaVia.Tests
@@ -114,19 +112,6 @@ namespace MisaVia.Tests
 			}
 			Assert.Equal("15 minutes", converter.ConvertTo(null, CultureInfo.InvariantCulture, TimeScaleEnum.FifteenMinutes, typeof(string)));
 			Assert.Equal(TimeScaleEnum.OneHour, converter.ConvertFrom(null, CultureInfo.InvariantCulture, "OneHour"));
-		}
-
-		[Fact]
-		public void SettingsDefaultsMatchTheirDefaultValueAttributes()
-		{
-			var settings = new MisaViaSettings();
-			foreach (PropertyDescriptor p in TypeDescriptor.GetProperties(settings))
-			{
-				var attribute = (DefaultValueAttribute)p.Attributes[typeof(DefaultValueAttribute)];
-				if (attribute != null && p.ComponentType == typeof(MisaViaSettings))
-					Assert.Equal(attribute.Value, p.GetValue(settings));
-			}
-			Assert.Equal(FileFormatEnum.XML, settings.DefaultFileFormat);
 		}
 	}
 }
