@@ -63,13 +63,7 @@ namespace C1.Win.MisaVia.UI
 			CalendarTheme theme = new CalendarTheme();
 			foreach (Style s in this)
 				theme.SetStyle(s.Clone(), s.Name);
-			theme._prevImage = _prevImage;
-			theme._nextImage = _nextImage;
-			theme._prevChar = _prevChar;
-			theme._nextChar = _nextChar;
-			theme._toolTipBackgroundGradient = _toolTipBackgroundGradient;
-			theme._toolTipRoundedCorners = _toolTipRoundedCorners;
-			theme.SetVisualStyle(VisualStyle.Custom);
+			CopyLooksTo(theme);
 			return theme;
 		}
 

@@ -530,8 +530,7 @@ namespace C1.Win.MisaVia.UI
 				return;
 			foreach (AppointmentElement e in m_AppointmentItems.FindAll(i => i.Appointment == element.Appointment && i != element))
 				DeleteAppointmentItem(e);
-			AddPieces(element.Appointment, element);
-			LayoutAppointments();
+			base.MoveAppointment(element);
 		}
 
 		/// <summary>

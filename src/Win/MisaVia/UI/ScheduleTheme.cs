@@ -95,13 +95,7 @@ namespace C1.Win.MisaVia.UI
 			foreach (Style s in this)
 				t.Add(s.Clone());
 			t._o = _o.Copy();
-			t._nextImage = _nextImage;
-			t._prevImage = _prevImage;
-			t._nextChar = _nextChar;
-			t._prevChar = _prevChar;
-			t._toolTipRoundedCorners = _toolTipRoundedCorners;
-			t._toolTipBackgroundGradient = _toolTipBackgroundGradient;
-			t.SetVisualStyle(VisualStyle.Custom);
+			CopyLooksTo(t);
 			t._palette = _palette.CreateCopy();
 			t._palette.UpdateStyles(t);
 			return t;

@@ -421,6 +421,20 @@ namespace C1.Win.MisaVia.UI
 				ThemeChanged(this, null);
 		}
 
+		/// <summary>
+		/// Gives a copy of this theme its navigation images and symbols and its tooltip looks, and makes it Custom.
+		/// </summary>
+		internal void CopyLooksTo(BaseTheme copy)
+		{
+			copy._prevImage = _prevImage;
+			copy._nextImage = _nextImage;
+			copy._prevChar = _prevChar;
+			copy._nextChar = _nextChar;
+			copy._toolTipBackgroundGradient = _toolTipBackgroundGradient;
+			copy._toolTipRoundedCorners = _toolTipRoundedCorners;
+			copy.SetVisualStyle(VisualStyle.Custom);
+		}
+
 		protected void SetStyle(Style value, string name)
 		{
 			// Renames the given style in place, so the caller's object itself becomes the theme's

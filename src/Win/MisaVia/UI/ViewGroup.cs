@@ -339,14 +339,11 @@ namespace C1.Win.MisaVia.UI
 		}
 
 		/// <summary>
-		/// Follows a changed appointment: the element takes its new times and the group re-lays out.
+		/// Follows a changed appointment: the element takes its new times (those of the first piece) and the group re-lays out.
 		/// </summary>
 		internal virtual void MoveAppointment(AppointmentElement element)
 		{
-			Appointment a = element.Appointment;
-			DateTime first = m_SchedulePanel.FirstDate;
-			element.SetTimes(a.Start < first ? first : a.Start, a.End);
-			AddAppointmentElement(element);
+			AddPieces(element.Appointment, element);
 			LayoutAppointments();
 		}
 
