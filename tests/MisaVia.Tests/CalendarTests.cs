@@ -128,6 +128,16 @@ namespace MisaVia.Tests
 				Assert.Equal(ScheduleViewEnum.WorkWeekView, s.ViewType);
 				Assert.Contains(day, s.SelectedDates);
 				Assert.Equal(s.SelectedDates, c.SelectedDates);
+				// An appointment of another collection dropped on a day, with the move cancelled, stays in its collection.
+				var other = new AppointmentCollection();
+				var a = new Appointment { Start = day.AddHours(14), Duration = TimeSpan.FromHours(1) };
+				other.Add(a);
+				s.AppointmentMoving += (o, e) => e.Cancel = true;
+				Point p = c.PointToScreen(PointOf(c, day.AddDays(1)));
+				typeof(Control).GetMethod("OnDragDrop", BindingFlags.Instance | BindingFlags.NonPublic)
+					.Invoke(c, new object[] { new DragEventArgs(new DataObject(a), 0, p.X, p.Y, DragDropEffects.Move, DragDropEffects.Move) });
+				Assert.Same(other, a.ParentCollection);
+				Assert.Equal(day.AddHours(14), a.Start);
 			}
 		}
 

@@ -153,6 +153,17 @@ namespace MisaVia.Tests
 				Call(Engine(m), "OnKeyDown", new KeyEventArgs(Keys.Down));
 				Call(Engine(m), "OnKeyDown", new KeyEventArgs(Keys.Down));
 				Assert.Equal(Day.AddHours(10), a.Start);
+				// Down moves an all-day appointment to the next day.
+				m.ViewType = ScheduleViewEnum.WorkWeekView;
+				Appointment d = Add(m, Day, 24);
+				d.AllDayEvent = true;
+				Paint(m);
+				r = Engine(m).GetBounds(m.View.GetAppointmentElements(d)[0]);
+				click = new MouseEventArgs(MouseButtons.Left, 1, r.X + 20, r.Y + 5, 0);
+				Call(Engine(m), "OnMouseDown", click);
+				Call(Engine(m), "OnMouseUp", click);
+				Call(Engine(m), "OnKeyDown", new KeyEventArgs(Keys.Down));
+				Assert.Equal(Day.AddDays(1), d.Start);
 			}
 		}
 

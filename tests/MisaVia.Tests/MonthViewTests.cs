@@ -175,6 +175,12 @@ namespace MisaVia.Tests
 				m.GoToDate(m.CalendarInfo.LastDate);
 				Assert.Equal(WeekStart(m.CalendarInfo.LastDate).AddDays(-28), v.FirstDate);
 				Assert.Equal(5, v.GetWeekCount());
+				// A view that starts in December moves a January date to February.
+				m.CalendarInfo.LastDate = new DateTime(2031, 1, 1);
+				m.CalendarInfo.FirstDate = new DateTime(2029, 1, 1);
+				m.GoToDate(new DateTime(2030, 1, 1));
+				m.View.ShiftPeriod(1);
+				Assert.Equal(new DateTime(2030, 2, 1), m.CurrentDate);
 				m.CalendarInfo.FirstDate = Day;
 				m.CalendarInfo.LastDate = Day.AddDays(10);
 				int weeks = (WeekStart(Day.AddDays(10)).AddDays(7) - WeekStart(Day)).Days / 7;
@@ -217,11 +223,20 @@ namespace MisaVia.Tests
 				g.OnKeyDown(new KeyEventArgs(Keys.Down));
 				Assert.Equal(Day.AddDays(10), m.CurrentDate);
 				Assert.False(FindCell(m, Day).Selected);
+				// Shift-click before the anchor selects from the clicked day to the anchor.
+				g.SelectRange(Day, Day.AddDays(3));
+				Paint(m);
+				Rectangle b = Engine(m).GetBounds(FindCell(m, Day.AddDays(-2)));
+				WithShift(() => Call(Engine(m), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, b.X + 5, b.Y + 5, 0)));
+				Assert.Equal(Day.AddDays(-2), m.CurrentDate);
+				Assert.False(FindCell(m, Day.AddDays(2)).Selected);
 				m.CalendarInfo.FirstDate = Day;
 				g = (DayRowBase)m.View.GetGroups()[0];
 				g.SelectRange(Day.AddDays(-2), Day.AddDays(1));
 				Assert.Equal(Day, m.CurrentDate);
 				Assert.Equal(Day.AddDays(1), m.SelectionEnd);
+				g.SelectRange(Day.AddDays(-1), Day);
+				Assert.True(FindCell(m, Day).Selected);
 			}
 		}
 
@@ -237,8 +252,9 @@ namespace MisaVia.Tests
 				Assert.Equal(ws.AddDays(7), Call(m.View, "ClampAppointmentEnd", a, ws.AddDays(3), ws.AddDays(9)));
 				Assert.Equal(ws.AddDays(5), Call(m.View, "ClampAppointmentEnd", a, ws.AddDays(3), ws.AddDays(5)));
 				m.ViewType = ScheduleViewEnum.WeekView;
-				// Week view: two days from the first and third day of the week, else one.
-				Assert.Equal(ws.AddDays(2), Call(m.View, "ClampAppointmentEnd", a, ws, ws.AddDays(3)));
+				// Week view: two days from the sixth day of the week (the shared box), else one.
+				Assert.Equal(ws.AddDays(1), Call(m.View, "ClampAppointmentEnd", a, ws, ws.AddDays(3)));
+				Assert.Equal(ws.AddDays(7), Call(m.View, "ClampAppointmentEnd", a, ws.AddDays(5), ws.AddDays(7)));
 				Assert.Equal(ws.AddDays(2), Call(m.View, "ClampAppointmentEnd", a, ws.AddDays(1), ws.AddDays(3).AddHours(2)));
 			}
 		}

@@ -56,6 +56,16 @@ namespace MisaVia.Tests
 			m.View.OnHostMouse(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0), kind);
 		}
 
+		// Runs a with Shift held down in the keyboard state the X11 host reports.
+		internal static void WithShift(Action a)
+		{
+			object keyboard = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("Keyboard", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+			byte[] keys = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(keyboard);
+			keys[(int)Keys.ShiftKey] = 0x80;
+			try { a(); }
+			finally { keys[(int)Keys.ShiftKey] = 0; }
+		}
+
 		internal static object Call(object target, string name, params object[] args)
 		{
 			return target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);

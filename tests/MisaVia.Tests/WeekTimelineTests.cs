@@ -174,6 +174,18 @@ namespace MisaVia.Tests
 				Call(Engine(m), "OnMouseUp", click);
 				Call(Engine(m), "OnKeyDown", new KeyEventArgs(Keys.Right));
 				Assert.Equal(c.EndTime, m.CurrentDate);
+				// Right moves an appointment that starts inside a slot to the next slot.
+				Appointment a = Add(m, Day.AddHours(9).AddMinutes(10), 1);
+				m.Settings.AutoScrollToFirstAppointment = true;
+				m.ViewType = ScheduleViewEnum.DayView;
+				m.ViewType = ScheduleViewEnum.TimeLineView;
+				Paint(m);
+				Rectangle r = Engine(m).GetBounds(m.View.GetAppointmentElements(a)[0]);
+				click = new MouseEventArgs(MouseButtons.Left, 1, r.X + 5, r.Y + 5, 0);
+				Call(Engine(m), "OnMouseDown", click);
+				Call(Engine(m), "OnMouseUp", click);
+				Call(Engine(m), "OnKeyDown", new KeyEventArgs(Keys.Right));
+				Assert.Equal(Day.AddHours(9.5), a.Start);
 			}
 		}
 
@@ -328,6 +340,7 @@ namespace MisaVia.Tests
 				var left = (DateLinkPanel)Field(g, "_gripperLeft");
 				var right = (DateLinkPanel)Field(g, "_gripperRight");
 				Assert.True(left.Visible && left.Enabled && right.Visible);
+				Assert.Equal(7, right.Children[2].Height);
 				Assert.Equal(next.Start, right.GetDate());
 				Rectangle r = Engine(m).GetBounds(right);
 				var click = new MouseEventArgs(MouseButtons.Left, 1, r.X + r.Width / 2, r.Y + r.Height / 2, 0);

@@ -252,7 +252,7 @@ namespace C1.Win.MisaVia
 		/// </remarks>
 		[C1Description("Calendar.MaxSelectionCount", "Gets or sets the maximum number of days that can be selected in the control.")]
 		[C1Category("Behavior")]
-		[DefaultValue(42)]
+		[DefaultValue(70)]
 		public int MaxSelectionCount
 		{
 			// When linked to a schedule the effective limit is capped at MaxSelectionLimit (70)
@@ -815,11 +815,11 @@ namespace C1.Win.MisaVia
 							AppointmentCollection appointments = Schedule.DataStorage.AppointmentStorage.Appointments;
 							// An appointment dragged from another collection is taken out of it
 							// and added to this schedule's storage only after the move is
-							// accepted, so a cancelled drop leaves it removed from its old
-							// collection but not added.
-							bool removeAppt = !object.ReferenceEquals(appointment.ParentCollection, appointments);
-							if (removeAppt && appointment.ParentCollection != null)
-								appointment.ParentCollection.Remove(appointment);
+							// accepted; a cancelled drop puts it back into its old collection.
+							AppointmentCollection oldCollection = appointment.ParentCollection;
+							bool removeAppt = !object.ReferenceEquals(oldCollection, appointments);
+							if (removeAppt && oldCollection != null)
+								oldCollection.Remove(appointment);
 							// Keeps the time of day and moves only the date, for example 14:30 on
 							// the 3rd dropped on the 10th becomes 14:30 on the 10th.
 							appointment.Start = reverseStarCellElement.Date.Add(appointment.Start.TimeOfDay);
@@ -830,6 +830,8 @@ namespace C1.Win.MisaVia
 							if (args.Cancel)
 							{
 								appointment.CancelEdit();
+								if (removeAppt && oldCollection != null)
+									oldCollection.Add(appointment);
 								Schedule.OnAppointmentChangingCancel(this, new AppointmentEventArgs(appointment));
 								drgevent.Effect = DragDropEffects.None;
 								return;

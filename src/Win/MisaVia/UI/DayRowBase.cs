@@ -264,7 +264,7 @@ namespace C1.Win.MisaVia.UI
                 if (date >= this.ScheduleControl.CurrentDate)
                     SelectRange(this.ScheduleControl.CurrentDate, date.AddDays(+1));
                 else
-                    SelectRange(date, this.ScheduleControl.SelectionEnd);
+                    SelectRange(date, this.ScheduleControl.CurrentDate.AddDays(+1));
             }
             else if (e.Button == MouseButtons.Left || (e.Button == MouseButtons.Right && !this.ScheduleControl.SelectedInterval.Contains(date)))
             {
@@ -319,7 +319,7 @@ namespace C1.Win.MisaVia.UI
             if (dtimeStart < this.ScheduleControl.CalendarInfo.FirstDate)
             {
                 dtimeStart = this.ScheduleControl.CalendarInfo.FirstDate;
-                if (dtimeEnd < dtimeStart)
+                if (dtimeEnd <= dtimeStart)
                     dtimeEnd = dtimeStart.AddDays(+1);
                 start = dtimeStart;
                 end = dtimeEnd;

@@ -466,6 +466,7 @@ namespace C1.Win.MisaVia.UI
 		{
 			if (appointment.AllDayEvent)
 			{
+				this.MoveAppointmentAfter(appointment);
 				return;
 			}
 			this.ShiftAppointment(appointment, CalendarSettings.TimeScale);

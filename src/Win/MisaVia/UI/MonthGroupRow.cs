@@ -245,9 +245,10 @@ namespace C1.Win.MisaVia.UI
     }
     internal override void ScrollToDate(DateTime t)
     {
-      // A date outside the grid gives null here, and the next line then throws.
+      // A date outside the grid has no cell, and nothing is scrolled.
       DayCell dayView = FindDayCell(t);
-      ((WeekTabMonthView)m_SchedulePanel).ScrollElementIntoView(dayView.Parent);
+      if (dayView != null)
+        ((WeekTabMonthView)m_SchedulePanel).ScrollElementIntoView(dayView.Parent);
     }
     internal override AppointmentElement CreateAppointmentItem(Appointment appointment, DateTime startTime, DateTime endTime)
     {

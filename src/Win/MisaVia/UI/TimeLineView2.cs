@@ -140,9 +140,10 @@ namespace C1.Win.MisaVia.UI
 
         protected override DateTime AdjustAppointmentStart(Appointment appointment, DateTime start)
         {
-            // Only a start that falls before the view start and within one minimum duration of it
-            // is moved back to exactly one minimum duration before the view start. Starts further
-            // back are left to the base clamp.
+            // Only a start that falls before the end of the range and within one minimum duration
+            // of it is moved back to exactly one minimum duration before the end, so the
+            // appointment keeps its minimum width in the view. Earlier starts are left to the base
+            // clamp.
             if (start < GetEndOfRange())
                 if (start > GetEndOfRange().Subtract(GetMinimumDuration()))
                     start = GetEndOfRange().Subtract(GetMinimumDuration());

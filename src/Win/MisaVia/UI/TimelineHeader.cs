@@ -413,8 +413,9 @@ namespace C1.Win.MisaVia.UI
 
 			if (intIndex < 0)
 			{
-				// Without an exact match the index of the next larger date is used.
-				intIndex = ~intIndex;
+				// Without an exact match the index of the next larger date is used, and for the
+				// next date the one before it, so that the next larger date itself is returned.
+				intIndex = blnNext ? ~intIndex - 1 : ~intIndex;
 			}
 
 			if (blnNext)
@@ -498,7 +499,7 @@ namespace C1.Win.MisaVia.UI
 			{
 				System.Drawing.Size obSize = new C1.Framework.TextElement(primaryStyle).Measure(obOg, "220");
 
-				slotWidth = System.Math.Max(21, obSize.Height);
+				slotWidth = System.Math.Max(21, obSize.Width);
 
 				// A one day time scale hides the hour and minute rulers and keeps only the day
 				// row.

@@ -58,9 +58,9 @@ namespace C1.Win.MisaVia.UI
             this.textElement = new LabelElement(oldHotStyle, value, textDirection);
             AddChild(textElement, DockStyle.Fill);
 
-            // Children 0 and 3 are the empty top and bottom spacers, added in that order, each 7
+            // Children 0 and 2 are the empty top and bottom spacers, added in that order, each 7
             // pixels high.
-            this.Children[0].Height = this.Children[3].Height = 7;
+            this.Children[0].Height = this.Children[2].Height = 7;
 
             Focusable = true;
             HitTestable = true;

@@ -198,14 +198,14 @@ namespace C1.Win.MisaVia.UI
 
         protected override DateTime ClampAppointmentEnd(Appointment appointment, DateTime start, DateTime end)
         {
-            // Appointments are clipped to the slot they start in: week days 0 and 2 start two-day
-            // slots in this layout, and other days are limited to their own day.
+            // Appointments are clipped to the slot they start in: week day 5 starts the two-day
+            // slot in this layout, and other days are limited to their own day.
             int dayIndex = ((int)start.DayOfWeek - (int)CalendarSettings.WeekStart + 7) % 7;
             if (end.TimeOfDay != TimeSpan.Zero)
             {
                 end = end.Date.AddDays(1);
             }
-            if ((dayIndex == 0 || dayIndex == 2) && end.Date.Subtract(start.Date).TotalDays >= 2)
+            if (dayIndex == 5 && end.Date.Subtract(start.Date).TotalDays >= 2)
             {
                 end = start.Date.AddDays(2);
             }

@@ -115,7 +115,7 @@ namespace C1.Win.MisaVia.UI
       DateTime currDate = GetSchedule().CurrentDate;
       // Month offset of the current date from the view start, kept so the step below can detect a
       // jump into a further month.
-      int currMonthInc = currDate.Month - FirstDate.Month;
+      int currMonthInc = (currDate.Year - FirstDate.Year) * 12 + currDate.Month - FirstDate.Month;
       // Five weeks scroll by month from the first of the month; other counts scroll by the full
       // day count, e.g. 3 weeks move 21 days.
       if (GetWeekCount() == 5)
@@ -141,7 +141,7 @@ namespace C1.Win.MisaVia.UI
         currDate = currDate.AddDays(scroll);
       }
       //checking for correct date after the start manipulations during week switch
-      int monthInc = currDate.Month - date.Month;
+      int monthInc = (currDate.Year - date.Year) * 12 + currDate.Month - date.Month;
       // When the step pushed the current date into a later month than before, it is pulled back to
       // the last day of the previous month.
       if (monthInc > currMonthInc)
@@ -225,6 +225,7 @@ namespace C1.Win.MisaVia.UI
       int groupHdrHeight = string.IsNullOrEmpty(GetSchedule().GroupBy) ? 0 : headerSize.Height + GetStyles().MonthViewGridHeader.Padding.Height;
       headerSize = new TextElement(GetStyles().MonthDayHeader).Measure(g, " MM");
       int monthHdrHeight = headerSize.Height + GetStyles().MonthDayHeader.Padding.Height + 2;
+      g.Dispose();
       // Assumes at least one visible group; GetGroups()[0] throws otherwise.
       int itemHeight = (int)(Math.Ceiling((double)GetHostControl().ScrollableRectangle.Height - groupHdrHeight - monthHdrHeight) / _weeksCount) * ((DayRowBase)GetGroups()[0]).GetRowCount();
       GetHostControl().ScrollSize = new
