@@ -4,6 +4,7 @@ using System.IO;
 using System.Xml;
 using C1.Framework;
 using C1.Win.MisaVia;
+using C1.Win.C1Themes.Shared;
 using C1.Win.MisaVia.UI;
 using Xunit;
 
@@ -93,6 +94,12 @@ namespace MisaVia.Tests
 			Assert.Throws<ArgumentException>(() => r.Add(new ScheduleTheme()));
 			r.Remove(a);
 			Assert.Null(r.GetTheme("System"));
+			Style shared = new Style("Shared");
+			ThemeBrushHolder holder = shared.BackBrushProvider;
+			new Action(() => new BaseTheme().Add(shared))();
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			Assert.Same(holder, shared.BackBrushProvider);
 		}
 
 		[Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using C1.Win.C1Themes;
@@ -32,6 +33,12 @@ namespace MisaVia.Tests
 				Assert.Equal(brush.GetType(), parsed.GetType());
 				Assert.True(ThemeBrush.AreEqual(brush, parsed));
 			}
+			Assert.Null(new MultiColorLinearThemeBrush().CreateBrush(new Rectangle(0, 0, 10, 10)));
+			Assert.Null(new MultiColorRadialThemeBrush().CreateBrush(new Rectangle(0, 0, 10, 10)));
+			var holder = new ThemeBrushHolder { Theme = brushes[1] };
+			Brush first = holder.GetBrush(0, 0, 10, 10);
+			holder.GetBrush(0, 0, 20, 20);
+			Assert.Throws<ArgumentException>(() => first.Clone());
 		}
 
 		[Theory]
@@ -67,6 +74,12 @@ namespace MisaVia.Tests
 			var brush = (SolidThemeBrush)reader.ReadCustomVariable<ThemeBrush>(@"A\Brush", null);
 			Assert.Equal(Color.Lime.ToArgb(), brush.SolidColor.ToArgb());
 			Assert.Null(reader.ReadCustomVariable<ThemeBrush>(@"A\Bad", null));
+			theme.Version = new Version(1, 0);
+			theme[@"L\GradientMode"] = "Vertical";
+			theme[@"R\GradientMode"] = "Radial";
+			theme[@"L\InterpolationColors"] = theme[@"R\InterpolationColors"] = "Red:0;Lime:0.5;Blue:1";
+			Assert.IsType<MultiColorLinearThemeBrush>(ThemeBrushHolder.ReadTheme(reader, "L"));
+			Assert.IsType<MultiColorRadialThemeBrush>(ThemeBrushHolder.ReadTheme(reader, "R"));
 		}
 	}
 }

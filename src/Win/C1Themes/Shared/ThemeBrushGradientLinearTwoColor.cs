@@ -278,7 +278,8 @@ namespace C1.Win.C1Themes.Shared
 
 		public override Brush CreateBrush(Rectangle rect)
 		{
-			if (rect.Width == 0 || rect.Height == 0)
+			// With no interpolation colors there is nothing to paint, so null is returned.
+			if (rect.Width == 0 || rect.Height == 0 || _interpolationColors == null)
 			{
 				return null;
 			}

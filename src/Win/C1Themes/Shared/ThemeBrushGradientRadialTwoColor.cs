@@ -257,7 +257,7 @@ namespace C1.Win.C1Themes.Shared
 
 		public override Brush CreateBrush(DrawingRectangle rect)
 		{
-			if (rect.Width == 0 || rect.Height == 0)
+			if (rect.Width == 0 || rect.Height == 0 || _interpolationColors == null)
 			{
 				return null;
 			}

@@ -82,7 +82,8 @@ namespace C1.Win.C1Themes.Shared
             }
             else
             {
-                // The brush being replaced is not disposed here. Only Deattach disposes it.
+                // The brush being replaced was made for the old rectangle and is disposed first.
+                Deattach();
                 _brush = _backgroundBrush.CreateBrush(rect);
             }
             _previousDrawRect = rect;
@@ -175,8 +176,8 @@ namespace C1.Win.C1Themes.Shared
 
         /// <summary>
         /// Builds a brush from old-format variables under the prefix. The gradient mode chooses
-        /// radial or linear. Explicit BackColor and BackColor2 take priority over the first and
-        /// last colors of the ColorBlend.
+        /// radial or linear. Explicit BackColor and BackColor2 take priority over the ColorBlend;
+        /// without both of them, the ColorBlend gives a multi-color brush.
         /// </summary>
         private static ThemeBrush GetBrushGradient(ThemeReader reader, string variablePrefix)
         {
@@ -210,7 +211,7 @@ namespace C1.Win.C1Themes.Shared
             if (gradientMode == GradientMode.Radial)
             {
                 System.Drawing.Point centerPoint;
-                if (colorBlend != null && reader.IsVariableDefine(variablePrefix + _interpolationColorsVariableName) == false)
+                if (colorBlend != null && (reader.IsVariableDefine(variablePrefix + _colorVariableName) && reader.IsVariableDefine(variablePrefix + background2)) == false)
                 {
                     centerPoint = reader.ReadCustomVariable<System.Drawing.Point>(variablePrefix + _gradientCenterVariableName, new System.Drawing.Point(50, 50));
                     MultiColorRadialThemeBrush res = new MultiColorRadialThemeBrush();
@@ -244,7 +245,7 @@ namespace C1.Win.C1Themes.Shared
 
                 return resRadialTwoColor;
             }
-            if (colorBlend != null && reader.IsVariableDefine(variablePrefix + _interpolationColorsVariableName) == false)
+            if (colorBlend != null && (reader.IsVariableDefine(variablePrefix + _colorVariableName) && reader.IsVariableDefine(variablePrefix + background2)) == false)
             {
                 // The angle comes from the gradient mode, not from a stored variable.
                 gradientAngle = Utils.ThemeValueConverter.ToSingle(gradientMode);

@@ -373,12 +373,12 @@ namespace C1.Win.MisaVia.UI
 		/// </summary>
 		protected virtual void Dispose(bool disposing)
 		{
-			// Runs on both paths, including from the finalizer, so styles may already be finalized
-			// at that point. The Disposed event is raised only on an explicit Dispose.
-			DisposeStyles();
+			// The styles are managed objects that may already be finalized or shared, so only an
+			// explicit Dispose disposes them and raises the Disposed event.
 			_prevImage = _nextImage = null;
 			if (disposing)
 			{
+				DisposeStyles();
 				if (Disposed != null) Disposed(this, EventArgs.Empty);
 			}
 		}
