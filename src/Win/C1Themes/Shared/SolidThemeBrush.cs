@@ -70,12 +70,12 @@ namespace C1.Win.C1Themes.Shared
 
         public override int GetHashCode()
         {
-            return _color.GetHashCode();
+            return _color.ToArgb();
         }
 
         /// <summary>
         /// Compares by ARGB only, so a named color and an unnamed one with the same ARGB are equal.
-        /// GetHashCode uses Color's own hash, which can differ for such a pair.
+        /// GetHashCode uses the ARGB value too, so such a pair also hashes alike.
         /// </summary>
         public override bool Equals(object obj)
         {

@@ -184,8 +184,8 @@ namespace C1.Win.C1Themes.Shared
         {
             // The angle is truncated, so for example 45.2 and 45.9 both hash as 45. That is fine,
             // because equal brushes have equal angles.
-            return (int)Angle ^ (GammaCorrection ? 1 : 0) ^ _color1.GetHashCode() ^ _color2.GetHashCode() ^
-                   (_blend == null ? 0 : _blend.GetHashCode());
+            return (int)Angle ^ (GammaCorrection ? 1 : 0) ^ _color1.ToArgb() ^ _color2.ToArgb() ^
+                   (_blend == null ? 0 : _blend.Factors.Length);
         }
 
         public override bool Equals(object obj)
@@ -295,9 +295,8 @@ namespace C1.Win.C1Themes.Shared
 
 		public override int GetHashCode()
 		{
-			// Uses the ColorBlend's reference hash, while Equals compares contents, so equal
-			// brushes can still hash differently.
-			return (GammaCorrection ? 1 : 0) ^ (int)Angle ^ (_interpolationColors == null ? 0 : _interpolationColors.GetHashCode());
+			// Uses the ColorBlend's length, not its reference, as Equals compares its contents.
+			return (GammaCorrection ? 1 : 0) ^ (int)Angle ^ (_interpolationColors == null ? 0 : _interpolationColors.Colors.Length);
 		}
 
 		public override bool Equals(object obj)

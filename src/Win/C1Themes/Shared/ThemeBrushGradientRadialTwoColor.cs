@@ -174,8 +174,8 @@ namespace C1.Win.C1Themes.Shared
 
 		public override int GetHashCode()
 		{
-			return CenterPoint.X ^ CenterPoint.Y ^ CenterColor.GetHashCode()
-				^ SurroundColor.GetHashCode() ^ (Blend == null ? 0 : Blend.GetHashCode());
+			return CenterPoint.X ^ CenterPoint.Y ^ CenterColor.ToArgb()
+				^ SurroundColor.ToArgb() ^ (Blend == null ? 0 : Blend.Factors.Length);
 		}
 
 		public DrawingColor CenterColor
@@ -278,7 +278,7 @@ namespace C1.Win.C1Themes.Shared
 
 		public override int GetHashCode()
 		{
-			return CenterPoint.X ^ CenterPoint.Y ^ (_interpolationColors == null ? 0 : _interpolationColors.GetHashCode());
+			return CenterPoint.X ^ CenterPoint.Y ^ (_interpolationColors == null ? 0 : _interpolationColors.Colors.Length);
 		}
 
 		public ColorBlend InterpolationColors

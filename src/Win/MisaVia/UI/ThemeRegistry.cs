@@ -46,11 +46,11 @@ namespace C1.Win.MisaVia.UI
 				{
 					foreach (KeyValuePair<string, WeakReference> kvp in _themes)
 					{
-						// A target can be collected between the cleanup pass and this check, and
-						// IsAlive can still turn false before Target is read. Entries may then be
-						// null.
-						if (kvp.Value.IsAlive)
-							themesList.Add(kvp.Value.Target as BaseTheme);
+						// A target can be collected after the cleanup pass, so it is read once and
+						// added only when still alive.
+						BaseTheme theme = kvp.Value.Target as BaseTheme;
+						if (theme != null)
+							themesList.Add(theme);
 					}
 				}
 			}
