@@ -72,7 +72,7 @@ namespace C1.MisaVia
 			{
 				if (!appointment.IsRecurring)
 				{
-					break;
+					continue;
 				}
 
 				isModifications = true; break;
@@ -170,7 +170,6 @@ namespace C1.MisaVia
 		/// </param>
 		private void ReadVCalendar(StreamReader sr)
 		{
-			hasErrors = false;
 			isVelteNor = false;
 
 			// read header
@@ -705,11 +704,11 @@ namespace C1.MisaVia
 						int prioValue = 5;
 						if (int.TryParse(content[1].Trim(), out prioValue))
 						{
-							if (prioValue < 5)
+							if (prioValue > 0 && prioValue < 5)
 							{
 								Appointment.Importance = ImportanceEnum.High;
 							}
-							else if (prioValue == 5)
+							else if (prioValue <= 5)
 							{
 								Appointment.Importance = ImportanceEnum.Normal;
 							}
