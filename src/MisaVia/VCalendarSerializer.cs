@@ -106,8 +106,8 @@ namespace C1.MisaVia
 		}
 
 		/// <summary>
-		/// Reads the time zone blocks of the cal file and copies the other lines
-		/// into a new stream.
+		/// Reads the time zone blocks of the cal file and copies the other lines,
+		/// unfolded, into a new stream.
 		/// </summary>
 		/// <param name="sr">
 		/// StreamReader to read from.
@@ -135,6 +135,9 @@ namespace C1.MisaVia
 				{
 					break;
 				}
+				// a line that goes on in lines starting with a space or tab (folded)
+				while (sr.Peek() == ' ' || sr.Peek() == '\t')
+					str += sr.ReadLine().Substring(1);
 				if (str.Length == 0)
 					continue;
 
