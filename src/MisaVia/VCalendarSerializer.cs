@@ -72,7 +72,7 @@ namespace C1.MisaVia
 			{
 				if (!appointment.IsRecurring)
 				{
-					break;
+					continue;
 				}
 
 				isModifications = true; break;
@@ -106,8 +106,8 @@ namespace C1.MisaVia
 		}
 
 		/// <summary>
-		/// Reads the time zone blocks of the cal file and copies the other lines
-		/// into a new stream.
+		/// Reads the time zone blocks of the cal file and copies the other lines,
+		/// unfolded, into a new stream.
 		/// </summary>
 		/// <param name="sr">
 		/// StreamReader to read from.
@@ -135,6 +135,9 @@ namespace C1.MisaVia
 				{
 					break;
 				}
+				// a line that goes on in lines starting with a space or tab (folded)
+				while (sr.Peek() == ' ' || sr.Peek() == '\t')
+					str += sr.ReadLine().Substring(1);
 				if (str.Length == 0)
 					continue;
 
@@ -170,7 +173,6 @@ namespace C1.MisaVia
 		/// </param>
 		private void ReadVCalendar(StreamReader sr)
 		{
-			hasErrors = false;
 			isVelteNor = false;
 
 			// read header
@@ -705,11 +707,11 @@ namespace C1.MisaVia
 						int prioValue = 5;
 						if (int.TryParse(content[1].Trim(), out prioValue))
 						{
-							if (prioValue < 5)
+							if (prioValue > 0 && prioValue < 5)
 							{
 								Appointment.Importance = ImportanceEnum.High;
 							}
-							else if (prioValue == 5)
+							else if (prioValue <= 5)
 							{
 								Appointment.Importance = ImportanceEnum.Normal;
 							}
