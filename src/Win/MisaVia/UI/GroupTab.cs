@@ -90,7 +90,7 @@ namespace C1.Win.MisaVia.UI
 				}
 				else
 				{
-					Columns[0].Width = -1;
+					this.Columns[0].Width = -1;
 					this.htmlElement.Layout(g);
 					// Base size
 					this.htmlElement.SetWidth(System.Math.Min(this.htmlElement.Width + 12, this.Width - 1));
