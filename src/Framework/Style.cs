@@ -103,7 +103,7 @@ namespace C1.Framework
 		{
 			Style s = (Style)MemberwiseClone();
 			s.borderBrush = null;
-			s.CloneBrush();
+			s.DropBrush();
 			if (Hot != null)
 				s.Hot = Hot.Clone();
 			if (Disabled != null)
@@ -127,7 +127,7 @@ namespace C1.Framework
 		{
 			if (holder != null)
 				holder.Dispose();
-			CloneBrush();
+			DropBrush();
 			BorderColor = borderColor;
 		}
 

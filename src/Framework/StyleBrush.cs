@@ -15,7 +15,7 @@ namespace C1.Framework
 			holderValid = false;
 		}
 
-		void CloneBrush()
+		void DropBrush()
 		{
 			holder = null;
 			holderValid = false;
