@@ -68,10 +68,10 @@ namespace C1.Win.MisaVia.UI
 		/// Creates the cell; selectionControlled lets its busy appointments mark the day's slots;
 		/// a day cell of the month and week views gets a more-appointments button.
 		/// </summary>
-		internal static DayCell Create(ViewBase view, ScheduleGroupItem group, Style style, Style selectedStyle, DateTime date, bool selectionControlled, bool dayCell)
+		internal static DayCell Create(ViewBase view, ScheduleGroupItem group, Style style, Style selectedStyle, DateTime date, bool selectionControlled, bool withMoreButton)
 		{
 			DayCell c = new DayCell(view, style, selectedStyle, date);
-			if (dayCell)
+			if (withMoreButton)
 			{
 				c.more = new MoreAppointmentsButton(view);
 				c.more.Visible = false;
