@@ -1,9 +1,5 @@
 using System;
 
-namespace C1.Util
-{
-}
-
 namespace C1.Framework
 {
 	/// <summary>
