@@ -28,9 +28,9 @@ namespace C1.MisaVia
 		#region ** service
 
 		// ctor(s)
-		public AppointmentSerializer(MisaViaStorage misaviastroage)
+		public AppointmentSerializer(MisaViaStorage storage)
 		{
-			this.Storage = misaviastroage;
+			this.Storage = storage;
 			this.Categories = new List<Category>();
 			this.Labels = new List<Label>();
 			this.Resources = new List<Resource>();

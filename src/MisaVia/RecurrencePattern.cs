@@ -294,9 +294,9 @@ namespace C1.MisaVia
 	internal class RecurrenceInfo
 	{
 		public List<RecurrenceRule> patterns = new List<RecurrenceRule>();
-		public List<RecurrenceRule> recurrence = new List<RecurrenceRule>();
+		public List<RecurrenceRule> exceptionRules = new List<RecurrenceRule>();
 		public List<DateTime> recurrenceAdditions = new List<DateTime>();
-		public List<DateTime> recurrenceExeptions = new List<DateTime>();
+		public List<DateTime> recurrenceExceptions = new List<DateTime>();
 		public List<Period> rangeAdditions = new List<Period>();
 		public List<Period> rangeExceptions = new List<Period>();
 		public int sequence;

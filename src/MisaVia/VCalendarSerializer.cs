@@ -12,7 +12,7 @@ namespace C1.MisaVia
 	{
 		#region ** fields
 
-		private bool isModifications;
+		private bool hasRecurring;
 		private bool hasErrors;
 		private bool isVelteNor;
 
@@ -21,8 +21,8 @@ namespace C1.MisaVia
 		#region ** service
 
 		// ctor(s)
-		public VCalendarSerializer(MisaViaStorage misaviastroage)
-			: base(misaviastroage)
+		public VCalendarSerializer(MisaViaStorage storage)
+			: base(storage)
 		{
 		}
 
@@ -33,7 +33,7 @@ namespace C1.MisaVia
 		protected override void WriteContent(Stream stream)
 		{
 			MemoryStream mem = new MemoryStream();
-			StreamWriter sw = new StreamWriter(mem, System.Text.Encoding.UTF8);
+			StreamWriter sw = new StreamWriter(mem, Encoding.UTF8);
 
 			Init(sw);
 			// write events
@@ -54,8 +54,7 @@ namespace C1.MisaVia
 			// read data
 			StreamReader sr = new StreamReader(mem);
 			// strip time zone blocks
-			MemoryStream mem2 = null;
-			mem2 = CheckForVAlarm(sr);
+			MemoryStream mem2 = StripTimeZoneBlocks(sr);
 
 			//because array was reconstructed need to recreate stream reader
 			mem2.Seek(0, SeekOrigin.Begin);
@@ -67,7 +66,7 @@ namespace C1.MisaVia
 
 		protected override void PrepareCollections(bool all)
 		{
-			isModifications = false;
+			hasRecurring = false;
 			foreach (Appointment appointment in this.Appointments)
 			{
 				if (!appointment.IsRecurring)
@@ -75,7 +74,7 @@ namespace C1.MisaVia
 					continue;
 				}
 
-				isModifications = true; break;
+				hasRecurring = true; break;
 			}
 		}
 
@@ -94,7 +93,7 @@ namespace C1.MisaVia
 			sw.WriteLine("METHOD:PUBLISH");
 
 			//Vtimezone
-			if(isModifications)
+			if(hasRecurring)
 			{
 				TimeZoneBlock.WriteVTimeZone(sw);
 			}
@@ -115,7 +114,7 @@ namespace C1.MisaVia
 		/// <returns>
 		/// Returns stream without the time zone blocks.
 		/// </returns>
-		private MemoryStream CheckForVAlarm(StreamReader sr)
+		private MemoryStream StripTimeZoneBlocks(StreamReader sr)
 		{
 			// create memory stream
 			MemoryStream ms = new MemoryStream();
@@ -375,15 +374,15 @@ namespace C1.MisaVia
 			List<Appointment> exceptappointments = new List<Appointment>();
 			List<RecurrencePattern> exceptpatterns = new List<RecurrencePattern>();
 
-			while (outlookShare.recurrence.Count > 0)
+			while (outlookShare.exceptionRules.Count > 0)
 			{
 				Appointment appt = new Appointment();
 				appt.CopyFrom(recurringAppt, false);
 				pattern = appt.GetRecurrencePattern();
-				outlookShare.recurrence[0].UpdatePattern(pattern, this.Storage.Info);
+				outlookShare.exceptionRules[0].UpdatePattern(pattern, this.Storage.Info);
 				exceptpatterns.Add(pattern);
 				exceptappointments.Add(appt);
-				outlookShare.recurrence.RemoveAt(0);
+				outlookShare.exceptionRules.RemoveAt(0);
 			}
 
 			//With dates (i = 1)
@@ -399,9 +398,9 @@ namespace C1.MisaVia
 			{
 				foreach (DateTime dt in exceptpatterns[0].GetInclusiveDates(pattern.PatternStartDate, pattern.PatternEndDate, this.Storage.Info))
 				{
-					if (!outlookShare.recurrenceExeptions.Contains(dt))
+					if (!outlookShare.recurrenceExceptions.Contains(dt))
 					{
-						outlookShare.recurrenceExeptions.Add(dt);
+						outlookShare.recurrenceExceptions.Add(dt);
 					}
 				}
 				exceptpatterns.RemoveAt(0);
@@ -411,7 +410,7 @@ namespace C1.MisaVia
 			//For Exceptions
 			//a)Add the ranges first
 			DateTime start;
-			HashSet<DateTime> exceptionDays = new HashSet<DateTime>(outlookShare.recurrenceExeptions);
+			HashSet<DateTime> exceptionDays = new HashSet<DateTime>(outlookShare.recurrenceExceptions);
 			while (outlookShare.rangeExceptions.Count > 0)
 			{
 				start = outlookShare.rangeExceptions[0].GetStart().Date;
@@ -419,7 +418,7 @@ namespace C1.MisaVia
 				{
 					if (exceptionDays.Add(start))
 					{
-						outlookShare.recurrenceExeptions.Add(start);
+						outlookShare.recurrenceExceptions.Add(start);
 					}
 				}
 				outlookShare.rangeExceptions.RemoveAt(0);
@@ -440,7 +439,7 @@ namespace C1.MisaVia
 			}
 
 			//b)For every single day excetion, remove it from recurrence additions.
-			foreach (DateTime day in outlookShare.recurrenceExeptions)
+			foreach (DateTime day in outlookShare.recurrenceExceptions)
 			{
 				if (outlookShare.recurrenceAdditions.Contains(day.Date))
 				{
@@ -450,7 +449,7 @@ namespace C1.MisaVia
 
 			//c)Each value in the recurrenceExceptions is evaluated by every recurrencepattern,
 			//every pattern that includes it gets a removed occurrence
-			foreach (DateTime day in outlookShare.recurrenceExeptions)
+			foreach (DateTime day in outlookShare.recurrenceExceptions)
 			{
 				foreach (RecurrencePattern patt in patterns)
 				{
@@ -544,18 +543,18 @@ namespace C1.MisaVia
 		/// </returns>
 		private bool ReadVEvent(StreamReader sr)
 		{
-			Appointment Appointment = new Appointment();
-			Appointment.ParentCollection = this.Storage.AppointmentStorage.Appointments;
+			Appointment appointment = new Appointment();
+			appointment.ParentCollection = this.Storage.AppointmentStorage.Appointments;
 			RecurrenceInfo outlookShare = new RecurrenceInfo();
-			DateTime startDateTime = Appointment.Start;
+			DateTime startDateTime = appointment.Start;
 			DateTime endDateTime = DateTime.MinValue;
-			bool isDateTimePropritary = false;
+			bool isDateOnly = false;
 
 			string str = sr.ReadLine();
 
-			String catString = String.Empty;
+			String commentString = String.Empty;
 			bool statusPresent = false;
-			String statuString = String.Empty;
+			String statusString = String.Empty;
 
 			for (; str != null; str = sr.ReadLine())
 			{
@@ -596,7 +595,7 @@ namespace C1.MisaVia
 						Guid id;
 						if (!Guid.TryParse(tempValue, out id))
 							continue;
-						Appointment.Id = id;
+						appointment.Id = id;
 						break;
 					case "DTSTART":
 
@@ -608,7 +607,7 @@ namespace C1.MisaVia
 						}
 						if (content[1] == "VALUE=DATE")
 						{
-							isDateTimePropritary = true;
+							isDateOnly = true;
 						}
 						if (!CalendarStreamHelper.TryParseDateTime(content[2].ToUpper().Trim(), content[1], out startDateTime))
 							return false;
@@ -626,19 +625,19 @@ namespace C1.MisaVia
 							return false;
 						break;
 					case ("DESCRIPTION"):
-						Appointment.Body = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
+						appointment.Body = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
 						break;
 					case ("SUMMARY"):
-						Appointment.Subject = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
+						appointment.Subject = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
 						break;
 					case ("CLASS"):
 						if (content[1] == "PUBLIC")
 						{
-							Appointment.Private = false;
+							appointment.Private = false;
 						}
 						else
 						{
-							Appointment.Private = true;
+							appointment.Private = true;
 						}
 						break;
 					case ("CATEGORIES"):
@@ -653,12 +652,10 @@ namespace C1.MisaVia
 						}
 						for (int i = 0; i < cats.Length; i++)
 						{
-							string ss = cats[i];
-
 							Category cat = new Category();
-							cat.Text = ss.Replace('\\', ' ').Trim();
+							cat.Text = cats[i].Replace('\\', ' ').Trim();
 							cat = FindExisting(this.Storage.CategoryStorage, cat);
-							Appointment.Categories.Add(cat);
+							appointment.Categories.Add(cat);
 						}
 						break;
 
@@ -674,26 +671,24 @@ namespace C1.MisaVia
 						}
 						for (int i = 0; i < resources.Length; i++)
 						{
-							string ss = resources[i];
-
 							Resource resource = new Resource();
-							resource.Text = ss.Replace('\\', ' ').Trim();
+							resource.Text = resources[i].Replace('\\', ' ').Trim();
 							resource = FindExisting(this.Storage.ResourceStorage, resource);
-							Appointment.Resources.Add(resource);
+							appointment.Resources.Add(resource);
 						}
 						break;
 
 					case "LOCATION":
-						Appointment.Location = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
+						appointment.Location = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
 						break;
 					case ("X-C1-CUSTOMDATA"):
-						Appointment.CustomData = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
+						appointment.CustomData = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
 						break;
 					case ("X-C1-APPTYPE"):
-						Appointment.AppointmentType = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
+						appointment.AppointmentType = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
 						break;
 					case ("COMMENT"):
-						catString = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
+						commentString = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
 						break;
 					case ("X-C1-LABEL"):
 						if (content.Length < 3)
@@ -701,7 +696,7 @@ namespace C1.MisaVia
 						Label label = new Label(content[2]);
 						label.SetId(new Guid(content[1]));
 						label = FindExisting(this.Storage.LabelStorage, label);
-						Appointment.Label = label;
+						appointment.Label = label;
 						break;
 					case ("PRIORITY"):
 						int prioValue = 5;
@@ -709,15 +704,15 @@ namespace C1.MisaVia
 						{
 							if (prioValue > 0 && prioValue < 5)
 							{
-								Appointment.Importance = ImportanceEnum.High;
+								appointment.Importance = ImportanceEnum.High;
 							}
 							else if (prioValue <= 5)
 							{
-								Appointment.Importance = ImportanceEnum.Normal;
+								appointment.Importance = ImportanceEnum.Normal;
 							}
 							else
 							{
-								Appointment.Importance = ImportanceEnum.Low;
+								appointment.Importance = ImportanceEnum.Low;
 							}
 						}
 						else
@@ -731,11 +726,11 @@ namespace C1.MisaVia
 						Status status = new Status(content[2]);
 						status.SetId(new Guid(content[1]));
 						status = FindExisting(this.Storage.StatusStorage, status);
-						Appointment.BusyStatus = status;
+						appointment.BusyStatus = status;
 						statusPresent = true;
 						break;
 					case ("STATUS"):
-						statuString = content[1];
+						statusString = content[1];
 						break;
 					/* 
 					 * Outlook does not always take STATUS into account for appts, but refers to 
@@ -748,11 +743,11 @@ namespace C1.MisaVia
 						}
 						if (content[1].ToUpper() == "OPAQUE")
 						{
-							statuString = "Busy";
+							statusString = "Busy";
 						}
 						else
 						{
-							statuString = "Free";
+							statusString = "Free";
 						}
 						break;
 					case "CONTACT":
@@ -766,7 +761,7 @@ namespace C1.MisaVia
 							contact.Text = content[2];
 						}
 						contact = FindExisting(this.Storage.ContactStorage, contact);
-						Appointment.Links.Add(contact);
+						appointment.Links.Add(contact);
 						break;
 					case ("RRULE"):
 						if (!RecurrenceRuleParser.Parse(content[1], outlookShare.patterns))
@@ -812,7 +807,7 @@ namespace C1.MisaVia
 							}
 							else
 							{
-								if (!CalendarStreamHelper.TryParseDateTime(content[2], outlookShare.recurrenceExeptions, content[1]))
+								if (!CalendarStreamHelper.TryParseDateTime(content[2], outlookShare.recurrenceExceptions, content[1]))
 								{
 									return false;
 								}
@@ -820,21 +815,21 @@ namespace C1.MisaVia
 						}
 						else
 						{
-							if (!CalendarStreamHelper.TryParseDateTime(content[1], outlookShare.recurrenceExeptions, ""))
+							if (!CalendarStreamHelper.TryParseDateTime(content[1], outlookShare.recurrenceExceptions, ""))
 							{
 								return false;
 							}
 						}
 						//we do not handle the time part yet.
-						List<DateTime> listlist = new List<DateTime>();
-						foreach (DateTime s in outlookShare.recurrenceExeptions)
+						List<DateTime> exceptionDates = new List<DateTime>();
+						foreach (DateTime s in outlookShare.recurrenceExceptions)
 						{
-							listlist.Add(s.Date);
+							exceptionDates.Add(s.Date);
 						}
-						outlookShare.recurrenceExeptions = listlist;
+						outlookShare.recurrenceExceptions = exceptionDates;
 						break;
 					case ("EXRULE"):
-						if (!RecurrenceRuleParser.Parse(content[1], outlookShare.recurrence))
+						if (!RecurrenceRuleParser.Parse(content[1], outlookShare.exceptionRules))
 						{
 							return false;
 						}
@@ -842,7 +837,7 @@ namespace C1.MisaVia
 					case ("BEGIN"):
 						if (content[1].ToUpper() == "VALARM")
 						{
-							if (!CalendarStreamHelper.CanParse(sr, Appointment))
+							if (!CalendarStreamHelper.CanParse(sr, appointment))
 							{
 								return false;
 							}
@@ -878,59 +873,59 @@ namespace C1.MisaVia
 						if (!content[1].ToUpper().Contains("VEVENT"))
 							break;
 
-						Appointment.Start = startDateTime;
+						appointment.Start = startDateTime;
 						if (endDateTime == DateTime.MinValue)
 						{
-							if (isDateTimePropritary)
+							if (isDateOnly)
 							{
-								Appointment.End = Appointment.Start.AddDays(1);
+								appointment.End = appointment.Start.AddDays(1);
 							}
 							else
 							{
-								Appointment.End = Appointment.Start;
+								appointment.End = appointment.Start;
 							}
 						}
 						else
 						{
-							Appointment.End = endDateTime;
+							appointment.End = endDateTime;
 						}
 
-						if (Appointment.Start.TimeOfDay.TotalMinutes == 0)
+						if (appointment.Start.TimeOfDay.TotalMinutes == 0)
 						{
-							if (Appointment.End.TimeOfDay.TotalMinutes == 0)
+							if (appointment.End.TimeOfDay.TotalMinutes == 0)
 							{
-								if (Appointment.Duration.TotalDays >= 1)
+								if (appointment.Duration.TotalDays >= 1)
 								{
-									Appointment.AllDayEvent = true;
+									appointment.AllDayEvent = true;
 								}
 							}
 						}
 
 						//Cleanup Description/X-CUSTOM-DATA and Tag Custom Data
 						//set custom data only if it is not already setted
-						if (!String.IsNullOrEmpty(catString))
+						if (!String.IsNullOrEmpty(commentString))
 						{
-							if (String.IsNullOrEmpty(Appointment.CustomData))
+							if (String.IsNullOrEmpty(appointment.CustomData))
 							{
-								Appointment.CustomData = catString;
+								appointment.CustomData = commentString;
 							}
-							else if (Appointment.Tag == null)
+							else if (appointment.Tag == null)
 							{
-								Appointment.Tag = catString;
+								appointment.Tag = commentString;
 							}
 						}
 
 						//Cleanup Status
-						if ((!statusPresent) && (!String.IsNullOrEmpty(statuString)))
+						if ((!statusPresent) && (!String.IsNullOrEmpty(statusString)))
 						{
 							Status busyStatus = new Status();
-							busyStatus.Text = statuString;
+							busyStatus.Text = statusString;
 							busyStatus = FindExisting(this.Storage.StatusStorage, busyStatus);
-							Appointment.BusyStatus = busyStatus;
+							appointment.BusyStatus = busyStatus;
 						}
 
-						Appointment.outlookShare = outlookShare;
-						this.Appointments.Add(Appointment);
+						appointment.outlookShare = outlookShare;
+						this.Appointments.Add(appointment);
 						return true;
 					default:
 						continue;
@@ -945,21 +940,21 @@ namespace C1.MisaVia
 			return content.Replace("\\,", ",").Replace("\\;", ";").Replace("\\n", "\n").Replace("\\r", "\r");
 		}
 
-		private static T FindExisting<T, TC>(BaseStorage<T, TC> storage, T findedobj)
+		private static T FindExisting<T, TC>(BaseStorage<T, TC> storage, T obj)
 			where T : BaseObject, new()
 			where TC : MappingCollectionBase<T>, new()
 		{
 			T retval = null;
 
-			if ((!findedobj.Id.Equals(Guid.Empty)) && (storage.Objects.Contains(findedobj.Id)))
-				retval = storage.Objects[findedobj.Id];
-			else if ((findedobj.Index != -1) && (storage.Objects.Contains(findedobj.Index)))
-				retval = storage.Objects.FindByIndex(findedobj.Index);
+			if ((!obj.Id.Equals(Guid.Empty)) && (storage.Objects.Contains(obj.Id)))
+				retval = storage.Objects[obj.Id];
+			else if ((obj.Index != -1) && (storage.Objects.Contains(obj.Index)))
+				retval = storage.Objects.FindByIndex(obj.Index);
 			else
 			{
 				foreach (T c in storage.Objects)
 				{
-					if (c.Text.ToUpper().Equals(findedobj.Text.ToUpper()))
+					if (c.Text.ToUpper().Equals(obj.Text.ToUpper()))
 					{
 						retval = c;
 						break;
@@ -971,13 +966,13 @@ namespace C1.MisaVia
 				return retval;
 			}
 
-			if ((findedobj.Id.Equals(Guid.Empty)) && (storage.Mappings.IdMapping.IsMapped))
+			if ((obj.Id.Equals(Guid.Empty)) && (storage.Mappings.IdMapping.IsMapped))
 			{
-				findedobj.Id = Guid.NewGuid();
+				obj.Id = Guid.NewGuid();
 			}
 
-			storage.Objects.Add(findedobj);
-			return findedobj;
+			storage.Objects.Add(obj);
+			return obj;
 		}
 		#endregion
 	}
