@@ -51,7 +51,7 @@ namespace C1.MisaVia
 
         /// <summary><b>SelectedDaysChanged</b> event fires when the range of selected days was changed.</summary>
 		[C1Description("CalendarInfo.SelectedDaysChanged", "Fired when the range of selected days was changed.")]
-		public event System.EventHandler SelectedDaysChanged
+		public event EventHandler SelectedDaysChanged
 		{
 			add { _selectedDaysChanged += value; }
 			remove { _selectedDaysChanged -= value; }
@@ -532,12 +532,12 @@ namespace C1.MisaVia
 		/// Doesn't clamp the range, touch the assigned flags or raise PropertyChanged. It only
 		/// raises SelectedDaysChanged, at most once, so callers must pass the dates in order.
 		/// </summary>
-		internal void SetDateRange(DateTime firsDate, DateTime lastDate)
+		internal void SetDateRange(DateTime firstDate, DateTime lastDate)
 		{
 			bool fire = false;
-			if (_firstDate != firsDate.Date)
+			if (_firstDate != firstDate.Date)
 			{
-				_firstDate = firsDate.Date;
+				_firstDate = firstDate.Date;
 				fire = true;
 			}
 			if (_lastDate != lastDate.Date)
@@ -755,8 +755,7 @@ namespace C1.MisaVia
 		internal static string GetInstanceName(WeekOfMonthEnum instance)
 		{
 			// Uses the thread culture, not CalendarInfo.Culture.
-			CultureInfo ci = Thread.CurrentThread.CurrentCulture;
-			return GetInstanceName(instance, ci);
+			return GetInstanceName(instance, Thread.CurrentThread.CurrentCulture);
 		}
 
 		[DoNotObfuscate]
@@ -863,7 +862,7 @@ namespace C1.MisaVia
 			// Uses the thread culture; an empty list returns an empty string.
 			char separator = ',';
 			DayOfWeekConverter converter = new DayOfWeekConverter();
-			CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
 			System.Text.StringBuilder strBuild = new System.Text.StringBuilder();
 			foreach (DayOfWeek day in this)
 			{
