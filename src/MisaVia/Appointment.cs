@@ -332,7 +332,6 @@ namespace C1.MisaVia
 			_links.AddRange(s._links);
 		}
 
-		// an occurrence of this master on the given start
 		/// <summary>
 		/// True when the appointment overlaps start..end, or starts at start.
 		/// </summary>
@@ -341,6 +340,7 @@ namespace C1.MisaVia
 			return Start < end && End > start || Start == start;
 		}
 
+		// an occurrence of this master on the given start
 		internal Appointment CreateOccurrence(DateTime start)
 		{
 			Appointment a = Clone();
