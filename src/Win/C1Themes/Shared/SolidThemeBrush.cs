@@ -22,14 +22,14 @@ namespace C1.Win.C1Themes.Shared
             _color = color;
         }
 
-        protected override void SerializeTo(Utils.ThemeValueStore writer)
+        protected override void SerializeTo(ThemeValueStore writer)
         {
-            writer.Write(Utils.ThemeValueConverter.ToString(_color));
+            writer.Write(ThemeValueConverter.ToString(_color));
         }
 
-        protected override bool DeserializeFrom(Utils.ThemeValueStore reader)
+        protected override bool DeserializeFrom(ThemeValueStore reader)
         {
-            if (reader.TryReadNext() == false || Utils.ThemeValueConverter.TryParse(reader.Value, out _color) == false)
+            if (reader.TryReadNext() == false || ThemeValueConverter.TryParse(reader.Value, out _color) == false)
             {
                 return false;
             }

@@ -36,7 +36,7 @@ namespace C1.Win.C1Themes.Shared
             writer.Write(_angle.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
 
-        protected override bool DeserializeFrom(Utils.ThemeValueStore reader)            
+        protected override bool DeserializeFrom(ThemeValueStore reader)            
         {
             if (reader.TryReadNext() == false || ThemeValueConverter.TryParse(reader.Value, out _gammaCorrection) == false)
             {
@@ -106,7 +106,7 @@ namespace C1.Win.C1Themes.Shared
         private static readonly DrawingColor _defaultColor2 = DrawingColor.Transparent;
         private DrawingColor _color1 = _defaultColor1;
         private DrawingColor _color2 = _defaultColor2;
-        private System.Drawing.Drawing2D.Blend _blend;
+        private Blend _blend;
 
         /// <summary>
         /// Field order is gamma, angle, start color, end color, blend. DeserializeFrom reads them
@@ -115,12 +115,12 @@ namespace C1.Win.C1Themes.Shared
         protected override void SerializeTo(ThemeValueStore writer)
         {
             base.SerializeTo(writer);
-            writer.Write(Utils.ThemeValueConverter.ToString(StartColor));
-            writer.Write(Utils.ThemeValueConverter.ToString(EndColor));
-            writer.Write(Utils.ThemeValueConverter.ToString(Blend));
+            writer.Write(ThemeValueConverter.ToString(StartColor));
+            writer.Write(ThemeValueConverter.ToString(EndColor));
+            writer.Write(ThemeValueConverter.ToString(Blend));
         }
         
-        protected override bool DeserializeFrom(Utils.ThemeValueStore reader)            
+        protected override bool DeserializeFrom(ThemeValueStore reader)            
         {
             if (base.DeserializeFrom(reader) == false)
             {
@@ -223,7 +223,7 @@ namespace C1.Win.C1Themes.Shared
             }
         }
 
-        public System.Drawing.Drawing2D.Blend Blend
+        public Blend Blend
         {
             get
             {
@@ -242,15 +242,15 @@ namespace C1.Win.C1Themes.Shared
 	/// </summary>
 	internal class MultiColorLinearThemeBrush : LinearThemeBrushBase
 	{
-		private System.Drawing.Drawing2D.ColorBlend _interpolationColors;
+		private ColorBlend _interpolationColors;
 
 		protected override void SerializeTo(ThemeValueStore writer)
 		{
 			base.SerializeTo(writer);
-			writer.Write(Utils.ThemeValueConverter.ToString(InterpolationColors));
+			writer.Write(ThemeValueConverter.ToString(InterpolationColors));
 		}
 
-		protected override bool DeserializeFrom(Utils.ThemeValueStore reader)            
+		protected override bool DeserializeFrom(ThemeValueStore reader)            
 		{
 			if (base.DeserializeFrom(reader) == false)
 			{
@@ -308,7 +308,7 @@ namespace C1.Win.C1Themes.Shared
 				ThemeValueConverter.ArraysAreEqual(this._interpolationColors, brush._interpolationColors);
 		}
 
-		public System.Drawing.Drawing2D.ColorBlend InterpolationColors
+		public ColorBlend InterpolationColors
 		{
 			get
 			{

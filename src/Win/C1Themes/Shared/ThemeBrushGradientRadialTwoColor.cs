@@ -36,10 +36,10 @@ namespace C1.Win.C1Themes.Shared
 
 		protected override void SerializeTo(ThemeValueStore writer)
 		{
-			writer.Write(Utils.ThemeValueConverter.ToString(_centerPoint));
+			writer.Write(ThemeValueConverter.ToString(_centerPoint));
 		}
 
-		protected override bool DeserializeFrom(Utils.ThemeValueStore reader)
+		protected override bool DeserializeFrom(ThemeValueStore reader)
 		{
 			if (reader.TryReadNext() == false || ThemeValueConverter.TryParse(reader.Value, out _centerPoint) == false)
 			{
@@ -100,12 +100,12 @@ namespace C1.Win.C1Themes.Shared
 		protected override void SerializeTo(ThemeValueStore writer)
 		{
 			base.SerializeTo(writer);
-			writer.Write(Utils.ThemeValueConverter.ToString(CenterColor));
-			writer.Write(Utils.ThemeValueConverter.ToString(SurroundColor));
-			writer.Write(Utils.ThemeValueConverter.ToString(Blend));
+			writer.Write(ThemeValueConverter.ToString(CenterColor));
+			writer.Write(ThemeValueConverter.ToString(SurroundColor));
+			writer.Write(ThemeValueConverter.ToString(Blend));
 		}
 
-		protected override bool DeserializeFrom(Utils.ThemeValueStore reader)
+		protected override bool DeserializeFrom(ThemeValueStore reader)
 		{
 			if (base.DeserializeFrom(reader) == false)
 			{
@@ -226,10 +226,10 @@ namespace C1.Win.C1Themes.Shared
 		protected override void SerializeTo(ThemeValueStore writer)
 		{
 			base.SerializeTo(writer);
-			writer.Write(Utils.ThemeValueConverter.ToString(InterpolationColors));
+			writer.Write(ThemeValueConverter.ToString(InterpolationColors));
 		}
 
-		protected override bool DeserializeFrom(Utils.ThemeValueStore reader)
+		protected override bool DeserializeFrom(ThemeValueStore reader)
 		{
 			if (base.DeserializeFrom(reader) == false)
 			{

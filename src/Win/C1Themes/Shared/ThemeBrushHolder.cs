@@ -199,21 +199,21 @@ namespace C1.Win.C1Themes.Shared
             {
                 return GetBrushGradientLinear(reader, variablePrefix);
             }
-            System.Drawing.Drawing2D.Blend blend;
+            Blend blend;
 
             DrawingColor color1, color2;
 
             // Read before the branches because both the radial path and the linear path use it.
-            System.Drawing.Drawing2D.ColorBlend colorBlend = reader.ReadColorBlendVariable(variablePrefix + _interpolationColorsVariableName, null);
+            ColorBlend colorBlend = reader.ReadColorBlendVariable(variablePrefix + _interpolationColorsVariableName, null);
             Single gradientAngle;
             bool gammaCorrection;
 
             if (gradientMode == GradientMode.Radial)
             {
-                System.Drawing.Point centerPoint;
+                Point centerPoint;
                 if (colorBlend != null && (reader.IsVariableDefine(variablePrefix + _colorVariableName) && reader.IsVariableDefine(variablePrefix + background2)) == false)
                 {
-                    centerPoint = reader.ReadCustomVariable<System.Drawing.Point>(variablePrefix + _gradientCenterVariableName, new System.Drawing.Point(50, 50));
+                    centerPoint = reader.ReadCustomVariable<Point>(variablePrefix + _gradientCenterVariableName, new Point(50, 50));
                     MultiColorRadialThemeBrush res = new MultiColorRadialThemeBrush();
                     res.InterpolationColors = colorBlend;
                     res.CenterPoint = centerPoint;
@@ -234,9 +234,9 @@ namespace C1.Win.C1Themes.Shared
                 {
                     return null;
                 }
-                blend = reader.ReadCustomVariable<System.Drawing.Drawing2D.Blend>(variablePrefix + _blendVariableName, null);
+                blend = reader.ReadCustomVariable<Blend>(variablePrefix + _blendVariableName, null);
                 
-                centerPoint = reader.ReadCustomVariable<System.Drawing.Point>(variablePrefix + _gradientCenterVariableName, new System.Drawing.Point(50, 50));
+                centerPoint = reader.ReadCustomVariable<Point>(variablePrefix + _gradientCenterVariableName, new Point(50, 50));
                 TwoColorRadialThemeBrush resRadialTwoColor = new TwoColorRadialThemeBrush();
                 resRadialTwoColor.CenterColor = color1;
                 resRadialTwoColor.SurroundColor = color2;
@@ -248,7 +248,7 @@ namespace C1.Win.C1Themes.Shared
             if (colorBlend != null && (reader.IsVariableDefine(variablePrefix + _colorVariableName) && reader.IsVariableDefine(variablePrefix + background2)) == false)
             {
                 // The angle comes from the gradient mode, not from a stored variable.
-                gradientAngle = Utils.ThemeValueConverter.ToSingle(gradientMode);
+                gradientAngle = ThemeValueConverter.ToSingle(gradientMode);
                 // Gamma correction defaults to on when the variable is absent.
                 gammaCorrection = reader.ReadCustomVariable<Boolean>(variablePrefix + _gammaCorretionVariableName, true);
                 MultiColorLinearThemeBrush res = new MultiColorLinearThemeBrush();
@@ -272,9 +272,9 @@ namespace C1.Win.C1Themes.Shared
             {
                 return null;
             }
-            blend = reader.ReadCustomVariable<System.Drawing.Drawing2D.Blend>(variablePrefix + _blendVariableName, null);
+            blend = reader.ReadCustomVariable<Blend>(variablePrefix + _blendVariableName, null);
 
-            gradientAngle = Utils.ThemeValueConverter.ToSingle(gradientMode);
+            gradientAngle = ThemeValueConverter.ToSingle(gradientMode);
             gammaCorrection = reader.ReadCustomVariable<Boolean>(variablePrefix + _gammaCorretionVariableName, true);
             TwoColorLinearThemeBrush resTwoColor = new TwoColorLinearThemeBrush();
             resTwoColor.Angle = gradientAngle;
