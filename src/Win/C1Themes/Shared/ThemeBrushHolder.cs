@@ -19,7 +19,7 @@ namespace C1.Win.C1Themes.Shared
         private const string _blendVariableName = "Blend";
         private const string _interpolationColorsVariableName = "InterpolationColors";
         private const string _gradientCenterVariableName = "GradientCenter";
-        private const string _gammaCorretionVariableName = "GammaCorrection";
+        private const string _gammaCorrectionVariableName = "GammaCorrection";
         private const string _imageVariableName = "BackImage";
         private const string _imageAlignmentVariableName = "BackImageAlignment";
         private const string _imageScalingVariableName = "BackImageScaling";
@@ -35,14 +35,14 @@ namespace C1.Win.C1Themes.Shared
         /// </summary>
         ~ThemeBrushHolder()
         {
-            Deattach();
+            Detach();
         }
 
         /// <summary>
         /// Disposes only brushes this holder created. A foreign brush is just released and its flag
         /// cleared.
         /// </summary>
-        private void Deattach()
+        private void Detach()
         {
             if (_brush != null)
             {
@@ -60,7 +60,7 @@ namespace C1.Win.C1Themes.Shared
 
         public void Dispose()
         {
-            Deattach();
+            Detach();
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace C1.Win.C1Themes.Shared
             else
             {
                 // The brush being replaced was made for the old rectangle and is disposed first.
-                Deattach();
+                Detach();
                 _brush = _backgroundBrush.CreateBrush(rect);
             }
             _previousDrawRect = rect;
@@ -109,7 +109,7 @@ namespace C1.Win.C1Themes.Shared
                 {
                     return;
                 }
-                Deattach();
+                Detach();
                 this._backgroundBrush = value;
                 // With no theme, the null brush is already correct. With a theme, the next
                 // GetBrush creates one.
@@ -148,10 +148,8 @@ namespace C1.Win.C1Themes.Shared
         /// Fallback for old themes with no gradient mode: a solid brush from BackColor, or else
         /// from the first interpolation color.
         /// </summary>
-        private static ThemeBrush GetBrushGradientLinear(ThemeReader reader, string variablePrefix)
+        private static ThemeBrush GetBrushSolid(ThemeReader reader, string variablePrefix)
         {
-            const string background2 = _color2VariableName;
-
             if (reader.IsVariableDefine(variablePrefix + _colorVariableName))
             {
                 SolidThemeBrush res = new SolidThemeBrush();
@@ -181,8 +179,6 @@ namespace C1.Win.C1Themes.Shared
         /// </summary>
         private static ThemeBrush GetBrushGradient(ThemeReader reader, string variablePrefix)
         {
-            const string background2 = _color2VariableName;
-
             // Variable names are joined with a backslash, so the prefix must end with one.
             if (variablePrefix.EndsWith(@"\") == false)
             {
@@ -191,13 +187,13 @@ namespace C1.Win.C1Themes.Shared
 
             if (reader.IsVariableDefine(variablePrefix + _gradientModeVariableName) == false)
             {
-                return GetBrushGradientLinear(reader, variablePrefix);
+                return GetBrushSolid(reader, variablePrefix);
             }
 
             GradientMode gradientMode = reader.ReadEnumVariable<GradientMode>(variablePrefix + _gradientModeVariableName, GradientMode.None);
             if (gradientMode == GradientMode.None)
             {
-                return GetBrushGradientLinear(reader, variablePrefix);
+                return GetBrushSolid(reader, variablePrefix);
             }
             Blend blend;
 
@@ -211,7 +207,7 @@ namespace C1.Win.C1Themes.Shared
             if (gradientMode == GradientMode.Radial)
             {
                 Point centerPoint;
-                if (colorBlend != null && (reader.IsVariableDefine(variablePrefix + _colorVariableName) && reader.IsVariableDefine(variablePrefix + background2)) == false)
+                if (colorBlend != null && (reader.IsVariableDefine(variablePrefix + _colorVariableName) && reader.IsVariableDefine(variablePrefix + _color2VariableName)) == false)
                 {
                     centerPoint = reader.ReadCustomVariable<Point>(variablePrefix + _gradientCenterVariableName, new Point(50, 50));
                     MultiColorRadialThemeBrush res = new MultiColorRadialThemeBrush();
@@ -220,10 +216,10 @@ namespace C1.Win.C1Themes.Shared
                     return res;
                 }
 
-                if (reader.IsVariableDefine(variablePrefix + _colorVariableName) && reader.IsVariableDefine(variablePrefix + background2))
+                if (reader.IsVariableDefine(variablePrefix + _colorVariableName) && reader.IsVariableDefine(variablePrefix + _color2VariableName))
                 {
                     color1 = reader.ReadColorVariable(variablePrefix + _colorVariableName);
-                    color2 = reader.ReadColorVariable(variablePrefix + background2);
+                    color2 = reader.ReadColorVariable(variablePrefix + _color2VariableName);
                 }
                 else if (colorBlend != null)
                 {
@@ -245,12 +241,12 @@ namespace C1.Win.C1Themes.Shared
 
                 return resRadialTwoColor;
             }
-            if (colorBlend != null && (reader.IsVariableDefine(variablePrefix + _colorVariableName) && reader.IsVariableDefine(variablePrefix + background2)) == false)
+            if (colorBlend != null && (reader.IsVariableDefine(variablePrefix + _colorVariableName) && reader.IsVariableDefine(variablePrefix + _color2VariableName)) == false)
             {
                 // The angle comes from the gradient mode, not from a stored variable.
                 gradientAngle = ThemeValueConverter.ToSingle(gradientMode);
                 // Gamma correction defaults to on when the variable is absent.
-                gammaCorrection = reader.ReadCustomVariable<Boolean>(variablePrefix + _gammaCorretionVariableName, true);
+                gammaCorrection = reader.ReadCustomVariable<Boolean>(variablePrefix + _gammaCorrectionVariableName, true);
                 MultiColorLinearThemeBrush res = new MultiColorLinearThemeBrush();
                 res.Angle = gradientAngle;
                 res.GammaCorrection = gammaCorrection;
@@ -258,10 +254,10 @@ namespace C1.Win.C1Themes.Shared
                 return res;
             }
 
-            if (reader.IsVariableDefine(variablePrefix + _colorVariableName) && reader.IsVariableDefine(variablePrefix + background2))
+            if (reader.IsVariableDefine(variablePrefix + _colorVariableName) && reader.IsVariableDefine(variablePrefix + _color2VariableName))
             {
                 color1 = reader.ReadColorVariable(variablePrefix + _colorVariableName);
-                color2 = reader.ReadColorVariable(variablePrefix + background2);
+                color2 = reader.ReadColorVariable(variablePrefix + _color2VariableName);
             }
             else if (colorBlend != null)
             {
@@ -275,7 +271,7 @@ namespace C1.Win.C1Themes.Shared
             blend = reader.ReadCustomVariable<Blend>(variablePrefix + _blendVariableName, null);
 
             gradientAngle = ThemeValueConverter.ToSingle(gradientMode);
-            gammaCorrection = reader.ReadCustomVariable<Boolean>(variablePrefix + _gammaCorretionVariableName, true);
+            gammaCorrection = reader.ReadCustomVariable<Boolean>(variablePrefix + _gammaCorrectionVariableName, true);
             TwoColorLinearThemeBrush resTwoColor = new TwoColorLinearThemeBrush();
             resTwoColor.Angle = gradientAngle;
             resTwoColor.Blend = blend;
@@ -290,7 +286,7 @@ namespace C1.Win.C1Themes.Shared
         /// Newer themes store the whole brush as one serialized value under the prefix itself, so a
         /// trailing backslash is removed.
         /// </summary>
-        private static ThemeBrush GetBrushPre5_2(ThemeReader reader, string variablePrefix)
+        private static ThemeBrush GetBrushSerialized(ThemeReader reader, string variablePrefix)
         {
             if (variablePrefix.EndsWith(@"\"))
             {
@@ -311,7 +307,7 @@ namespace C1.Win.C1Themes.Shared
             }
             else
             {
-                return GetBrushPre5_2(reader, variablePrefix);
+                return GetBrushSerialized(reader, variablePrefix);
             }
         }
 
