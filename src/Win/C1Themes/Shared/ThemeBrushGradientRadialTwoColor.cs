@@ -18,19 +18,19 @@ namespace C1.Win.C1Themes.Shared
 		protected PathGradientBrush CreateEllipseBrush(DrawingRectangle rect)
 		{
 			PathGradientBrush res;
-			DrawingRectangle innerRect = rect;
+			DrawingRectangle ellipseRect = rect;
 			using (GraphicsPath grPath = new GraphicsPath())
 			{
 				// Grows the rectangle by a quarter of its size on each side, so the ellipse
 				// reaches past the corners. For example, 100x40 becomes 150x60 at offset (-25,
 				// -10).
-				innerRect.Inflate(rect.Width / 4, rect.Height / 4);
-				grPath.AddEllipse(innerRect);
+				ellipseRect.Inflate(rect.Width / 4, rect.Height / 4);
+				grPath.AddEllipse(ellipseRect);
 				res = new PathGradientBrush(grPath);
 			}
 			// Percent to pixels. With center (50, 50) on a 150x60 ellipse at (-25, -10), the
 			// result is (50, 20).
-			res.CenterPoint = new DrawingPoint(innerRect.Left + (int)(_centerPoint.X * innerRect.Width / 100f), innerRect.Top + (int)(_centerPoint.Y * innerRect.Height / 100f));
+			res.CenterPoint = new DrawingPoint(ellipseRect.Left + (int)(_centerPoint.X * ellipseRect.Width / 100f), ellipseRect.Top + (int)(_centerPoint.Y * ellipseRect.Height / 100f));
 			return res;
 		}
 

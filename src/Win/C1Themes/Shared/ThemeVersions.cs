@@ -2,8 +2,6 @@ using System;
 
 namespace C1.Win.C1Themes.Shared
 {
-	using Version = System.Version;
-
     /// <summary>
     /// Theme format versions. ReadTheme compares the reader's version with Theme11Version to pick
     /// the format.
