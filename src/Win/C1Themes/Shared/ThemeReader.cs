@@ -23,11 +23,11 @@ namespace C1.Win.C1Themes.Shared
 			{ typeof(ThemeBrush), (Parser<ThemeBrush>)ThemeBrush.TryParse },
 		};
 
-		private readonly C1.Win.C1Themes.C1Theme _theme;
+		private readonly C1Theme _theme;
 
 		public ThemeReader(object theme)
 		{
-			_theme = (C1.Win.C1Themes.C1Theme)theme;
+			_theme = (C1Theme)theme;
 		}
 
 		public Version Version
