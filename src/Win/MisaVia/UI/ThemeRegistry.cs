@@ -13,9 +13,9 @@ namespace C1.Win.MisaVia.UI
 	{
 		#region fields
 
-		private Dictionary<string, System.WeakReference> _themes = new Dictionary<string, System.WeakReference>();
+		private Dictionary<string, WeakReference> _themes = new Dictionary<string, WeakReference>();
 		private Dictionary<string, BaseTheme> _designThemes = new Dictionary<string, BaseTheme>();
-		private bool _cycleDetected = false;
+		private bool _cleaningUp = false;
 		private object _syncRoot;
 		private bool _designMode;
 
@@ -37,7 +37,7 @@ namespace C1.Win.MisaVia.UI
 			List<Theme> themesList = new List<Theme>();
 			if (_designMode)
 			{
-				themesList.AddRange((IEnumerable<Theme>)_designThemes.Values);
+				themesList.AddRange(_designThemes.Values);
 			}
 			else
 			{
@@ -153,9 +153,9 @@ namespace C1.Win.MisaVia.UI
 		{
 			// The flag stops the cleanup from running again while it is already running. It is not
 			// thread-safe, and a concurrent caller simply skips the cleanup.
-			if (_designMode || _cycleDetected)
+			if (_designMode || _cleaningUp)
 				return;
-			_cycleDetected = true;
+			_cleaningUp = true;
 			// Dead keys are gathered first and removed afterwards, because removing entries while
 			// enumerating the dictionary throws.
 			List<string> keysToRemove = new List<string>();
@@ -174,7 +174,7 @@ namespace C1.Win.MisaVia.UI
 					_themes.Remove(key);
 				}
 			}
-			_cycleDetected = false;
+			_cleaningUp = false;
 		}
 
 		#endregion
