@@ -298,11 +298,11 @@ namespace C1.Win.MisaVia.UI
             _theme = theme;
             FreeSlot = ApplyStyleColors(theme.FreeHour, FreeHour, Color.Empty, Border);
             WorkSlot = ApplyStyleColors(theme.WorkHour, WorkHour, Color.Empty, Border);
-            if (WorkHourBorder != System.Drawing.Color.Empty)
+            if (WorkHourBorder != Color.Empty)
             {
                 WorkSlot.BorderEdges.Bottom = WorkHourBorder;
             }
-            if (FreeHourBorder != System.Drawing.Color.Empty)
+            if (FreeHourBorder != Color.Empty)
             {
                 FreeSlot.BorderEdges.Bottom = FreeHourBorder;
             }
@@ -518,16 +518,16 @@ namespace C1.Win.MisaVia.UI
 
         #region utils
 
-        internal static Style ApplyStyleColors(Style style, Color cell, Color cell2, Color border)
+        internal static Style ApplyStyleColors(Style style, Color backColor, Color backColor2, Color border)
         {
             Style s = style == null ? new Style() : style.Clone();
-            if (!System.Drawing.Color.Empty.Equals(cell)) s.BackColor = cell;
-            if (!System.Drawing.Color.Empty.Equals(cell2)) s.BackColor2 = cell2;
+            if (!Color.Empty.Equals(backColor)) s.BackColor = backColor;
+            if (!Color.Empty.Equals(backColor2)) s.BackColor2 = backColor2;
             if (s.GradientMode != GradientMode.None && s.GradientInterpolationColors != null)
             {
                 s.GradientInterpolationColors = null;
             }
-            if (!System.Drawing.Color.Empty.Equals(border)) s.BorderColor = border;
+            if (!Color.Empty.Equals(border)) s.BorderColor = border;
             if (s.Hot != null)
             {
                 s.Hot.BorderColor = s.BorderColor;
