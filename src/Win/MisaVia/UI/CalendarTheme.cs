@@ -71,9 +71,9 @@ namespace C1.Win.MisaVia.UI
 		{
 			CalendarTheme t = new CalendarTheme();
 			t.SetVisualStyle(style);
-			int[] c;
-			Color[] k = _colors.TryGetValue(style, out c)
-				? global::System.Array.ConvertAll(c, v => Color.FromArgb(255, Color.FromArgb(v)))
+			int[] rgb;
+			Color[] colors = _colors.TryGetValue(style, out rgb)
+				? global::System.Array.ConvertAll(rgb, v => Color.FromArgb(255, Color.FromArgb(v)))
 				: new[] { SystemColors.Control, SystemColors.ControlText, SystemColors.ControlDark, SystemColors.Highlight,
 					SystemColors.ControlLight, Color.Red, SystemColors.ControlLight };
 			Font font = SystemFonts.DefaultFont, bold = new Font(font, FontStyle.Bold);
@@ -83,20 +83,20 @@ namespace C1.Win.MisaVia.UI
 				s.ForeColor = SystemColors.WindowText;
 			}
 			t.Common.BackColor = SystemColors.Window;
-			t.Common.BorderColor = k[2];
+			t.Common.BorderColor = colors[2];
 			t.Common.Border = new Thickness(1);
-			t.Header.BackColor = k[0];
-			t.Header.ForeColor = t.Button.ForeColor = k[1];
+			t.Header.BackColor = colors[0];
+			t.Header.ForeColor = t.Button.ForeColor = colors[1];
 			t.Header.Font = t.DayBold.Font = t.DaySelectedBold.Font = bold;
 			t.Button.Hot = new Style();
-			t.Button.Hot.BackColor = k[6];
-			t.Button.Hot.ForeColor = k[1];
-			t.DayHeader.BorderColor = k[2];
-			t.DaySelected.BackColor = t.DaySelectedBold.BackColor = k[3];
+			t.Button.Hot.BackColor = colors[6];
+			t.Button.Hot.ForeColor = colors[1];
+			t.DayHeader.BorderColor = colors[2];
+			t.DaySelected.BackColor = t.DaySelectedBold.BackColor = colors[3];
 			if (style == VisualStyle.System)
 				t.DaySelected.ForeColor = t.DaySelectedBold.ForeColor = SystemColors.HighlightText;
-			t.DayWeekend.BackColor = k[4];
-			t.DayToday.BorderColor = k[5];
+			t.DayWeekend.BackColor = colors[4];
+			t.DayToday.BorderColor = colors[5];
 			t.DayTrail.ForeColor = SystemColors.GrayText;
 			return t;
 		}

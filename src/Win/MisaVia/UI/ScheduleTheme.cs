@@ -21,7 +21,7 @@ namespace C1.Win.MisaVia.UI
 			internal Options Copy() { return (Options)MemberwiseClone(); }
 		}
 
-		private Options _o = new Options();
+		private Options _options = new Options();
 		private Palette _palette;
 
 		/// <summary>
@@ -94,7 +94,7 @@ namespace C1.Win.MisaVia.UI
 			t.Clear();
 			foreach (Style s in this)
 				t.Add(s.Clone());
-			t._o = _o.Copy();
+			t._options = _options.Copy();
 			CopyLooksTo(t);
 			t._palette = _palette.CreateCopy();
 			t._palette.UpdateStyles(t);
@@ -121,8 +121,8 @@ namespace C1.Win.MisaVia.UI
 			Colorize(WorkHour, p.WorkHour, Color.Empty, p.Border);
 			Colorize(Common, p.WorkHour, Color.Empty, p.Border);
 			bool is2010 = style >= VisualStyle.Office2010Blue;
-			_o.GroupTabStyle = style == VisualStyle.System ? GroupTabStyle.FullWidth : is2010 ? GroupTabStyle.Edge : GroupTabStyle.Office2007;
-			_o.ShowMinuteLine = is2010;
+			_options.GroupTabStyle = style == VisualStyle.System ? GroupTabStyle.FullWidth : is2010 ? GroupTabStyle.Edge : GroupTabStyle.Office2007;
+			_options.ShowMinuteLine = is2010;
 			SetVisualStyle(style);
 			_palette = p;
 			p.UpdateStyles(this);
@@ -142,28 +142,28 @@ namespace C1.Win.MisaVia.UI
 			return Color.FromArgb((a.R + b.R) / 2, (a.G + b.G) / 2, (a.B + b.B) / 2);
 		}
 
-		private static Color C(int rgb)
+		private static Color Rgb(int rgb)
 		{
 			return Color.FromArgb(unchecked((int)0xFF000000) | rgb);
 		}
 
 		private static Palette CreatePalette(VisualStyle style, out Color today)
 		{
-			today = C(0xEE9311);
+			today = Rgb(0xEE9311);
 			switch (style)
 			{
 				case VisualStyle.Office2007Blue:
-					return Palette.CreateOffice2007Palette(C(0xE6EDF7), C(0xA6BFE2), C(0xD5E0F1), C(0x8DAED9), C(0xE3EFFF), C(0xAFD2FF), C(0x6593CF), C(0x3C6EBE), C(0x6593CF), C(0x203764));
+					return Palette.CreateOffice2007Palette(Rgb(0xE6EDF7), Rgb(0xA6BFE2), Rgb(0xD5E0F1), Rgb(0x8DAED9), Rgb(0xE3EFFF), Rgb(0xAFD2FF), Rgb(0x6593CF), Rgb(0x3C6EBE), Rgb(0x6593CF), Rgb(0x203764));
 				case VisualStyle.Office2007Silver:
-					return Palette.CreateOffice2007Palette(C(0xEDEFF2), C(0xA5ACB5), C(0xDEE2E6), C(0x9BA3AD), C(0xF2F4F6), C(0xD0D4DB), C(0x76808C), C(0x6E788C), C(0x8C94A0), C(0x3C4048));
+					return Palette.CreateOffice2007Palette(Rgb(0xEDEFF2), Rgb(0xA5ACB5), Rgb(0xDEE2E6), Rgb(0x9BA3AD), Rgb(0xF2F4F6), Rgb(0xD0D4DB), Rgb(0x76808C), Rgb(0x6E788C), Rgb(0x8C94A0), Rgb(0x3C4048));
 				case VisualStyle.Office2007Black:
-					return Palette.CreateOffice2007Palette(C(0xDCDCDC), C(0xAAAAAA), C(0xCDCDCD), C(0x3C3C3C), C(0x787878), C(0x464646), C(0x4C4C4C), C(0x5A5A6E), C(0x5A5A5A), C(0x282828));
+					return Palette.CreateOffice2007Palette(Rgb(0xDCDCDC), Rgb(0xAAAAAA), Rgb(0xCDCDCD), Rgb(0x3C3C3C), Rgb(0x787878), Rgb(0x464646), Rgb(0x4C4C4C), Rgb(0x5A5A6E), Rgb(0x5A5A5A), Rgb(0x282828));
 				case VisualStyle.Office2010Blue:
-					return Palette.CreateOffice2010Palette(C(0xDCE7F5), C(0xA0BADC), C(0xCFDDF0), C(0x789BC8), C(0xEBF2FB), C(0x5A8CD2));
+					return Palette.CreateOffice2010Palette(Rgb(0xDCE7F5), Rgb(0xA0BADC), Rgb(0xCFDDF0), Rgb(0x789BC8), Rgb(0xEBF2FB), Rgb(0x5A8CD2));
 				case VisualStyle.Office2010Silver:
-					return Palette.CreateOffice2010Palette(C(0xEAECEF), C(0xAFB6C0), C(0xDEE2E7), C(0x969EAA), C(0xF6F7F9), C(0x828CA0));
+					return Palette.CreateOffice2010Palette(Rgb(0xEAECEF), Rgb(0xAFB6C0), Rgb(0xDEE2E7), Rgb(0x969EAA), Rgb(0xF6F7F9), Rgb(0x828CA0));
 				case VisualStyle.Office2010Black:
-					return Palette.CreateOffice2010Palette(C(0xD7D7D7), C(0xA0A0A0), C(0xC8C8C8), C(0x464646), C(0x6E6E6E), C(0x505064));
+					return Palette.CreateOffice2010Palette(Rgb(0xD7D7D7), Rgb(0xA0A0A0), Rgb(0xC8C8C8), Rgb(0x464646), Rgb(0x6E6E6E), Rgb(0x505064));
 			}
 			today = SystemColors.Highlight;
 			Palette p = Palette.CreateOffice2010Palette(SystemColors.Control, SystemColors.ControlDark, SystemColors.ControlLight, SystemColors.ControlDark, SystemColors.Control, SystemColors.Highlight);
@@ -249,20 +249,20 @@ namespace C1.Win.MisaVia.UI
 		/// <summary>
 		/// Format of the time ruler's rows between whole hours; empty leaves them blank.
 		/// </summary>
-		public string TimeRulerFormat2 { get { return _o.TimeRulerFormat2; } set { Set(ref _o.TimeRulerFormat2, value); } }
-		public Font TimeRulerMinutesFont { get { return _o.TimeRulerMinutesFont; } set { Set(ref _o.TimeRulerMinutesFont, value); } }
-		public bool ShowMinuteLine { get { return _o.ShowMinuteLine; } set { Set(ref _o.ShowMinuteLine, value); } }
-		public bool ShowTodayBorder { get { return _o.ShowTodayBorder; } set { Set(ref _o.ShowTodayBorder, value); } }
-		public GroupTabStyle GroupTabStyle { get { return _o.GroupTabStyle; } set { Set(ref _o.GroupTabStyle, value); } }
-		public WeekTabStyle WeekTabStyle { get { return _o.WeekTabStyle; } set { Set(ref _o.WeekTabStyle, value); } }
-		public bool ShowWeekTabs { get { return _o.ShowWeekTabs; } set { Set(ref _o.ShowWeekTabs, value); } }
+		public string TimeRulerFormat2 { get { return _options.TimeRulerFormat2; } set { Set(ref _options.TimeRulerFormat2, value); } }
+		public Font TimeRulerMinutesFont { get { return _options.TimeRulerMinutesFont; } set { Set(ref _options.TimeRulerMinutesFont, value); } }
+		public bool ShowMinuteLine { get { return _options.ShowMinuteLine; } set { Set(ref _options.ShowMinuteLine, value); } }
+		public bool ShowTodayBorder { get { return _options.ShowTodayBorder; } set { Set(ref _options.ShowTodayBorder, value); } }
+		public GroupTabStyle GroupTabStyle { get { return _options.GroupTabStyle; } set { Set(ref _options.GroupTabStyle, value); } }
+		public WeekTabStyle WeekTabStyle { get { return _options.WeekTabStyle; } set { Set(ref _options.WeekTabStyle, value); } }
+		public bool ShowWeekTabs { get { return _options.ShowWeekTabs; } set { Set(ref _options.ShowWeekTabs, value); } }
 		/// <summary>
 		/// Pattern of a month view day label that does not show the full date.
 		/// </summary>
-		public string ShortMonthDayFormat { get { return _o.ShortMonthDayFormat; } set { Set(ref _o.ShortMonthDayFormat, value); } }
-		public bool ShowTimeMonthView { get { return _o.ShowTimeMonthView; } set { Set(ref _o.ShowTimeMonthView, value); } }
-		public bool ShowEndTimeMonthView { get { return _o.ShowEndTimeMonthView; } set { Set(ref _o.ShowEndTimeMonthView, value); } }
-		public bool ShowEndTimeWeekView { get { return _o.ShowEndTimeWeekView; } set { Set(ref _o.ShowEndTimeWeekView, value); } }
+		public string ShortMonthDayFormat { get { return _options.ShortMonthDayFormat; } set { Set(ref _options.ShortMonthDayFormat, value); } }
+		public bool ShowTimeMonthView { get { return _options.ShowTimeMonthView; } set { Set(ref _options.ShowTimeMonthView, value); } }
+		public bool ShowEndTimeMonthView { get { return _options.ShowEndTimeMonthView; } set { Set(ref _options.ShowEndTimeMonthView, value); } }
+		public bool ShowEndTimeWeekView { get { return _options.ShowEndTimeWeekView; } set { Set(ref _options.ShowEndTimeWeekView, value); } }
 
 		#endregion
 	}
