@@ -29,7 +29,7 @@ namespace C1.Win.MisaVia
 		//
 		internal static int MaxSelectionLimit = 70;
 		//
-		private static Size _defaultSize = new System.Drawing.Size(200, 180);
+		private static Size _defaultSize = new Size(200, 180);
 		private MisaVia _schedule;
 		private CalendarElement _calendarControl;
 		private AmbientValue<VisualStyle> _visualStyle;
@@ -805,12 +805,12 @@ namespace C1.Win.MisaVia
 					Element hitElement = _calendarControl.HitTest(_calendarControl.PointToClient(new Point(drgevent.X, drgevent.Y)));
 					if (hitElement != null)
 					{
-						DayElement reverseStarCellElement = hitElement as DayElement;
-						reverseStarCellElement = reverseStarCellElement ?? hitElement.GetParentOfType(typeof(DayElement)) as DayElement;
+						DayElement dayElement = hitElement as DayElement;
+						dayElement = dayElement ?? hitElement.GetParentOfType(typeof(DayElement)) as DayElement;
 						// Drops outside the CalendarInfo date range are ignored, matching what
 						// CanDragOver accepts.
-						if (reverseStarCellElement != null &&
-							reverseStarCellElement.Date >= CalendarInfo.FirstDate && reverseStarCellElement.Date <= CalendarInfo.LastDate)
+						if (dayElement != null &&
+							dayElement.Date >= CalendarInfo.FirstDate && dayElement.Date <= CalendarInfo.LastDate)
 						{
 							AppointmentCollection appointments = Schedule.DataStorage.AppointmentStorage.Appointments;
 							// An appointment dragged from another collection is taken out of it
@@ -822,7 +822,7 @@ namespace C1.Win.MisaVia
 								oldCollection.Remove(appointment);
 							// Keeps the time of day and moves only the date, for example 14:30 on
 							// the 3rd dropped on the 10th becomes 14:30 on the 10th.
-							appointment.Start = reverseStarCellElement.Date.Add(appointment.Start.TimeOfDay);
+							appointment.Start = dayElement.Date.Add(appointment.Start.TimeOfDay);
 							CancelAppointmentEventArgs args = new CancelAppointmentEventArgs(appointment);
 							Schedule.OnAppointmentMoving(this, args, null, true, false);
 							// A handler can veto the move; the edit is rolled back and the effect
@@ -842,7 +842,7 @@ namespace C1.Win.MisaVia
 								appointments.Add(appointment);
 							}
 							appointment.EndEdit();
-							Schedule.GoToDate(reverseStarCellElement.Date);
+							Schedule.GoToDate(dayElement.Date);
 							drgevent.Effect = DragDropEffects.Move;
 						}
 					}
@@ -878,10 +878,10 @@ namespace C1.Win.MisaVia
 				Element hitElement = _calendarControl.HitTest(_calendarControl.PointToClient(new Point(drgevent.X, drgevent.Y)));
 				if (hitElement != null)
 				{
-					DayElement reverseStarCellElement = hitElement as DayElement;
-					reverseStarCellElement = reverseStarCellElement ?? hitElement.GetParentOfType(typeof(DayElement)) as DayElement;
-					if (reverseStarCellElement != null &&
-						reverseStarCellElement.Date >= CalendarInfo.FirstDate && reverseStarCellElement.Date <= CalendarInfo.LastDate)
+					DayElement dayElement = hitElement as DayElement;
+					dayElement = dayElement ?? hitElement.GetParentOfType(typeof(DayElement)) as DayElement;
+					if (dayElement != null &&
+						dayElement.Date >= CalendarInfo.FirstDate && dayElement.Date <= CalendarInfo.LastDate)
 					{
 						if ((drgevent.AllowedEffect & DragDropEffects.Copy) == DragDropEffects.Copy)
 						{
@@ -927,7 +927,7 @@ namespace C1.Win.MisaVia
 			// changed nothing raises no event here.
 			if (_onMouseUpChanged && SelectionChanged != null)
 			{
-				SelectionChangedEventArgs args = new SelectionChangedEventArgs((IList<DateTime>)SelectedDates);
+				SelectionChangedEventArgs args = new SelectionChangedEventArgs(SelectedDates);
 				SelectionChanged(this, args);
 			};
 			_onMouseUpChanged = false;
