@@ -30,7 +30,7 @@ namespace C1.Win.MisaVia.UI
     #endregion
 
     #region public methods
-    internal int GetDayIndex(DateTime dt)
+    internal int GetDateTop(DateTime dt)
     {
       return ((DayRowBase)GetGroups()[0]).GetDateTop(dt);
     }
@@ -39,8 +39,8 @@ namespace C1.Win.MisaVia.UI
     #region protected methods
     internal override void NavigateToDate(DateTime date, bool firstRow)
     {
-      if (_startRowNumber != null)
-        _startRowNumber = date;
+      if (_pendingStartDate != null)
+        _pendingStartDate = date;
       // Only the week tab view aligns to the month start, and only when the first row is
       // requested.
       AdjustViewStart(date, firstRow && this is WeekTabMonthView);
@@ -97,14 +97,14 @@ namespace C1.Win.MisaVia.UI
       // Wednesday of the first shown week.
       if (dt.Date < FirstDate || dt.Date > FirstDate.AddDays(days))
       {
-        int isDiff = (int)dt.Subtract(CalendarSettings.GetWeekStartDate(dt)).TotalDays;
-        dt = FirstDate.AddDays(isDiff) + dt.TimeOfDay;
+        int dayOffset = (int)dt.Subtract(CalendarSettings.GetWeekStartDate(dt)).TotalDays;
+        dt = FirstDate.AddDays(dayOffset) + dt.TimeOfDay;
         // An end at midnight becomes the start of the following day so the selection spans one
         // whole day.
         if (et.TimeOfDay.Ticks != 0)
-          et = FirstDate.AddDays(isDiff) + et.TimeOfDay;
+          et = FirstDate.AddDays(dayOffset) + et.TimeOfDay;
         else
-          et = FirstDate.AddDays(isDiff + 1);
+          et = FirstDate.AddDays(dayOffset + 1);
       }
       GetSchedule().SetSelectionInterval(dt, et);
     }
@@ -170,13 +170,13 @@ namespace C1.Win.MisaVia.UI
       }
       // A resize recorded a start date; layout is repeated once on the message loop, and the
       // stored handle stops a second post.
-      if (_startRowNumber != null && _forceLayout == null)
+      if (_pendingStartDate != null && _forceLayout == null)
         _forceLayout = GetHostControl().BeginInvoke(new Action(ForceLayout));
     }
     protected void ResetScroll()
     {
-      // Scrolling is negative: the view rolls down by the row index of the first shown date.
-      int rollDownBy = -GetDayIndex(FirstDate);
+      // Scrolling is negative: the view rolls down by the top of the first shown date's row.
+      int rollDownBy = -GetDateTop(FirstDate);
       if (GetHostControl().ScrollPosition.Y != rollDownBy)
         GetHostControl().ScrollPosition = new Point(0, rollDownBy);
       foreach (ViewGroup item in GetGroups())
@@ -198,10 +198,10 @@ namespace C1.Win.MisaVia.UI
     {
       // Only the first height change after initialization is recorded; later ones wait until
       // ForceLayout clears it.
-      if ((GetSchedule().IsInitialized) && (!GetSchedule().Disposing) && _startRowNumber == null)
+      if ((GetSchedule().IsInitialized) && (!GetSchedule().Disposing) && _pendingStartDate == null)
       {
         if (prevSize.Height != newSize.Height)
-          _startRowNumber = FirstDate;
+          _pendingStartDate = FirstDate;
       }
       base.HandleResize(prevSize, newSize);
     }
@@ -212,23 +212,23 @@ namespace C1.Win.MisaVia.UI
     {
       // If the start changed while the layout was pending, it is restored; otherwise the scroll is
       // just reset.
-      if (_startRowNumber != null && _startRowNumber.Value != FirstDate)
+      if (_pendingStartDate != null && _pendingStartDate.Value != FirstDate)
       {
-        AdjustViewStart(_startRowNumber.Value, false);
-        _startRowNumber = null;
+        AdjustViewStart(_pendingStartDate.Value, false);
+        _pendingStartDate = null;
         _forceLayout = null;
       }
       else
       {
         ResetScroll();
-        _startRowNumber = null;
+        _pendingStartDate = null;
         _forceLayout = null;
       }
     }
     #endregion
 
     #region private fields
-    private DateTime? _startRowNumber = null;
+    private DateTime? _pendingStartDate = null;
     private IAsyncResult _forceLayout = null;
     #endregion
   }
