@@ -15,70 +15,70 @@ namespace C1.Win.MisaVia.UI
 	{
 		//============================================================================
 		// properties and fields
-		protected CalendarInfo schedule;
-		protected System.Collections.Generic.List<DateTime> selectedDates;
+		protected CalendarInfo calendarInfo;
+		protected List<DateTime> selectedDates;
 		protected DateTime date;
 		protected GridTable table;
 		int scrollY;
 
         // styles
-        private C1.Framework.Style dayStyle;
-        internal C1.Framework.Style GetDayStyle()
+        private Style dayStyle;
+        internal Style GetDayStyle()
         {
             return this.dayStyle;
         }
-        internal void SetDayStyle(C1.Framework.Style value)
+        internal void SetDayStyle(Style value)
         {
             this.dayStyle = value;
         }
-        private C1.Framework.Style selectedStyle;
-        internal C1.Framework.Style GetSelectedStyle()
+        private Style selectedStyle;
+        internal Style GetSelectedStyle()
         {
             return this.selectedStyle;
         }
-        internal void SetSelectedStyle(C1.Framework.Style value)
+        internal void SetSelectedStyle(Style value)
         {
             this.selectedStyle = value;
         }
-        private C1.Framework.Style todayStyle;
-        internal C1.Framework.Style GetTodayStyle()
+        private Style todayStyle;
+        internal Style GetTodayStyle()
         {
             return this.todayStyle;
         }
-        internal void SetTodayStyle(C1.Framework.Style value)
+        internal void SetTodayStyle(Style value)
         {
             this.todayStyle = value;
         }
-        private C1.Framework.Style selectedDayStyle;
-        internal C1.Framework.Style GetSelectedDayStyle()
+        private Style selectedDayStyle;
+        internal Style GetSelectedDayStyle()
         {
             return this.selectedDayStyle;
         }
-        internal void SetSelectedDayStyle(C1.Framework.Style value)
+        internal void SetSelectedDayStyle(Style value)
         {
             this.selectedDayStyle = value;
         }
-        private C1.Framework.Style headerStyle;
-        internal C1.Framework.Style GetHeaderStyle()
+        private Style headerStyle;
+        internal Style GetHeaderStyle()
         {
             return this.headerStyle;
         }
-        internal void SetHeaderStyle(C1.Framework.Style value)
+        internal void SetHeaderStyle(Style value)
         {
             this.headerStyle = value;
         }
-        private C1.Framework.Style dayHeaderStyle;
-        internal C1.Framework.Style GetDayHeaderStyle()
+        private Style dayHeaderStyle;
+        internal Style GetDayHeaderStyle()
         {
             return this.dayHeaderStyle;
         }
-        internal void SetDayHeaderStyle(C1.Framework.Style value)
+        internal void SetDayHeaderStyle(Style value)
         {
             this.dayHeaderStyle = value;
         }
 
-        private C1.Framework.Style todayHeaderStyle;
-        internal C1.Framework.Style GetTodayHeaderStyle()
+        private Style todayHeaderStyle;
+        internal Style GetTodayHeaderStyle()
         {
             if (this.todayHeaderStyle == null)
             {
@@ -86,11 +86,11 @@ namespace C1.Win.MisaVia.UI
                 // shared TodayHeader style.
                 this.todayHeaderStyle = this.ScheduleStyles.TodayHeader.Clone();
                 this.todayHeaderStyle.Format = this.GetHeaderStyle().Format;
-                C1.Framework.Thickness border = this.GetHeaderStyle().Border;
+                Thickness border = this.GetHeaderStyle().Border;
                 // Each side border of today's header is the wider of the shared header border and
                 // the today header's own, so the highlight never looks thinner than an ordinary
                 // header. The bottom edge comes from the shared header alone.
-                this.todayHeaderStyle.Border = new C1.Framework.Thickness(Math.Max(border.Left, this.todayHeaderStyle.Border.Left), Math.Max(border.Top, this.todayHeaderStyle.Border.Top), Math.Max(border.Right, this.todayHeaderStyle.Border.Right), border.Bottom);
+                this.todayHeaderStyle.Border = new Thickness(Math.Max(border.Left, this.todayHeaderStyle.Border.Left), Math.Max(border.Top, this.todayHeaderStyle.Border.Top), Math.Max(border.Right, this.todayHeaderStyle.Border.Right), border.Bottom);
                 if (this.todayHeaderStyle.Hot != null)
                 {
                     // The hot state copies the merged border and edges so the header keeps the
@@ -101,13 +101,13 @@ namespace C1.Win.MisaVia.UI
             }
             return this.todayHeaderStyle;
         }
-        internal C1.Framework.Style ResolveHeaderStyle()
+        internal Style ResolveHeaderStyle()
         {
             // When day headers use their own back color, today's header takes over those colors on
             // a fresh clone, keeping the cached style unchanged.
             if (this.GetDayHeaderStyle().BackColor != this.GetHeaderStyle().BackColor)
             {
-                C1.Framework.Style style = this.GetTodayHeaderStyle().Clone();
+                Style style = this.GetTodayHeaderStyle().Clone();
                 style.BackColor = this.GetDayHeaderStyle().BackColor;
                 style.ForeColor = this.GetDayHeaderStyle().ForeColor;
                 return style;
@@ -117,12 +117,12 @@ namespace C1.Win.MisaVia.UI
 
 		//============================================================================
 		// construction
-		internal DayRowBase(ViewBase host, CalendarInfo schedule, System.DateTime date, int columns, int rows, ScheduleGroupItem groupItem)
+		internal DayRowBase(ViewBase host, CalendarInfo calendarInfo, DateTime date, int columns, int rows, ScheduleGroupItem groupItem)
             : base(host, columns + 1, rows + 2, groupItem)
 		{
 			this.date = date;
-			this.schedule = schedule;
-			this.selectedDates = new System.Collections.Generic.List<DateTime>();
+			this.calendarInfo = calendarInfo;
+			this.selectedDates = new List<DateTime>();
 			// initialize header styles
 			this.SetDayStyle(this.ScheduleStyles.GetDayStyle());
 			this.SetSelectedStyle(this.GetDayStyle().Clone());
@@ -131,13 +131,13 @@ namespace C1.Win.MisaVia.UI
 			// set today border
 			if (this.DisplaySettings.ShowTodayBorder)
 			{
-                C1.Framework.Thickness border = this.DisplaySettings.Today.Border;
+                Thickness border = this.DisplaySettings.Today.Border;
 				// Each side is at least one pixel, and never thinner than what the settings or the
 				// day style already ask for. The top edge stays as the day style has it.
 				int left = Math.Max(Math.Max(1, border.Left), this.GetTodayStyle().Border.Left);
 				int right = Math.Max(Math.Max(1, border.Right), this.GetTodayStyle().Border.Right);
 				int bottom = Math.Max(Math.Max(1, border.Bottom), this.GetTodayStyle().Border.Bottom);
-				this.GetTodayStyle().Border = new C1.Framework.Thickness(left, this.GetTodayStyle().Border.Top, right, bottom);
+				this.GetTodayStyle().Border = new Thickness(left, this.GetTodayStyle().Border.Top, right, bottom);
 				this.GetTodayStyle().BorderColor = this.ScheduleStyles.GetTodayColor();
 			}
 			// Cloned after the today border is applied, so a selected day carries the same border
@@ -145,11 +145,11 @@ namespace C1.Win.MisaVia.UI
 			this.SetSelectedDayStyle(this.GetTodayStyle().Clone());
 
 			// set selected day colors
-			if (this.ScheduleStyles.SelectedDay != System.Drawing.Color.Empty)
+			if (this.ScheduleStyles.SelectedDay != Color.Empty)
 				this.GetSelectedStyle().BackColor = this.GetSelectedDayStyle().BackColor = this.ScheduleStyles.SelectedDay;
 
 			// prepare day cell map and appointment panel
-			this.m_DaySlotsStorage = new SortedList<System.DateTime, ViewCell>();
+			this.m_DaySlotsStorage = new SortedList<DateTime, ViewCell>();
             this.m_AppointmentsPanel = new AppointmentPanel(this.m_DaySlotsStorage, this.m_AppointmentItems);
 		}
 		// row index
@@ -198,13 +198,13 @@ namespace C1.Win.MisaVia.UI
                 return 0;
             return this.table.Rows[this.GetRowAtOffset(offset)].Top;
         }
-		internal int GetDateTop(System.DateTime day)
+		internal int GetDateTop(DateTime day)
 		{
 			day = this.m_SchedulePanel.CalendarSettings.NormalizeDate(day);
 			DateLabel label = this.FindDayElement(day);
 			if (label == null)
 				return -this.Rows[this.GetRowIndex()].Top;
-			return label.GetParentOfType(typeof(C1.Framework.GridRow)).Top;
+			return label.GetParentOfType(typeof(GridRow)).Top;
 		}
 		internal DateTime GetTopVisibleDate()
 		{
@@ -216,7 +216,7 @@ namespace C1.Win.MisaVia.UI
 			// The scroll position is negated because the top visible row lies that far below the
 			// origin.
 			int row = this.GetRowAtOffset(-this.m_SchedulePanel.GetHostControl().ScrollPosition.Y);
-			C1.Framework.Element element = this.table[row, 0].Element;
+			Element element = this.table[row, 0].Element;
 			if (element != null && element.Children.Count > 0)
 			{
 				DateLabel label = (DateLabel)element.Children[0];
@@ -299,7 +299,7 @@ namespace C1.Win.MisaVia.UI
         }
         
         // set date selection in DateTime terms to allow silent date navigation
-        internal void SelectRange(System.DateTime start, System.DateTime end)
+        internal void SelectRange(DateTime start, DateTime end)
         {
             this.ClearSelection();
             DateTime dtimeStart, dtimeEnd;
@@ -354,28 +354,28 @@ namespace C1.Win.MisaVia.UI
             if (selectedDates.Count > 0)
                 ScheduleControl.SetSelectionInterval(start, end);
         }
-        abstract protected DayCell FindDayCell(System.DateTime day);
-        abstract protected DateLabel FindDayElement(System.DateTime day);
+        abstract protected DayCell FindDayCell(DateTime day);
+        abstract protected DateLabel FindDayElement(DateTime day);
         internal override void ClearSelection()
         {
             // Labels are only unstyled when their cell exists, matching how SelectRange set them.
             while (selectedDates.Count > 0)
             { 
                 DateTime dateTime = selectedDates[0];
-                DateLabel cells = FindDayElement(dateTime);
-                DayCell dateHeader = FindDayCell(dateTime);
-                if (dateHeader != null)
+                DateLabel label = FindDayElement(dateTime);
+                DayCell cell = FindDayCell(dateTime);
+                if (cell != null)
                 {
-                    dateHeader.Selected = false;
-                    if (cells != null)
-                        cells.SetSelectedStyle(false);
+                    cell.Selected = false;
+                    if (label != null)
+                        label.SetSelectedStyle(false);
                 }
                 selectedDates.RemoveAt(0);
             }
         }
         
         // forward navigation in day cells by adjacent day
-        protected void ExtendSelection(System.TimeSpan step)
+        protected void ExtendSelection(TimeSpan step)
         {
             if ((Control.ModifierKeys & Keys.Shift) != 0)
             {
@@ -410,7 +410,7 @@ namespace C1.Win.MisaVia.UI
 			// reset appointment offsets, then group day cells by appointment
 			foreach (AppointmentElement element in this.m_AppointmentItems)
 				this.m_AppointmentsPanel.ResetOffset(element);
-            var groups = new System.Collections.Generic.Dictionary<C1.MisaVia.Appointment, CellGroup>();
+            var groups = new Dictionary<Appointment, CellGroup>();
 			// Passed by ref because CellGroup.Build may replace the day cell map or the groups.
 			CellGroup.Fill(this, CellKind.Day, ref this.m_DaySlotsStorage, ref groups);
 			PositionAppointments(groups);
@@ -418,7 +418,7 @@ namespace C1.Win.MisaVia.UI
 			base.UpdateSlots();
 			this.SetDirty(true);
         }
-        private void PositionAppointments(System.Collections.Generic.Dictionary<C1.MisaVia.Appointment, CellGroup> groups)
+        private void PositionAppointments(Dictionary<Appointment, CellGroup> groups)
         {
             if (this.Bounds.Height == 0)
                 return;
