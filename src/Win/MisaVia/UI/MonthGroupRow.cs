@@ -30,7 +30,7 @@ namespace C1.Win.MisaVia.UI
       // Without group items the row is left bare and is not added to the view.
       if (ScheduleControl.VisibleGroupItems.Count == 0)
         return;
-      _showWeekends = parent.GetShowWeekTabs();
+      _showWeekends = parent.GetShowWeekends();
       SetRowIndex(2);
       Style style;
       if (ScheduleControl.IsGrouped && DisplaySettings.GroupTabStyle == GroupTabStyle.Office2007)

@@ -21,7 +21,7 @@ namespace C1.Win.MisaVia.UI
     {
       _showWeekends = schedule.GetSchedule().ShowWeekends;
       _weekTabFormat = schedule.GetSchedule().WeekTabFormat;
-      SetSelectionDays(5);
+      SetWeekCount(5);
       CheckWeeks();
       // normalizeDate is true here, so the view starts at the week holding the first day of the
       // requested month.
@@ -29,14 +29,13 @@ namespace C1.Win.MisaVia.UI
       RebuildLayout(false);
     }
     /// <summary>
-    /// Here monthsCount is taken as a week count, and the start date is only aligned to its week,
-    /// not to the month start.
+    /// Here the start date is only aligned to its week, not to the month start.
     /// </summary>
-    internal WeekTabMonthView(ScheduleEngine schedule, CalendarInfo provider, DateTime date, int monthsCount) : base(schedule, provider)
+    internal WeekTabMonthView(ScheduleEngine schedule, CalendarInfo provider, DateTime date, int weekCount) : base(schedule, provider)
     {
       _showWeekends = schedule.GetSchedule().ShowWeekends;
       _weekTabFormat = schedule.GetSchedule().WeekTabFormat;
-      SetSelectionDays(monthsCount);
+      SetWeekCount(weekCount);
       CheckWeeks();
       AdjustViewStart(date, false);
       RebuildLayout(false);
@@ -59,14 +58,11 @@ namespace C1.Win.MisaVia.UI
           RebuildLayout(true);
       }
     }
-    /// <summary>
-    /// This getter and setter read and write the weekend flag, not the tab visibility.
-    /// </summary>
-    internal bool GetShowWeekTabs()
+    internal bool GetShowWeekends()
     {
       return _showWeekends;
     }
-    internal void SetShowWeekTabs(bool value)
+    internal void SetShowWeekends(bool value)
     {
       if (_showWeekends != value)
       {
@@ -93,7 +89,7 @@ namespace C1.Win.MisaVia.UI
     {
       // The week count is the array length divided by seven, so a shorter array rounds down and 6
       // dates give 0 weeks, which CheckWeeks then raises to 1.
-      SetSelectionDays(dates.Length / 7);
+      SetWeekCount(dates.Length / 7);
       CheckWeeks();
       AdjustViewStart(dates[0], false);
       // This calls the base version with a day count, so the selection is moved into the new range
@@ -174,10 +170,10 @@ namespace C1.Win.MisaVia.UI
       int weeks = ((int)(CalendarSettings.GetWeekEnd(CalendarSettings.LastDate).AddDays(1) - date).TotalDays / 7);
       if (weeks < _weeksCount)
       {
-        SetSelectionDays(weeks);
+        SetWeekCount(weeks);
       }
       if (_weeksCount == 0)
-        SetSelectionDays(1);
+        SetWeekCount(1);
     }
     protected override void AdjustViewStart(DateTime firstDate, bool normalizeDate)
     {
@@ -264,9 +260,7 @@ namespace C1.Win.MisaVia.UI
       PrepareLayout(g);
       // calculating the height of the grid header
       Size size = (new TextElement(GetStyles().MonthViewGridHeader)).Measure(g, " MM");
-      int gridHeaderEl = size.Height;
-      int gridHeaderH;
-      gridHeaderH = gridHeaderEl + GetStyles().MonthViewGridHeader.Padding.Height;
+      int gridHeaderH = size.Height + GetStyles().MonthViewGridHeader.Padding.Height;
       if (gridHeaderH > 0)
       {
         // Row 1 of each group holds the day-name header.
@@ -309,12 +303,11 @@ namespace C1.Win.MisaVia.UI
       return _weeksCount;
     }
     /// <summary>
-    /// Hides the base method; here the argument is a week count, and the day count is derived as
-    /// weeks times seven.
+    /// Sets the week count; the day count is derived as weeks times seven.
     /// </summary>
-    internal new void SetSelectionDays(int weeksCount)
+    internal void SetWeekCount(int weekCount)
     {
-      _weeksCount = weeksCount;
+      _weeksCount = weekCount;
       _daysCount = _weeksCount * 7;
     }
     internal void ScrollElementIntoView(Element element)
@@ -322,7 +315,7 @@ namespace C1.Win.MisaVia.UI
       Rectangle clntRect = GetHostControl().ClientRectangle;
       Rectangle elementRect = element.GetBounds(this);
       elementRect.Y += GetHostControl().ScrollPosition.Y;
-      bool bmt = true;
+      bool scrollNeeded = true;
       Point scrollOrig = GetScrollOrigin();
       // Clips the visible area below the day headers so a cell behind the header counts as hidden.
       if (scrollOrig != Point.Empty)
@@ -332,9 +325,9 @@ namespace C1.Win.MisaVia.UI
         clntRect.Height -= scrollOrig.Y;
       }
       if ((elementRect.Bottom <= clntRect.Bottom) && (elementRect.Top >= clntRect.Top))
-        bmt = false;
+        scrollNeeded = false;
       scrollOrig = Point.Empty;
-      if (bmt)
+      if (scrollNeeded)
       {
         // Scrolls only by the amount needed to bring the bottom or top edge of the element into
         // view.
@@ -343,7 +336,7 @@ namespace C1.Win.MisaVia.UI
         else if (elementRect.Top < clntRect.Top)
           scrollOrig.Y = clntRect.Top - elementRect.Top;
       }
-      if (bmt && scrollOrig != Point.Empty)
+      if (scrollNeeded && scrollOrig != Point.Empty)
       {
         scrollOrig.Y += GetHostControl().ScrollPosition.Y;
         scrollOrig.Y = -ScrollTo(-scrollOrig.Y);
