@@ -22,8 +22,8 @@ namespace C1.Win.MisaVia.UI
       return ScheduleStyles.WeekTab;
     }
 
-    internal MonthGroupRow(WeekTabMonthView parent, CalendarInfo dt, DateTime firstDate, DateTime lastDate, ScheduleGroupItem gi)
-      : base(parent, dt, firstDate, 2, 2, gi)
+    internal MonthGroupRow(WeekTabMonthView parent, CalendarInfo calendarInfo, DateTime firstDate, DateTime lastDate, ScheduleGroupItem gi)
+      : base(parent, calendarInfo, firstDate, 2, 2, gi)
     {
       this.DayGrid = new GridTable(1, 7);
       _showWeekends = true;
@@ -81,23 +81,23 @@ namespace C1.Win.MisaVia.UI
       else
         HighlightStyle = this.GetDayHeaderStyle();
       int idx = 0;
-      Style wTwabStyle = new Style();
-      wTwabStyle.BackColor = style.BackColor;
-      wTwabStyle.BorderColor = ScheduleStyles.MonthDayHeader.BorderColor;
-      wTwabStyle.Border = new Thickness(0, 0, 1, 0);
-      Style wTwabsStyleAlt = GetWeekTabStyle().Clone();
-      string wtFor = DisplaySettings.ShortMonthDayFormat;
+      Style weekTabStyle = new Style();
+      weekTabStyle.BackColor = style.BackColor;
+      weekTabStyle.BorderColor = ScheduleStyles.MonthDayHeader.BorderColor;
+      weekTabStyle.Border = new Thickness(0, 0, 1, 0);
+      Style weekTabLabelStyle = GetWeekTabStyle().Clone();
+      string shortMonthDayFormat = DisplaySettings.ShortMonthDayFormat;
       while (firstDate <= lastDate)
       {
-        WeekColumn[idx, 0].Element = new WeekTab(wTwabStyle, this, firstDate, wTwabsStyleAlt);
+        WeekColumn[idx, 0].Element = new WeekTab(weekTabStyle, this, firstDate, weekTabLabelStyle);
         for (int j = 0; j < 7; j++) // 7 columns only
         {
           // Months alternate in style by their distance from the current month, so even offsets
           // use the plain style.
           if ((firstDate.Month - DateTime.Today.Month) % 2 == 0)
-            table[idx, j].Element = DayColumn.CreateStyled(this, firstDate, false, null, null, LocaleSettings.CultureInfo, wtFor);
+            table[idx, j].Element = DayColumn.CreateStyled(this, firstDate, false, null, null, LocaleSettings.CultureInfo, shortMonthDayFormat);
           else
-            table[idx, j].Element = DayColumn.CreateStyled(this, firstDate, true, HighlightStyle, AlternateStyle, LocaleSettings.CultureInfo, wtFor);
+            table[idx, j].Element = DayColumn.CreateStyled(this, firstDate, true, HighlightStyle, AlternateStyle, LocaleSettings.CultureInfo, shortMonthDayFormat);
           firstDate = firstDate.AddDays(1);
         }
         idx++;
@@ -139,17 +139,17 @@ namespace C1.Win.MisaVia.UI
       if (!ScheduleControl.ShowWeekends)
       {
         DateTime includeDateMax = selEnd.AddDays(7 * ((WeekTabMonthView)m_SchedulePanel).GetWeekCount());
-        int prevocusMonth = selEnd.Month;
+        int prevMonth = selEnd.Month;
         while (selEnd < includeDateMax)
         {
           selEnd = selEnd.AddDays(1);
-          if (selEnd.Month != prevocusMonth)
+          if (selEnd.Month != prevMonth)
           {
             headFirst = FindDayElement(selEnd);
             if (headFirst != null)
             {
               headFirst.SetSelectedStyle(true);
-              prevocusMonth = selEnd.Month;
+              prevMonth = selEnd.Month;
             }
           }
         }
@@ -211,28 +211,28 @@ namespace C1.Win.MisaVia.UI
     }
     public override void OnKeyDown(KeyEventArgs e)
     {
-      TimeSpan ts = System.TimeSpan.FromTicks(0);
+      TimeSpan ts = TimeSpan.FromTicks(0);
       switch (e.KeyCode)
       {
         case Keys.Left:
           // Left and right swap direction in right-to-left layout.
-          ts = RightToLeft ? System.TimeSpan.FromDays(1) : System.TimeSpan.FromDays(-1);
+          ts = RightToLeft ? TimeSpan.FromDays(1) : TimeSpan.FromDays(-1);
           break;
         case Keys.Right:
-          ts = RightToLeft ? System.TimeSpan.FromDays(-1) : System.TimeSpan.FromDays(1);
+          ts = RightToLeft ? TimeSpan.FromDays(-1) : TimeSpan.FromDays(1);
           break;
         case Keys.Up:
-          ts = System.TimeSpan.FromDays(-7);
+          ts = TimeSpan.FromDays(-7);
           break;
         case Keys.Down:
-          ts = System.TimeSpan.FromDays(7);
+          ts = TimeSpan.FromDays(7);
           break;
         case Keys.PageDown:
           // Page keys move by all visible days, e.g. 35 for five weeks.
-          ts = System.TimeSpan.FromDays(m_SchedulePanel.GetDayCount());
+          ts = TimeSpan.FromDays(m_SchedulePanel.GetDayCount());
           break;
         case Keys.PageUp:
-          ts = System.TimeSpan.FromDays(-m_SchedulePanel.GetDayCount());
+          ts = TimeSpan.FromDays(-m_SchedulePanel.GetDayCount());
           break;
       }
       if (ts.Ticks != 0)
@@ -246,16 +246,16 @@ namespace C1.Win.MisaVia.UI
     internal override void ScrollToDate(DateTime t)
     {
       // A date outside the grid has no cell, and nothing is scrolled.
-      DayCell dayView = FindDayCell(t);
-      if (dayView != null)
-        ((WeekTabMonthView)m_SchedulePanel).ScrollElementIntoView(dayView.Parent);
+      DayCell cell = FindDayCell(t);
+      if (cell != null)
+        ((WeekTabMonthView)m_SchedulePanel).ScrollElementIntoView(cell.Parent);
     }
     internal override AppointmentElement CreateAppointmentItem(Appointment appointment, DateTime startTime, DateTime endTime)
     {
-      AppointmentElement ghostRegion = new AppointmentElement(m_SchedulePanel, appointment, true, DisplaySettings.ShowTimeMonthView, DisplaySettings.ShowEndTimeMonthView, startTime, endTime);
-      m_AppointmentItems.Add(ghostRegion);
+      AppointmentElement element = new AppointmentElement(m_SchedulePanel, appointment, true, DisplaySettings.ShowTimeMonthView, DisplaySettings.ShowEndTimeMonthView, startTime, endTime);
+      m_AppointmentItems.Add(element);
       SetDirty(true);
-      return ghostRegion;
+      return element;
     }
     #endregion Overridden methods and properties
 
