@@ -12,7 +12,7 @@ namespace C1.Win.MisaVia.UI
     /// </summary>
     internal class WeekGroupView : DayRowBase
     {
-        internal WeekGroupView(ViewBase view, CalendarInfo model, System.DateTime firstDateTime, System.DateTime lastDateTime, ScheduleGroupItem groupItem)
+        internal WeekGroupView(ViewBase view, CalendarInfo model, DateTime firstDateTime, DateTime lastDateTime, ScheduleGroupItem groupItem)
           : base(view, model, firstDateTime, 1, 1, groupItem)
         {
             if (ScheduleControl.VisibleGroupItems.Count == 0)
@@ -39,25 +39,25 @@ namespace C1.Win.MisaVia.UI
             {
                 header = DayColumn.CreateDay(this, firstDateTime, false, LocaleSettings.CultureInfo);
                 table[row, 0].Element = header;
-                firstDateTime += System.TimeSpan.FromDays(1);
+                firstDateTime += TimeSpan.FromDays(1);
                 header = DayColumn.CreateDay(this, firstDateTime, false, LocaleSettings.CultureInfo);
                 table[row, 1].Element = header;
-                firstDateTime += System.TimeSpan.FromDays(1);
+                firstDateTime += TimeSpan.FromDays(1);
                 ++row;
                 header = DayColumn.CreateDay(this, firstDateTime, false, LocaleSettings.CultureInfo);
                 table[row, 0].Element = header;
-                firstDateTime += System.TimeSpan.FromDays(1);
+                firstDateTime += TimeSpan.FromDays(1);
                 header = DayColumn.CreateDay(this, firstDateTime, false, LocaleSettings.CultureInfo);
                 table[row, 1].Element = header;
-                firstDateTime += System.TimeSpan.FromDays(1);
+                firstDateTime += TimeSpan.FromDays(1);
                 ++row;
                 header = DayColumn.CreateDay(this, firstDateTime, false, LocaleSettings.CultureInfo);
                 table[row, 0].Element = header;
-                firstDateTime += System.TimeSpan.FromDays(1);
+                firstDateTime += TimeSpan.FromDays(1);
                 header = DayColumn.CreateDay(this, firstDateTime, true, LocaleSettings.CultureInfo);
                 table[row, 1].Element = header;
                 // The last slot already holds two days, so the date moves on by two.
-                firstDateTime += System.TimeSpan.FromDays(2);
+                firstDateTime += TimeSpan.FromDays(2);
                 ++row;
             }
             RefreshDayCells();
@@ -75,7 +75,7 @@ namespace C1.Win.MisaVia.UI
             }
         }
 
-        protected override DayCell FindDayCell(System.DateTime time)
+        protected override DayCell FindDayCell(DateTime time)
         {
             if (time.Date < date)
             {
@@ -101,7 +101,7 @@ namespace C1.Win.MisaVia.UI
             }
         }
 
-        protected override DateLabel FindDayElement(System.DateTime time)
+        protected override DateLabel FindDayElement(DateTime time)
         {
             if (time.Date < date)
             {
@@ -131,30 +131,30 @@ namespace C1.Win.MisaVia.UI
             return HitTestChildren(pt);
         }
 
-        public override void OnKeyDown(System.Windows.Forms.KeyEventArgs e)
+        public override void OnKeyDown(KeyEventArgs e)
         {
-            System.TimeSpan delta = System.TimeSpan.FromTicks(0);
+            TimeSpan delta = TimeSpan.FromTicks(0);
             switch (e.KeyCode)
             {
-                case (System.Windows.Forms.Keys.Left):
+                case (Keys.Left):
                     // Left and Right swap meaning under right-to-left; Up and Down always move one
                     // day, and Page Up and Page Down move a week.
-                    delta = (RightToLeft ? System.TimeSpan.FromDays(1) : System.TimeSpan.FromDays(-1));
+                    delta = (RightToLeft ? TimeSpan.FromDays(1) : TimeSpan.FromDays(-1));
                     break;
-                case (System.Windows.Forms.Keys.Up):
-                    delta = System.TimeSpan.FromDays(-1);
+                case (Keys.Up):
+                    delta = TimeSpan.FromDays(-1);
                     break;
-                case (System.Windows.Forms.Keys.Right):
-                    delta = (RightToLeft ? System.TimeSpan.FromDays(-1) : System.TimeSpan.FromDays(1));
+                case (Keys.Right):
+                    delta = (RightToLeft ? TimeSpan.FromDays(-1) : TimeSpan.FromDays(1));
                     break;
-                case (System.Windows.Forms.Keys.Down):
-                    delta = System.TimeSpan.FromDays(1);
+                case (Keys.Down):
+                    delta = TimeSpan.FromDays(1);
                     break;
-                case (System.Windows.Forms.Keys.Next):
-                    delta = System.TimeSpan.FromDays(7);
+                case (Keys.Next):
+                    delta = TimeSpan.FromDays(7);
                     break;
-                case (System.Windows.Forms.Keys.Prior):
-                    delta = System.TimeSpan.FromDays(-7);
+                case (Keys.Prior):
+                    delta = TimeSpan.FromDays(-7);
                     break;
             }
             if (delta.Ticks != 0)
@@ -165,16 +165,16 @@ namespace C1.Win.MisaVia.UI
             }
         }
 
-        internal override void ScrollToDate(System.DateTime date)
+        internal override void ScrollToDate(DateTime date)
         {
-            int delta = GetDateTop(date);
+            int top = GetDateTop(date);
             // Scrolling is set through a negative offset of the day's top, and the current date is
             // then synced from the groups.
-            m_SchedulePanel.GetHostControl().ScrollPosition = new Point(0, -delta);
+            m_SchedulePanel.GetHostControl().ScrollPosition = new Point(0, -top);
             m_SchedulePanel.SyncDateFromGroups();
         }
 
-        internal override AppointmentElement CreateAppointmentItem(Appointment apt, System.DateTime aptStart, System.DateTime aptEnd)
+        internal override AppointmentElement CreateAppointmentItem(Appointment apt, DateTime aptStart, DateTime aptEnd)
         {
             AppointmentElement aptLayout = new AppointmentElement(m_SchedulePanel, apt, true, true, DisplaySettings.ShowEndTimeWeekView, aptStart, aptEnd);
             m_AppointmentItems.Add(aptLayout);
@@ -232,7 +232,7 @@ namespace C1.Win.MisaVia.UI
             return RowHeight * 3;
         }
 
-        internal override void RebuildLayout(bool value)
+        internal override void RebuildLayout(bool rebuildDates)
         {
             Style.BackColor = GetSchedule().BackColor;
             RightToLeft = GetHostControl().RightToLeft == System.Windows.Forms.RightToLeft.Yes;
@@ -249,7 +249,7 @@ namespace C1.Win.MisaVia.UI
             NavigateToDate(FirstDate, false);
         }
 
-        protected override void AdjustViewStart(DateTime date, bool value)
+        protected override void AdjustViewStart(DateTime date, bool normalizeDate)
         {
             if (date > CalendarSettings.LastDate)
             {
