@@ -16,7 +16,7 @@ namespace C1.Win.MisaVia.UI
         DateTime date;
         DateTime goalDate;
         Element textElement;
-        Element element;
+        Element arrowElement;
         #endregion
 
         #region Initialization & disposal
@@ -31,31 +31,31 @@ namespace C1.Win.MisaVia.UI
             base.Style.Disabled.BackColor = ChangeColor(base.Style.BackColor, false);
             base.Style.Disabled.BackColor2 = ChangeColor(base.Style.BackColor2, false);
 
-            Style oldHotStyle = new Style();
-            oldHotStyle.ForeColor = style.ForeColor == Color.Transparent ? Color.Black : style.ForeColor;
-            oldHotStyle.VerticalAlignment = Alignment.Center;
-            oldHotStyle.HorizontalAlignment = Alignment.Center;
+            Style textStyle = new Style();
+            textStyle.ForeColor = style.ForeColor == Color.Transparent ? Color.Black : style.ForeColor;
+            textStyle.VerticalAlignment = Alignment.Center;
+            textStyle.HorizontalAlignment = Alignment.Center;
 
             if (style.Hot != null)
             {
-                oldHotStyle.Hot = oldHotStyle.Clone();
+                textStyle.Hot = textStyle.Clone();
                 if (style.Hot.ForeColor != Color.Transparent)
                 {
-                    oldHotStyle.Hot.ForeColor = style.Hot.ForeColor;
+                    textStyle.Hot.ForeColor = style.Hot.ForeColor;
                 }
             }
 
-            oldHotStyle.Disabled = oldHotStyle.Clone();
-            oldHotStyle.Disabled.ForeColor = ChangeColor(oldHotStyle.ForeColor, true);
+            textStyle.Disabled = textStyle.Clone();
+            textStyle.Disabled.ForeColor = ChangeColor(textStyle.ForeColor, true);
 
-            Style distanceStyle = oldHotStyle.Clone();
-            distanceStyle.Padding = new Thickness(2);
+            Style arrowStyle = textStyle.Clone();
+            arrowStyle.Padding = new Thickness(2);
 
             AddChild(new TextElement(""), DockStyle.Top);
-            this.element = new ArrowElement(distanceStyle, renderGoBackArrow);
-            AddChild(element, DockStyle.Top);
+            this.arrowElement = new ArrowElement(arrowStyle, renderGoBackArrow);
+            AddChild(arrowElement, DockStyle.Top);
             AddChild(new TextElement(""), DockStyle.Bottom);
-            this.textElement = new LabelElement(oldHotStyle, value, textDirection);
+            this.textElement = new LabelElement(textStyle, value, textDirection);
             AddChild(textElement, DockStyle.Fill);
 
             // Children 0 and 2 are the empty top and bottom spacers, added in that order, each 7
@@ -72,46 +72,46 @@ namespace C1.Win.MisaVia.UI
         /// Shifts one color channel. Toward disabled, dark values lighten a lot and bright ones dim
         /// slightly: 40 gives 120, 100 gives 130, 200 gives 180.
         /// </summary>
-        private static int ChangeColor(int index, bool toDisabled)
+        private static int ChangeColor(int channel, bool toDisabled)
         {
             if (toDisabled)
             {
-                if (index < 60)
+                if (channel < 60)
                 {
-                    index = index + 80;
+                    channel = channel + 80;
                 }
-                else if (index < 180)
+                else if (channel < 180)
                 {
-                    index = index + 30;
+                    channel = channel + 30;
                 }
                 else
                 {
-                    index = index - 20;
+                    channel = channel - 20;
                 }
             }
             else
             {
-                index = Math.Max(0, index - 16);
+                channel = Math.Max(0, channel - 16);
             }
-            return index;
+            return channel;
         }
 
         private static Color ChangeColor(Color origColor, bool toDisabled)
         {
-            int red = ChangeColor((int)origColor.R, toDisabled);
-            int green = ChangeColor((int)origColor.G, toDisabled);
-            int blue = ChangeColor((int)origColor.B, toDisabled);
-            return Color.FromArgb((int)origColor.A, red, green, blue);
+            int red = ChangeColor(origColor.R, toDisabled);
+            int green = ChangeColor(origColor.G, toDisabled);
+            int blue = ChangeColor(origColor.B, toDisabled);
+            return Color.FromArgb(origColor.A, red, green, blue);
         }
         #endregion
 
         #region Overrides
-        protected override void OnStateChanged(C1.Framework.Element.ElementFlags oldFlags)
+        protected override void OnStateChanged(ElementFlags oldFlags)
         {
             if (this.textElement != null)
             {
                 // Hover is mirrored onto the arrow and the text so they highlight with the panel.
-                this.element.IsHot = this.textElement.IsHot = this.IsHot;
+                this.arrowElement.IsHot = this.textElement.IsHot = this.IsHot;
             }
             base.OnStateChanged(oldFlags);
         }
@@ -120,7 +120,7 @@ namespace C1.Win.MisaVia.UI
         {
             base.OnClick(e);
             // Navigation happens after the base click handling and only for the left button.
-            if (((System.Windows.Forms.MouseEventArgs)e).Button == System.Windows.Forms.MouseButtons.Left)
+            if (((MouseEventArgs)e).Button == MouseButtons.Left)
             {
                 ((ScheduleEngine)this.HostControl).GetSchedule().GoToDate(this.goalDate);
             }
@@ -136,11 +136,8 @@ namespace C1.Win.MisaVia.UI
         internal void SetDate(DateTime value)
         {
             this.goalDate = value;
-            Element element = this.element;
-            bool flag;
             // The link is enabled only when the goal date differs from the panel's own date.
-            this.textElement.Enabled = flag = (base.Enabled = this.goalDate != this.date);
-            element.Enabled = flag;
+            this.arrowElement.Enabled = this.textElement.Enabled = base.Enabled = this.goalDate != this.date;
         }
         #endregion
     }
@@ -150,12 +147,12 @@ namespace C1.Win.MisaVia.UI
         internal PreviousLinkPanel(Style style, string value, TextDirection textDirection, DateTime date)
             : base(style, value, true, textDirection, date)
         {
-            Style revStyle = Style.Disabled;
+            Style disabledStyle = Style.Disabled;
             Style thisStyle = Style;
             // The rounded corners sit on the side facing away from the previous link.
             Corners corners = new Corners(0, 6, 0, 6);
             thisStyle.Corners = corners;
-            revStyle.Corners = corners;
+            disabledStyle.Corners = corners;
             if (Style.Hot != null)
             {
                 Style.Hot.Corners = new Corners(0, 6, 0, 6);
@@ -168,11 +165,11 @@ namespace C1.Win.MisaVia.UI
         internal NextLinkPanel(Style style, string value, TextDirection textDirection, DateTime date)
             : base(style, value, false, textDirection, date)
         {
-            Style revStyle = Style.Disabled;
+            Style disabledStyle = Style.Disabled;
             Style thisStyle = Style;
             Corners corners = new Corners(6, 0, 6, 0);
             thisStyle.Corners = corners;
-            revStyle.Corners = corners;
+            disabledStyle.Corners = corners;
             if (Style.Hot != null)
             {
                 Style.Hot.Corners = new Corners(6, 0, 6, 0);
