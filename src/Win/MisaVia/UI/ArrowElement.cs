@@ -5,17 +5,17 @@ using C1.Framework;
 namespace C1.Win.MisaVia.UI
 {
     /// <summary>
-    /// Draws a bar with a chevron next to it, at the left edge when trueFalse is set (back arrow)
+    /// Draws a bar with a chevron next to it, at the left edge when backArrow is set (back arrow)
     /// and mirrored at the right otherwise.
     /// </summary>
     internal class ArrowElement : ValueElement
     {
-        bool trueFalse;
+        bool backArrow;
 
-        internal ArrowElement(Style style, bool trueFalse)
+        internal ArrowElement(Style style, bool backArrow)
             : base(style, " ")
         {
-            this.trueFalse = trueFalse;
+            this.backArrow = backArrow;
         }
 
         public override void RenderContent(Graphics g, Rectangle r)
@@ -40,7 +40,7 @@ namespace C1.Win.MisaVia.UI
                         w = h;
                     }
                     int shift = r.Height / 2 - h;
-                    if (trueFalse)
+                    if (backArrow)
                     {
                         g.DrawLine(pen, r.Left + 2, r.Top, r.Left + 2, r.Bottom);
                         Point endPoint = new Point(r.Left + 5, r.Top + h + shift);
