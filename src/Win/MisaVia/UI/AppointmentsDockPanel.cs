@@ -18,7 +18,7 @@ namespace C1.Win.MisaVia.UI
         Style normalStyle;
         Style selectedStyle;
 
-        System.Globalization.CultureInfo cultInfo;
+        CultureInfo cultInfo;
         bool isDay;
         string zeroFormat;
 
@@ -26,11 +26,11 @@ namespace C1.Win.MisaVia.UI
         /// Convenience overload that builds a non-day label, so the caption always shows the full
         /// date pattern.
         /// </summary>
-        internal DateLabel(Style style, Style selectedStyle, DateTime time, System.Globalization.CultureInfo cultInfo, string zeroFormat = "%d") :
+        internal DateLabel(Style style, Style selectedStyle, DateTime time, CultureInfo cultInfo, string zeroFormat = "%d") :
             this(style, selectedStyle, time, cultInfo, false, zeroFormat)
         { }
 
-        internal DateLabel(Style style, Style selectedStyle, DateTime time, System.Globalization.CultureInfo cultInfo, bool isDay, string zeroFormat)
+        internal DateLabel(Style style, Style selectedStyle, DateTime time, CultureInfo cultInfo, bool isDay, string zeroFormat)
             : base(style, time.ToString(style.Format, cultInfo))
         {
             this.zeroFormat = zeroFormat;
@@ -55,7 +55,7 @@ namespace C1.Win.MisaVia.UI
             ShowFocusRectangle = false;
         }
 
-        public System.DateTime GetCellDate()
+        public DateTime GetCellDate()
         {
             return CellDate;
         }
@@ -91,7 +91,7 @@ namespace C1.Win.MisaVia.UI
             {
                 // The style's format is turned into a date pattern; for day labels the year parts
                 // are stripped below, except on January 1.
-                string str = Utils.ParseDateFormatIntoDatePattern(Style.Format, cultInfo).Trim();
+                string pattern = Utils.ParseDateFormatIntoDatePattern(Style.Format, cultInfo).Trim();
                 if (isDay)
                 {
                     if (!(CellDate.Day == 1 && CellDate.Month == 1))
@@ -99,20 +99,20 @@ namespace C1.Win.MisaVia.UI
                         string separator = cultInfo.DateTimeFormat.DateSeparator;
                         // Removing the year can leave a dangling comma or separator, as in "d/M/"
                         // from "d/M/yyyy", and the checks below trim one from each end.
-                        str = str.Replace("y", "").Trim();
-                        str = str.Replace("Y", "").Trim();
+                        pattern = pattern.Replace("y", "").Trim();
+                        pattern = pattern.Replace("Y", "").Trim();
 
-                        if (str.EndsWith(",") || str.EndsWith(separator))
+                        if (pattern.EndsWith(",") || pattern.EndsWith(separator))
                         {
-                            str = str.Remove(str.Length - 1, 1).Trim();
+                            pattern = pattern.Remove(pattern.Length - 1, 1).Trim();
                         }
-                        if (str.StartsWith(",") || str.StartsWith(separator))
+                        if (pattern.StartsWith(",") || pattern.StartsWith(separator))
                         {
-                            str = str.Remove(0, 1).Trim();
+                            pattern = pattern.Remove(0, 1).Trim();
                         }
                     }
                 }
-                Value = CellDate.Date.ToString(str, cultInfo);
+                Value = CellDate.Date.ToString(pattern, cultInfo);
             }
             else
             {
@@ -137,21 +137,21 @@ namespace C1.Win.MisaVia.UI
     {
         DayRowBase dayRow;
         bool renderEndingEqualStarting;
-        System.Globalization.CultureInfo cultInfo;
+        CultureInfo cultInfo;
 
-        internal static DayColumn CreateDay(DayRowBase dayRow, System.DateTime time, bool renderEndingEqualStarting, System.Globalization.CultureInfo cultInfo)
+        internal static DayColumn CreateDay(DayRowBase dayRow, DateTime time, bool renderEndingEqualStarting, CultureInfo cultInfo)
         {
             // The plain day form passes an empty zero format, which SetFullDate only uses on
             // labels that are not day labels.
             return new DayColumn(dayRow, time, renderEndingEqualStarting, false, null, null, false, cultInfo, "");
         }
 
-        internal static DayColumn CreateStyled(DayRowBase dayRow, System.DateTime time, bool isDay, Style styleWeekDay, Style styleDayOfMonth, System.Globalization.CultureInfo cultInfo, string zeroFormat)
+        internal static DayColumn CreateStyled(DayRowBase dayRow, DateTime time, bool isDay, Style styleWeekDay, Style styleDayOfMonth, CultureInfo cultInfo, string zeroFormat)
         {
             return new DayColumn(dayRow, time, false, isDay, styleWeekDay, styleDayOfMonth, true, cultInfo, zeroFormat);
         }
 
-        private DayColumn(DayRowBase dayRow, System.DateTime time, bool renderEndingEqualStarting, bool isDay, Style styleWeekDay, Style styleDayOfMonth, bool longDayFormat, System.Globalization.CultureInfo cultInfo, string zeroFormat)
+        private DayColumn(DayRowBase dayRow, DateTime time, bool renderEndingEqualStarting, bool isDay, Style styleWeekDay, Style styleDayOfMonth, bool longDayFormat, CultureInfo cultInfo, string zeroFormat)
         {
             this.dayRow = dayRow;
             this.renderEndingEqualStarting = renderEndingEqualStarting;
@@ -242,13 +242,13 @@ namespace C1.Win.MisaVia.UI
     internal class WeekTab : DockPanel
     {
         ViewBase view;
-        System.DateTime date;
+        DateTime date;
         string dayOfMonth;
         string dayOfMonthDay;
         LabelElement elDayOfMonth;
         bool renderHighLight;
 
-        internal WeekTab(Style style, MonthGroupRow row, System.DateTime time, Style labelStyle)
+        internal WeekTab(Style style, MonthGroupRow row, DateTime time, Style labelStyle)
         {
             view = row.m_SchedulePanel;
             renderHighLight = view.GetSchedule().Theme.WeekTabStyle == WeekTabStyle.Office2016;
@@ -259,10 +259,10 @@ namespace C1.Win.MisaVia.UI
 
             this.Style = style;
 
-            System.Globalization.CultureInfo cInfo = view.GetSchedule().CalendarInfo.CultureInfo;
-            System.Globalization.DateTimeFormatInfo dFormatInfo = cInfo.DateTimeFormat;
+            CultureInfo cInfo = view.GetSchedule().CalendarInfo.CultureInfo;
+            DateTimeFormatInfo dFormatInfo = cInfo.DateTimeFormat;
 
-            System.DateTime timeLastDay = date.AddDays(6);
+            DateTime timeLastDay = date.AddDays(6);
             string dateSeparator = dFormatInfo.DateSeparator;
             if (format == WeekTabFormat.WeekNumber)
             {
@@ -378,7 +378,7 @@ namespace C1.Win.MisaVia.UI
             if ((dayOfMonth != dayOfMonthDay) && (contentBounds.Height > 0 && contentBounds.Width > 0))
             {
                 string str = dayOfMonth;
-                if (System.Windows.Forms.TextRenderer.MeasureText(g, str, elDayOfMonth.Style.Font, contentBounds.Size, System.Windows.Forms.TextFormatFlags.SingleLine | System.Windows.Forms.TextFormatFlags.LeftAndRightPadding).Width > contentBounds.Height)
+                if (TextRenderer.MeasureText(g, str, elDayOfMonth.Style.Font, contentBounds.Size, TextFormatFlags.SingleLine | TextFormatFlags.LeftAndRightPadding).Width > contentBounds.Height)
                 {
                     str = dayOfMonthDay;
                 }
@@ -391,9 +391,9 @@ namespace C1.Win.MisaVia.UI
         {
             // The cast assumes clicks always arrive as MouseEventArgs; only the left button opens
             // the week.
-            if (((System.Windows.Forms.MouseEventArgs)e).Button == System.Windows.Forms.MouseButtons.Left)
+            if (((MouseEventArgs)e).Button == MouseButtons.Left)
             {
-                System.DateTime[] days = new System.DateTime[]
+                DateTime[] days = new DateTime[]
                     {
             date, date.AddDays(1), date.AddDays(2), date.AddDays(3), date.AddDays(4), date.AddDays(5), date.AddDays(6)
                     };
