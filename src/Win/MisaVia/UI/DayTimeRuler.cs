@@ -151,9 +151,9 @@ namespace C1.Win.MisaVia.UI
 			}
 
 			// Current time
-			if (headerText != null)
+			if (currentTimeMarker != null)
 			{
-				headerText.Visible = false;
+				currentTimeMarker.Visible = false;
 
 				// Only the time of day is kept and moved onto the first shown date, so the marker
 				// appears on the ruler even when today is not the first displayed day.
@@ -182,23 +182,23 @@ namespace C1.Win.MisaVia.UI
 							// Example: a 30 pixel row with 10 of 30 minutes elapsed gives 30 * 10
 							// / 30 = 10 pixels below the row top, then 12 is subtracted so the 12
 							// pixel marker ends at the current time.
-							headerText.Top = element.Top + shift - 12 + element.Height * (int)obNow.Subtract(this.dates[index]).TotalMinutes / (int)host.GetSlotDuration().TotalMinutes + ((GroupedScheduleView)host).GetMainScrollOffset();
-							headerText.Height = 12;
-							headerText.Visible = true;
+							currentTimeMarker.Top = element.Top + shift - 12 + element.Height * (int)obNow.Subtract(this.dates[index]).TotalMinutes / (int)host.GetSlotDuration().TotalMinutes + ((GroupedScheduleView)host).GetMainScrollOffset();
+							currentTimeMarker.Height = 12;
+							currentTimeMarker.Visible = true;
 							// A marker that rises above the scroll area is clipped to the visible
 							// part, or hidden when none of its 12 pixels is visible.
-							if (headerText.Top < shift)
+							if (currentTimeMarker.Top < shift)
 							{
-								if (headerText.Top + 12 < shift)
+								if (currentTimeMarker.Top + 12 < shift)
 								{
-									headerText.Visible = false;
+									currentTimeMarker.Visible = false;
 
 									return;
 								}
 								else
 								{
-									headerText.Height = headerText.Top + 12 - shift;
-									headerText.Top = shift;
+									currentTimeMarker.Height = currentTimeMarker.Top + 12 - shift;
+									currentTimeMarker.Top = shift;
 								}
 							}
 						}
@@ -246,13 +246,13 @@ namespace C1.Win.MisaVia.UI
 			C1.Framework.Style obFs2 = scheduleControl.GetStyles().CurrentTime.Clone();
 			obFs2.Border = new C1.Framework.Thickness(obFs2.Border.Left, 0, obFs2.Border.Right,
 			obFs2.Border.Bottom);
-			headerText = new C1.Framework.TextElement(obFs2);
+			currentTimeMarker = new C1.Framework.TextElement(obFs2);
 
-			headerText.Left = 3;
-			headerText.Width = this.Width - 3;
-			headerText.Height = 12;
+			currentTimeMarker.Left = 3;
+			currentTimeMarker.Width = this.Width - 3;
+			currentTimeMarker.Height = 12;
 
-			this.Parent.Children.Add(this.headerText);
+			this.Parent.Children.Add(this.currentTimeMarker);
 		}
 
 		/// <summary>
@@ -261,9 +261,9 @@ namespace C1.Win.MisaVia.UI
         /// <param name="intLeft">Left</param>
 		internal void SetCurrentTimeMarkerLeft(int intLeft)
 		{
-			if (headerText != null)
+			if (currentTimeMarker != null)
 			{
-				headerText.Left = intLeft + 3;
+				currentTimeMarker.Left = intLeft + 3;
 			}
 		}
 

@@ -26,7 +26,7 @@ namespace C1.Win.MisaVia.UI
 		protected List<DateTime> dates;
 		protected ScheduleEngine scheduleControl;
 		protected ViewBase host;
-		protected TextElement headerText;
+		protected TextElement currentTimeMarker;
 		protected ScrollablePanel scrollPanel;
 		protected GridPanel headerPanel;
 		protected Style primaryStyle;

@@ -243,9 +243,9 @@ namespace C1.Win.MisaVia.UI
 			int intTimeLineWidth = scrollPanel.ContentBounds.Width;
 
 			// Current time
-			if (headerText != null)
+			if (currentTimeMarker != null)
 			{
-				headerText.Visible = false;
+				currentTimeMarker.Visible = false;
 
 				System.DateTime obNow = System.DateTime.UtcNow.ToLocalTime();
 
@@ -271,12 +271,12 @@ namespace C1.Win.MisaVia.UI
 
 							// In right to left mode the column position is mirrored against the
 							// content width and scroll, so the offset is subtracted.
-							headerText.Left = intStackLeft + ((C1.Framework.Element)obColumn).Left + obColumn.Width - intOffset - (intContentWidth + intScrollX - intTimeLineWidth);
+							currentTimeMarker.Left = intStackLeft + ((C1.Framework.Element)obColumn).Left + obColumn.Width - intOffset - (intContentWidth + intScrollX - intTimeLineWidth);
 
-							if (headerText.Left < intTimeLineWidth && headerText.Left > intStackLeft)
+							if (currentTimeMarker.Left < intTimeLineWidth && currentTimeMarker.Left > intStackLeft)
 							{
-								headerText.Width = headerText.Left + 12 > intTimeLineWidth ? intTimeLineWidth - headerText.Left : 12;
-								headerText.Visible = true;
+								currentTimeMarker.Width = currentTimeMarker.Left + 12 > intTimeLineWidth ? intTimeLineWidth - currentTimeMarker.Left : 12;
+								currentTimeMarker.Visible = true;
 							}
 						}
 						else
@@ -285,17 +285,17 @@ namespace C1.Win.MisaVia.UI
 
 							// The 12 pixel marker is drawn to the left of the current time; if
 							// part of it is left of the view it is cut to the view edge.
-							headerText.Left = intViewLeft - 12 + ((C1.Framework.Element)obColumn).Left + intScrollX + intOffset;
+							currentTimeMarker.Left = intViewLeft - 12 + ((C1.Framework.Element)obColumn).Left + intScrollX + intOffset;
 
-							if (headerText.Left + 12 >= intViewLeft)
+							if (currentTimeMarker.Left + 12 >= intViewLeft)
 							{
-								headerText.Width = 12;
-								headerText.Visible = true;
+								currentTimeMarker.Width = 12;
+								currentTimeMarker.Visible = true;
 
-								if (headerText.Left < intViewLeft)
+								if (currentTimeMarker.Left < intViewLeft)
 								{
-									headerText.Width = headerText.Left + 12 - intViewLeft;
-									headerText.Left = intViewLeft;
+									currentTimeMarker.Width = currentTimeMarker.Left + 12 - intViewLeft;
+									currentTimeMarker.Left = intViewLeft;
 								}
 							}
 						}
@@ -392,14 +392,14 @@ namespace C1.Win.MisaVia.UI
 		 */
 		internal override void ApplyLayout()
 		{
-			headerText = new C1.Framework.TextElement(scheduleControl.GetStyles().CurrentTimeVertical);
-			headerText.Top = ((C1.Framework.Element)base.Rows[0]).Top + 3;
-			headerText.Width = 12;
+			currentTimeMarker = new C1.Framework.TextElement(scheduleControl.GetStyles().CurrentTimeVertical);
+			currentTimeMarker.Top = ((C1.Framework.Element)base.Rows[0]).Top + 3;
+			currentTimeMarker.Width = 12;
 			// With a one day scale the rulers have zero height, so the marker spans the day row
 			// instead.
-			headerText.Height = rulerHeight == 0 ? timelineHeight : rulerHeight + minuteRulerHeight - 4;
+			currentTimeMarker.Height = rulerHeight == 0 ? timelineHeight : rulerHeight + minuteRulerHeight - 4;
 
-			base.Parent.Children.Add(headerText);
+			base.Parent.Children.Add(currentTimeMarker);
 		}
 
 		/// <summary>
