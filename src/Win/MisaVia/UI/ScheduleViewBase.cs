@@ -50,7 +50,7 @@ namespace C1.Win.MisaVia.UI
 
 		protected abstract void OnCultureChanged();
 
-		internal abstract void SetColumnCount(int count);
+		internal abstract void SetColumnCount(int size);
 
 		#endregion
 
@@ -74,7 +74,7 @@ namespace C1.Win.MisaVia.UI
 		/// <summary>
 		/// Gets if this view represents hourly based view.
 		/// </summary>
-		internal bool IsAllDayView 
+		internal bool IsTimeScaled 
 		{ 
 			get 
 			{
@@ -174,16 +174,16 @@ namespace C1.Win.MisaVia.UI
 						continue;
 					}
 
-					DateTime area = start + interval;
+					DateTime slotEnd = start + interval;
 
-					if (!IsLabelHour(start, area, minimalLabelTime, maximalLabelTime))
+					if (!IsLabelHour(start, slotEnd, minimalLabelTime, maximalLabelTime))
 					{
-						start = area;
+						start = slotEnd;
 						continue;
 					}
 
 					visibleDates.Add(start);
-					start = area;
+					start = slotEnd;
 				}
 			}
 			else
@@ -196,10 +196,10 @@ namespace C1.Win.MisaVia.UI
 						continue;
 					}
 
-					DateTime area = start + interval;
+					DateTime slotEnd = start + interval;
 
 					visibleDates.Add(start);
-					start = area;
+					start = slotEnd;
 				}
 			}
 			// After the loop, start is the end of the last generated slot and is added as the
@@ -300,8 +300,7 @@ namespace C1.Win.MisaVia.UI
 
 		private DateTime GetDate(MouseEventArgs e)
 		{
-			Point point = host.ToViewPoint(e.Location);
-			return GetDateAtPoint(point);
+			return GetDateAtPoint(host.ToViewPoint(e.Location));
 		}
 
 		/// <summary>
