@@ -161,7 +161,7 @@ namespace C1.Win.MisaVia.UI
 
 				if (obNow >= FirstDate() && obNow < LastDate())
 				{
-					int shift = ((C1.Framework.Element)this.Rows[1]).Top;
+					int shift = this.Rows[1].Top;
 					int index = this.dates.BinarySearch(obNow);
 
 					if (index < 0)
@@ -177,12 +177,12 @@ namespace C1.Win.MisaVia.UI
 						currentDt = this.dates[index];
 						if (currentDt.Add(host.GetSlotDuration()) >= obNow)
 						{
-							var element = ((C1.Framework.GridPanel)headerPanel[0, 0].Element).Rows[index];
+							var row = ((C1.Framework.GridPanel)headerPanel[0, 0].Element).Rows[index];
 							// Places the marker inside the slot in proportion to elapsed minutes.
 							// Example: a 30 pixel row with 10 of 30 minutes elapsed gives 30 * 10
 							// / 30 = 10 pixels below the row top, then 12 is subtracted so the 12
 							// pixel marker ends at the current time.
-							currentTimeMarker.Top = element.Top + shift - 12 + element.Height * (int)obNow.Subtract(this.dates[index]).TotalMinutes / (int)host.GetSlotDuration().TotalMinutes + ((GroupedScheduleView)host).GetMainScrollOffset();
+							currentTimeMarker.Top = row.Top + shift - 12 + row.Height * (int)obNow.Subtract(this.dates[index]).TotalMinutes / (int)host.GetSlotDuration().TotalMinutes + ((GroupedScheduleView)host).GetMainScrollOffset();
 							currentTimeMarker.Height = 12;
 							currentTimeMarker.Visible = true;
 							// A marker that rises above the scroll area is clipped to the visible
@@ -212,7 +212,7 @@ namespace C1.Win.MisaVia.UI
 		 */
 		internal override System.DateTime GetDateAtPoint(System.Drawing.Point obPoint)
 		{
-			if (obPoint.Y < ((C1.Framework.Element)this.Rows[1]).Top)
+			if (obPoint.Y < this.Rows[1].Top)
 			{
 				// Points above the ruler map to the first date of the host.
 				return host.VisibleDays[0];
@@ -220,7 +220,7 @@ namespace C1.Win.MisaVia.UI
 
 			// The Y value is turned into content coordinates by taking off the ruler top and the
 			// scroll offset from the host.
-			int intTop = obPoint.Y - ((C1.Framework.Element)this.Rows[1]).Top - ((GroupedScheduleView)host).GetMainScrollOffset();
+			int intTop = obPoint.Y - this.Rows[1].Top - ((GroupedScheduleView)host).GetMainScrollOffset();
 
 			// Find correct row
 			var rows = hourStack.Rows;
@@ -229,8 +229,7 @@ namespace C1.Win.MisaVia.UI
 			{
 				if (intTop >= rows[intCpt].Top && intTop <= rows[intCpt].Bounds.Bottom)
 				{
-					var currentDt = this.host.VisibleDays[0];
-					return currentDt.Add(GetDates()[intCpt].TimeOfDay);
+					return this.host.VisibleDays[0].Add(GetDates()[intCpt].TimeOfDay);
 				}
 			}
 
@@ -243,10 +242,10 @@ namespace C1.Win.MisaVia.UI
 		 */
 		internal override void ApplyLayout()
 		{
-			C1.Framework.Style obFs2 = scheduleControl.GetStyles().CurrentTime.Clone();
-			obFs2.Border = new C1.Framework.Thickness(obFs2.Border.Left, 0, obFs2.Border.Right,
-			obFs2.Border.Bottom);
-			currentTimeMarker = new C1.Framework.TextElement(obFs2);
+			C1.Framework.Style obMarkerStyle = scheduleControl.GetStyles().CurrentTime.Clone();
+			obMarkerStyle.Border = new C1.Framework.Thickness(obMarkerStyle.Border.Left, 0, obMarkerStyle.Border.Right,
+			obMarkerStyle.Border.Bottom);
+			currentTimeMarker = new C1.Framework.TextElement(obMarkerStyle);
 
 			currentTimeMarker.Left = 3;
 			currentTimeMarker.Width = this.Width - 3;
@@ -336,7 +335,7 @@ namespace C1.Win.MisaVia.UI
 		/**
 		 * See base class.
 		 */
-		internal override void SetColumnCount(int intWidth)
+		internal override void SetColumnCount(int intMinHeight)
 		{
 			// Get available space
 			int intHeight = base.Parent.Height - base.Rows[0].Height;
@@ -345,7 +344,7 @@ namespace C1.Win.MisaVia.UI
 			base.Rows[1].Height = intHeight;
 			// The stacks take the larger of the requested height and the space left, so the
 			// content is never shorter than the view.
-			headerPanel.Height = hourStack.Height = minuteStack.Height = System.Math.Max(intWidth, intHeight);
+			headerPanel.Height = hourStack.Height = minuteStack.Height = System.Math.Max(intMinHeight, intHeight);
 
 			// Dirty
 			if (base.IsDirty)
