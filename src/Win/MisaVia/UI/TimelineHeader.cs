@@ -96,8 +96,8 @@ namespace C1.Win.MisaVia.UI
 			{
 				// The bold style is chosen by the start of the slot here, not by its end as in the
 				// day ruler.
-				C1.Framework.Style obXs = obTimes[intCpt].TimeOfDay.Minutes % 60 == 0 ? hourStyle : primaryStyle;
-				C1.Framework.Style obMs = secondaryStyle;
+				C1.Framework.Style obHourStyle = obTimes[intCpt].TimeOfDay.Minutes % 60 == 0 ? hourStyle : primaryStyle;
+				C1.Framework.Style obMinuteStyle = secondaryStyle;
 
 				if (intCpt > 0)
 				{
@@ -105,23 +105,23 @@ namespace C1.Win.MisaVia.UI
 					// separators.
 					if (obTimes[intCpt - 1].Date != obTimes[intCpt].Date)
 					{
-						obXs = obXs.Clone();
-						obMs = secondaryStyle.Clone();
+						obHourStyle = obHourStyle.Clone();
+						obMinuteStyle = secondaryStyle.Clone();
 
-						obXs.Border = new C1.Framework.Thickness(2, obXs.Border.Top, obXs.Border.Right, obXs.Border.Bottom);
-						obMs.Border = new C1.Framework.Thickness(2, obMs.Border.Top, obMs.Border.Right, obMs.Border.Bottom);
+						obHourStyle.Border = new C1.Framework.Thickness(2, obHourStyle.Border.Top, obHourStyle.Border.Right, obHourStyle.Border.Bottom);
+						obMinuteStyle.Border = new C1.Framework.Thickness(2, obMinuteStyle.Border.Top, obMinuteStyle.Border.Right, obMinuteStyle.Border.Bottom);
 					}
 				}
 
 				// Create hour line
-				C1.Framework.GridPanel obSubPanel = new C1.Framework.GridPanel(obXs, 1, 2);
+				C1.Framework.GridPanel obSubPanel = new C1.Framework.GridPanel(obHourStyle, 1, 2);
 
 				obSubPanel[0, 0].Element = new C1.Framework.TextElement(primaryStyle);
 				obSubPanel[0, 1].Element = new C1.Framework.TextElement(minuteTextStyle);
 				hourStack[0, intCpt].Element = obSubPanel;
 
 				// Create minutes
-				minuteStack[0, intCpt].Element = new C1.Framework.BasePanel(obMs);
+				minuteStack[0, intCpt].Element = new C1.Framework.BasePanel(obMinuteStyle);
 			}
 
 			// Create the base
@@ -263,7 +263,7 @@ namespace C1.Win.MisaVia.UI
 						C1.Framework.GridColumn obColumn = minuteStack.Columns[intIndex];
 						// Example: a 60 pixel column with 15 of 30 minutes elapsed gives 60 * 15 /
 						// 30 = 30 pixels.
-						int intOffset = ((C1.Framework.Element)obColumn).Bounds.Width * (int)obNow.Subtract(dates[intIndex]).TotalMinutes / (int)host.GetSlotDuration().TotalMinutes;
+						int intOffset = obColumn.Bounds.Width * (int)obNow.Subtract(dates[intIndex]).TotalMinutes / (int)host.GetSlotDuration().TotalMinutes;
 
 						if (RightToLeft)
 						{
@@ -271,7 +271,7 @@ namespace C1.Win.MisaVia.UI
 
 							// In right to left mode the column position is mirrored against the
 							// content width and scroll, so the offset is subtracted.
-							currentTimeMarker.Left = intStackLeft + ((C1.Framework.Element)obColumn).Left + obColumn.Width - intOffset - (intContentWidth + intScrollX - intTimeLineWidth);
+							currentTimeMarker.Left = intStackLeft + obColumn.Left + obColumn.Width - intOffset - (intContentWidth + intScrollX - intTimeLineWidth);
 
 							if (currentTimeMarker.Left < intTimeLineWidth && currentTimeMarker.Left > intStackLeft)
 							{
@@ -281,11 +281,11 @@ namespace C1.Win.MisaVia.UI
 						}
 						else
 						{
-							int intViewLeft = ((C1.Framework.Element)this.Columns[2]).Left;
+							int intViewLeft = this.Columns[2].Left;
 
 							// The 12 pixel marker is drawn to the left of the current time; if
 							// part of it is left of the view it is cut to the view edge.
-							currentTimeMarker.Left = intViewLeft - 12 + ((C1.Framework.Element)obColumn).Left + intScrollX + intOffset;
+							currentTimeMarker.Left = intViewLeft - 12 + obColumn.Left + intScrollX + intOffset;
 
 							if (currentTimeMarker.Left + 12 >= intViewLeft)
 							{
@@ -362,7 +362,7 @@ namespace C1.Win.MisaVia.UI
 		{
 			#region End
 			// Check
-			if (obPoint.X < ((C1.Framework.Element)this.Columns[2]).Left)
+			if (obPoint.X < this.Columns[2].Left)
 			{
 				// Points left of the timeline map to midnight of the first date.
 				return this.GetDates()[0].Date;
@@ -370,7 +370,7 @@ namespace C1.Win.MisaVia.UI
 			#endregion
 
 			// Get tick
-			int intLeft = obPoint.X - ((C1.Framework.Element)this.Columns[2]).Left - ((TimeLineView2)host).GetMainScrollOffset();
+			int intLeft = obPoint.X - this.Columns[2].Left - ((TimeLineView2)host).GetMainScrollOffset();
 
 			// Find correct column
 			var columns = hourStack.Columns;
@@ -393,7 +393,7 @@ namespace C1.Win.MisaVia.UI
 		internal override void ApplyLayout()
 		{
 			currentTimeMarker = new C1.Framework.TextElement(scheduleControl.GetStyles().CurrentTimeVertical);
-			currentTimeMarker.Top = ((C1.Framework.Element)base.Rows[0]).Top + 3;
+			currentTimeMarker.Top = base.Rows[0].Top + 3;
 			currentTimeMarker.Width = 12;
 			// With a one day scale the rulers have zero height, so the marker spans the day row
 			// instead.
@@ -573,7 +573,7 @@ namespace C1.Win.MisaVia.UI
 				
 				// The last day takes the remainder so the columns fill the whole width despite
 				// rounding.
-				dayStack.Columns[intColCount - 1].Width = intWid = ((C1.Framework.Element)dayStack).Width - (intWidth0 * (intColCount - 1));
+				dayStack.Columns[intColCount - 1].Width = intWid = dayStack.Width - (intWidth0 * (intColCount - 1));
 				obLastSeparatorColumn.Width = intWid;
 			}
 
