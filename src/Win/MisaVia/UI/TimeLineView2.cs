@@ -26,12 +26,12 @@ namespace C1.Win.MisaVia.UI
 
         private int lastWidth;
         private bool needsRebuild;
-        private C1.Framework.ScrollBarElement verticalScrollBar;
+        private ScrollBarElement verticalScrollBar;
         private ScrollablePanel rowsPanel;
 
 		/// Constructor
-		internal TimeLineView2(ScheduleEngine plugIn, C1.MisaVia.CalendarInfo linkedDataAgent, DateTime[] dateArray, TimeLineStyleEnum style)
-			: base(plugIn, linkedDataAgent)
+		internal TimeLineView2(ScheduleEngine host, CalendarInfo info, DateTime[] dateArray, TimeLineStyleEnum style)
+			: base(host, info)
 		{
 			timeLineStyle = style;
             this.VisibleDays = new List<DateTime>(dateArray);
@@ -50,7 +50,7 @@ namespace C1.Win.MisaVia.UI
 			verticalScrollBar = new ScrollBarElement(false);
             verticalScrollBar.Width = SystemInformation.VerticalScrollBarWidth;
 			Children.Add(verticalScrollBar);
-			verticalScrollBar.ValueChanged += new EventHandler(ScrollBar_ValueChanged);
+			verticalScrollBar.ValueChanged += new EventHandler(VerticalScrollBar_ValueChanged);
             ApplyScrollBarStyles();
             RebuildLayout(false);
 		}
@@ -206,11 +206,11 @@ namespace C1.Win.MisaVia.UI
 
             rowsPanel.Children.Clear();
 
-            Style tlst = GetStyles().TimeLine.Clone();
-            tlst.Padding = new Thickness(0);
-            tlst.Border = new Thickness(0, 0, 2, 0);
+            Style separatorStyle = GetStyles().TimeLine.Clone();
+            separatorStyle.Padding = new Thickness(0);
+            separatorStyle.Border = new Thickness(0, 0, 2, 0);
 
-            separator = new Element(tlst);
+            separator = new Element(separatorStyle);
             separator.Width = 2;
             separator.Height = SystemInformation.HorizontalScrollBarHeight;
 
@@ -228,17 +228,17 @@ namespace C1.Win.MisaVia.UI
 
             Children.Add(ruler);
 
-            ScheduleGroupItemCollection sgic = GetSchedule().VisibleGroupItems;
+            ScheduleGroupItemCollection groupItems = GetSchedule().VisibleGroupItems;
 
-            GridPanel gp = new GridPanel(sgic.Count, 1);
+            GridPanel rowsGrid = new GridPanel(groupItems.Count, 1);
 
-            for (int i = 0; i < sgic.Count; i++)
+            for (int i = 0; i < groupItems.Count; i++)
             {
-                ViewGroup agen = new GroupDayRow(this, VisibleDays, ruler, sgic[i]);
-                GetGroups().Add(agen);
-                gp[i, 0].Element = (Element)agen;
+                ViewGroup row = new GroupDayRow(this, VisibleDays, ruler, groupItems[i]);
+                GetGroups().Add(row);
+                rowsGrid[i, 0].Element = row;
             }
-            rowsPanel.ContentElement = gp;
+            rowsPanel.ContentElement = rowsGrid;
 
             // The header layout is applied only when today is among the visible days.
             if (VisibleDays.Contains(DateTime.Today))
@@ -301,13 +301,13 @@ namespace C1.Win.MisaVia.UI
             if (GetHostControl().IsWorkingTime && !CalendarSettings.NoWorkingDays)
             {
                 TimeSpan ts = date.Subtract(VisibleDays[0]);
-                int tsd = (int)ts.TotalDays;
+                int dayOffset = (int)ts.TotalDays;
                 // When moving backwards, the count starts from the last visible day and steps
                 // toward earlier dates. The result is sorted afterwards, so the list ends up
                 // ascending either way.
-                DateTime dtInit = tsd < 0 ? VisibleDays[numberOfDays - 1] : VisibleDays[0];
-                date = dtInit.AddDays(tsd);
-                int dd = tsd < 0 ? -1 : 1;
+                DateTime dtInit = dayOffset < 0 ? VisibleDays[numberOfDays - 1] : VisibleDays[0];
+                date = dtInit.AddDays(dayOffset);
+                int step = dayOffset < 0 ? -1 : 1;
 
                 VisibleDays = new List<DateTime>();
 
@@ -316,11 +316,11 @@ namespace C1.Win.MisaVia.UI
                 while (GetDayCount() < numberOfDays)
                 {
                     while (!CalendarSettings.IsWorkingDay(date))
-                        date = date.AddDays(dd);
+                        date = date.AddDays(step);
 
                     VisibleDays.Add(date);
 
-                    date = date.AddDays(dd);
+                    date = date.AddDays(step);
                 }
             }
             else
@@ -344,27 +344,25 @@ namespace C1.Win.MisaVia.UI
 
             int maxHeight = base.Height - ruler.Height - scrollBar.Height;
 
-            ScrollBarElement sr = verticalScrollBar;
-
-            rowsPanel.Height = sr.Height = maxHeight;
+            rowsPanel.Height = verticalScrollBar.Height = maxHeight;
 
             // Each row gets an equal share of the height but never less than 34 pixels. When the
             // rows overflow, the vertical scroll bar takes over.
-            int trackerHeight = Math.Max(maxHeight / GetGroups().Count, 34);
+            int rowHeight = Math.Max(maxHeight / GetGroups().Count, 34);
 
-            foreach (ViewGroup agen in GetGroups())
+            foreach (ViewGroup row in GetGroups())
             {
-                ((GroupDayRow)agen).SetRowHeight(trackerHeight);
+                ((GroupDayRow)row).SetRowHeight(rowHeight);
 
-                maxHeight -= trackerHeight;
+                maxHeight -= rowHeight;
             }
 
             // Leftover pixels from the integer division go to the last row, so the rows fill the
             // panel exactly.
             if (maxHeight > 0)
             {
-                GroupDayRow aga = (GroupDayRow)GetGroups()[GetGroups().Count - 1];
-                aga.SetRowHeight(aga.Height + maxHeight);
+                GroupDayRow lastRow = (GroupDayRow)GetGroups()[GetGroups().Count - 1];
+                lastRow.SetRowHeight(lastRow.Height + maxHeight);
             }
 
             ruler.Columns[1].Width = GetGroups()[0].Columns[1].Width + 2;
@@ -398,13 +396,12 @@ namespace C1.Win.MisaVia.UI
 
             scrollBar.Enabled = scrollBar.Maximum > 0;
 
-            foreach (GroupDayRow agen in GetGroups())
+            foreach (GroupDayRow row in GetGroups())
             {
-                Element ele = (Element)agen;
-                ele.Parent.Width = maxHeight = base.Width;
-                ele.Width = maxHeight;
+                row.Parent.Width = maxHeight = base.Width;
+                row.Width = maxHeight;
 
-                agen.UpdateColumnWidths(newWidth);
+                row.UpdateColumnWidths(newWidth);
             }
 
             ruler.SetColumnCount(newWidth);
@@ -412,13 +409,12 @@ namespace C1.Win.MisaVia.UI
 
         protected override void LayoutChildren(Graphics g)
         {
-            Rectangle crect = base.ContentBounds;
-            Point pt = crect.Location;
+            Point pt = base.ContentBounds.Location;
 
-            foreach (ViewGroup agn in GetGroups())
+            foreach (ViewGroup row in GetGroups())
             {
-                ((Element)agn).Layout(g);
-                agn.LayoutAppointments();
+                row.Layout(g);
+                row.LayoutAppointments();
             }
 
             foreach (Element ele in Children)
@@ -432,9 +428,9 @@ namespace C1.Win.MisaVia.UI
                 pt.Offset(0, ruler.Height);
 
             int maxHeight = 0;
-            foreach (ViewGroup agn in GetGroups())
+            foreach (ViewGroup row in GetGroups())
             {
-                maxHeight += ((Element)agn).Height;
+                maxHeight += row.Height;
             }
 
             // The vertical scroll range is the total row height beyond the panel height.
@@ -483,11 +479,10 @@ namespace C1.Win.MisaVia.UI
             // The 2-pixel separator sits immediately left of the horizontal scroller.
             separator.Location = new Point(scrollBar.Location.X - 2, pt.Y);
 
-            foreach (ViewGroup agn in GetGroups())
+            foreach (ViewGroup row in GetGroups())
             {
-                Element ele = (Element)agn;
-                if (ele.IsDirty)
-                    ele.Layout(g);
+                if (row.IsDirty)
+                    row.Layout(g);
             }
 
             foreach (Element ele in Children)
@@ -516,17 +511,17 @@ namespace C1.Win.MisaVia.UI
             // all rows align.
             int maxWidth = 80;
 
-            foreach (GroupDayRow agn in GetGroups())
+            foreach (GroupDayRow row in GetGroups())
             {
-                sz = agn.MeasureTitle(g);
+                sz = row.MeasureTitle(g);
                 int wd = sz.Width;
                 if (maxWidth < wd)
                     maxWidth = wd;
             }
 
-            foreach (GroupDayRow agn in GetGroups())
+            foreach (GroupDayRow row in GetGroups())
             {
-                agn.Columns[1].Width = maxWidth;
+                row.Columns[1].Width = maxWidth;
             }
 
             PrepareLayout(g);
@@ -534,9 +529,9 @@ namespace C1.Win.MisaVia.UI
 
             base.Layout(g);
 
-            foreach (GroupDayRow agen in GetGroups())
+            foreach (GroupDayRow row in GetGroups())
             {
-                agen.ResetScroll();
+                row.ResetScroll();
             }
 
             // A deferred rebuild, requested by a view-start change or a large resize, runs only
@@ -560,7 +555,7 @@ namespace C1.Win.MisaVia.UI
             verticalScrollBar.Value = -rowsPanel.ScrollPosition.Y;
         }
 
-        private void ScrollBar_ValueChanged(object sender, EventArgs e)
+        private void VerticalScrollBar_ValueChanged(object sender, EventArgs e)
         {
             rowsPanel.ScrollPosition = new Point(0, -verticalScrollBar.Value);
         }
@@ -568,9 +563,9 @@ namespace C1.Win.MisaVia.UI
 		private void OnScrollerValueChanged(object sender, EventArgs e)
 		{
             Point pt = new Point(GetMainScrollOffset(), 0);
-            foreach (ViewGroup agn in GetGroups())
+            foreach (ViewGroup row in GetGroups())
             {
-                ((IScrollOffsetTarget)agn).SetScrollPosition(pt);
+                ((IScrollOffsetTarget)row).SetScrollPosition(pt);
             }
 
             ruler.ScrollTo(pt);
@@ -590,20 +585,20 @@ namespace C1.Win.MisaVia.UI
             else if (e.X <= scrollable.X + scrollStep)
                 scrollable.X -= scrollStep;
 
-            Rectangle bld = rowsPanel.Bounds;
-            Rectangle trect = bld;
+            Rectangle oldRowsBounds = rowsPanel.Bounds;
+            Rectangle rowsBounds = oldRowsBounds;
 
             // Vertical auto-scroll uses the appointment height as both the edge zone and the step.
-            if (e.Y >= trect.Bottom - AppointmentHeight)
-                trect.Y += AppointmentHeight;
-            if (e.Y < trect.Y)
-                trect.Y = e.Y;
-            else if (e.Y <= trect.Y + AppointmentHeight)
-                trect.Y -= AppointmentHeight;
+            if (e.Y >= rowsBounds.Bottom - AppointmentHeight)
+                rowsBounds.Y += AppointmentHeight;
+            if (e.Y < rowsBounds.Y)
+                rowsBounds.Y = e.Y;
+            else if (e.Y <= rowsBounds.Y + AppointmentHeight)
+                rowsBounds.Y -= AppointmentHeight;
 
-            if (scrollable != oldScrollable || trect != bld)
+            if (scrollable != oldScrollable || rowsBounds != oldRowsBounds)
             {
-                int dy = bld.Y - trect.Y;
+                int dy = oldRowsBounds.Y - rowsBounds.Y;
                 if (dy != 0)
                     verticalScrollBar.Value -= dy;
 
@@ -627,10 +622,10 @@ namespace C1.Win.MisaVia.UI
             GetGroups()[0].ScrollToDate(appointment.Start);
             if (verticalScrollBar.Visible)
             {
-                List<AppointmentElement> lappmnts = GetAppointmentElements(appointment);
-                if (lappmnts.Count > 0)
+                List<AppointmentElement> elements = GetAppointmentElements(appointment);
+                if (elements.Count > 0)
                 {
-                    rowsPanel.ScrollIntoView(lappmnts[0]);
+                    rowsPanel.ScrollIntoView(elements[0]);
                     // Only the vertical scroll from ScrollIntoView is kept. The horizontal
                     // position is driven by the separate scroller.
                     rowsPanel.ScrollPosition = new Point(0, rowsPanel.ScrollPosition.Y);
