@@ -420,11 +420,11 @@ namespace C1.Win.MisaVia.UI
 			OnListChanged();
 		}
 
-		void DeselectIncorrectlySelectedControls(int dayNumber)
+		void MarkBusySlots(int dayNumber)
 		{
 			if (!m_SelectionControlled)
 				return;
-			SelectAppointmentTime( dayNumber );
+			ResetSlotStatuses( dayNumber );
 			// if cell is not selected, return
 			DayCell cell = (DayCell)m_DaySlotsElementsPanel[0,dayNumber].Element;
 			// Only a header cell holding a non-free status goes on to mark slots; all slots of the
@@ -435,16 +435,16 @@ namespace C1.Win.MisaVia.UI
 			// it is now selected cell
 
 			List<DateTime> times = m_SlotContext.GetDates();
-			DateTime todayDate = times[0].Date;
-			TimeSpan beginTime = times[0].TimeOfDay;
-			TimeSpan endTime = beginTime;
+			DateTime slotDate = times[0].Date;
+			TimeSpan busyEnd = times[0].TimeOfDay;
+			TimeSpan busyStart = busyEnd;
 			// The span from the first slot's date to the last boundary; a full day is cut back by
 			// one millisecond so the end stays inside the same date.
-			TimeSpan todayEnd = times[ times.Count - 1 ] - todayDate;
-			if( todayEnd == TimeSpan.FromDays(1) )
-				todayEnd = todayEnd.Add( TimeSpan.FromMilliseconds(-1) );
+			TimeSpan dayEnd = times[ times.Count - 1 ] - slotDate;
+			if( dayEnd == TimeSpan.FromDays(1) )
+				dayEnd = dayEnd.Add( TimeSpan.FromMilliseconds(-1) );
 
-			int colPosition = 0;
+			int row = 0;
 			foreach( AppointmentElement item in cell.Items )
 			{
 				Appointment app = item.Appointment;
@@ -453,34 +453,34 @@ namespace C1.Win.MisaVia.UI
 					// skip 
 					continue;
 				// app start
-				if( app.Start >= m_DayDates[ dayNumber ].Add( endTime ) )
-					endTime = app.Start.TimeOfDay;
+				if( app.Start >= m_DayDates[ dayNumber ].Add( busyStart ) )
+					busyStart = app.Start.TimeOfDay;
 				// app end
-				if( app.End >= m_DayDates[ dayNumber ].Add( beginTime ) )
+				if( app.End >= m_DayDates[ dayNumber ].Add( busyEnd ) )
 				{
 					// Busy time is clipped to the end of the day so the slot scan below never runs
 					// past the last row.
-					beginTime = (app.End >= m_DayDates[ dayNumber ].Add( todayEnd ) ) ? todayEnd : app.End.TimeOfDay;
+					busyEnd = (app.End >= m_DayDates[ dayNumber ].Add( dayEnd ) ) ? dayEnd : app.End.TimeOfDay;
 
 					// Skips slots before the appointment's start, then marks each slot up to its
 					// end with the appointment's busy status.
-					while( times[ colPosition ] - todayDate < endTime )
-						colPosition++;
-					for( ; times[ colPosition ] - todayDate < beginTime; colPosition++ )
+					while( times[ row ] - slotDate < busyStart )
+						row++;
+					for( ; times[ row ] - slotDate < busyEnd; row++ )
 					{
-						TimeCell slot = (TimeCell)m_TimeSlotsPanel[ colPosition, dayNumber ].Element;
+						TimeCell slot = (TimeCell)m_TimeSlotsPanel[ row, dayNumber ].Element;
 						slot.SetStatus( busyStatus );
 					}
 				}
-				endTime = beginTime;
+				busyStart = busyEnd;
 				// Once a busy appointment reaches the end of the day, later items cannot mark any
 				// more slots.
-				if( beginTime == todayEnd )
+				if( busyEnd == dayEnd )
 					break;
 			}
 		}
 
-		void SelectAppointmentTime( int dayNumber )
+		void ResetSlotStatuses( int dayNumber )
 		{
 			if (!m_SelectionControlled)
 				return;
@@ -659,7 +659,7 @@ namespace C1.Win.MisaVia.UI
 			base.OnLayoutChanged( refreshStyle );
 
 			for( int i = 0; i < m_DayCount; i++ )
-				SelectAppointmentTime( i );
+				ResetSlotStatuses( i );
 		}
 
 		internal override void ClearSelection()
@@ -770,9 +770,9 @@ namespace C1.Win.MisaVia.UI
 			CellGroup.Fill( this, CellKind.TimeSlot, ref m_DaySlotsStorage, ref controlList );
 			ArrangeTimeSlotItems( controlList );
 			
-			// deselect slots that appointments cover
+			// mark the slots that appointments cover
 			for( int i = 0; i < m_DayCount; i++ )
-				DeselectIncorrectlySelectedControls( i );
+				MarkBusySlots( i );
 			UpdateDayHeaders();
 
 			SetDirty( true );
