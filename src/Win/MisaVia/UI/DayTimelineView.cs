@@ -214,9 +214,9 @@ namespace C1.Win.MisaVia.UI
 		internal DayTimelineView(
 			GroupedScheduleView view, 
 			IList<DateTime> dates, 
-			ScheduleViewBase calendarRows, 
+			ScheduleViewBase ruler, 
 			ScheduleGroupItem groupItem )
-			: base( view, dates, calendarRows, groupItem, 4, 3 )
+			: base( view, dates, ruler, groupItem, 4, 3 )
 		{
 			FillStyleSets();
 
@@ -259,7 +259,7 @@ namespace C1.Win.MisaVia.UI
 			// rows for appointments
 			//
 
-			m_TimeSlotsPanel = new GridTable( calendarRows.GetDates().Count - 1, m_DayCount );
+			m_TimeSlotsPanel = new GridTable( ruler.GetDates().Count - 1, m_DayCount );
 
 			m_AppointmentsPanel = new AppointmentPanel( m_DaySlotsStorage, m_AppointmentItems );
 			m_AppointmentsPanel.Children.Add(m_TimeSlotsPanel);
@@ -537,16 +537,16 @@ namespace C1.Win.MisaVia.UI
 
 						item.Left = left;
 						item.Width = right - left;
-						int offset = m_SchedulePanel.AppointmentHeight;
+						int rowHeight = m_SchedulePanel.AppointmentHeight;
 						// Each level is one all-day row high, so level 2 sits two row heights
 						// down.
-						item.Top = offset*item.Level;
-						item.Height = offset;
+						item.Top = rowHeight*item.Level;
+						item.Height = rowHeight;
 						item.SetDirty(true);
 						// update all day panel  height if required
-						int height1 = cells.LevelCount*offset+10;
-						if( height1 > headerPanel.Height )
-							ApplyRowHeights(Rows[2].Height,height1);
+						int allDayHeight = cells.LevelCount*rowHeight+10;
+						if( allDayHeight > headerPanel.Height )
+							ApplyRowHeights(Rows[2].Height,allDayHeight);
 					}
 				}
 			}
@@ -580,7 +580,7 @@ namespace C1.Win.MisaVia.UI
 
 			width -= adjustments;
 
-			double dayUnits = SlotDuration.TotalMinutes;
+			double slotMinutes = SlotDuration.TotalMinutes;
 			bool rtl = this.RightToLeft; // perf optimization
 
 			// Layout by list order - engine may set different order from storage list order
@@ -613,7 +613,7 @@ namespace C1.Win.MisaVia.UI
 						{
 							// Moves the top down by the slot fraction already passed: a 30-minute
 							// slot 20 pixels high with a start 15 minutes in gives 10 pixels.
-							item.Top += (int)((double)(currentLeft.Height * (appt.Start.TimeOfDay.TotalMinutes - currentLeft.StartTime.TimeOfDay.TotalMinutes)) / dayUnits);
+							item.Top += (int)(currentLeft.Height * (appt.Start.TimeOfDay.TotalMinutes - currentLeft.StartTime.TimeOfDay.TotalMinutes) / slotMinutes);
 						}
 						int height;
 						if (appt.End >= currentRight.EndTime)
@@ -622,7 +622,7 @@ namespace C1.Win.MisaVia.UI
 						}
 						else
 						{
-							height = currentRight.Parent.Top - item.Top + (int)((double)(currentRight.Height * (appt.End.TimeOfDay.TotalMinutes - currentRight.StartTime.TimeOfDay.TotalMinutes)) / dayUnits);
+							height = currentRight.Parent.Top - item.Top + (int)(currentRight.Height * (appt.End.TimeOfDay.TotalMinutes - currentRight.StartTime.TimeOfDay.TotalMinutes) / slotMinutes);
 						}
 
 						// Short appointments are stretched to the minimum slot size and pulled up
@@ -819,7 +819,7 @@ namespace C1.Win.MisaVia.UI
 			}
 		}
 
-		void SelectAllDayArea( bool val )
+		void SelectAllDayArea( bool selected )
 		{
 			if( m_ShowAllDay )
 			{
@@ -829,7 +829,7 @@ namespace C1.Win.MisaVia.UI
 				for( int i = 0; i < m_DayCount; i++ )
 				{
 					DayCell header = (DayCell)(m_DaySlotsElementsPanel[0,i].Element);
-					header.Selected = ( val &&
+					header.Selected = ( selected &&
 						header.StartTime >= begin &&
 						header.StartTime < end);
 				}
@@ -937,7 +937,7 @@ namespace C1.Win.MisaVia.UI
 				ResetSelection();
 				// Shift only extends a selection of the same kind: headers with headers, slots
 				// with slots.
-				if( System.Windows.Forms.Control.ModifierKeys == Keys.Shift &&
+				if( Control.ModifierKeys == Keys.Shift &&
 					( !slotsSelected && isHeader || slotsSelected && !isHeader ) )
 				{
 					if( start >= ScheduleControl.CurrentDate )
@@ -984,7 +984,7 @@ namespace C1.Win.MisaVia.UI
 
 		public override void OnKeyDown(KeyEventArgs e)
 		{
-			TimeSpan delta = TimeSpan.FromTicks(0L);
+			TimeSpan delta = TimeSpan.Zero;
 			DateTime start = ScheduleControl.CurrentDate;
 			TimeSpan daytime = start.TimeOfDay;
 
@@ -1038,11 +1038,11 @@ namespace C1.Win.MisaVia.UI
 				{
 					if (daytime < m_SlotContext.LastDate() - m_SlotContext.FirstDate().Date )
 					{
-						int n = m_TimeContext.Bounds.Height/m_SchedulePanel.SlotRowHeight;
-						double n2 = SlotDuration.TotalMinutes*n;
+						int pageRows = m_TimeContext.Bounds.Height/m_SchedulePanel.SlotRowHeight;
+						double pageMinutes = SlotDuration.TotalMinutes*pageRows;
 						List<DateTime> slots = m_SlotContext.GetDates();
 						// Moves one screen of slots but stops at the last slot start.
-						delta = TimeSpan.FromMinutes( Math.Min (n2, slots[ slots.Count-2].TimeOfDay.TotalMinutes - daytime.TotalMinutes ) );
+						delta = TimeSpan.FromMinutes( Math.Min (pageMinutes, slots[ slots.Count-2].TimeOfDay.TotalMinutes - daytime.TotalMinutes ) );
 					}
 				}
 					break;
@@ -1051,9 +1051,9 @@ namespace C1.Win.MisaVia.UI
 					if (m_SelectedControls.Count > 0 && 
 						daytime >= m_SlotContext.FirstDate().TimeOfDay)
 					{
-						int n = m_TimeContext.Bounds.Height/m_SchedulePanel.SlotRowHeight;
-						double n2 = SlotDuration.TotalMinutes*n;
-						delta = TimeSpan.FromMinutes( Math.Min (n2, daytime.TotalMinutes - m_SlotContext.FirstDate().TimeOfDay.TotalMinutes) ).Negate();
+						int pageRows = m_TimeContext.Bounds.Height/m_SchedulePanel.SlotRowHeight;
+						double pageMinutes = SlotDuration.TotalMinutes*pageRows;
+						delta = TimeSpan.FromMinutes( Math.Min (pageMinutes, daytime.TotalMinutes - m_SlotContext.FirstDate().TimeOfDay.TotalMinutes) ).Negate();
 					}
 				}
 					break;
@@ -1068,7 +1068,7 @@ namespace C1.Win.MisaVia.UI
 			if (delta.Ticks != 0)
 			{
 				bool ltr = delta.Ticks > 0;
-				if ((System.Windows.Forms.Control.ModifierKeys & Keys.Shift) != 0)
+				if ((Control.ModifierKeys & Keys.Shift) != 0)
 				{
 					DateTime newDate = ScheduleControl.SelectionEnd.Add(delta);
 					// A whole-day step ending at midnight is checked against the previous day,
@@ -1136,7 +1136,7 @@ namespace C1.Win.MisaVia.UI
 
 		void OnTimeContextScrollPositionChanged(object sender, EventArgs e)
 		{
-			((ViewBase)(GroupedScheduleView)m_SchedulePanel).OnScrollChanged( m_TimeContext.ScrollPosition.Y );
+			m_SchedulePanel.OnScrollChanged( m_TimeContext.ScrollPosition.Y );
 		}
 
 		void OnDaySlotsPanelScrollPositionChanged(object sender, EventArgs e)
@@ -1162,64 +1162,64 @@ namespace C1.Win.MisaVia.UI
 			m_DaySlotsPanel.ScrollIntoView( item );
 		}
 
-		internal void SetBottomScrollY( int val )
+		internal void SetBottomScrollY( int y )
 		{
-			m_TimeContext.ScrollPosition = new Point ( 0, val );
+			m_TimeContext.ScrollPosition = new Point ( 0, y );
 		}
 
 		// calculates size of rows
-		internal void ResizeRows( int val )
+		internal void ResizeRows( int slotsHeight )
 		{
 			// The slot area fills the space left by the other rows, and the slot grid is never
 			// shorter than that.
-			int h = Parent.Height - Rows[0].Height-Rows[1].Height-Rows[2].Height;
-			Rows[3].Height = h;
-			m_TimeSlotsPanel.Height = Math.Max( val, h );
+			int areaHeight = Parent.Height - Rows[0].Height-Rows[1].Height-Rows[2].Height;
+			Rows[3].Height = areaHeight;
+			m_TimeSlotsPanel.Height = Math.Max( slotsHeight, areaHeight );
 		}
 
 		// calculates size of columns
-		internal void ResizeColumns( int val )
+		internal void ResizeColumns( int width )
 		{
 			headerPanel.Width = 
-				m_AppointmentsPanel.Width = val - Columns[0].Width-Columns[2].Width;
+				m_AppointmentsPanel.Width = width - Columns[0].Width-Columns[2].Width;
 			Columns[1].Width = headerPanel.Width;
 		}
 
 		internal int MeasureMaxCellHeight( int defaultHeight)
 		{
-			foreach (DayCell appt in m_AllDayAppointmentItemStorage.Values)
+			foreach (DayCell cell in m_AllDayAppointmentItemStorage.Values)
 			{
-				appt.OnControlChanged();
-				if( appt.Height > defaultHeight )
-					defaultHeight = appt.Height;
+				cell.OnControlChanged();
+				if( cell.Height > defaultHeight )
+					defaultHeight = cell.Height;
 			}
 			return defaultHeight;
 		}
 		
-		internal void ApplyRowHeights(int val, int all)
+		internal void ApplyRowHeights(int areaHeight, int contentHeight)
 		{
-			Rows[2].Height = val;
-			headerPanel.Height = m_DaySlotsElementsPanel.Height = all;
+			Rows[2].Height = areaHeight;
+			headerPanel.Height = m_DaySlotsElementsPanel.Height = contentHeight;
 		}
 
 		internal override Element HitTestElement( Point pt )
 		{
-			Point pt2 = new Point(
+			Point headerPoint = new Point(
 				pt.X - Left -m_DaySlotsPanel.Left, 
 				pt.Y - m_DaySlotsPanel.Parent.Top - 
 				m_DaySlotsPanel.ScrollPosition.Y );
 			// The all-day strip is tested first, in its scrolled coordinates; the time slots are
 			// tested only if no cell is found there.
-			for( Element el = m_DaySlotsElementsPanel.HitTest( pt2 ); el != null; el = el.Parent )
+			for( Element el = m_DaySlotsElementsPanel.HitTest( headerPoint ); el != null; el = el.Parent )
 				if( el is ViewCell )
-					return (ViewCell)el;
+					return el;
 			if( pt.Y < m_TimeContext.Parent.Top )
 				return null; // above the time area its hidden slots don't count
-			Point pt1 = new Point(
+			Point slotPoint = new Point(
 				pt.X - Left - m_TimeContext.Left, 
 				pt.Y - m_TimeContext.Parent.Top - 
 				m_TimeContext.ScrollPosition.Y );
-			return HitTestChildren( pt1 );
+			return HitTestChildren( slotPoint );
 		}
 	}
 }
