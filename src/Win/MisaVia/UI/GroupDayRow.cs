@@ -47,9 +47,9 @@ namespace C1.Win.MisaVia.UI
 
 			// Left, top and bottom are 1 and right is 0, so neighbouring slots share a single
 			// vertical line instead of drawing two.
-			Thickness thik = new Thickness(1, 1, 0, 1);
-			GetFreeSlotStyle().Border = thik;
-			GetWorkSlotStyle().Border = thik;
+			Thickness border = new Thickness(1, 1, 0, 1);
+			GetFreeSlotStyle().Border = border;
+			GetWorkSlotStyle().Border = border;
 
 			SetWorkHourStyle(GetWorkSlotStyle().Clone());
 
@@ -201,11 +201,11 @@ namespace C1.Win.MisaVia.UI
 		/// <summary>
 		/// Constructs new instance of <see cref="GroupDayRow"/>.
 		/// </summary>
-		/// <param name="parent">Parent element.</param>
+		/// <param name="view">Owning view.</param>
 		/// <param name="times">The collection of date/times, that must be visible.</param>
-		/// <param name="viewTimes">Particular interval for time slots.</param>
+		/// <param name="ruler">Ruler giving the time slots.</param>
 		/// <param name="group">Group item that will be owner of whis header.</param>
-		internal GroupDayRow(TimeLineView2 parent, IList<DateTime> times, ScheduleViewBase viewTimes, ScheduleGroupItem group) : base(parent, times, viewTimes, group, 1, 4)
+		internal GroupDayRow(TimeLineView2 view, IList<DateTime> times, ScheduleViewBase ruler, ScheduleGroupItem group) : base(view, times, ruler, group, 1, 4)
 		{
 			Style.BackColor = Color.Transparent;
 
@@ -273,7 +273,7 @@ namespace C1.Win.MisaVia.UI
 			
 			// The last entry of GetDates is the end boundary that Create appends, so N boundaries
 			// give N - 1 slot cells.
-			_count = viewTimes.GetDates().Count - 1;
+			_count = ruler.GetDates().Count - 1;
 			m_TimeContext.ScrollPositionChanged += new EventHandler(Scroller_ScrollPositionChanged);
 			this[0, 3].Element = m_TimeContext;
 			m_TimeSlotsPanel = new GridTable(1, _count);
@@ -294,16 +294,16 @@ namespace C1.Win.MisaVia.UI
 				// choice below uses the flag as returned.
 				BeforeTimeFormatEventArgs evt = new BeforeTimeFormatEventArgs(Group, dt, SlotDuration, LocaleSettings.IsWorkingDay(dt) && LocaleSettings.IsWorkingInterval(dt, next));
 				ScheduleControl.OnBeforeTimeFormat(evt);
-				Style default_slot, default_hour;
+				Style slotStyle, selectedStyle;
 				if (evt.WorkTime)
 				{
-					default_slot = hourMark ? GetWorkHourStyle() : GetWorkSlotStyle();
-					default_hour = hourMark ? GetWorkTimeStyle() : GetWorkHeaderStyle();
+					slotStyle = hourMark ? GetWorkHourStyle() : GetWorkSlotStyle();
+					selectedStyle = hourMark ? GetWorkTimeStyle() : GetWorkHeaderStyle();
 				}
 				else
 				{
-					default_slot = hourMark ? GetFreeHourStyle() : GetFreeSlotStyle();
-					default_hour = hourMark ? GetFreeTimeStyle() : GetFreeHeaderStyle();
+					slotStyle = hourMark ? GetFreeHourStyle() : GetFreeSlotStyle();
+					selectedStyle = hourMark ? GetFreeTimeStyle() : GetFreeHeaderStyle();
 				}
 
 				// The first slot that starts a new calendar day gets a 2-pixel left border in the
@@ -312,14 +312,14 @@ namespace C1.Win.MisaVia.UI
 				{
 					if (dt.Date != m_SlotContext.GetDates()[i - 1].Date)
 					{
-						default_slot = default_slot.Clone();
-						default_hour = default_hour.Clone();
-						default_slot.Border = new Thickness(2, default_slot.Border.Top, default_slot.Border.Right, default_slot.Border.Bottom);
-						default_hour.Border = new Thickness(2, default_hour.Border.Top, default_hour.Border.Right, default_hour.Border.Bottom);
-						default_slot.BorderEdges.Left = default_hour.BorderEdges.Left = DisplaySettings.TimeLineRuler.BorderColor;
+						slotStyle = slotStyle.Clone();
+						selectedStyle = selectedStyle.Clone();
+						slotStyle.Border = new Thickness(2, slotStyle.Border.Top, slotStyle.Border.Right, slotStyle.Border.Bottom);
+						selectedStyle.Border = new Thickness(2, selectedStyle.Border.Top, selectedStyle.Border.Right, selectedStyle.Border.Bottom);
+						slotStyle.BorderEdges.Left = selectedStyle.BorderEdges.Left = DisplaySettings.TimeLineRuler.BorderColor;
 					}
 				}
-				TimeCell slot = TimeCell.Create(evt.Background, default_slot, default_hour, dt, SlotDuration);
+				TimeCell slot = TimeCell.Create(evt.Background, slotStyle, selectedStyle, dt, SlotDuration);
 				m_TimeSlotsPanel[0, i].Element = slot;
 				m_DaySlotsStorage.Add(dt, slot);
 			}
@@ -451,7 +451,7 @@ namespace C1.Win.MisaVia.UI
 		/// </summary>
 		internal void ResetScroll()
 		{
-			m_TimeContext.ScrollPosition = new Point(((TimeLineView2)m_SchedulePanel).GetMainScrollOffset(), 0);
+			m_TimeContext.ScrollPosition = new Point(m_SchedulePanel.GetMainScrollOffset(), 0);
 		}
 
 		#endregion
@@ -576,16 +576,16 @@ namespace C1.Win.MisaVia.UI
 			}
 			// The height of the first slot, minus 10 pixels, is the height of a single-cell
 			// appointment.
-			int defheight = 0;
+			int defaultHeight = 0;
 			foreach (ViewCell slot in m_DaySlotsStorage.Values)
 			{
-				if (defheight == 0)
+				if (defaultHeight == 0)
 				{
-					defheight = slot.Height;
+					defaultHeight = slot.Height;
 				}
 			}
-			defheight -= 10;
-			double length = SlotDuration.TotalMinutes;
+			defaultHeight -= 10;
+			double slotMinutes = SlotDuration.TotalMinutes;
 			bool rtl = this.RightToLeft;
 			for (int i = 0; i < m_AppointmentItems.Count; i++)
 			{
@@ -597,10 +597,10 @@ namespace C1.Win.MisaVia.UI
 					continue;
 				}
 				ViewCell begin = null, end = null;
-				CellGroup cont = containers[appointment];
+				CellGroup cells = containers[appointment];
 				// Begin and end cover the first contiguous run of cells holding the appointment; a
 				// later run after a gap is ignored.
-				foreach (ViewCell slot in cont)
+				foreach (ViewCell slot in cells)
 				{
 					if (slot.ContainsItem(child))
 					{
@@ -625,22 +625,22 @@ namespace C1.Win.MisaVia.UI
 				// ends.
 				if (rtl)
 				{
-					ViewCell tb = begin;
+					ViewCell swap = begin;
 					begin = end;
-					end = tb;
+					end = swap;
 					int left = begin.Left;
 					int right = end.Left + end.Width;
 					if (child.EndTime < begin.EndTime)
 					{
-						double ld = begin.EndTime.TimeOfDay.TotalMinutes;
-						if (ld == 0)
+						double endMinutes = begin.EndTime.TimeOfDay.TotalMinutes;
+						if (endMinutes == 0)
 						{
 							// A cell ending at midnight has a time of day of 0, so 1440 minutes is
 							// used instead. For example, a 60-minute cell ending at midnight and
 							// an appointment ending at 23:30 give left += width * 30 / 60.
-							ld = 1440;
+							endMinutes = 1440;
 						}
-						left += (int)(begin.Width * (ld - child.EndTime.TimeOfDay.TotalMinutes) / length);
+						left += (int)(begin.Width * (endMinutes - child.EndTime.TimeOfDay.TotalMinutes) / slotMinutes);
 					}
 					int visibleEdge = 0;
 					// The left edge of the visible window in content coordinates. An appointment
@@ -658,7 +658,7 @@ namespace C1.Win.MisaVia.UI
 					}
 					else
 					{
-						child.Width = right - child.Left - (int)(end.Width * (appointment.Start.TimeOfDay.TotalMinutes - end.StartTime.TimeOfDay.TotalMinutes) / length);
+						child.Width = right - child.Left - (int)(end.Width * (appointment.Start.TimeOfDay.TotalMinutes - end.StartTime.TimeOfDay.TotalMinutes) / slotMinutes);
 					}
 				}
 				else
@@ -670,7 +670,7 @@ namespace C1.Win.MisaVia.UI
 						// This places the start within the first cell in proportion to time. For
 						// example, a 30-minute cell 40 pixels wide and a start 15 minutes in give
 						// left += 20.
-						left += (int)(begin.Width * (appointment.Start.TimeOfDay.TotalMinutes - begin.StartTime.TimeOfDay.TotalMinutes) / length);
+						left += (int)(begin.Width * (appointment.Start.TimeOfDay.TotalMinutes - begin.StartTime.TimeOfDay.TotalMinutes) / slotMinutes);
 					}
 					int visibleEdge = -1 * m_TimeContext.ScrollPosition.X - 3;
 
@@ -685,7 +685,7 @@ namespace C1.Win.MisaVia.UI
 					}
 					else
 					{
-						child.Width = end.Left - child.Left + (int)(end.Width * (child.EndTime.TimeOfDay.TotalMinutes - end.StartTime.TimeOfDay.TotalMinutes) / length);
+						child.Width = end.Left - child.Left + (int)(end.Width * (child.EndTime.TimeOfDay.TotalMinutes - end.StartTime.TimeOfDay.TotalMinutes) / slotMinutes);
 					}
 				}
 				// Very short appointments are widened to the minimum, then moved left so they do
@@ -700,16 +700,16 @@ namespace C1.Win.MisaVia.UI
 				}
 				// Appointments spanning several cells, all-day or multi-day appointments use the
 				// control's slot height; others use the shorter default height.
-				int height = cont.LevelCount > 1 || appointment.IsAllDayOrMultiDay ? m_SchedulePanel.AppointmentHeight : defheight;
+				int height = cells.LevelCount > 1 || appointment.IsAllDayOrMultiDay ? m_SchedulePanel.AppointmentHeight : defaultHeight;
 				child.Top = height * child.Level;
 				child.Height = height;
 				child.SetDirty(true);
 				// The row grows to fit the stacked lanes plus a 10-pixel margin. It never shrinks
 				// here.
-				int count = cont.LevelCount * height + 10;
-				if (count > Height)
+				int rowHeight = cells.LevelCount * height + 10;
+				if (rowHeight > Height)
 				{
-					SetRowHeight(count);
+					SetRowHeight(rowHeight);
 				}
 			}
 		}
@@ -805,39 +805,39 @@ namespace C1.Win.MisaVia.UI
 				case Keys.Up:
 					// Up and Down move the selection to the neighbouring group. This relies on
 					// DocumentViews having the same order as VisibleGroupItems.
-					ScheduleGroupItemCollection slots = ScheduleControl.VisibleGroupItems;
-					int index = slots.IndexOf(Group);
+					ScheduleGroupItemCollection groups = ScheduleControl.VisibleGroupItems;
+					int index = groups.IndexOf(Group);
 					if (index > 0)
 					{
-						slots[index - 1].IsSelected = true;
+						groups[index - 1].IsSelected = true;
 						GroupDayRow title = m_SchedulePanel.GetGroups()[index - 1] as GroupDayRow;
 						title.MarkSelectedCells();
 						pos = m_SlotContext.GetDates().IndexOf(dt);
 						if (pos >= 0 && pos < _count)
 						{
-							TimeCell select = (TimeCell)title.m_TimeSlotsPanel[0, m_SlotContext.GetDates().IndexOf(dt)].Element;
-							if (select != null)
+							TimeCell cell = (TimeCell)title.m_TimeSlotsPanel[0, m_SlotContext.GetDates().IndexOf(dt)].Element;
+							if (cell != null)
 							{
-								select.Focus();
+								cell.Focus();
 							}
 						}
 					}
 					return;
 				case Keys.Down: 
-					ScheduleGroupItemCollection slots1 = ScheduleControl.VisibleGroupItems;
-					int index1 = slots1.IndexOf(Group);
-					if ( index1 < slots1.Count - 1)
+					ScheduleGroupItemCollection groups1 = ScheduleControl.VisibleGroupItems;
+					int index1 = groups1.IndexOf(Group);
+					if ( index1 < groups1.Count - 1)
 					{
-						slots1[index1 + 1].IsSelected = true;
+						groups1[index1 + 1].IsSelected = true;
 						GroupDayRow title = m_SchedulePanel.GetGroups()[index1 + 1] as GroupDayRow;
 						title.MarkSelectedCells();
 						pos = m_SlotContext.GetDates().IndexOf(dt);
 						if (pos >= 0 && pos < _count)
 						{
-							TimeCell select = (TimeCell)title.m_TimeSlotsPanel[0, m_SlotContext.GetDates().IndexOf(dt)].Element;
-							if (select != null)
+							TimeCell cell = (TimeCell)title.m_TimeSlotsPanel[0, m_SlotContext.GetDates().IndexOf(dt)].Element;
+							if (cell != null)
 							{
-								select.Focus();
+								cell.Focus();
 							}
 						}
 					}
@@ -891,8 +891,8 @@ namespace C1.Win.MisaVia.UI
 			{
 				// A slot's offset from the first date row is its day difference plus its time of
 				// day; the offset ts is matched against that offset plus one slot.
-				TimeSpan nd = dt.TimeOfDay.Add(dt.Date.Subtract(origin));
-				if (ts >= nd && ts < nd.Add(scale))
+				TimeSpan slotOffset = dt.TimeOfDay.Add(dt.Date.Subtract(origin));
+				if (ts >= slotOffset && ts < slotOffset.Add(scale))
 				{
 					return m_DaySlotsStorage[dt];
 				}
@@ -915,7 +915,7 @@ namespace C1.Win.MisaVia.UI
 
 		private void Scroller_ScrollPositionChanged(object sender, EventArgs e)
 		{
-			((TimeLineView2)m_SchedulePanel).OnScrollChanged(m_TimeContext.ScrollPosition.X);
+			m_SchedulePanel.OnScrollChanged(m_TimeContext.ScrollPosition.X);
 		}
 		#endregion
 
