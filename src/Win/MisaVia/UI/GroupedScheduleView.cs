@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
@@ -7,7 +6,6 @@ using System.Windows.Forms;
 using C1.MisaVia;
 
 using C1.Framework;
-using C1.Win.MisaVia.UI;
 
 namespace C1.Win.MisaVia.UI
 {
@@ -28,21 +26,19 @@ namespace C1.Win.MisaVia.UI
       private int fixedGroupHeight = -1;
       #endregion // Fields 
       #region Instantiation & Disposing
-      internal GroupedScheduleView(ScheduleEngine control, CalendarInfo storage, DateTime date, ViewMode mode) : base(control, storage)
+      internal GroupedScheduleView(ScheduleEngine control, CalendarInfo calendar, DateTime date, ViewMode mode) : base(control, calendar)
       {
-         bool scrollGroups = control.ShowAllDayArea;
-         this.groupScrolling = scrollGroups;
+         this.groupScrolling = control.ShowAllDayArea;
 
          this.viewMode = mode;
          this.NavigateToDate(date, false);
       }
 
-      internal GroupedScheduleView(ScheduleEngine control, CalendarInfo storage, DateTime[] dates) : base(control, storage)
+      internal GroupedScheduleView(ScheduleEngine control, CalendarInfo calendar, DateTime[] dates) : base(control, calendar)
       {
          this.VisibleDays = new List<DateTime>(dates);
 
-         bool scrollGroups = control.ShowAllDayArea;
-         this.groupScrolling = scrollGroups;
+         this.groupScrolling = control.ShowAllDayArea;
 
          this.viewMode = ViewMode.Day;
 
@@ -101,7 +97,7 @@ namespace C1.Win.MisaVia.UI
       /// ruler date is pulled back to that time on the same date, so the appointment begins inside
       /// the last visible slot instead of past the ruler.
       /// </summary>
-      protected override DateTime AdjustAppointmentStart(C1.MisaVia.Appointment appointment, DateTime start)
+      protected override DateTime AdjustAppointmentStart(Appointment appointment, DateTime start)
 		{
 			if (appointment.Duration.TotalHours < 24.0)
 			{
@@ -121,7 +117,7 @@ namespace C1.Win.MisaVia.UI
 		/// long. Longer ones are capped at the day after LastDate, with all-day events capped only once
 		/// they pass GetEndOfRange().
 		/// </summary>
-		protected override DateTime ClampAppointmentEnd(C1.MisaVia.Appointment appointment, DateTime start, DateTime end)
+		protected override DateTime ClampAppointmentEnd(Appointment appointment, DateTime start, DateTime end)
 		{
 			if (appointment.Duration.TotalHours < 24.0)
 			{
@@ -188,7 +184,7 @@ namespace C1.Win.MisaVia.UI
          if (date > CalendarSettings.LastTime)
             date = CalendarSettings.LastDate;
          List<DateTime> values = new List<DateTime>();
-         int arrayLength = this.GetDayCount();
+         int dayCount = this.GetDayCount();
          if (this.GetViewMode() != ViewMode.Day)
          {
             // Week modes always start from the seven days beginning at CalendarSettings.GetWeekStartDate(date) and then
@@ -199,7 +195,7 @@ namespace C1.Win.MisaVia.UI
 
             if (!CalendarSettings.NoWorkingDays && this.GetViewMode() == ViewMode.WorkWeek)
             {
-               List<DateTime> list = new List<DateTime>(values);
+               List<DateTime> weekDays = new List<DateTime>(values);
                for (int index = 6; index >= 0; --index)
                {
                   if (!CalendarSettings.IsWorkingDay(values[index]))
@@ -210,7 +206,7 @@ namespace C1.Win.MisaVia.UI
                // week is never empty.
                if (values.Count == 0)
                {
-                  values = list;
+                  values = weekDays;
                   for (int index = 6; index >= 0; --index)
                   {
                      if (!CalendarSettings.WorkDays.Contains(values[index].DayOfWeek))
@@ -219,15 +215,14 @@ namespace C1.Win.MisaVia.UI
                }
             }
          }
-         else if (this.GetHostControl().IsWorkingTime && !CalendarSettings.NoWorkingDays && arrayLength > 0)
+         else if (this.GetHostControl().IsWorkingTime && !CalendarSettings.NoWorkingDays && dayCount > 0)
          {
-            TimeSpan timeSpan = date.Subtract(this.VisibleDays[0]);
-            int dayOffset = (int)timeSpan.TotalDays;
+            int dayOffset = (int)date.Subtract(this.VisibleDays[0]).TotalDays;
             // Going backwards counts from the last visible day so the dates stay ordered after the
             // sort below.
-            date = ((dayOffset < 0 ? this.VisibleDays[arrayLength - 1] : this.VisibleDays[0]).AddDays(dayOffset));
+            date = ((dayOffset < 0 ? this.VisibleDays[dayCount - 1] : this.VisibleDays[0]).AddDays(dayOffset));
             int step = dayOffset < 0 ? -1 : 1;
-            for (int index = 0; index < arrayLength; ++index)
+            for (int index = 0; index < dayCount; ++index)
             {
                while (!CalendarSettings.IsWorkingDay(date))
                   date = date.AddDays(step);
@@ -237,13 +232,13 @@ namespace C1.Win.MisaVia.UI
          }
          else
          {
-            int count = arrayLength > 0 ? arrayLength : 1;
+            int count = dayCount > 0 ? dayCount : 1;
             for (int index = 0; index < count; ++index)
                values.Add(date.AddDays(index));
          }
          // The backward walk collects dates in descending order, so they are sorted before use.
          values.Sort();
-         if (arrayLength != values.Count || this.VisibleDays[0] != values[0])
+         if (dayCount != values.Count || this.VisibleDays[0] != values[0])
             this.VisibleDays = values;
          this.SetFirstDate(this.VisibleDays[0]);
       }
@@ -263,14 +258,14 @@ namespace C1.Win.MisaVia.UI
          {
             this.groupScrollBar = new ScrollBarElement(false);
             this.groupScrollBar.Width = SystemInformation.VerticalScrollBarWidth;
-            ((ArrayList)((Element)this).Children).Add(this.groupScrollBar);
+            this.Children.Add(this.groupScrollBar);
             this.groupScrollBar.ValueChanged += new EventHandler(this.OnGroupScrollBarValueChanged);
          }
          if (scrollBar == null)
          {
             scrollBar = new ScrollBarElement(false);
             scrollBar.Width = SystemInformation.VerticalScrollBarWidth;
-            ((ArrayList)((Element)this).Children).Add(scrollBar);
+            this.Children.Add(scrollBar);
             scrollBar.ValueChanged += new EventHandler(this.OnScrollBarValueChanged);
          }
          this.ApplyScrollBarStyles();
@@ -280,8 +275,8 @@ namespace C1.Win.MisaVia.UI
             this.BuildVisibleDates(this.FirstDate);
          if (this.GetDayCount() == 0)
             return;
-         this.ruler = C1.Win.MisaVia.UI.ScheduleViewBase.Create(this);
-         ((ArrayList)((Element)this).Children).Add(this.ruler);
+         this.ruler = ScheduleViewBase.Create(this);
+         this.Children.Add(this.ruler);
          foreach (ScheduleGroupItem visibleGroupItem in this.GetSchedule().VisibleGroupItems)
             this.GetGroups().Add(new DayTimelineView(this, this.VisibleDays, this.ruler, visibleGroupItem));
          // The ruler layout is applied only when today is visible.
@@ -294,7 +289,7 @@ namespace C1.Win.MisaVia.UI
          {
             if (child.Group.IsSelected)
             {
-               ((Element)child).Focus();
+               child.Focus();
                break;
             }
          }
@@ -308,8 +303,8 @@ namespace C1.Win.MisaVia.UI
       {
          if (this.GetDayCount() == 0)
             return;
-         int headerHeight = ((Element)this.GetGroups()[0].Rows[0]).Height;
-         Size size = ((Element)new TextElement(this.GetStyles().DayViewDayName)).Measure(graphics, "12D");
+         int headerHeight = this.GetGroups()[0].Rows[0].Height;
+         Size size = new TextElement(this.GetStyles().DayViewDayName).Measure(graphics, "12D");
           Thickness padding = this.GetStyles().DayViewDayName.Padding;
           this.HeaderHeight = size.Height + padding.Height + 2;
 
@@ -346,29 +341,29 @@ namespace C1.Win.MisaVia.UI
          int totalHeight = Math.Max(this.SlotRowHeight * slotCount, timeAreaHeight);
          if (this.groupScrolling)
          {
-            ((Element)this.groupScrollBar).Height = headerHeight + this.HeaderHeight + allDayAreaHeight;
+            this.groupScrollBar.Height = headerHeight + this.HeaderHeight + allDayAreaHeight;
             // The header scroll bar covers only the all-day content that does not fit, and it is
             // disabled when everything fits.
             this.groupScrollBar.Maximum = allDayHeight - allDayAreaHeight;
-            ((Element)this.groupScrollBar).Enabled = this.groupScrollBar.Maximum > 0;
+            this.groupScrollBar.Enabled = this.groupScrollBar.Maximum > 0;
             this.groupScrollBar.SmallChange = this.SlotRowHeight;
 
-            ((Element)scrollBar).Height = ((Element)this).Height - ((Element)this.groupScrollBar).Height;
-            scrollBar.Maximum = totalHeight - ((Element)scrollBar).Height;
+            scrollBar.Height = this.Height - this.groupScrollBar.Height;
+            scrollBar.Maximum = totalHeight - scrollBar.Height;
          }
          else
          {
-            ((Element)this.groupScrollBar).Height = 0;
-            ((Element)scrollBar).Height = ((Element)this).Height;
+            this.groupScrollBar.Height = 0;
+            scrollBar.Height = this.Height;
             // Without group scrolling, the whole view scrolls vertically, so the extra header
             // height is added to the range.
-            scrollBar.Maximum = totalHeight - ((Element)scrollBar).Height + this.HeaderHeight;
+            scrollBar.Maximum = totalHeight - scrollBar.Height + this.HeaderHeight;
          }
          scrollBar.SmallChange = this.SlotRowHeight;
-         ((Element)scrollBar).Enabled = ((ScrollBarElement)scrollBar).Maximum > 0;
+         scrollBar.Enabled = scrollBar.Maximum > 0;
 
          int dayViewSplitterWidth = this.GetGroupSpacing();
-         int remainingWidth = ((Control)this.GetHostControl()).ClientSize.Width - ((Element)this.ruler).Width - ((Element)scrollBar).Width;
+         int remainingWidth = ((Control)this.GetHostControl()).ClientSize.Width - this.ruler.Width - scrollBar.Width;
          // Splitters sit only between columns. With 1000 px, 3 columns and 4 px splitters: (1000 +
          // 4) / 3 - 4 = 330.
          int columnWidth = (remainingWidth + dayViewSplitterWidth) / this.GetGroups().Count - dayViewSplitterWidth;
@@ -380,19 +375,19 @@ namespace C1.Win.MisaVia.UI
             // rounding leftovers go to the last column.
             if (remainingWidth > columnWidth && (remainingWidth - columnWidth < columnWidth))
                columnWidth = remainingWidth;
-            if (((Element)child).Width != columnWidth)
+            if (child.Width != columnWidth)
             {
                child.Resize(columnWidth, -1, 0);
                child.ResizeColumns(columnWidth);
             }
             remainingWidth -= columnWidth + dayViewSplitterWidth;
 
-            ((Element)child.Rows[1]).Height = this.HeaderHeight;
+            child.Rows[1].Height = this.HeaderHeight;
 
             child.ApplyRowHeights(allDayAreaHeight, allDayHeight);
             child.ResizeRows(totalHeight);
          }
-         ((Element)this.ruler.Rows[0]).Height = headerHeight + this.HeaderHeight + allDayAreaHeight;
+         this.ruler.Rows[0].Height = headerHeight + this.HeaderHeight + allDayAreaHeight;
          this.ruler.SetColumnCount(totalHeight);
       }
 
@@ -400,7 +395,7 @@ namespace C1.Win.MisaVia.UI
       /// Moves the start to the nearest visible day before the previous day, keeping the time of
       /// day. If no visible day matches, the appointment is not changed.
       /// </summary>
-      protected override void MoveAppointmentBefore(C1.MisaVia.Appointment appointment)
+      protected override void MoveAppointmentBefore(Appointment appointment)
       {
          DateTime target = appointment.Start.AddDays(-1.0);
          for (int index = this.GetDayCount() - 1; index >= 0; --index)
@@ -422,14 +417,13 @@ namespace C1.Win.MisaVia.UI
          }
          if (!this.VisibleDays.Contains(target.Date))
             return;
-         DateTime newStart = target;
-         appointment.Start = newStart;
+         appointment.Start = target;
       }
 
       /// <summary>
       /// The mirror of MoveAppointmentBefore: moves to the nearest visible day after the next day.
       /// </summary>
-      protected override void MoveAppointmentAfter(C1.MisaVia.Appointment appointment)
+      protected override void MoveAppointmentAfter(Appointment appointment)
       {
          DateTime target = appointment.Start.AddDays(1.0);
          for (int index = 0; index < this.GetDayCount(); ++index)
@@ -448,11 +442,10 @@ namespace C1.Win.MisaVia.UI
          }
          if (!this.VisibleDays.Contains(target.Date))
             return;
-         DateTime newStart = target;
-         appointment.Start = newStart;
+         appointment.Start = target;
       }
 
-		protected override void MoveAppointmentToPrevious(C1.MisaVia.Appointment appointment)
+		protected override void MoveAppointmentToPrevious(Appointment appointment)
 		{
 			if (appointment.AllDayEvent)
 			{
@@ -462,7 +455,7 @@ namespace C1.Win.MisaVia.UI
 			this.ShiftAppointment(appointment, CalendarSettings.TimeScale.Negate());
 		}
 
-		protected override void MoveAppointmentToNext(C1.MisaVia.Appointment appointment)
+		protected override void MoveAppointmentToNext(Appointment appointment)
 		{
 			if (appointment.AllDayEvent)
 			{
@@ -476,22 +469,22 @@ namespace C1.Win.MisaVia.UI
 		/// Applies the shift only if the moved appointment still overlaps the ruler's time range on
 		/// some visible day, then scrolls the first column to the new start.
 		/// </summary>
-		private void ShiftAppointment(C1.MisaVia.Appointment appointment, TimeSpan offset)
+		private void ShiftAppointment(Appointment appointment, TimeSpan offset)
 		{
-			DateTime dateTime = appointment.Start.Add(offset);
-			DateTime dateTime2 = appointment.End.Add(offset);
+			DateTime newStart = appointment.Start.Add(offset);
+			DateTime newEnd = appointment.End.Add(offset);
 			TimeSpan timeOfDay = this.ruler.LastDate().TimeOfDay;
 			// A last ruler time of midnight means the range runs to the end of the day.
 			if (timeOfDay == TimeSpan.Zero)
 			{
 				timeOfDay = TimeSpan.FromDays(1.0);
 			}
-			foreach (DateTime dateTime3 in this.VisibleDays)
+			foreach (DateTime day in this.VisibleDays)
 			{
-				if (!(dateTime >= dateTime3.Add(timeOfDay)) && !(dateTime2 <= dateTime3.Add(this.ruler.FirstDate().TimeOfDay)))
+				if (!(newStart >= day.Add(timeOfDay)) && !(newEnd <= day.Add(this.ruler.FirstDate().TimeOfDay)))
 				{
-					appointment.Start = dateTime;
-					this.GetGroups()[0].ScrollToDate(dateTime);
+					appointment.Start = newStart;
+					this.GetGroups()[0].ScrollToDate(newStart);
 					return;
 				}
 			}
@@ -507,14 +500,14 @@ namespace C1.Win.MisaVia.UI
          if (time.Date == DateTime.MinValue.AddDays(1.0))
             time = element.Appointment.LastAcceptedStart.Date.Add(time.TimeOfDay);
          bool changed = base.ApplyDragPosition(element, location, time);
-         C1.MisaVia.Appointment appointment = element.Appointment;
+         Appointment appointment = element.Appointment;
          DateTime start = appointment.Start;
          bool allDayEvent = appointment.AllDayEvent;
          TimeSpan duration = appointment.Duration;
          TimeSpan lastAcceptedDuration = appointment.LastAcceptedDuration;
-         DateTime dateTime = appointment.DragStartValue;
-         if (dateTime == DateTime.MinValue)
-            dateTime = element.StartTime;
+         DateTime dragStart = appointment.DragStartValue;
+         if (dragStart == DateTime.MinValue)
+            dragStart = element.StartTime;
          // A drop below the scroll origin is in the timed area, so the appointment stops being
          // all-day. An appointment a day or longer becomes one slot long at the drop time. Shorter
          // ones keep their offset from where the drag began.
@@ -528,7 +521,7 @@ namespace C1.Win.MisaVia.UI
             }
             else
             {
-               appointment.Start = appointment.LastAcceptedStart.Add(time.Subtract(dateTime));
+               appointment.Start = appointment.LastAcceptedStart.Add(time.Subtract(dragStart));
             }
          }
          else if (element.ShowAtHeader)
@@ -540,11 +533,11 @@ namespace C1.Win.MisaVia.UI
             }
             else if (appointment.AllDayEvent)
             {
-               appointment.Start = appointment.LastAcceptedStart.Date.Add(time.Subtract(dateTime.Date));
+               appointment.Start = appointment.LastAcceptedStart.Date.Add(time.Subtract(dragStart.Date));
             }
             else
             {
-               appointment.Start = appointment.LastAcceptedStart.Add(time.Subtract(dateTime));
+               appointment.Start = appointment.LastAcceptedStart.Add(time.Subtract(dragStart));
             }
          }
          else
@@ -555,15 +548,15 @@ namespace C1.Win.MisaVia.UI
             {
                element.Detach();
                BaseObject dstObject = null;
-               ViewGroup uIResourceTableGroup = this.GetGroupAt(location);
-               if (uIResourceTableGroup != null)
+               ViewGroup targetGroup = this.GetGroupAt(location);
+               if (targetGroup != null)
                {
-                  dstObject = uIResourceTableGroup.GetOwner();
+                  dstObject = targetGroup.GetOwner();
                }
                this.MoveAppointmentToGroup(element.Appointment, dstObject);
                return false;
             }
-            appointment.Start = appointment.LastAcceptedStart.Date.Add(time.Subtract(dateTime.Date));
+            appointment.Start = appointment.LastAcceptedStart.Date.Add(time.Subtract(dragStart.Date));
          }
          // Reports a change when the base drag or any property this method sets has changed.
          return changed || appointment.Start != start || allDayEvent != appointment.AllDayEvent || duration != appointment.Duration;
@@ -587,7 +580,7 @@ namespace C1.Win.MisaVia.UI
          Rectangle contentBounds = base.ContentBounds;
          Point location = contentBounds.Location;
          int dayViewSplitterWidth = this.GetGroupSpacing();
-         foreach (Element element in (ArrayList)((Element)this).Children)
+         foreach (Element element in this.Children)
          {
             if (element.AutoSize)
             {
@@ -599,34 +592,34 @@ namespace C1.Win.MisaVia.UI
          // right. The trailing splitter offset is taken back before the last element is placed.
          if (base.RightToLeft)
          {
-            ((Element)this.groupScrollBar).Location = location;
-            ((Element)scrollBar).Location = new Point(location.X, location.Y + ((Element)this.groupScrollBar).Height);
-            location.Offset(((Element)this.groupScrollBar).Width, 0);
+            this.groupScrollBar.Location = location;
+            scrollBar.Location = new Point(location.X, location.Y + this.groupScrollBar.Height);
+            location.Offset(this.groupScrollBar.Width, 0);
             foreach (ViewGroup child in this.GetGroups())
             {
-               ((Element)child).Location = location;
-               if (((Element)child).Width > 0)
-                  location.Offset(((Element)child).Width + dayViewSplitterWidth, 0);
+               child.Location = location;
+               if (child.Width > 0)
+                  location.Offset(child.Width + dayViewSplitterWidth, 0);
             }
             location.Offset(-dayViewSplitterWidth, 0);
-            ((Element)this.ruler).Location = location;
+            this.ruler.Location = location;
          }
          else
          {
-            ((Element)this.ruler).Location = location;
-            if (((Element)this.ruler).Width > 0)
-               location.Offset(((Element)this.ruler).Width, 0);
+            this.ruler.Location = location;
+            if (this.ruler.Width > 0)
+               location.Offset(this.ruler.Width, 0);
             foreach (ViewGroup child in this.GetGroups())
             {
-               ((Element)child).Location = location;
-               if (((Element)child).Width > 0)
-                  location.Offset(((Element)child).Width + dayViewSplitterWidth, 0);
+               child.Location = location;
+               if (child.Width > 0)
+                  location.Offset(child.Width + dayViewSplitterWidth, 0);
             }
             location.Offset(-dayViewSplitterWidth, 0);
-            ((Element)this.groupScrollBar).Location = location;
-            ((Element)scrollBar).Location = new Point(location.X, location.Y + ((Element)this.groupScrollBar).Height);
+            this.groupScrollBar.Location = location;
+            scrollBar.Location = new Point(location.X, location.Y + this.groupScrollBar.Height);
          }
-         ((DayTimeRuler)this.ruler).SetCurrentTimeMarkerLeft(((Element)this.ruler).Left);
+         ((DayTimeRuler)this.ruler).SetCurrentTimeMarkerLeft(this.ruler.Left);
          // Columns have to be refreshed before the dirty ones are laid out, and their bottom
          // scroll position is set again after layout.
          foreach (ViewGroup child in this.GetGroups())
@@ -634,17 +627,17 @@ namespace C1.Win.MisaVia.UI
          this.ruler.RefreshLayout();
          foreach (ViewGroup child in this.GetGroups())
             child.LayoutAppointments();
-         if (((Element)this.ruler).IsDirty)
-            ((Element)this.ruler).Layout(g);
+         if (this.ruler.IsDirty)
+            this.ruler.Layout(g);
          foreach (ViewGroup child in this.GetGroups())
          {
-            if (((Element)child).IsDirty)
+            if (child.IsDirty)
             {
-               ((Element)child).Layout(g);
+               child.Layout(g);
                ((DayTimelineView)child).SetBottomScrollY(this.GetMainScrollOffset());
             }
          }
-         foreach (Element element in (ArrayList)((Element)this).Children)
+         foreach (Element element in this.Children)
          {
             if (element.IsDirty)
                element.Layout(g);
@@ -665,7 +658,7 @@ namespace C1.Win.MisaVia.UI
 
       public override Point GetScrollOrigin()
       {
-         return new Point(0, ((Element)this.ruler.Rows[0]).Height);
+         return new Point(0, this.ruler.Rows[0].Height);
       }
 
       /// <summary>
@@ -693,7 +686,7 @@ namespace C1.Win.MisaVia.UI
       {
          Point point = new Point(0, this.GetMainScrollOffset());
          foreach (ViewGroup child in this.GetGroups())
-            ((IScrollOffsetTarget)(DayTimelineView)child).SetScrollPosition(point);
+            ((DayTimelineView)child).SetScrollPosition(point);
          this.ruler.ScrollTo(point);
       }
 
@@ -703,7 +696,7 @@ namespace C1.Win.MisaVia.UI
       /// </summary>
       internal override bool AutoScrollToMouse(MouseEventArgs args)
       {
-         Rectangle scrollableRectangle = ((C1.Framework.ScrollableControl)this.GetHostControl()).ScrollableRectangle;
+         Rectangle scrollableRectangle = this.GetHostControl().ScrollableRectangle;
          Rectangle rectangle = scrollableRectangle;
          int scrollDistance = this.AppointmentHeight;
          if (args.Y >= rectangle.Bottom - scrollDistance)
@@ -726,19 +719,19 @@ namespace C1.Win.MisaVia.UI
       /// Timed appointments are scrolled into view in the time area. All-day or multi-day ones only
       /// move the header area, and only when the group scroll bar is visible.
       /// </summary>
-      internal override void ScrollToAppointment(C1.MisaVia.Appointment appointment)
+      internal override void ScrollToAppointment(Appointment appointment)
       {
          if (!appointment.IsAllDayOrMultiDay)
          {
             this.GetGroups()[0].ScrollToDate(appointment.Start);
             return;
          }
-         if (!((Element)this.groupScrollBar).Visible)
+         if (!this.groupScrollBar.Visible)
             return;
          List<AppointmentElement> elements = this.GetAppointmentElements(appointment);
          if (elements.Count <= 0)
             return;
-         DayTimelineView view = ((Element)elements[0]).GetParentOfType(typeof(DayTimelineView)) as DayTimelineView;
+         DayTimelineView view = elements[0].GetParentOfType(typeof(DayTimelineView)) as DayTimelineView;
          if (view == null)
             return;
          view.ScrollAppointmentIntoView(elements[0]);
