@@ -25,10 +25,10 @@ namespace C1.Win.MisaVia.UI
 		private Style _freeSlot;
 		private Style _workHour;
 		private Style _freeHour;
-		private Style _workHeader;
-		private Style _freeHeader;
-		private Style _workTime;
-		private Style _freeTime;
+		private Style _selectedWorkSlot;
+		private Style _selectedFreeSlot;
+		private Style _selectedWorkHour;
+		private Style _selectedFreeHour;
 		#endregion
 
 		/// <summary>
@@ -77,16 +77,16 @@ namespace C1.Win.MisaVia.UI
 			
 			// The selected variants are cloned last so they inherit every border chosen above and
 			// differ only in back color.
-			SetWorkHeaderStyle(GetWorkSlotStyle().Clone());
-			SetFreeHeaderStyle(GetFreeSlotStyle().Clone());
-			SetFreeTimeStyle(GetFreeHourStyle().Clone());
-			SetWorkTimeStyle(GetWorkHourStyle().Clone());
+			SetSelectedWorkSlotStyle(GetWorkSlotStyle().Clone());
+			SetSelectedFreeSlotStyle(GetFreeSlotStyle().Clone());
+			SetSelectedFreeHourStyle(GetFreeHourStyle().Clone());
+			SetSelectedWorkHourStyle(GetWorkHourStyle().Clone());
 
 			// Falls back to the month header's selected color when no slot selection color is
 			// defined.
 			Color color = ScheduleStyles.SelectedSlot == Color.Empty ? ScheduleStyles.MonthDayHeaderSelected.BackColor : ScheduleStyles.SelectedSlot;
-			GetFreeHeaderStyle().BackColor = GetFreeTimeStyle().BackColor = color;
-			GetWorkHeaderStyle().BackColor = GetWorkTimeStyle().BackColor = color;
+			GetSelectedFreeSlotStyle().BackColor = GetSelectedFreeHourStyle().BackColor = color;
+			GetSelectedWorkSlotStyle().BackColor = GetSelectedWorkHourStyle().BackColor = color;
 		}
 
 		#region object Model
@@ -146,53 +146,53 @@ namespace C1.Win.MisaVia.UI
 		/// <summary>
 		/// Selected workday slot style.
 		/// </summary>
-		internal Style GetWorkHeaderStyle()
+		internal Style GetSelectedWorkSlotStyle()
 		{
-			return _workHeader;
+			return _selectedWorkSlot;
 		}
 
-		internal void SetWorkHeaderStyle(Style value)
+		internal void SetSelectedWorkSlotStyle(Style value)
 		{
-			_workHeader = value;
+			_selectedWorkSlot = value;
 		}
 
 		/// <summary>
 		/// Selected nonworkday slot style.
 		/// </summary>
-		internal Style GetFreeHeaderStyle()
+		internal Style GetSelectedFreeSlotStyle()
 		{
-			return _freeHeader;
+			return _selectedFreeSlot;
 		}
 
-		internal void SetFreeHeaderStyle(Style value)
+		internal void SetSelectedFreeSlotStyle(Style value)
 		{
-			_freeHeader = value;
+			_selectedFreeSlot = value;
 		}
 
 		/// <summary>
 		/// Selected workday Hour style.
 		/// </summary>
-		internal Style GetWorkTimeStyle()
+		internal Style GetSelectedWorkHourStyle()
 		{
-			return _workTime;
+			return _selectedWorkHour;
 		}
 
-		internal void SetWorkTimeStyle(Style value)
+		internal void SetSelectedWorkHourStyle(Style value)
 		{
-			_workTime = value;
+			_selectedWorkHour = value;
 		}
 
 		/// <summary>
 		/// Selected nonworkday Hour style.
 		/// </summary>
-		internal Style GetFreeTimeStyle()
+		internal Style GetSelectedFreeHourStyle()
 		{
-			return _freeTime;
+			return _selectedFreeHour;
 		}
 
-		internal void SetFreeTimeStyle(Style value)
+		internal void SetSelectedFreeHourStyle(Style value)
 		{
-			_freeTime = value;
+			_selectedFreeHour = value;
 		}
 		#endregion
 
@@ -298,12 +298,12 @@ namespace C1.Win.MisaVia.UI
 				if (evt.WorkTime)
 				{
 					slotStyle = hourMark ? GetWorkHourStyle() : GetWorkSlotStyle();
-					selectedStyle = hourMark ? GetWorkTimeStyle() : GetWorkHeaderStyle();
+					selectedStyle = hourMark ? GetSelectedWorkHourStyle() : GetSelectedWorkSlotStyle();
 				}
 				else
 				{
 					slotStyle = hourMark ? GetFreeHourStyle() : GetFreeSlotStyle();
-					selectedStyle = hourMark ? GetFreeTimeStyle() : GetFreeHeaderStyle();
+					selectedStyle = hourMark ? GetSelectedFreeHourStyle() : GetSelectedFreeSlotStyle();
 				}
 
 				// The first slot that starts a new calendar day gets a 2-pixel left border in the
