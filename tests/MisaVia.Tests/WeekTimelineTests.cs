@@ -235,7 +235,7 @@ namespace MisaVia.Tests
 				foreach (string name in new[] { "Ann", "Bob" })
 					m.DataStorage.ContactStorage.Contacts.Add(new Contact { Text = name });
 				m.GroupBy = "Contacts";
-				Func<int, bool> hot = i => ((C1.Framework.Element)Field(Field(m.View.GetGroups()[i], "_titleText"), "htmlElement")).IsHot;
+				Func<int, bool> hot = i => ((C1.Framework.Element)Field(Field(m.View.GetGroups()[i], "_groupTab"), "htmlElement")).IsHot;
 				Assert.True(hot(0));
 				ScheduleGroupItem bob = m.VisibleGroupItems[1];
 				m.SelectedGroupItem = bob;
@@ -247,7 +247,7 @@ namespace MisaVia.Tests
 				ScheduleEngine e = Engine(m);
 				Call(e, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 400, 300, -120));
 				Paint(m);
-				Rectangle tab = e.GetBounds((C1.Framework.Element)Field(m.View.GetGroups()[1], "_titleText"));
+				Rectangle tab = e.GetBounds((C1.Framework.Element)Field(m.View.GetGroups()[1], "_groupTab"));
 				Action<int> press = x => Call(e, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, x, tab.Y + 10, 0));
 				press(tab.Right + 100);
 				DateTime slot = m.CurrentDate;
@@ -337,8 +337,8 @@ namespace MisaVia.Tests
 				Appointment next = Add(m, Day.AddDays(2).AddHours(9), 1), later = Add(m, Day.AddDays(5).AddHours(9), 1);
 				Paint(m);
 				ViewGroup g = m.View.GetGroups()[0];
-				var left = (DateLinkPanel)Field(g, "_gripperLeft");
-				var right = (DateLinkPanel)Field(g, "_gripperRight");
+				var left = (DateLinkPanel)Field(g, "_previousLink");
+				var right = (DateLinkPanel)Field(g, "_nextLink");
 				Assert.True(left.Visible && left.Enabled && right.Visible);
 				Assert.Equal(7, right.Children[2].Height);
 				Assert.Equal(next.Start, right.GetDate());
@@ -347,7 +347,7 @@ namespace MisaVia.Tests
 				Call(Engine(m), "OnMouseDown", click);
 				Call(Engine(m), "OnMouseUp", click);
 				Assert.Equal(Day.AddDays(2), m.View.FirstDate);
-				Assert.Null(Field(m.View.GetGroups()[0], "_gripperRight"));
+				Assert.Null(Field(m.View.GetGroups()[0], "_nextLink"));
 			}
 		}
 	}

@@ -182,7 +182,7 @@ namespace C1.Win.MisaVia.UI
 							// Example: a 30 pixel row with 10 of 30 minutes elapsed gives 30 * 10
 							// / 30 = 10 pixels below the row top, then 12 is subtracted so the 12
 							// pixel marker ends at the current time.
-							currentTimeMarker.Top = row.Top + shift - 12 + row.Height * (int)obNow.Subtract(this.dates[index]).TotalMinutes / (int)host.GetSlotDuration().TotalMinutes + ((GroupedScheduleView)host).GetMainScrollOffset();
+							currentTimeMarker.Top = row.Top + shift - 12 + row.Height * (int)obNow.Subtract(this.dates[index]).TotalMinutes / (int)host.GetSlotDuration().TotalMinutes + host.GetMainScrollOffset();
 							currentTimeMarker.Height = 12;
 							currentTimeMarker.Visible = true;
 							// A marker that rises above the scroll area is clipped to the visible
@@ -220,7 +220,7 @@ namespace C1.Win.MisaVia.UI
 
 			// The Y value is turned into content coordinates by taking off the ruler top and the
 			// scroll offset from the host.
-			int intTop = obPoint.Y - this.Rows[1].Top - ((GroupedScheduleView)host).GetMainScrollOffset();
+			int intTop = obPoint.Y - this.Rows[1].Top - host.GetMainScrollOffset();
 
 			// Find correct row
 			var rows = hourStack.Rows;
@@ -335,7 +335,7 @@ namespace C1.Win.MisaVia.UI
 		/**
 		 * See base class.
 		 */
-		internal override void SetColumnCount(int intMinHeight)
+		internal override void SetContentSize(int intMinHeight)
 		{
 			// Get available space
 			int intHeight = base.Parent.Height - base.Rows[0].Height;

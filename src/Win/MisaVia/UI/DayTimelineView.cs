@@ -814,7 +814,7 @@ namespace C1.Win.MisaVia.UI
 				if( slot != null )
 				{
 					slot.Selected = true;
-					m_SelectedControls.Add( slot );
+					m_SelectedCells.Add( slot );
 				}
 			}
 		}
@@ -894,7 +894,7 @@ namespace C1.Win.MisaVia.UI
 				return true;
 
 			// scroll hidden part into visible position
-			if( m_SelectedControls.Count == 0 )
+			if( m_SelectedCells.Count == 0 )
 				ScheduleControl.SetSelectionInterval( dt, dt.AddDays(1) );
 			else
 				ScheduleControl.SetSelectionInterval( dt, dt.Add( SlotDuration ) );
@@ -910,7 +910,7 @@ namespace C1.Win.MisaVia.UI
 			if (ScrollIntoRange(date))
 			{
 				date = GetValidDateTime(date, ltr);
-				if( m_SelectedControls.Count == 0 && date == date.Date )
+				if( m_SelectedCells.Count == 0 && date == date.Date )
 				{
 					ScheduleControl.SetSelectionInterval( date, date.AddDays(1) );
 					SelectAllDayArea( true );
@@ -928,7 +928,7 @@ namespace C1.Win.MisaVia.UI
 			if( cell == null )
 				return;
 			bool isHeader = cell is DayCell;
-			bool slotsSelected = m_SelectedControls.Count > 0;
+			bool slotsSelected = m_SelectedCells.Count > 0;
 			DateTime start = cell.StartTime;
 			DateTime end = cell.EndTime;
 			// Clicks on cells wholly outside the allowed date range are ignored.
@@ -1002,7 +1002,7 @@ namespace C1.Win.MisaVia.UI
 					break;
 				case Keys.Up:
 				{
-					if (m_SelectedControls.Count > 0)
+					if (m_SelectedCells.Count > 0)
 					{
 						// Up from the first slot moves the selection to the whole day in the
 						// all-day strip.
@@ -1022,7 +1022,7 @@ namespace C1.Win.MisaVia.UI
 				case Keys.Down:
 				{
 					// Down from the all-day strip selects the first slot of that day.
-					if (m_SelectedControls.Count == 0)
+					if (m_SelectedCells.Count == 0)
 					{
 						SelectAllDayArea( false);
 						DateTime selectionStart = start.Date;
@@ -1048,7 +1048,7 @@ namespace C1.Win.MisaVia.UI
 					break;
 				case Keys.PageUp:
 				{
-					if (m_SelectedControls.Count > 0 && 
+					if (m_SelectedCells.Count > 0 && 
 						daytime >= m_SlotContext.FirstDate().TimeOfDay)
 					{
 						int pageRows = m_TimeContext.Bounds.Height/m_SchedulePanel.SlotRowHeight;
@@ -1082,7 +1082,7 @@ namespace C1.Win.MisaVia.UI
 						
 						newDate = GetValidDateTime(newDate, ltr);
 						
-						bool isApptSelected = m_SelectedControls.Count > 0;
+						bool isApptSelected = m_SelectedCells.Count > 0;
 						TimeSpan slotDuration = isApptSelected ? SlotDuration : TimeSpan.FromDays(1);
 						ResetSelection();
 

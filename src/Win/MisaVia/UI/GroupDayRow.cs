@@ -266,8 +266,8 @@ namespace C1.Win.MisaVia.UI
 			BeforeGroupHeaderFormatEventArgs e = new BeforeGroupHeaderFormatEventArgs(Group, _title, GroupTabStyle.FullWidth);
 			ScheduleControl.OnBeforeGroupHeaderFormat(e);
 			_title = e.Style;
-			_titleText = new GroupTab(e.Html, Group, _title, DisplaySettings.TimeLine);
-			this[0, 1].Element = _titleText;
+			_groupTab = new GroupTab(e.Html, Group, _title, DisplaySettings.TimeLine);
+			this[0, 1].Element = _groupTab;
 
 			Initialize();
 			
@@ -397,7 +397,7 @@ namespace C1.Win.MisaVia.UI
 						if (slot != null)
 						{
 							slot.Selected = true;
-							m_SelectedControls.Add(slot);
+							m_SelectedCells.Add(slot);
 						}
 					}
 				}
@@ -731,7 +731,7 @@ namespace C1.Win.MisaVia.UI
 			DateTime time = slot.StartTime;
 			// Read before ResetSelection clears it, so a Shift-click can extend only an existing
 			// selection.
-			bool alreadySelected = m_SelectedControls.Count > 0;
+			bool alreadySelected = m_SelectedCells.Count > 0;
 			ResetSelection();
 			// The operator is a non-short-circuit &, but both sides are plain bool values, so it
 			// works as a logical AND. Shift extends the selection from CurrentDate: forward to the

@@ -388,7 +388,7 @@ namespace C1.Win.MisaVia.UI
             child.ResizeRows(totalHeight);
          }
          this.ruler.Rows[0].Height = headerHeight + this.HeaderHeight + allDayAreaHeight;
-         this.ruler.SetColumnCount(totalHeight);
+         this.ruler.SetContentSize(totalHeight);
       }
 
       /// <summary>

@@ -30,8 +30,8 @@ namespace C1.Win.MisaVia.UI
 				BeforeGroupHeaderFormatEventArgs e = new BeforeGroupHeaderFormatEventArgs(group, ScheduleStyles.CalendarTitle.Clone(), DisplaySettings.GroupTabStyle);
 				ScheduleControl.OnBeforeGroupHeaderFormat(e);
 				_title = e.Style;
-				_titleText = new GroupTab(e.Html, group, _title, ScheduleStyles.DayViewDayName, DisplaySettings.GroupTabStyle);
-				this[0, 1].Element = _titleText;
+				_groupTab = new GroupTab(e.Html, group, _title, ScheduleStyles.DayViewDayName, DisplaySettings.GroupTabStyle);
+				this[0, 1].Element = _groupTab;
 			}
 		}
 

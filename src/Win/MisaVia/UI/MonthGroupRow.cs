@@ -202,8 +202,8 @@ namespace C1.Win.MisaVia.UI
       {
         if (!RightToLeft)
         {
-          _gripperLeft.Left = Left + Columns[2].Left;
-          _gripperRight.Left = Left + base.Width - Columns[Columns.Count - 1].Width - _gripperRight.Width;
+          _previousLink.Left = Left + Columns[2].Left;
+          _nextLink.Left = Left + base.Width - Columns[Columns.Count - 1].Width - _nextLink.Width;
         }
         return true;
       }

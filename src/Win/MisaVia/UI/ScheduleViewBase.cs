@@ -50,7 +50,7 @@ namespace C1.Win.MisaVia.UI
 
 		protected abstract void OnCultureChanged();
 
-		internal abstract void SetColumnCount(int size);
+		internal abstract void SetContentSize(int size);
 
 		#endregion
 

@@ -404,7 +404,7 @@ namespace C1.Win.MisaVia.UI
                 row.UpdateColumnWidths(newWidth);
             }
 
-            ruler.SetColumnCount(newWidth);
+            ruler.SetContentSize(newWidth);
         }
 
         protected override void LayoutChildren(Graphics g)

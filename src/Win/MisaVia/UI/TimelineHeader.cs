@@ -535,7 +535,7 @@ namespace C1.Win.MisaVia.UI
 		/**
 		 * See base class.
 		 */
-		internal override void SetColumnCount(int intWidth)
+		internal override void SetContentSize(int intWidth)
 		{
 			// Get available space
 			int intWid	= base.Parent.Width - base.Columns[1].Width - 10;

@@ -372,7 +372,7 @@ namespace C1.Win.MisaVia.UI
 		/// <summary>
 		/// Host scroll step of a page.
 		/// </summary>
-		internal virtual int CellFactory()
+		internal virtual int GetPageScrollStep()
 		{
 			return host.ScrollableRectangle.Height;
 		}

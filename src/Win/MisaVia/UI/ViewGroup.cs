@@ -19,13 +19,13 @@ namespace C1.Win.MisaVia.UI
 		protected CalendarInfo LocaleSettings;
 		ScheduleGroupItem group;
 		bool layoutPending;
-		protected GroupTab _titleText;
+		protected GroupTab _groupTab;
 
 		/// <summary>
 		/// The group's appointment elements and selected cells.
 		/// </summary>
 		internal List<AppointmentElement> m_AppointmentItems = new List<AppointmentElement>();
-		protected List<ViewCell> m_SelectedControls = new List<ViewCell>();
+		protected List<ViewCell> m_SelectedCells = new List<ViewCell>();
 
 		/// <summary>
 		/// The panel holding the cells and the appointment elements, and the cells by start time.
@@ -37,7 +37,7 @@ namespace C1.Win.MisaVia.UI
 		/// <summary>
 		/// Links to the group's nearest earlier and later appointment, shown while none is in view.
 		/// </summary>
-		protected DateLinkPanel _gripperLeft, _gripperRight;
+		protected DateLinkPanel _previousLink, _nextLink;
 
 		protected ViewGroup(ViewBase view, int rows, int cols, ScheduleGroupItem groupItem)
 			: base(rows, cols)
@@ -88,7 +88,7 @@ namespace C1.Win.MisaVia.UI
 				return;
 			BeforeGroupHeaderFormatEventArgs e = new BeforeGroupHeaderFormatEventArgs(group, ScheduleStyles.CalendarTitle.Clone(), DisplaySettings.GroupTabStyle);
 			ScheduleControl.OnBeforeGroupHeaderFormat(e);
-			this[0, Columns.Count - 2].Element = _titleText = new GroupTab(e.Html, group, e.Style, ScheduleStyles.DayViewDayName, DisplaySettings.GroupTabStyle);
+			this[0, Columns.Count - 2].Element = _groupTab = new GroupTab(e.Html, group, e.Style, ScheduleStyles.DayViewDayName, DisplaySettings.GroupTabStyle);
 		}
 
 		/// <summary>
@@ -116,9 +116,9 @@ namespace C1.Win.MisaVia.UI
 		#region ** selection
 		void DeselectCells()
 		{
-			foreach (ViewCell c in m_SelectedControls)
+			foreach (ViewCell c in m_SelectedCells)
 				c.Selected = false;
-			m_SelectedControls.Clear();
+			m_SelectedCells.Clear();
 		}
 
 		internal virtual void ResetSelection()
@@ -160,8 +160,8 @@ namespace C1.Win.MisaVia.UI
 		{
 			if (group != null && !group.IsSelected)
 				ClearSelection();
-			if (_titleText != null)
-				_titleText.UpdateSelection();
+			if (_groupTab != null)
+				_groupTab.UpdateSelection();
 			SetDirty(true);
 		}
 		#endregion
@@ -225,20 +225,20 @@ namespace C1.Win.MisaVia.UI
 		/// </summary>
 		void UpdateLinks()
 		{
-			foreach (DateLinkPanel p in new DateLinkPanel[] { _gripperLeft, _gripperRight })
+			foreach (DateLinkPanel p in new DateLinkPanel[] { _previousLink, _nextLink })
 				if (p != null && p.Parent != null)
 					p.Parent.Children.Remove(p);
-			_gripperLeft = _gripperRight = null;
+			_previousLink = _nextLink = null;
 			DateTime previous, next;
 			if (m_AppointmentItems.Count > 0 || !m_SchedulePanel.GetNearestAppointments(group, out previous, out next))
 				return;
 			var strings = Localization.Strings.MisaVia.MiscStrings;
 			System.Globalization.CultureInfo ci = LocaleSettings.CultureInfo;
-			_gripperLeft = new PreviousLinkPanel(ScheduleStyles.NavigationPane, strings["PreviousAppointment", ci], TextDirection.Normal, DateTime.MinValue);
-			_gripperRight = new NextLinkPanel(ScheduleStyles.NavigationPane, strings["NextAppointment", ci], TextDirection.UpsideDown, DateTime.MinValue);
-			_gripperLeft.SetDate(previous);
-			_gripperRight.SetDate(next);
-			_gripperLeft.Visible = _gripperRight.Visible = false;
+			_previousLink = new PreviousLinkPanel(ScheduleStyles.NavigationPane, strings["PreviousAppointment", ci], TextDirection.Normal, DateTime.MinValue);
+			_nextLink = new NextLinkPanel(ScheduleStyles.NavigationPane, strings["NextAppointment", ci], TextDirection.UpsideDown, DateTime.MinValue);
+			_previousLink.SetDate(previous);
+			_nextLink.SetDate(next);
+			_previousLink.Visible = _nextLink.Visible = false;
 		}
 
 		/// <summary>
@@ -251,7 +251,7 @@ namespace C1.Win.MisaVia.UI
 
 		protected bool PlaceLinks(Rectangle area)
 		{
-			if (_gripperLeft == null || Parent == null)
+			if (_previousLink == null || Parent == null)
 				return false;
 			if (Parent == m_SchedulePanel)
 			{
@@ -263,7 +263,7 @@ namespace C1.Win.MisaVia.UI
 			}
 			bool show = area.Height >= 80 && area.Width >= 60;
 			int h = Math.Min(area.Height - 20, 200), top = area.Top + (area.Height - h) / 2;
-			DateLinkPanel left = RightToLeft ? _gripperRight : _gripperLeft, right = RightToLeft ? _gripperLeft : _gripperRight;
+			DateLinkPanel left = RightToLeft ? _nextLink : _previousLink, right = RightToLeft ? _previousLink : _nextLink;
 			left.Location = area.Location;
 			right.Location = new Point(area.Right - 22, top);
 			foreach (DateLinkPanel p in new DateLinkPanel[] { left, right })

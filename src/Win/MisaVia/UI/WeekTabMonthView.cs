@@ -245,11 +245,11 @@ namespace C1.Win.MisaVia.UI
       // Shift plus wheel scrolls a whole page of weeks instead of one row.
       if ((Control.ModifierKeys & Keys.Shift) != 0)
       {
-        return CellFactory();
+        return GetPageScrollStep();
       }
       return RowHeight;
     }
-    internal override int CellFactory()
+    internal override int GetPageScrollStep()
     {
       return RowHeight * _weeksCount;
     }
