@@ -51,7 +51,7 @@ namespace C1.MisaVia
 
         /// <summary><b>SelectedDaysChanged</b> event fires when the range of selected days was changed.</summary>
 		[C1Description("CalendarInfo.SelectedDaysChanged", "Fired when the range of selected days was changed.")]
-		public event EventHandler SelectedDaysChanged
+		public event System.EventHandler SelectedDaysChanged
 		{
 			add { _selectedDaysChanged += value; }
 			remove { _selectedDaysChanged -= value; }

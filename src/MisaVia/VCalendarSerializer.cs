@@ -543,10 +543,10 @@ namespace C1.MisaVia
 		/// </returns>
 		private bool ReadVEvent(StreamReader sr)
 		{
-			Appointment appointment = new Appointment();
-			appointment.ParentCollection = this.Storage.AppointmentStorage.Appointments;
+			Appointment Appointment = new Appointment();
+			Appointment.ParentCollection = this.Storage.AppointmentStorage.Appointments;
 			RecurrenceInfo outlookShare = new RecurrenceInfo();
-			DateTime startDateTime = appointment.Start;
+			DateTime startDateTime = Appointment.Start;
 			DateTime endDateTime = DateTime.MinValue;
 			bool isDateOnly = false;
 
@@ -595,7 +595,7 @@ namespace C1.MisaVia
 						Guid id;
 						if (!Guid.TryParse(tempValue, out id))
 							continue;
-						appointment.Id = id;
+						Appointment.Id = id;
 						break;
 					case "DTSTART":
 
@@ -625,19 +625,19 @@ namespace C1.MisaVia
 							return false;
 						break;
 					case ("DESCRIPTION"):
-						appointment.Body = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
+						Appointment.Body = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
 						break;
 					case ("SUMMARY"):
-						appointment.Subject = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
+						Appointment.Subject = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
 						break;
 					case ("CLASS"):
 						if (content[1] == "PUBLIC")
 						{
-							appointment.Private = false;
+							Appointment.Private = false;
 						}
 						else
 						{
-							appointment.Private = true;
+							Appointment.Private = true;
 						}
 						break;
 					case ("CATEGORIES"):
@@ -655,7 +655,7 @@ namespace C1.MisaVia
 							Category cat = new Category();
 							cat.Text = cats[i].Replace('\\', ' ').Trim();
 							cat = FindExisting(this.Storage.CategoryStorage, cat);
-							appointment.Categories.Add(cat);
+							Appointment.Categories.Add(cat);
 						}
 						break;
 
@@ -674,18 +674,18 @@ namespace C1.MisaVia
 							Resource resource = new Resource();
 							resource.Text = resources[i].Replace('\\', ' ').Trim();
 							resource = FindExisting(this.Storage.ResourceStorage, resource);
-							appointment.Resources.Add(resource);
+							Appointment.Resources.Add(resource);
 						}
 						break;
 
 					case "LOCATION":
-						appointment.Location = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
+						Appointment.Location = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
 						break;
 					case ("X-C1-CUSTOMDATA"):
-						appointment.CustomData = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
+						Appointment.CustomData = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
 						break;
 					case ("X-C1-APPTYPE"):
-						appointment.AppointmentType = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
+						Appointment.AppointmentType = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
 						break;
 					case ("COMMENT"):
 						commentString = ReplaceSpecialCharacters(str.Substring(str.IndexOf(':') + 1));
@@ -696,7 +696,7 @@ namespace C1.MisaVia
 						Label label = new Label(content[2]);
 						label.SetId(new Guid(content[1]));
 						label = FindExisting(this.Storage.LabelStorage, label);
-						appointment.Label = label;
+						Appointment.Label = label;
 						break;
 					case ("PRIORITY"):
 						int prioValue = 5;
@@ -704,15 +704,15 @@ namespace C1.MisaVia
 						{
 							if (prioValue > 0 && prioValue < 5)
 							{
-								appointment.Importance = ImportanceEnum.High;
+								Appointment.Importance = ImportanceEnum.High;
 							}
 							else if (prioValue <= 5)
 							{
-								appointment.Importance = ImportanceEnum.Normal;
+								Appointment.Importance = ImportanceEnum.Normal;
 							}
 							else
 							{
-								appointment.Importance = ImportanceEnum.Low;
+								Appointment.Importance = ImportanceEnum.Low;
 							}
 						}
 						else
@@ -726,7 +726,7 @@ namespace C1.MisaVia
 						Status status = new Status(content[2]);
 						status.SetId(new Guid(content[1]));
 						status = FindExisting(this.Storage.StatusStorage, status);
-						appointment.BusyStatus = status;
+						Appointment.BusyStatus = status;
 						statusPresent = true;
 						break;
 					case ("STATUS"):
@@ -761,7 +761,7 @@ namespace C1.MisaVia
 							contact.Text = content[2];
 						}
 						contact = FindExisting(this.Storage.ContactStorage, contact);
-						appointment.Links.Add(contact);
+						Appointment.Links.Add(contact);
 						break;
 					case ("RRULE"):
 						if (!RecurrenceRuleParser.Parse(content[1], outlookShare.patterns))
@@ -837,7 +837,7 @@ namespace C1.MisaVia
 					case ("BEGIN"):
 						if (content[1].ToUpper() == "VALARM")
 						{
-							if (!CalendarStreamHelper.CanParse(sr, appointment))
+							if (!CalendarStreamHelper.CanParse(sr, Appointment))
 							{
 								return false;
 							}
@@ -873,30 +873,30 @@ namespace C1.MisaVia
 						if (!content[1].ToUpper().Contains("VEVENT"))
 							break;
 
-						appointment.Start = startDateTime;
+						Appointment.Start = startDateTime;
 						if (endDateTime == DateTime.MinValue)
 						{
 							if (isDateOnly)
 							{
-								appointment.End = appointment.Start.AddDays(1);
+								Appointment.End = Appointment.Start.AddDays(1);
 							}
 							else
 							{
-								appointment.End = appointment.Start;
+								Appointment.End = Appointment.Start;
 							}
 						}
 						else
 						{
-							appointment.End = endDateTime;
+							Appointment.End = endDateTime;
 						}
 
-						if (appointment.Start.TimeOfDay.TotalMinutes == 0)
+						if (Appointment.Start.TimeOfDay.TotalMinutes == 0)
 						{
-							if (appointment.End.TimeOfDay.TotalMinutes == 0)
+							if (Appointment.End.TimeOfDay.TotalMinutes == 0)
 							{
-								if (appointment.Duration.TotalDays >= 1)
+								if (Appointment.Duration.TotalDays >= 1)
 								{
-									appointment.AllDayEvent = true;
+									Appointment.AllDayEvent = true;
 								}
 							}
 						}
@@ -905,13 +905,13 @@ namespace C1.MisaVia
 						//set custom data only if it is not already setted
 						if (!String.IsNullOrEmpty(commentString))
 						{
-							if (String.IsNullOrEmpty(appointment.CustomData))
+							if (String.IsNullOrEmpty(Appointment.CustomData))
 							{
-								appointment.CustomData = commentString;
+								Appointment.CustomData = commentString;
 							}
-							else if (appointment.Tag == null)
+							else if (Appointment.Tag == null)
 							{
-								appointment.Tag = commentString;
+								Appointment.Tag = commentString;
 							}
 						}
 
@@ -921,11 +921,11 @@ namespace C1.MisaVia
 							Status busyStatus = new Status();
 							busyStatus.Text = statusString;
 							busyStatus = FindExisting(this.Storage.StatusStorage, busyStatus);
-							appointment.BusyStatus = busyStatus;
+							Appointment.BusyStatus = busyStatus;
 						}
 
-						appointment.outlookShare = outlookShare;
-						this.Appointments.Add(appointment);
+						Appointment.outlookShare = outlookShare;
+						this.Appointments.Add(Appointment);
 						return true;
 					default:
 						continue;

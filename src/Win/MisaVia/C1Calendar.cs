@@ -29,7 +29,7 @@ namespace C1.Win.MisaVia
 		//
 		internal static int MaxSelectionLimit = 70;
 		//
-		private static Size _defaultSize = new Size(200, 180);
+		private static Size _defaultSize = new System.Drawing.Size(200, 180);
 		private MisaVia _schedule;
 		private CalendarElement _calendarControl;
 		private AmbientValue<VisualStyle> _visualStyle;

@@ -11,7 +11,7 @@ namespace C1.Win.MisaVia
 	[ToolboxItem(false)]
 	[TypeConverter(typeof(ExpandableObjectConverter))]
 	[DesignTimeVisible(false)]
-	public class MisaViaSettings : Component
+	public class MisaViaSettings : System.ComponentModel.Component
 	{
 		/// <summary>
 		/// Backing fields carry no initializers; the constructor sets each one through its

@@ -22,12 +22,12 @@ namespace C1.Win.C1Themes.Shared
             _color = color;
         }
 
-        protected override void SerializeTo(ThemeValueStore writer)
+        protected override void SerializeTo(Utils.ThemeValueStore writer)
         {
             writer.Write(ThemeValueConverter.ToString(_color));
         }
 
-        protected override bool DeserializeFrom(ThemeValueStore reader)
+        protected override bool DeserializeFrom(Utils.ThemeValueStore reader)
         {
             if (reader.TryReadNext() == false || ThemeValueConverter.TryParse(reader.Value, out _color) == false)
             {

@@ -30,8 +30,8 @@ namespace C1.Win.C1Themes.Shared
             AddType(typeof (MultiColorRadialThemeBrush), "ThemeMultiColorRadialBrush", () => new MultiColorRadialThemeBrush());
         }
 
-        protected abstract void SerializeTo(ThemeValueStore writer);
-        protected abstract bool DeserializeFrom(ThemeValueStore reader);
+        protected abstract void SerializeTo(Utils.ThemeValueStore writer);
+        protected abstract bool DeserializeFrom(Utils.ThemeValueStore reader);
 
         public abstract void CopyFrom(ThemeBrush source);
         public abstract Brush CreateBrush(Rectangle rect);
@@ -47,7 +47,7 @@ namespace C1.Win.C1Themes.Shared
 
         public string Serialize()
         {
-            ThemeValueStore writer = new ThemeValueStore();
+            Utils.ThemeValueStore writer = new Utils.ThemeValueStore();
             // The tag goes first so that TryParse can pick the factory before reading any fields.
             writer.Write(_stringFormatByTypeMap[GetType()]);
             SerializeTo(writer);

@@ -36,7 +36,7 @@ namespace C1.Win.C1Themes.Shared
             writer.Write(_angle.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
 
-        protected override bool DeserializeFrom(ThemeValueStore reader)            
+        protected override bool DeserializeFrom(Utils.ThemeValueStore reader)            
         {
             if (reader.TryReadNext() == false || ThemeValueConverter.TryParse(reader.Value, out _gammaCorrection) == false)
             {
@@ -106,7 +106,7 @@ namespace C1.Win.C1Themes.Shared
         private static readonly DrawingColor _defaultColor2 = DrawingColor.Transparent;
         private DrawingColor _color1 = _defaultColor1;
         private DrawingColor _color2 = _defaultColor2;
-        private Blend _blend;
+        private System.Drawing.Drawing2D.Blend _blend;
 
         /// <summary>
         /// Field order is gamma, angle, start color, end color, blend. DeserializeFrom reads them
@@ -120,7 +120,7 @@ namespace C1.Win.C1Themes.Shared
             writer.Write(ThemeValueConverter.ToString(Blend));
         }
         
-        protected override bool DeserializeFrom(ThemeValueStore reader)            
+        protected override bool DeserializeFrom(Utils.ThemeValueStore reader)            
         {
             if (base.DeserializeFrom(reader) == false)
             {
@@ -223,7 +223,7 @@ namespace C1.Win.C1Themes.Shared
             }
         }
 
-        public Blend Blend
+        public System.Drawing.Drawing2D.Blend Blend
         {
             get
             {
@@ -242,7 +242,7 @@ namespace C1.Win.C1Themes.Shared
 	/// </summary>
 	internal class MultiColorLinearThemeBrush : LinearThemeBrushBase
 	{
-		private ColorBlend _interpolationColors;
+		private System.Drawing.Drawing2D.ColorBlend _interpolationColors;
 
 		protected override void SerializeTo(ThemeValueStore writer)
 		{
@@ -250,7 +250,7 @@ namespace C1.Win.C1Themes.Shared
 			writer.Write(ThemeValueConverter.ToString(InterpolationColors));
 		}
 
-		protected override bool DeserializeFrom(ThemeValueStore reader)            
+		protected override bool DeserializeFrom(Utils.ThemeValueStore reader)            
 		{
 			if (base.DeserializeFrom(reader) == false)
 			{
@@ -308,7 +308,7 @@ namespace C1.Win.C1Themes.Shared
 				ThemeValueConverter.ArraysAreEqual(this._interpolationColors, brush._interpolationColors);
 		}
 
-		public ColorBlend InterpolationColors
+		public System.Drawing.Drawing2D.ColorBlend InterpolationColors
 		{
 			get
 			{

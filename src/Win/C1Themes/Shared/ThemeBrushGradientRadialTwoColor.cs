@@ -39,7 +39,7 @@ namespace C1.Win.C1Themes.Shared
 			writer.Write(ThemeValueConverter.ToString(_centerPoint));
 		}
 
-		protected override bool DeserializeFrom(ThemeValueStore reader)
+		protected override bool DeserializeFrom(Utils.ThemeValueStore reader)
 		{
 			if (reader.TryReadNext() == false || ThemeValueConverter.TryParse(reader.Value, out _centerPoint) == false)
 			{
@@ -105,7 +105,7 @@ namespace C1.Win.C1Themes.Shared
 			writer.Write(ThemeValueConverter.ToString(Blend));
 		}
 
-		protected override bool DeserializeFrom(ThemeValueStore reader)
+		protected override bool DeserializeFrom(Utils.ThemeValueStore reader)
 		{
 			if (base.DeserializeFrom(reader) == false)
 			{
@@ -229,7 +229,7 @@ namespace C1.Win.C1Themes.Shared
 			writer.Write(ThemeValueConverter.ToString(InterpolationColors));
 		}
 
-		protected override bool DeserializeFrom(ThemeValueStore reader)
+		protected override bool DeserializeFrom(Utils.ThemeValueStore reader)
 		{
 			if (base.DeserializeFrom(reader) == false)
 			{

@@ -195,21 +195,21 @@ namespace C1.Win.C1Themes.Shared
             {
                 return GetBrushSolid(reader, variablePrefix);
             }
-            Blend blend;
+            System.Drawing.Drawing2D.Blend blend;
 
             DrawingColor color1, color2;
 
             // Read before the branches because both the radial path and the linear path use it.
-            ColorBlend colorBlend = reader.ReadColorBlendVariable(variablePrefix + _interpolationColorsVariableName, null);
+            System.Drawing.Drawing2D.ColorBlend colorBlend = reader.ReadColorBlendVariable(variablePrefix + _interpolationColorsVariableName, null);
             Single gradientAngle;
             bool gammaCorrection;
 
             if (gradientMode == GradientMode.Radial)
             {
-                Point centerPoint;
+                System.Drawing.Point centerPoint;
                 if (colorBlend != null && (reader.IsVariableDefine(variablePrefix + _colorVariableName) && reader.IsVariableDefine(variablePrefix + _color2VariableName)) == false)
                 {
-                    centerPoint = reader.ReadCustomVariable<Point>(variablePrefix + _gradientCenterVariableName, new Point(50, 50));
+                    centerPoint = reader.ReadCustomVariable<System.Drawing.Point>(variablePrefix + _gradientCenterVariableName, new System.Drawing.Point(50, 50));
                     MultiColorRadialThemeBrush res = new MultiColorRadialThemeBrush();
                     res.InterpolationColors = colorBlend;
                     res.CenterPoint = centerPoint;
@@ -230,9 +230,9 @@ namespace C1.Win.C1Themes.Shared
                 {
                     return null;
                 }
-                blend = reader.ReadCustomVariable<Blend>(variablePrefix + _blendVariableName, null);
+                blend = reader.ReadCustomVariable<System.Drawing.Drawing2D.Blend>(variablePrefix + _blendVariableName, null);
                 
-                centerPoint = reader.ReadCustomVariable<Point>(variablePrefix + _gradientCenterVariableName, new Point(50, 50));
+                centerPoint = reader.ReadCustomVariable<System.Drawing.Point>(variablePrefix + _gradientCenterVariableName, new System.Drawing.Point(50, 50));
                 TwoColorRadialThemeBrush resRadialTwoColor = new TwoColorRadialThemeBrush();
                 resRadialTwoColor.CenterColor = color1;
                 resRadialTwoColor.SurroundColor = color2;
@@ -268,7 +268,7 @@ namespace C1.Win.C1Themes.Shared
             {
                 return null;
             }
-            blend = reader.ReadCustomVariable<Blend>(variablePrefix + _blendVariableName, null);
+            blend = reader.ReadCustomVariable<System.Drawing.Drawing2D.Blend>(variablePrefix + _blendVariableName, null);
 
             gradientAngle = ThemeValueConverter.ToSingle(gradientMode);
             gammaCorrection = reader.ReadCustomVariable<Boolean>(variablePrefix + _gammaCorrectionVariableName, true);

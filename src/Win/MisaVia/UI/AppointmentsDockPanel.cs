@@ -18,7 +18,7 @@ namespace C1.Win.MisaVia.UI
         Style normalStyle;
         Style selectedStyle;
 
-        CultureInfo cultInfo;
+        System.Globalization.CultureInfo cultInfo;
         bool isDay;
         string zeroFormat;
 
@@ -26,11 +26,11 @@ namespace C1.Win.MisaVia.UI
         /// Convenience overload that builds a non-day label, so the caption always shows the full
         /// date pattern.
         /// </summary>
-        internal DateLabel(Style style, Style selectedStyle, DateTime time, CultureInfo cultInfo, string zeroFormat = "%d") :
+        internal DateLabel(Style style, Style selectedStyle, DateTime time, System.Globalization.CultureInfo cultInfo, string zeroFormat = "%d") :
             this(style, selectedStyle, time, cultInfo, false, zeroFormat)
         { }
 
-        internal DateLabel(Style style, Style selectedStyle, DateTime time, CultureInfo cultInfo, bool isDay, string zeroFormat)
+        internal DateLabel(Style style, Style selectedStyle, DateTime time, System.Globalization.CultureInfo cultInfo, bool isDay, string zeroFormat)
             : base(style, time.ToString(style.Format, cultInfo))
         {
             this.zeroFormat = zeroFormat;
@@ -55,7 +55,7 @@ namespace C1.Win.MisaVia.UI
             ShowFocusRectangle = false;
         }
 
-        public DateTime GetCellDate()
+        public System.DateTime GetCellDate()
         {
             return CellDate;
         }
@@ -137,21 +137,21 @@ namespace C1.Win.MisaVia.UI
     {
         DayRowBase dayRow;
         bool renderEndingEqualStarting;
-        CultureInfo cultInfo;
+        System.Globalization.CultureInfo cultInfo;
 
-        internal static DayColumn CreateDay(DayRowBase dayRow, DateTime time, bool renderEndingEqualStarting, CultureInfo cultInfo)
+        internal static DayColumn CreateDay(DayRowBase dayRow, System.DateTime time, bool renderEndingEqualStarting, System.Globalization.CultureInfo cultInfo)
         {
             // The plain day form passes an empty zero format, which SetFullDate only uses on
             // labels that are not day labels.
             return new DayColumn(dayRow, time, renderEndingEqualStarting, false, null, null, false, cultInfo, "");
         }
 
-        internal static DayColumn CreateStyled(DayRowBase dayRow, DateTime time, bool isDay, Style styleWeekDay, Style styleDayOfMonth, CultureInfo cultInfo, string zeroFormat)
+        internal static DayColumn CreateStyled(DayRowBase dayRow, System.DateTime time, bool isDay, Style styleWeekDay, Style styleDayOfMonth, System.Globalization.CultureInfo cultInfo, string zeroFormat)
         {
             return new DayColumn(dayRow, time, false, isDay, styleWeekDay, styleDayOfMonth, true, cultInfo, zeroFormat);
         }
 
-        private DayColumn(DayRowBase dayRow, DateTime time, bool renderEndingEqualStarting, bool isDay, Style styleWeekDay, Style styleDayOfMonth, bool longDayFormat, CultureInfo cultInfo, string zeroFormat)
+        private DayColumn(DayRowBase dayRow, System.DateTime time, bool renderEndingEqualStarting, bool isDay, Style styleWeekDay, Style styleDayOfMonth, bool longDayFormat, System.Globalization.CultureInfo cultInfo, string zeroFormat)
         {
             this.dayRow = dayRow;
             this.renderEndingEqualStarting = renderEndingEqualStarting;
@@ -242,13 +242,13 @@ namespace C1.Win.MisaVia.UI
     internal class WeekTab : DockPanel
     {
         ViewBase view;
-        DateTime date;
+        System.DateTime date;
         string dayOfMonth;
         string dayOfMonthDay;
         LabelElement elDayOfMonth;
         bool renderHighLight;
 
-        internal WeekTab(Style style, MonthGroupRow row, DateTime time, Style labelStyle)
+        internal WeekTab(Style style, MonthGroupRow row, System.DateTime time, Style labelStyle)
         {
             view = row.m_SchedulePanel;
             renderHighLight = view.GetSchedule().Theme.WeekTabStyle == WeekTabStyle.Office2016;
@@ -259,10 +259,10 @@ namespace C1.Win.MisaVia.UI
 
             this.Style = style;
 
-            CultureInfo cInfo = view.GetSchedule().CalendarInfo.CultureInfo;
-            DateTimeFormatInfo dFormatInfo = cInfo.DateTimeFormat;
+            System.Globalization.CultureInfo cInfo = view.GetSchedule().CalendarInfo.CultureInfo;
+            System.Globalization.DateTimeFormatInfo dFormatInfo = cInfo.DateTimeFormat;
 
-            DateTime timeLastDay = date.AddDays(6);
+            System.DateTime timeLastDay = date.AddDays(6);
             string dateSeparator = dFormatInfo.DateSeparator;
             if (format == WeekTabFormat.WeekNumber)
             {
@@ -393,7 +393,7 @@ namespace C1.Win.MisaVia.UI
             // the week.
             if (((MouseEventArgs)e).Button == MouseButtons.Left)
             {
-                DateTime[] days = new DateTime[]
+                System.DateTime[] days = new System.DateTime[]
                     {
             date, date.AddDays(1), date.AddDays(2), date.AddDays(3), date.AddDays(4), date.AddDays(5), date.AddDays(6)
                     };

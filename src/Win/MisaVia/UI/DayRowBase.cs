@@ -16,69 +16,69 @@ namespace C1.Win.MisaVia.UI
 		//============================================================================
 		// properties and fields
 		protected CalendarInfo calendarInfo;
-		protected List<DateTime> selectedDates;
+		protected System.Collections.Generic.List<DateTime> selectedDates;
 		protected DateTime date;
 		protected GridTable table;
 		int scrollY;
 
         // styles
-        private Style dayStyle;
-        internal Style GetDayStyle()
+        private C1.Framework.Style dayStyle;
+        internal C1.Framework.Style GetDayStyle()
         {
             return this.dayStyle;
         }
-        internal void SetDayStyle(Style value)
+        internal void SetDayStyle(C1.Framework.Style value)
         {
             this.dayStyle = value;
         }
-        private Style selectedStyle;
-        internal Style GetSelectedStyle()
+        private C1.Framework.Style selectedStyle;
+        internal C1.Framework.Style GetSelectedStyle()
         {
             return this.selectedStyle;
         }
-        internal void SetSelectedStyle(Style value)
+        internal void SetSelectedStyle(C1.Framework.Style value)
         {
             this.selectedStyle = value;
         }
-        private Style todayStyle;
-        internal Style GetTodayStyle()
+        private C1.Framework.Style todayStyle;
+        internal C1.Framework.Style GetTodayStyle()
         {
             return this.todayStyle;
         }
-        internal void SetTodayStyle(Style value)
+        internal void SetTodayStyle(C1.Framework.Style value)
         {
             this.todayStyle = value;
         }
-        private Style selectedDayStyle;
-        internal Style GetSelectedDayStyle()
+        private C1.Framework.Style selectedDayStyle;
+        internal C1.Framework.Style GetSelectedDayStyle()
         {
             return this.selectedDayStyle;
         }
-        internal void SetSelectedDayStyle(Style value)
+        internal void SetSelectedDayStyle(C1.Framework.Style value)
         {
             this.selectedDayStyle = value;
         }
-        private Style headerStyle;
-        internal Style GetHeaderStyle()
+        private C1.Framework.Style headerStyle;
+        internal C1.Framework.Style GetHeaderStyle()
         {
             return this.headerStyle;
         }
-        internal void SetHeaderStyle(Style value)
+        internal void SetHeaderStyle(C1.Framework.Style value)
         {
             this.headerStyle = value;
         }
-        private Style dayHeaderStyle;
-        internal Style GetDayHeaderStyle()
+        private C1.Framework.Style dayHeaderStyle;
+        internal C1.Framework.Style GetDayHeaderStyle()
         {
             return this.dayHeaderStyle;
         }
-        internal void SetDayHeaderStyle(Style value)
+        internal void SetDayHeaderStyle(C1.Framework.Style value)
         {
             this.dayHeaderStyle = value;
         }
 
-        private Style todayHeaderStyle;
-        internal Style GetTodayHeaderStyle()
+        private C1.Framework.Style todayHeaderStyle;
+        internal C1.Framework.Style GetTodayHeaderStyle()
         {
             if (this.todayHeaderStyle == null)
             {
@@ -86,11 +86,11 @@ namespace C1.Win.MisaVia.UI
                 // shared TodayHeader style.
                 this.todayHeaderStyle = this.ScheduleStyles.TodayHeader.Clone();
                 this.todayHeaderStyle.Format = this.GetHeaderStyle().Format;
-                Thickness border = this.GetHeaderStyle().Border;
+                C1.Framework.Thickness border = this.GetHeaderStyle().Border;
                 // Each side border of today's header is the wider of the shared header border and
                 // the today header's own, so the highlight never looks thinner than an ordinary
                 // header. The bottom edge comes from the shared header alone.
-                this.todayHeaderStyle.Border = new Thickness(Math.Max(border.Left, this.todayHeaderStyle.Border.Left), Math.Max(border.Top, this.todayHeaderStyle.Border.Top), Math.Max(border.Right, this.todayHeaderStyle.Border.Right), border.Bottom);
+                this.todayHeaderStyle.Border = new C1.Framework.Thickness(Math.Max(border.Left, this.todayHeaderStyle.Border.Left), Math.Max(border.Top, this.todayHeaderStyle.Border.Top), Math.Max(border.Right, this.todayHeaderStyle.Border.Right), border.Bottom);
                 if (this.todayHeaderStyle.Hot != null)
                 {
                     // The hot state copies the merged border and edges so the header keeps the
@@ -101,13 +101,13 @@ namespace C1.Win.MisaVia.UI
             }
             return this.todayHeaderStyle;
         }
-        internal Style ResolveHeaderStyle()
+        internal C1.Framework.Style ResolveHeaderStyle()
         {
             // When day headers use their own back color, today's header takes over those colors on
             // a fresh clone, keeping the cached style unchanged.
             if (this.GetDayHeaderStyle().BackColor != this.GetHeaderStyle().BackColor)
             {
-                Style style = this.GetTodayHeaderStyle().Clone();
+                C1.Framework.Style style = this.GetTodayHeaderStyle().Clone();
                 style.BackColor = this.GetDayHeaderStyle().BackColor;
                 style.ForeColor = this.GetDayHeaderStyle().ForeColor;
                 return style;
@@ -122,7 +122,7 @@ namespace C1.Win.MisaVia.UI
 		{
 			this.date = date;
 			this.calendarInfo = calendarInfo;
-			this.selectedDates = new List<DateTime>();
+			this.selectedDates = new System.Collections.Generic.List<DateTime>();
 			// initialize header styles
 			this.SetDayStyle(this.ScheduleStyles.GetDayStyle());
 			this.SetSelectedStyle(this.GetDayStyle().Clone());
@@ -131,13 +131,13 @@ namespace C1.Win.MisaVia.UI
 			// set today border
 			if (this.DisplaySettings.ShowTodayBorder)
 			{
-                Thickness border = this.DisplaySettings.Today.Border;
+                C1.Framework.Thickness border = this.DisplaySettings.Today.Border;
 				// Each side is at least one pixel, and never thinner than what the settings or the
 				// day style already ask for. The top edge stays as the day style has it.
 				int left = Math.Max(Math.Max(1, border.Left), this.GetTodayStyle().Border.Left);
 				int right = Math.Max(Math.Max(1, border.Right), this.GetTodayStyle().Border.Right);
 				int bottom = Math.Max(Math.Max(1, border.Bottom), this.GetTodayStyle().Border.Bottom);
-				this.GetTodayStyle().Border = new Thickness(left, this.GetTodayStyle().Border.Top, right, bottom);
+				this.GetTodayStyle().Border = new C1.Framework.Thickness(left, this.GetTodayStyle().Border.Top, right, bottom);
 				this.GetTodayStyle().BorderColor = this.ScheduleStyles.GetTodayColor();
 			}
 			// Cloned after the today border is applied, so a selected day carries the same border
@@ -149,7 +149,7 @@ namespace C1.Win.MisaVia.UI
 				this.GetSelectedStyle().BackColor = this.GetSelectedDayStyle().BackColor = this.ScheduleStyles.SelectedDay;
 
 			// prepare day cell map and appointment panel
-			this.m_DaySlotsStorage = new SortedList<DateTime, ViewCell>();
+			this.m_DaySlotsStorage = new SortedList<System.DateTime, ViewCell>();
             this.m_AppointmentsPanel = new AppointmentPanel(this.m_DaySlotsStorage, this.m_AppointmentItems);
 		}
 		// row index
@@ -198,13 +198,13 @@ namespace C1.Win.MisaVia.UI
                 return 0;
             return this.table.Rows[this.GetRowAtOffset(offset)].Top;
         }
-		internal int GetDateTop(DateTime day)
+		internal int GetDateTop(System.DateTime day)
 		{
 			day = this.m_SchedulePanel.CalendarSettings.NormalizeDate(day);
 			DateLabel label = this.FindDayElement(day);
 			if (label == null)
 				return -this.Rows[this.GetRowIndex()].Top;
-			return label.GetParentOfType(typeof(GridRow)).Top;
+			return label.GetParentOfType(typeof(C1.Framework.GridRow)).Top;
 		}
 		internal DateTime GetTopVisibleDate()
 		{
@@ -216,7 +216,7 @@ namespace C1.Win.MisaVia.UI
 			// The scroll position is negated because the top visible row lies that far below the
 			// origin.
 			int row = this.GetRowAtOffset(-this.m_SchedulePanel.GetHostControl().ScrollPosition.Y);
-			Element element = this.table[row, 0].Element;
+			C1.Framework.Element element = this.table[row, 0].Element;
 			if (element != null && element.Children.Count > 0)
 			{
 				DateLabel label = (DateLabel)element.Children[0];
@@ -299,7 +299,7 @@ namespace C1.Win.MisaVia.UI
         }
         
         // set date selection in DateTime terms to allow silent date navigation
-        internal void SelectRange(DateTime start, DateTime end)
+        internal void SelectRange(System.DateTime start, System.DateTime end)
         {
             this.ClearSelection();
             DateTime dtimeStart, dtimeEnd;
@@ -354,8 +354,8 @@ namespace C1.Win.MisaVia.UI
             if (selectedDates.Count > 0)
                 ScheduleControl.SetSelectionInterval(start, end);
         }
-        abstract protected DayCell FindDayCell(DateTime day);
-        abstract protected DateLabel FindDayElement(DateTime day);
+        abstract protected DayCell FindDayCell(System.DateTime day);
+        abstract protected DateLabel FindDayElement(System.DateTime day);
         internal override void ClearSelection()
         {
             // Labels are only unstyled when their cell exists, matching how SelectRange set them.
@@ -375,7 +375,7 @@ namespace C1.Win.MisaVia.UI
         }
         
         // forward navigation in day cells by adjacent day
-        protected void ExtendSelection(TimeSpan step)
+        protected void ExtendSelection(System.TimeSpan step)
         {
             if ((Control.ModifierKeys & Keys.Shift) != 0)
             {
@@ -410,7 +410,7 @@ namespace C1.Win.MisaVia.UI
 			// reset appointment offsets, then group day cells by appointment
 			foreach (AppointmentElement element in this.m_AppointmentItems)
 				this.m_AppointmentsPanel.ResetOffset(element);
-            var groups = new Dictionary<Appointment, CellGroup>();
+            var groups = new System.Collections.Generic.Dictionary<C1.MisaVia.Appointment, CellGroup>();
 			// Passed by ref because CellGroup.Build may replace the day cell map or the groups.
 			CellGroup.Fill(this, CellKind.Day, ref this.m_DaySlotsStorage, ref groups);
 			PositionAppointments(groups);
@@ -418,7 +418,7 @@ namespace C1.Win.MisaVia.UI
 			base.UpdateSlots();
 			this.SetDirty(true);
         }
-        private void PositionAppointments(Dictionary<Appointment, CellGroup> groups)
+        private void PositionAppointments(System.Collections.Generic.Dictionary<C1.MisaVia.Appointment, CellGroup> groups)
         {
             if (this.Bounds.Height == 0)
                 return;

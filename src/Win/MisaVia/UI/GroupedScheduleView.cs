@@ -97,7 +97,7 @@ namespace C1.Win.MisaVia.UI
       /// ruler date is pulled back to that time on the same date, so the appointment begins inside
       /// the last visible slot instead of past the ruler.
       /// </summary>
-      protected override DateTime AdjustAppointmentStart(Appointment appointment, DateTime start)
+      protected override DateTime AdjustAppointmentStart(C1.MisaVia.Appointment appointment, DateTime start)
 		{
 			if (appointment.Duration.TotalHours < 24.0)
 			{
@@ -117,7 +117,7 @@ namespace C1.Win.MisaVia.UI
 		/// long. Longer ones are capped at the day after LastDate, with all-day events capped only once
 		/// they pass GetEndOfRange().
 		/// </summary>
-		protected override DateTime ClampAppointmentEnd(Appointment appointment, DateTime start, DateTime end)
+		protected override DateTime ClampAppointmentEnd(C1.MisaVia.Appointment appointment, DateTime start, DateTime end)
 		{
 			if (appointment.Duration.TotalHours < 24.0)
 			{
@@ -395,7 +395,7 @@ namespace C1.Win.MisaVia.UI
       /// Moves the start to the nearest visible day before the previous day, keeping the time of
       /// day. If no visible day matches, the appointment is not changed.
       /// </summary>
-      protected override void MoveAppointmentBefore(Appointment appointment)
+      protected override void MoveAppointmentBefore(C1.MisaVia.Appointment appointment)
       {
          DateTime target = appointment.Start.AddDays(-1.0);
          for (int index = this.GetDayCount() - 1; index >= 0; --index)
@@ -423,7 +423,7 @@ namespace C1.Win.MisaVia.UI
       /// <summary>
       /// The mirror of MoveAppointmentBefore: moves to the nearest visible day after the next day.
       /// </summary>
-      protected override void MoveAppointmentAfter(Appointment appointment)
+      protected override void MoveAppointmentAfter(C1.MisaVia.Appointment appointment)
       {
          DateTime target = appointment.Start.AddDays(1.0);
          for (int index = 0; index < this.GetDayCount(); ++index)
@@ -445,7 +445,7 @@ namespace C1.Win.MisaVia.UI
          appointment.Start = target;
       }
 
-		protected override void MoveAppointmentToPrevious(Appointment appointment)
+		protected override void MoveAppointmentToPrevious(C1.MisaVia.Appointment appointment)
 		{
 			if (appointment.AllDayEvent)
 			{
@@ -455,7 +455,7 @@ namespace C1.Win.MisaVia.UI
 			this.ShiftAppointment(appointment, CalendarSettings.TimeScale.Negate());
 		}
 
-		protected override void MoveAppointmentToNext(Appointment appointment)
+		protected override void MoveAppointmentToNext(C1.MisaVia.Appointment appointment)
 		{
 			if (appointment.AllDayEvent)
 			{
@@ -469,7 +469,7 @@ namespace C1.Win.MisaVia.UI
 		/// Applies the shift only if the moved appointment still overlaps the ruler's time range on
 		/// some visible day, then scrolls the first column to the new start.
 		/// </summary>
-		private void ShiftAppointment(Appointment appointment, TimeSpan offset)
+		private void ShiftAppointment(C1.MisaVia.Appointment appointment, TimeSpan offset)
 		{
 			DateTime newStart = appointment.Start.Add(offset);
 			DateTime newEnd = appointment.End.Add(offset);
@@ -500,7 +500,7 @@ namespace C1.Win.MisaVia.UI
          if (time.Date == DateTime.MinValue.AddDays(1.0))
             time = element.Appointment.LastAcceptedStart.Date.Add(time.TimeOfDay);
          bool changed = base.ApplyDragPosition(element, location, time);
-         Appointment appointment = element.Appointment;
+         C1.MisaVia.Appointment appointment = element.Appointment;
          DateTime start = appointment.Start;
          bool allDayEvent = appointment.AllDayEvent;
          TimeSpan duration = appointment.Duration;
@@ -719,7 +719,7 @@ namespace C1.Win.MisaVia.UI
       /// Timed appointments are scrolled into view in the time area. All-day or multi-day ones only
       /// move the header area, and only when the group scroll bar is visible.
       /// </summary>
-      internal override void ScrollToAppointment(Appointment appointment)
+      internal override void ScrollToAppointment(C1.MisaVia.Appointment appointment)
       {
          if (!appointment.IsAllDayOrMultiDay)
          {

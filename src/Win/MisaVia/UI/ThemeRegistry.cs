@@ -13,7 +13,7 @@ namespace C1.Win.MisaVia.UI
 	{
 		#region fields
 
-		private Dictionary<string, WeakReference> _themes = new Dictionary<string, WeakReference>();
+		private Dictionary<string, System.WeakReference> _themes = new Dictionary<string, System.WeakReference>();
 		private Dictionary<string, BaseTheme> _designThemes = new Dictionary<string, BaseTheme>();
 		private bool _cleaningUp = false;
 		private object _syncRoot;

@@ -14,7 +14,7 @@ namespace C1.Win.MisaVia.UI
 	/// </summary>
 	[ToolboxItem(false)]
 	[SmartAssembly.Attributes.DoNotObfuscate]
-	public class BaseTheme : Theme, IComponent, IDisposable
+	public class BaseTheme : C1.Framework.Theme, System.ComponentModel.IComponent, IDisposable
 	{
 		#region fields
 
@@ -62,7 +62,7 @@ namespace C1.Win.MisaVia.UI
 			DefaultThemeNames.Add(VisualStyle.Custom, string.Empty);
 		}
 
-		internal event PropertyChangedEventHandler ThemeChanged;
+		internal event System.ComponentModel.PropertyChangedEventHandler ThemeChanged;
 
 		#endregion
 
@@ -74,8 +74,8 @@ namespace C1.Win.MisaVia.UI
 		{
 			_themeStyle = VisualStyle.System;
 			this.Name = "System";
-			this.Add(new Style("Common"));
-			this.Add(new Style("Button"));
+			this.Add(new C1.Framework.Style("Common"));
+			this.Add(new C1.Framework.Style("Button"));
 		}
 		/// <summary>
 		/// The indexer throws KeyNotFoundException for a style missing from DefaultThemeNames.

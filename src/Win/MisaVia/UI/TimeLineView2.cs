@@ -26,7 +26,7 @@ namespace C1.Win.MisaVia.UI
 
         private int lastWidth;
         private bool needsRebuild;
-        private ScrollBarElement verticalScrollBar;
+        private C1.Framework.ScrollBarElement verticalScrollBar;
         private ScrollablePanel rowsPanel;
 
 		/// Constructor

@@ -106,7 +106,7 @@ namespace C1.Win.MisaVia.UI
         #endregion
 
         #region Overrides
-        protected override void OnStateChanged(ElementFlags oldFlags)
+        protected override void OnStateChanged(C1.Framework.Element.ElementFlags oldFlags)
         {
             if (this.textElement != null)
             {

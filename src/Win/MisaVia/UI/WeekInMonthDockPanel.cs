@@ -12,7 +12,7 @@ namespace C1.Win.MisaVia.UI
     /// </summary>
     internal class WeekGroupView : DayRowBase
     {
-        internal WeekGroupView(ViewBase view, CalendarInfo model, DateTime firstDateTime, DateTime lastDateTime, ScheduleGroupItem groupItem)
+        internal WeekGroupView(ViewBase view, CalendarInfo model, System.DateTime firstDateTime, System.DateTime lastDateTime, ScheduleGroupItem groupItem)
           : base(view, model, firstDateTime, 1, 1, groupItem)
         {
             if (ScheduleControl.VisibleGroupItems.Count == 0)
@@ -75,7 +75,7 @@ namespace C1.Win.MisaVia.UI
             }
         }
 
-        protected override DayCell FindDayCell(DateTime time)
+        protected override DayCell FindDayCell(System.DateTime time)
         {
             if (time.Date < date)
             {
@@ -101,7 +101,7 @@ namespace C1.Win.MisaVia.UI
             }
         }
 
-        protected override DateLabel FindDayElement(DateTime time)
+        protected override DateLabel FindDayElement(System.DateTime time)
         {
             if (time.Date < date)
             {
@@ -131,7 +131,7 @@ namespace C1.Win.MisaVia.UI
             return HitTestChildren(pt);
         }
 
-        public override void OnKeyDown(KeyEventArgs e)
+        public override void OnKeyDown(System.Windows.Forms.KeyEventArgs e)
         {
             TimeSpan delta = TimeSpan.FromTicks(0);
             switch (e.KeyCode)
@@ -165,7 +165,7 @@ namespace C1.Win.MisaVia.UI
             }
         }
 
-        internal override void ScrollToDate(DateTime date)
+        internal override void ScrollToDate(System.DateTime date)
         {
             int top = GetDateTop(date);
             // Scrolling is set through a negative offset of the day's top, and the current date is
@@ -174,7 +174,7 @@ namespace C1.Win.MisaVia.UI
             m_SchedulePanel.SyncDateFromGroups();
         }
 
-        internal override AppointmentElement CreateAppointmentItem(Appointment apt, DateTime aptStart, DateTime aptEnd)
+        internal override AppointmentElement CreateAppointmentItem(Appointment apt, System.DateTime aptStart, System.DateTime aptEnd)
         {
             AppointmentElement aptLayout = new AppointmentElement(m_SchedulePanel, apt, true, true, DisplaySettings.ShowEndTimeWeekView, aptStart, aptEnd);
             m_AppointmentItems.Add(aptLayout);
